@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component, usable only as a marker in the scene.
+/// </summary>
+public class BlockIndicator : MonoBehaviour {
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Popup widget with no behaviour beyond PopupWidget.
+/// </summary>
+public class BlockIntegrationWindow : PopupWidget  {
+
+}

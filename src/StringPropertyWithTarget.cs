@@ -1,0 +1,29 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Adds a text value to the target id; EmptyInstance hides the base one.
+/// </summary>
+[Serializable]
+public class StringPropertyWithTarget : PropertyWithTarget
+{
+	public static readonly Type Type = typeof(StringPropertyWithTarget);
+
+	public static readonly StringPropertyWithTarget EmptyInstance = new StringPropertyWithTarget();
+
+	[SerializeField]
+	private string currentValue;
+
+	public string Value
+	{
+		get
+		{
+			// Trim throws when the value is null.
+			return currentValue.Trim();
+		}
+		set
+		{
+			currentValue = value;
+		}
+	}
+}

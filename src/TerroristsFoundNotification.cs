@@ -1,0 +1,28 @@
+public class TerroristsFoundNotification : GameNotification
+{
+    private TerrorismManager.TerrorismPreparation currentPreparation;
+
+    public TerroristsFoundNotification(TerrorismManager.TerrorismPreparation preparation)
+        : base(GameNotificationType.SIDE_NOTIFICATION, GameNotificationCategory.WAR, IconNotificationType.FOUND_TERROISTS)
+    {
+        CurrentPreparation = preparation;
+        NotificationAction = new ConfirmTerrorismAttack(CurrentPreparation);
+    }
+
+    public TerrorismManager.TerrorismPreparation CurrentPreparation
+    {
+        get { return this.currentPreparation; }
+        private set { this.currentPreparation = value; }
+    }
+
+    /// <summary>
+    /// Not an override of UpdateState, so the base per-update call does not run it; callers must
+    /// invoke it. Expires at 100 progress or once confirmed.
+    /// </summary>
+    public void UpdateExpired()
+    {
+        bool confirmed = true;
+        HasExpired = CurrentPreparation.PreparationProgress >= 100.0f || CurrentPreparation.Confirmed == confirmed;
+    }
+
+}

@@ -9,7 +9,7 @@ using UnityEngine;
 
 public class BlockManager : MonoBehaviour, iSaver, ITick
 {
-    public static TimerLoop.Type timerLoopType = TimerLoop.Type.EachDay;
+    public static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
 
     [NonSerialized] public List<Block> blocks = new List<Block>();
     [HideInInspector] public List<BlockIntergrator> integrators = new List<BlockIntergrator>();

@@ -12,7 +12,7 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 {
 	#region Inspector Seting
 
-	private static TimerLoop.Type timerLoopType = TimerLoop.Type.normalSpeed;
+	private static TimerLoop.Type timerLoopType = TimerLoop.Type.DaylyCountryUpdate;
 
 	[SerializeField]
 	private float scoreTimelineMultiplierDebug = 0;

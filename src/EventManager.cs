@@ -1340,7 +1340,7 @@ public class EventManager : MonoBehaviour, ITick, iSaver
 
 
                     // A not-yet-existing organisation allows only its own appearance event.
-                    if (neededOrganization.OrganizationState == Organization.EOrganizationState.NOT_EXIST
+                    if (neededOrganization.OrganizationState == Organization.EOrganizationState.HIDDEN
 
                        && neededOrganization.appearEvent.id == ngoEvent.id)
 

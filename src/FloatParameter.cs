@@ -102,7 +102,7 @@ public class FloatParameter : BaseParameter
 		switch (effect.CalculationType)
 		{
 		// AddPercent adds the raw value; it does not scale by a percentage.
-		case EffectValue.CalculationMethod.AddPercent:
+		case EffectValue.CalculationMethod.Add:
 			ParameterValue += value;
 			break;
 		case EffectValue.CalculationMethod.Multiply:

@@ -1000,7 +1000,7 @@ public class GlobalFunding : IElementWithEffects, ISerializable
         for (int i = 0; i < effectsList.Count; i++)
         {
 
-            if (ignoreApplyOnce && effectsList[i].Behaviour == EffectValue.EffectBehaviour.EffectApplyOnce)
+            if (ignoreApplyOnce && effectsList[i].Behaviour == EffectValue.EffBehaviour.applyOnce)
             {
                 continue;
             }

@@ -5,7 +5,7 @@ public class HintNotification : GameNotification
     private string dateString;
     private bool dontNeedLocalization;
 
-    public HintNotification(string title, string firstString, string secondString) : base(GameNotificationType.HINTPANEL_NOTIFICAITON, GameNotificationCategory.HINT, IconNotificationType.NONE)
+    public HintNotification(string title, string firstString, string secondString = null) : base(GameNotificationType.HINTPANEL_NOTIFICAITON, GameNotificationCategory.HINT, IconNotificationType.NONE)
     {
         this.firstString = firstString;
         this.secondString = secondString;

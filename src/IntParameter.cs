@@ -81,7 +81,7 @@ public class IntParameter : BaseParameter
 		int num = (int)value;
 		switch (effect.CalculationType)
 		{
-		case EffectValue.CalculationMethod.AddPercent:
+		case EffectValue.CalculationMethod.Add:
 			ParameterValue += num;
 			break;
 		case EffectValue.CalculationMethod.Multiply:

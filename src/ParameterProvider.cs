@@ -81,7 +81,8 @@ public class ParameterProvider : MonoBehaviour
         PLAYER_PROGRAMS,
         PLAYER_ECONOMIC_DEVELOPMENT,
         PLAYER_BUILDINGS,
-        ORGANIZATION_RELATIONS
+        ORGANIZATION_RELATIONS,
+        INVALID_MAP = -1
     }
 
     public List<BaseParameter> Parameters

@@ -34,7 +34,7 @@ public class PeaceNotificationsHandler : NotificationHandlerBase
 				// DEFAULT peace uses the proposal icon. Any other peace type uses the conference
 				// icon.
 				notification.NotificationIconType =
-					(runningPeaceList[i].PeaceType == PeaceHandler.PeaceType.DEFAULT
+					(runningPeaceList[i].PeaceType == PeaceHandler.EPeaceType.AFTER_WAR
 						? IconNotificationType.PEACE_PROPOSAL
 						: IconNotificationType.PEACE_CONFERENCE_PROPOSAL);
 				CurrentNotificationCenter.PushNotification(notification);

@@ -425,7 +425,7 @@ public partial class PlayerPrograms : BaseParameter
         return false;
     }
 
-    public void ImplementProgram(Program program, GlobalPlayer otherPlayer, PlayerProvince province, bool ignoreCosts = false, int customDuration = -1)
+    public void ImplementProgram(Program program, GlobalPlayer otherPlayer, PlayerProvince province = null, bool ignoreCosts = false, int customDuration = -1)
     {
         if (!program.CanBeStartedMultipleTimes && GetRunningProgram(program.Pid, otherPlayer) != null)
             return;

@@ -1,4 +1,3 @@
-using deVoid.UIFramework;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -963,7 +962,7 @@ public class PlayerStockExchange : BaseParameter
 					{
 						ScrollToMember(Owner);
 					}, displayAsNotification: false, fromNotification: true, null, UiPopupSetupManager.PopupType.stockOpen, null, value2);
-					GlobalManager.Instance.notificationCenter.PushNotification(new PopupNotification(popup));
+					GlobalManager.Instance.notificationCenter.PushNotification(new PopupNotification(popup, GameNotificationCategory.POPUPS));
 				}
 				else
 				{

@@ -36,7 +36,7 @@ public class PlayerTaxes : BaseParameter
         
     }
 
-    public PlayerTaxes(ParameterMappingType mappingType, GlobalPlayer owner)
+    public PlayerTaxes(ParameterProvider.ParameterMappingType mappingType, GlobalPlayer owner)
         : base(mappingType, owner)
     {
         // Voting and GlobalEconomy stay null when no GlobalManager exists yet, and GetIncome then

@@ -91,7 +91,7 @@ public class PlayerTrade : FloatParameter
     {
 
     }
-    public PlayerTrade(ParameterMappingType mappingType, GlobalPlayer owner) : base(mappingType, owner)
+    public PlayerTrade(ParameterProvider.ParameterMappingType mappingType, GlobalPlayer owner) : base(mappingType, owner)
     {
 
     }

@@ -23,7 +23,7 @@ public class PlayerUnemployment : FloatParameter
 
     float ngoUnemploymentGrowMod;
 
-    public PlayerUnemployment(ParameterMappingType mappingType, GlobalPlayer owner)
+    public PlayerUnemployment(ParameterProvider.ParameterMappingType mappingType, GlobalPlayer owner)
         : base(mappingType, owner)
     {
     }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using ParameterProvider;
+using static ParameterProvider;
 
 /// <summary>
 /// Runtime state of one national project for one player, built from a shared ProjectDefinition and

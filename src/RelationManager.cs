@@ -366,7 +366,7 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
     /// <summary>
     /// Add block relation between two players
     /// </summary>
-    public void AddPlayerBlockRelation(GlobalPlayer firstPlayer, GlobalPlayer secondPlayer, float value, bool isDynamic)
+    public void AddPlayerBlockRelation(GlobalPlayer firstPlayer, GlobalPlayer secondPlayer, float value, bool isDynamic = false)
     {
         if (firstPlayer == null || secondPlayer == null)
         {
@@ -460,7 +460,7 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
     #endregion
 
     #region Relations Update
-    public void UpdateRelation(bool updateAll)
+    public void UpdateRelation(bool updateAll = true)
     {
         // Cursor update. Each tick handles a slice of the pair matrix and then moves on.
         // currCountryUpdate picks the first player of the pair and currRelationUpdate is the scan
@@ -833,7 +833,7 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
         for(int i = 0; i < CriticalRelationsConditions.Count; i++)
         {
             bool conditionResult = CriticalRelationsConditions[i].CheckCondition(player);
-            if(CriticalRelationsConditions[i].ConditionConjunction == PropertyCondition.Conjunction.And)
+            if(CriticalRelationsConditions[i].ConditionConjunction == PropertyCondition.Conjunction.AND)
             {
                 result = result && conditionResult;
             }

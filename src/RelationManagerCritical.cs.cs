@@ -207,5 +207,5 @@ public class RelationManagerCiritical: ITick
 		return relationMod;
 	}
 
-	static TimerLoop.Type timerLoopType = TimerLoop.Type.Day;
+	static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
 }

@@ -10,7 +10,7 @@ using UnityEngine;
  */
 public class ResolutionsManager : MonoBehaviour, ITick, iSaver 
 {
-    private static TimerLoop.Type timerLoopType = TimerLoop.Type.SLOW;
+    private static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
     private const int SAVE_TEMP_PLAYER_ID_OFFSET = 10000;
 
     [SerializeField] private UnitedNationsLocalization localization;

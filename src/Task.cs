@@ -823,7 +823,7 @@ public class Task {
         for (int i = 0; i < conditionsList.Count; i++) {
 
             // do not check relative conditions value
-            if (conditionsList[i].TargetValue == PropertyTaskCondition.TargetCompareValue.Relative) {
+            if (conditionsList[i].TargetValue != PropertyTaskCondition.TargetValueType.FROM_EDITOR) {
                 continue;
             }
 

@@ -52,7 +52,7 @@ public class TaskManager : MonoBehaviour, ITick, iSaver
     /// Static, so it is shared by every TaskManager. It is read when registering with the timer, so
     /// a change after registration does not move an existing manager.
     /// </summary>
-    public static TimerLoop.Type timerLoopType = TimerLoop.Type.daily;
+    public static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
 
     public string NoTaskAvailableKey
     {

@@ -11,7 +11,7 @@ using System.Runtime.Serialization;
 [Serializable]
 public class TerrorismManager : MonoBehaviour, ITick, iSaver
 {
-    public static TimerLoop.Type timerLoopType = TimerLoop.Type.EVERY_DAY;
+    public static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
     public enum ProvinceTargetType
     {
         LIST,

@@ -376,7 +376,7 @@ public class TheatreParticipator : ISerializable
 					unitsTaked = forces.unitTaked;
 				}
 				float unitCost = unitsTaked * unitPair.Value.UnitDefinition.maintainPrice;
-				if (this.ConflictSide == TheatreOfWar.ConflictSide.ATTACKER)
+				if (this.ConflictSide == TheatreOfWar.ConflictSide.Attacker)
 					unitCost *= manager.unitMaintanceMoneyAttacker;		//attacker can have a different prices
 				else
 					unitCost *= manager.unitMaintanceMoneyDeffender;	//deffender can have a different prices

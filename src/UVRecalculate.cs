@@ -8,7 +8,7 @@ public class UVRecalculate : MonoBehaviour {
 	/// Projects the UVs once at start, and only if a ProjectUV component is on the same object.
 	/// </summary>
 	void Start () {
-		ProjectUV p=GetComponent<ProjectUV>();
+		ProjectUV.ProjectUV p=GetComponent<ProjectUV.ProjectUV>();
 		if(p!=null)
 			p.Project();
 	}

@@ -303,7 +303,7 @@ public class UiBasicView : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     /// <summary>
     /// With onlyMeshPro set, plain Text is left unchanged and only TextMeshPro fonts are replaced.
     /// </summary>
-    protected void SetupFonts(Transform currentTransform, bool onlyMeshPro)
+    protected void SetupFonts(Transform currentTransform, bool onlyMeshPro = false)
     {
         if (GlobalManager.Instance == null)
         {

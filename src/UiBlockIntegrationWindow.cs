@@ -207,7 +207,7 @@ public class UiBlockIntegrationWindow : UiBaseWindow
             this.currentIntegratorIcon.sprite = this.CurrentIntegrator.spriteIcon;
             this.currentIntegratorNeededReation.text = this.CurrentIntegrator.addedMinimalBlockRelation.ToString("F0");
 
-            if (this.CurrentIntegrator.CurrState == BlockIntergrator.State.inactive)
+            if (this.CurrentIntegrator.CurrState == BlockIntergrator.State.ready)
             {
                 this.currentIntegratorTime.text = GlobalManager.Instance.blocks.itegratorInplementationDuration.ToString();
             }
@@ -241,7 +241,7 @@ public class UiBlockIntegrationWindow : UiBaseWindow
             BlockManager blocksMgr = GlobalManager.Instance.blocks;
             int timeLeft = this.CurrentIntegrator.GetTimeToBeReady();
 
-            if(this.CurrentIntegrator.CurrState == BlockIntergrator.State.inactive)
+            if(this.CurrentIntegrator.CurrState == BlockIntergrator.State.ready)
             {
                 this.currentIntegratorTime.text = blocksMgr.itegratorInplementationDuration.ToString();
                 this.currentIntegratorProgress.fillAmount = 0;

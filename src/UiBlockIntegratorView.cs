@@ -83,7 +83,7 @@ public class UiBlockIntegratorView : MonoBehaviour
         
         // The toggle is reset each refresh and only an active program turns it back on.
         this.activateToggleObject.SetActive(false);
-        if (this.currIntegrator.CurrState == BlockIntergrator.State.inactive)
+        if (this.currIntegrator.CurrState == BlockIntergrator.State.ready)
         {
             this.timeLabel.text = blocksMgr.itegratorInplementationDuration.ToString();
             this.timeRoot.SetActive(false);

@@ -82,7 +82,7 @@ public class UiBlockJoinWindow : UiBaseWindow {
 		blockData = blockOperationData;
 		// A null or None operation leaves the window untouched and hidden, keeping whatever it
 		// showed last.
-		if (blockData == null || blockData.operationType == BlockManager.BlockOperation.None)
+		if (blockData == null || blockData.operationType == BlockManager.BlockOperation.Empty)
 			return;
 		switch (blockData.operationType)
 		{

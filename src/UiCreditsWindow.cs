@@ -251,7 +251,7 @@ public class UiCreditsWindow : UiBaseWindow
                 UiCreditsMember newMember = null;
                 members[i].Localize();
                 // Types other than Person or Company get no UI entry.
-                if (members[i].MemberType == Credits.CreditsMemeber.Type.Person)
+                if (members[i].MemberType == Credits.CreditsMemeber.Type.Member)
                 {
                     newMember = AddMemeber(membersPrefab);
                 }

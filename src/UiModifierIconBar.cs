@@ -39,7 +39,7 @@ public class UiModifierIconBar : MonoBehaviour
 	{
 		// Modifiers mapped to NONE have no parameter definition, so they are logged and get no
 		// icon.
-		if (modifier.ParameterMapping == SemiParameterClassifyer.ParameterMapping.NONE)
+		if (modifier.ParameterMapping == ParameterProvider.ParameterMappingType.NONE)
 		{
 			Debug.LogError($"Modifier is set to NONE!");
 			return;

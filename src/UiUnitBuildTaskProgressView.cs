@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Army;
+using static Army;
 
 /// <summary>
 /// One row in the training list for a single unit build task; the parent list destroys it once

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Army;
+using static Army;
 
 /// <summary>
 /// Keeps one progress row per running build task and hides itself when the player has none.

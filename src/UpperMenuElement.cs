@@ -17,6 +17,7 @@ public class UpperMenuElement : UiBasicView
 	/// </summary>
 	private static string string_format = "F0";
 	public List<TooltipLineIconKey> iconsKeys = new List<TooltipLineIconKey>();
+	public enum TooltipIconTypes { IncomeActionPointsProvinces, IncomeProductionBlock, IncomeActionPointsPopulation, ExpensesProjects, ExpensesOperation, ExpensesBlock, IncomeActionPointsBasic, IncomeActionPointsNgo } // action point lines, in UpperMenuActionPoints.IconTypes order
 
 	[Serializable]
 	public class TooltipLineIconKey

@@ -10,7 +10,6 @@ using Assets.Script.Util;
 using Assets.ProjectUV.Theatre;
 using Assets.PrilalioLocalisation;
 
-using UiPopupSetupManager = Assets.Script.UI.UiPopupSetupManager;
 
 public class WarManager : MonoBehaviour, iSaver
 {
@@ -246,7 +245,7 @@ public class WarManager : MonoBehaviour, iSaver
             {
                 // The list is used as a stack: the last theatre queued is the first one shown.
                 TheatreOfWar theatre = createTheatreWindowToShow.Last.Value;
-                if (theatre.War.IsPlayerWar && theatre.TheatreState == TheatreOfWar.ETheatreState.DECLARATION_OF_WAR)
+                if (theatre.War.IsPlayerWar && theatre.TheatreState == TheatreOfWar.State.JustCreated)
                 {
                     unityUiRoot.CreateTheatreWindow.Show(theatre);
                     GlobalManager.Instance.SoundManager.SwitchToWarGamplayMusic();
@@ -798,10 +797,10 @@ public class WarManager : MonoBehaviour, iSaver
         for (int i = 0; i < GlobalManager.Instance.Player.RunningWars.Count; i++)
         {
             if (GlobalManager.Instance.Player.RunningWars[i].Theatre != null &&
-                GlobalManager.Instance.Player.RunningWars[i].Theatre.TheatreState == TheatreOfWar.ETheatreState.DECLARATION_OF_WAR)
+                GlobalManager.Instance.Player.RunningWars[i].Theatre.TheatreState == TheatreOfWar.State.JustCreated)
             {
                 // The human player's side is taken from whether the attacking leader is human.
-                GlobalManager.Instance.Player.RunningWars[i].StartTheatre(GlobalManager.Instance.Player.RunningWars[i].AttackersLider.IsHumanPlayer ? TheatreOfWar.ConflictSide.Atacker : TheatreOfWar.ConflictSide.Defender);
+                GlobalManager.Instance.Player.RunningWars[i].StartTheatre(GlobalManager.Instance.Player.RunningWars[i].AttackersLider.IsHumanPlayer ? TheatreOfWar.ConflictSide.Attacker : TheatreOfWar.ConflictSide.Defender);
             }
         }
     }

@@ -166,7 +166,7 @@ public class UiEventOption : UiBasicView
                 HideCoruptedEffect(icon.effectName, icon.effectValue, effects[i], worldEvent);
             }
             // Permanent effects and a zero duration get no temporary suffix.
-            if (effects[i].Behaviour != UFUNC.EVTB_PERMANENT && timeDuration > 0)
+            if (effects[i].Behaviour != EffectValue.EffBehaviour.applyOnce && timeDuration > 0)
             {
                 icon.effectName.text += string.Format(" ({0})", string.Format(temporaryText, timeDuration));
             }

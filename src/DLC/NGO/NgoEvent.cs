@@ -69,7 +69,7 @@ namespace DLC.NGO
                 }
                 else
                 {
-                    if (this.conditions[i - 1].ConditionConjunction == ConditionConjunction.AND)
+                    if (this.conditions[i - 1].ConditionConjunction == PropertyCondition.Conjunction.AND)
                     {
                         isValid = isValid && conditionState;
                     }
@@ -167,7 +167,7 @@ namespace DLC.NGO
                 }
                 else
                 {
-                    if (lastCondition.ConditionConjunction == ConditionConjunction.AND)
+                    if (lastCondition.ConditionConjunction == PropertyCondition.Conjunction.AND)
                     {
                         isValid = isValid && conditionState;
                     }

@@ -57,7 +57,7 @@ namespace DLC.NGO
 		[SerializeField]
 		private int relationLossOnIgnore;
 
-		private static TimerLoop.Type timerLoopType = TimerLoop.Type.DAYLY;
+		private static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
 
 		public NgoTaskManager ngoTasks
 		{

@@ -12,7 +12,7 @@ namespace DLC.NGO
 	/// </summary>
 	public class NgoTaskManager : MonoBehaviour , ITick , ISerializable
 	{
-		public static TimerLoop.Type timerLoopType = TimerLoop.Type.DAYLY;
+		public static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
 		
 		
 		

@@ -1,0 +1,9 @@
+using System;
+
+/// <summary>
+/// One autosave choice of the options (how often the game saves itself).
+/// </summary>
+[Serializable]
+public class AutosaveSettings
+{
+}

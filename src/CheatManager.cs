@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Debug cheats.
+/// </summary>
+public class CheatManager : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Clickable collider of a map icon.
+/// </summary>
+public class ClickableCollider : MonoBehaviour
+{
+}

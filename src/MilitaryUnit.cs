@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Definition of one unit type (GameData.units): costs, kind, and its battle modifiers and attack
+/// priorities against other unit types, referenced by unit id.
+/// </summary>
+[Serializable]
+public class MilitaryUnit : ElementForEditor
+{
+    public enum UnityType
+    {
+        Land,
+        Air,
+        Sea
+    }
+
+    /// <summary>Chance (0..100) to pick a unit of this id as a target.</summary>
+    [Serializable]
+    public class AttackPriorities
+    {
+        public string unitID;
+        public int priority;
+    }
+
+    /// <summary>Attack bonus against a unit of this id.</summary>
+    [Serializable]
+    public class UnitVersusBattleModifier
+    {
+        public string unitID;
+        public int offensive;
+    }
+
+    public string interialName = string.Empty;
+    public string description = string.Empty;
+    public Texture icon;
+    [SerializeField]
+    private Sprite unitSprite;
+
+    public UnityType unitType;
+    public bool isTransportUnit;
+    public string unlockProjectId = string.Empty;
+
+    public int recruitmentMoney;
+    public int recruitmentAPPrice;
+    // Base recruitment time in days.
+    public int recruitmentTime;
+    public int resourcesCost;
+    public float maintainPrice;
+
+    public List<UnitVersusBattleModifier> battleModyfier = new List<UnitVersusBattleModifier>();
+    public List<AttackPriorities> attackPriorities = new List<AttackPriorities>();
+
+    public Sprite UnitSprite
+    {
+        get { return unitSprite; }
+    }
+
+    /// <summary>Localized name of the unit's kind.</summary>
+    public string UnitTypeName
+    {
+        get { throw new NotImplementedException(); }
+    }
+
+    public void LoadLocalization()
+    {
+        throw new NotImplementedException();
+    }
+
+    public int GetRecruitmentCost(GlobalPlayer player)
+    {
+        throw new NotImplementedException();
+    }
+
+    public int GetBasicVsAttack(MilitaryUnit defender)
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>Fills the list with this unit's attack modifiers against other units.</summary>
+    public void GetUnitAtackBonuses(List<ArmyUnit.UnitVsUnitAtackModificator> modificators)
+    {
+        throw new NotImplementedException();
+    }
+}

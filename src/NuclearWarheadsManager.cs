@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Scenario component with the warhead costs and times, the projects that unlock nuclear arms,
+/// the attack definitions and their conditions.
+/// </summary>
+public class NuclearWarheadsManager : MonoBehaviour
+{
+    [SerializeField]
+    private int moneyToBuildWarhead;
+    [SerializeField]
+    private int moneyMaintenancePerWarhead;
+    [SerializeField]
+    private int resourcesPerWarhead;
+    [SerializeField]
+    private int timeToBuildWarhead;
+    [SerializeField]
+    private int cooldownBetweenAttacks;
+    [SerializeField]
+    private List<string> requiredProjects = new List<string>();
+    [SerializeField]
+    private List<PropertyCondition> conditionsList = new List<PropertyCondition>();
+    [SerializeField]
+    private List<NuclearAttackBase> nuclearAttacks = new List<NuclearAttackBase>();
+
+    private List<GlobalPlayer> playersWithStateChange = new List<GlobalPlayer>();
+
+    public int MoneyToBuildWarhead { get { return moneyToBuildWarhead; } }
+    public int MoneyMaintenancePerWarhead { get { return moneyMaintenancePerWarhead; } }
+    public int ResourcesPerWarhead { get { return resourcesPerWarhead; } }
+    public int TimeToBuildWarhead { get { return timeToBuildWarhead; } }
+    public int CooldownBetweenAttacks { get { return cooldownBetweenAttacks; } }
+
+    /// <summary>Project names that must all be active to have nuclear arms.</summary>
+    public List<string> RequiredProjects { get { return requiredProjects; } }
+
+    public List<PropertyCondition> ConditionsList { get { return conditionsList; } }
+
+    /// <summary>Players whose nuclear state changed since the last UpdatePlayersState.</summary>
+    public List<GlobalPlayer> PlayersWithStateChange { get { return playersWithStateChange; } }
+
+    /// <summary>Localized question of the cancel-warheads popup.</summary>
+    public string DoYouWantToCancelText
+    {
+        get { throw new NotImplementedException(); }
+    }
+
+    public void InitializeManager()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void DisposeManager()
+    {
+        throw new NotImplementedException();
+    }
+
+    public void UpdatePlayersState()
+    {
+        throw new NotImplementedException();
+    }
+
+    /// <summary>Fresh copies of the attack definitions for the owner.</summary>
+    public List<NuclearAttackBase> GetNuclearAttacksCopy(GlobalPlayer owner)
+    {
+        throw new NotImplementedException();
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Runtime.Serialization;
+using UnityEngine;
+
+/// <summary>
+/// Militarism level of a country; like the other system parameters it moves towards its target
+/// at elections.
+/// </summary>
+[Serializable]
+public class PlayerMilitarism : IntParameter, IVotingParameter
+{
+	protected int targetValue;
+
+	public PlayerMilitarism()
+	{
+	}
+
+	public PlayerMilitarism(ParameterProvider.ParameterMappingType mappingType, GlobalPlayer owner) : base(mappingType, owner)
+	{
+		UseMinValue = true;
+		MinValue = GlobalPlayer.MIN_SYSTEM_PARAMETERS;
+		UseMaxValue = true;
+		MaxValue = GlobalPlayer.MAX_SYSTEM_PARAMETERS;
+	}
+
+	public PlayerMilitarism(SerializationInfo info, StreamingContext context) : base(info, context)
+	{
+	}
+
+	public int ParameterValueClamped
+	{
+		get { return Mathf.Clamp(ParameterValue, GlobalPlayer.MIN_SYSTEM_PARAMETERS, GlobalPlayer.MAX_SYSTEM_PARAMETERS); }
+	}
+
+	public int TargetValue
+	{
+		get { return targetValue; }
+		set { targetValue = value; }
+	}
+
+	public int TargetValueClamped
+	{
+		get { return Mathf.Clamp(TargetValue, GlobalPlayer.MIN_SYSTEM_PARAMETERS, GlobalPlayer.MAX_SYSTEM_PARAMETERS); }
+	}
+
+	/// <summary>
+	/// Attack bonus every unit of the country gets.
+	/// </summary>
+	public int AttackMod
+	{
+		get { throw new NotImplementedException(); }
+	}
+
+	public override void CalculateValue()
+	{
+		throw new NotImplementedException();
+	}
+
+	public int GetParameterChangeInNextElection()
+	{
+		throw new NotImplementedException();
+	}
+
+	public bool IsUnitUnlocked(MilitaryUnit unit)
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Circle menu button for province buildings.
+/// </summary>
+public class ProvinceBuildingCircleButton : UiCircleMenuButton
+{
+}

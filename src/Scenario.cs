@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using Realpolitiks.Separatism;
+using UnityEngine;
+
+/// <summary>
+/// One playable scenario: its start date and settings, its countries and the prefabs of the
+/// managers GlobalManager creates for it.
+/// </summary>
+public class Scenario : MonoBehaviour
+{
+	public enum HistoricRelationType
+	{
+		Friend,
+		Enemy
+	}
+
+	/// <summary>
+	/// A starting relation between two countries, by country id.
+	/// </summary>
+	[Serializable]
+	public class HistoricRelation
+	{
+		public string firstCountry = string.Empty;
+
+		public string secondCountry = string.Empty;
+
+		public HistoricRelationType relationType;
+
+		public bool overrideRelation;
+
+		public float cutomRelation;
+	}
+
+	/// <summary>
+	/// A further list of countries to choose from on the choose-country screen.
+	/// </summary>
+	[Serializable]
+	public class AdditionalCountriesToChoose
+	{
+		public string id = string.Empty;
+
+		public bool selectFirstSpecialScenario;
+
+		public string NameText
+		{
+			get { throw new NotImplementedException(); }
+		}
+	}
+
+	public string id = string.Empty;
+
+	public string scenarioName = string.Empty;
+
+	public string scenarioNameKey = string.Empty;
+
+	public Sprite scenarioGraphic;
+
+	public bool isTutorial;
+
+	public bool isFakeSceneario;
+
+	public int startDay;
+
+	public int startMonth;
+
+	public int startYear;
+
+	public int startingMoney;
+
+	public int startingActionPoints;
+
+	public int startingWarheads;
+
+	public int northBorderLimit;
+
+	public GameData gameData;
+
+	public ProjectsDataBase projectsAsset;
+
+	public List<Country> countries = new List<Country>();
+
+	public List<StartingBlock> startingBlocks = new List<StartingBlock>();
+
+	public List<Country.SelectedUnit> defaultArmy = new List<Country.SelectedUnit>();
+
+	public List<string> defaultProjects = new List<string>();
+
+	public List<HistoricRelation> countriesForHistoricalRelation = new List<HistoricRelation>();
+
+	public float defaultHistoricFriendRelation;
+
+	public float defaultHistoricEnemyRelation;
+
+	[SerializeField]
+	private List<string> aiNamesForDefaultProjects = new List<string>();
+
+	[SerializeField]
+	private EndGameSettings gameEndSettings = new EndGameSettings();
+
+	[SerializeField]
+	private AnimationCurve scoreTimelineMultiplier;
+
+	[SerializeField]
+	private CustomProvinceSettings customProvinceSettings;
+
+	[SerializeField]
+	private bool disableAiResolutions;
+
+	[SerializeField]
+	private bool countriesCanBeSelectedOnlyFromSugestList;
+
+	[SerializeField]
+	private ProgramManager programProjectManger;
+
+	[SerializeField]
+	private GameObject aiManager;
+
+	[SerializeField]
+	private GameObject relationManager;
+
+	[SerializeField]
+	private GameObject blockManager;
+
+	[SerializeField]
+	private GameObject worldEconomy;
+
+	[SerializeField]
+	private GameObject votingRules;
+
+	[SerializeField]
+	private GameObject warManager;
+
+	[SerializeField]
+	private GameObject riotManager;
+
+	[SerializeField]
+	private GameObject globalFundingManagerPrefab;
+
+	[SerializeField]
+	private GameObject buildingsManagerPrefab;
+
+	[SerializeField]
+	private List<GameObject> terrorismManager = new List<GameObject>();
+
+	[SerializeField]
+	private GameObject eventManager;
+
+	[SerializeField]
+	private GameObject taskManager;
+
+	[SerializeField]
+	private GameObject stockExchange;
+
+	[SerializeField]
+	private GameObject warheadsManager;
+
+	[SerializeField]
+	private GameObject environmentManagerPrefab;
+
+	[SerializeField]
+	private GameObject scoreRankingManagerPrefab;
+
+	[SerializeField]
+	private SeparatismManager separatism;
+
+	public List<string> AiNamesForDefaultProjects { get { return aiNamesForDefaultProjects; } }
+
+	public EndGameSettings GameEndSettings { get { return gameEndSettings; } }
+
+	public AnimationCurve ScoreTimelineMultiplier { get { return scoreTimelineMultiplier; } }
+
+	public CustomProvinceSettings CustomProvinceSettings { get { return customProvinceSettings; } }
+
+	public bool DisableAiResolutions { get { return disableAiResolutions; } }
+
+	public bool CountriesCanBeSelectedOnlyFromSugestList { get { return countriesCanBeSelectedOnlyFromSugestList; } }
+
+	public ProgramManager ProgramProjectManger { get { return programProjectManger; } }
+
+	public GameObject AiManager { get { return aiManager; } }
+
+	public GameObject RelationManager { get { return relationManager; } }
+
+	public GameObject BlockManager { get { return blockManager; } }
+
+	public GameObject WorldEconomy { get { return worldEconomy; } }
+
+	public GameObject VotingRules { get { return votingRules; } }
+
+	public GameObject WarManager { get { return warManager; } }
+
+	public GameObject RiotManager { get { return riotManager; } }
+
+	public GameObject GlobalFundingManagerPrefab { get { return globalFundingManagerPrefab; } }
+
+	public GameObject BuildingsManagerPrefab { get { return buildingsManagerPrefab; } }
+
+	public List<GameObject> TerrorismManager { get { return terrorismManager; } }
+
+	public GameObject EventManager { get { return eventManager; } }
+
+	public GameObject TaskManager { get { return taskManager; } }
+
+	public GameObject StockExchange { get { return stockExchange; } }
+
+	public GameObject WarheadsManager { get { return warheadsManager; } }
+
+	public GameObject EnvironmentManagerPrefab { get { return environmentManagerPrefab; } }
+
+	public GameObject ScoreRankingManagerPrefab { get { return scoreRankingManagerPrefab; } }
+
+	public SeparatismManager Separatism { get { return separatism; } }
+
+	/// <summary>
+	/// Whether the scenario has further country lists to choose from.
+	/// </summary>
+	public bool HaveAdditionalCountries
+	{
+		get { throw new NotImplementedException(); }
+	}
+
+	/// <summary>
+	/// Called by GlobalManager after GameData and the ProgramManager of this scenario exist.
+	/// </summary>
+	public void OnStart()
+	{
+		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// Applies the scenario's start effects when the actual game begins.
+	/// </summary>
+	public void RunStartEffects()
+	{
+		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// The scenario's country with this id, or null.
+	/// </summary>
+	public Country GetCountry(string countryId)
+	{
+		return countries.Find((Country country) => country.id == countryId);
+	}
+
+	public string GetStartingBlockName(string startingBlockId)
+	{
+		return startingBlocks.Find((StartingBlock block) => block.id == startingBlockId).BlockNameText;
+	}
+
+	/// <summary>
+	/// The ids of the countries offered on the choose-country screen now.
+	/// </summary>
+	public List<string> GetCurrentCountriesList()
+	{
+		throw new NotImplementedException();
+	}
+
+	public AdditionalCountriesToChoose GetCurrAdditionalCountriesSettings()
+	{
+		throw new NotImplementedException();
+	}
+
+	public void ResetCountriesList()
+	{
+		throw new NotImplementedException();
+	}
+
+	public void NextCountriesList()
+	{
+		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// Switches to the add-on's country list.
+	/// </summary>
+	public void SetKoreanCrisisScenario()
+	{
+		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// A flag sprite a program may give a country, by its id.
+	/// </summary>
+	public Sprite GetFlagToChange(string flagId)
+	{
+		throw new NotImplementedException();
+	}
+}

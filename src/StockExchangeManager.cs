@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Scenario settings of the stock exchanges and the list of open exchanges with their world
+/// totals.
+/// </summary>
+public class StockExchangeManager : MonoBehaviour
+{
+	[Header("Opening")]
+	[SerializeField]
+	private List<string> requiredProjects = new List<string>();
+	[SerializeField]
+	private int implementationAPCost;
+	[SerializeField]
+	private int implementationMoneyCost;
+	[SerializeField]
+	private int actionPointsCosts;
+
+	[Header("Members")]
+	[SerializeField]
+	private int baseMemberSlots;
+	[SerializeField]
+	private int addMemberApCost;
+	[SerializeField]
+	private int actionPointsToUpgradeMember;
+	[SerializeField]
+	private int numberOfMemberUpgrades;
+	[SerializeField]
+	private float attractionFactorModifierPerMemberUpgrade;
+	[SerializeField]
+	private bool degradeMembersAfterTime;
+	[SerializeField]
+	private int daysToDecreaseMembersUpgrade;
+	[SerializeField]
+	private int cooldownAfterMemberRemoval;
+	[SerializeField]
+	private Program.ProgramType programToStartAfterAddingMember;
+	[SerializeField]
+	private Program.ProgramType programToStartAfterEmbargo;
+
+	[Header("Income")]
+	[SerializeField]
+	private float gdpParticipationToMoney;
+	[SerializeField]
+	private float gdpPercentageToScore;
+	[SerializeField]
+	private float incomePercentageForMember;
+	[SerializeField]
+	private float worldEconomySituationToIncome;
+	[SerializeField]
+	private float worldEconomySituationToScoreIncome;
+	[SerializeField]
+	private AnimationCurve economicFreedomIncomeModifier;
+
+	[Header("Spy")]
+	[SerializeField]
+	private AnimationCurve spyDisableStockExchangeProbability;
+	[SerializeField]
+	private AnimationCurve spyDisableStockExchangeProbabilityVsPlayer;
+
+	[Header("Text keys")]
+	[SerializeField]
+	private string textOnMemberDegrade = string.Empty;
+	[SerializeField]
+	private string hintStockExchangeOpenByPlayer = string.Empty;
+	[SerializeField]
+	private string popupStockExchangeOpenByPlayer = string.Empty;
+	[SerializeField]
+	private string playerStockExchangeClosedBySpyTitle = string.Empty;
+	[SerializeField]
+	private string playerStockExchangeClosedBySpyText = string.Empty;
+	[SerializeField]
+	private string aiStockExchangeClosedBySpyTitle = string.Empty;
+
+	public static StockExchangeManager Instance { get; private set; }
+
+	public List<string> RequiredProjects { get { return requiredProjects; } }
+	public int ImplementationAPCost { get { return implementationAPCost; } }
+	public int ImplementationMoneyCost { get { return implementationMoneyCost; } }
+	public int ActionPointsCosts { get { return actionPointsCosts; } }
+	public int BaseMemberSlots { get { return baseMemberSlots; } }
+	public int AddMemberApCost { get { return addMemberApCost; } }
+	public int ActionPointsToUpgradeMember { get { return actionPointsToUpgradeMember; } }
+	public int NumberOfMemberUpgrades { get { return numberOfMemberUpgrades; } }
+	public float AttractionFactorModifierPerMemberUpgrade { get { return attractionFactorModifierPerMemberUpgrade; } }
+	public bool DegradeMembersAfterTime { get { return degradeMembersAfterTime; } }
+	public int DaysToDecreaseMembersUpgrade { get { return daysToDecreaseMembersUpgrade; } }
+	public int CooldownAfterMemberRemoval { get { return cooldownAfterMemberRemoval; } }
+	public Program.ProgramType ProgramToStartAfterAddingMember { get { return programToStartAfterAddingMember; } }
+	public Program.ProgramType ProgramToStartAfterEmbargo { get { return programToStartAfterEmbargo; } }
+	public float GdpParticipationToMoney { get { return gdpParticipationToMoney; } }
+	public float GdpPercentageToScore { get { return gdpPercentageToScore; } }
+	public float IncomePercentageForMember { get { return incomePercentageForMember; } }
+	public float WorldEconomySituationToIncome { get { return worldEconomySituationToIncome; } }
+	public float WorldEconomySituationToScoreIncome { get { return worldEconomySituationToScoreIncome; } }
+	public AnimationCurve EconomicFreedomIncomeModifier { get { return economicFreedomIncomeModifier; } }
+	public AnimationCurve SpyDisableStockExchangeProbability { get { return spyDisableStockExchangeProbability; } }
+	public AnimationCurve SpyDisableStockExchangeProbabilityVsPlayer { get { return spyDisableStockExchangeProbabilityVsPlayer; } }
+	public string TextOnMemberDegrade { get { return textOnMemberDegrade; } }
+	public string HintStockExchangeOpenByPlayer { get { return hintStockExchangeOpenByPlayer; } }
+	public string PopupStockExchangeOpenByPlayer { get { return popupStockExchangeOpenByPlayer; } }
+	public string PlayerStockExchangeClosedBySpyTitle { get { return playerStockExchangeClosedBySpyTitle; } }
+	public string PlayerStockExchangeClosedBySpyText { get { return playerStockExchangeClosedBySpyText; } }
+	public string AiStockExchangeClosedBySpyTitle { get { return aiStockExchangeClosedBySpyTitle; } }
+
+	/// <summary>
+	/// World totals that the exchanges' income formulas divide by.
+	/// </summary>
+	public int WorldGDP { get; private set; }
+
+	public float GlobalStockExchangeValue { get; private set; }
+
+	public void OnStart()
+	{
+		throw new NotImplementedException();
+	}
+
+	public void ReleaseManager()
+	{
+		throw new NotImplementedException();
+	}
+
+	public void OpenDefaultStock(bool isLoadGame)
+	{
+		throw new NotImplementedException();
+	}
+
+	public void AddStockExchangeToList(PlayerStockExchange stockExchange)
+	{
+		throw new NotImplementedException();
+	}
+
+	public void RemoveStockExchangeFromList(PlayerStockExchange stockExchange, bool notifyListeners)
+	{
+		throw new NotImplementedException();
+	}
+
+	public void RecalculateIncome()
+	{
+		throw new NotImplementedException();
+	}
+
+	public void HandlePlayerAttractionFactors(GlobalPlayer player)
+	{
+		throw new NotImplementedException();
+	}
+
+	public void OnMembersCalculationChanged()
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The menu that switches the map context view.
+/// </summary>
+public class UIContextViewMenu : MonoBehaviour
+{
+	public void SetMapContex(MapContextView.ContexView contex)
+	{
+		throw new NotImplementedException();
+	}
+}

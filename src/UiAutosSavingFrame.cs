@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The frame shown while an autosave is written.
+/// </summary>
+public class UiAutosSavingFrame : MonoBehaviour
+{
+}

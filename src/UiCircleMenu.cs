@@ -1,0 +1,34 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Circular context menu of UiCircleMenuButton children, opened at a screen position.
+/// </summary>
+public class UiCircleMenu : MonoBehaviour
+{
+	public Vector3 Position
+	{
+		get { return transform.position; }
+		set { transform.position = value; }
+	}
+
+	public static void HideAllMenus()
+	{
+		throw new NotImplementedException();
+	}
+
+	public void ShowMenu(Vector3 menuPosition)
+	{
+		throw new NotImplementedException();
+	}
+
+	public void HideMenu()
+	{
+		throw new NotImplementedException();
+	}
+
+	public void CalculateButtons()
+	{
+		throw new NotImplementedException();
+	}
+}

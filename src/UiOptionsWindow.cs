@@ -1,0 +1,6 @@
+/// <summary>
+/// Options window: sound, music and graphics settings.
+/// </summary>
+public class UiOptionsWindow : UiBaseWindow
+{
+}

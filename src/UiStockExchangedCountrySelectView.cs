@@ -1,0 +1,6 @@
+/// <summary>
+/// Window for choosing the countries to invite to the stock exchange.
+/// </summary>
+public class UiStockExchangedCountrySelectView : UiBaseWindow
+{
+}

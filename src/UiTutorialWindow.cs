@@ -1,0 +1,6 @@
+/// <summary>
+/// Window showing the tutorial pages.
+/// </summary>
+public class UiTutorialWindow : UiBaseWindow
+{
+}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -11,6 +12,8 @@ public class CameraController : MonoBehaviour
 
 	[SerializeField]
 	private Behaviour ambitentOcclusion;
+
+	private Vector3 target;
 
 	public Camera Cam { get { return cam; } }
 
@@ -25,52 +28,78 @@ public class CameraController : MonoBehaviour
 
 	public PlayerProvince SelectedPlayerProvince
 	{
-		get { throw new NotImplementedException(); }
+		get { return SelectedProvince != null ? SelectedProvince.PlayerProv : null; }
 	}
 
 	public GlobalPlayer SelectedPlayer
 	{
-		get { throw new NotImplementedException(); }
+		get { return SelectedPlayerProvince != null ? SelectedPlayerProvince.Owner : null; }
 	}
 
 	/// <summary>
-	/// Whether the pointer is over the UI.
+	/// Whether the pointer is over the UI; set by pointer input, of which there is none here.
 	/// </summary>
-	public bool IsUIHit
-	{
-		get { throw new NotImplementedException(); }
-	}
+	public bool IsUIHit { get; private set; }
 
-	public bool CameraDrag
-	{
-		get { throw new NotImplementedException(); }
-	}
+	/// <summary>
+	/// Whether the camera is being dragged by pointer input.
+	/// </summary>
+	public bool CameraDrag { get; private set; }
 
 	/// <summary>
 	/// The zoom, from 0 (nearest) to 1 (farthest).
 	/// </summary>
-	public float ScrollGuiOnModFixNormal
-	{
-		get { throw new NotImplementedException(); }
-	}
+	public float ScrollGuiOnModFixNormal { get; private set; }
 
 	public void SetTarget(Vector3 target)
 	{
-		throw new NotImplementedException();
+		this.target = target;
 	}
 
+	/// <summary>
+	/// Moves the highlight to the province and reports it to the listeners.
+	/// </summary>
 	public void SelectProvince(ProvinceOnMap province)
 	{
-		throw new NotImplementedException();
+		if (SelectedProvince != null)
+		{
+			SelectedProvince.Deselect();
+		}
+
+		SelectedProvince = province;
+		if (province != null)
+		{
+			province.Select();
+		}
+
+		if (OnSelectProvince != null)
+		{
+			OnSelectProvince(province, true);
+		}
 	}
 
+	/// <summary>
+	/// Selects the province after the given number of seconds.
+	/// </summary>
 	public void SelectProvince(ProvinceOnMap province, float delay)
 	{
-		throw new NotImplementedException();
+		StartCoroutine(SelectProvinceAfter(province, delay));
 	}
 
+	private IEnumerator SelectProvinceAfter(ProvinceOnMap province, float delay)
+	{
+		yield return new WaitForSeconds(delay);
+		SelectProvince(province);
+	}
+
+	/// <summary>
+	/// Draws the highlight again over fresh map colours.
+	/// </summary>
 	public void RefreshProvinceSelection()
 	{
-		throw new NotImplementedException();
+		if (SelectedProvince != null)
+		{
+			SelectedProvince.Select();
+		}
 	}
 }

@@ -7,6 +7,8 @@ public class Culture : ElementForEditor
 {
 	public string interialName = string.Empty;
 
+	public string localzationKey = string.Empty;
+
 	public Color colorOnMap;
 
 	public string cuvilizationId = string.Empty;
@@ -18,12 +20,23 @@ public class Culture : ElementForEditor
 	/// </summary>
 	public override void Setup(WorldDataProvider dataProvider)
 	{
-		throw new NotImplementedException();
+		CurrentCivilization = dataProvider.GetCivilization(cuvilizationId);
 	}
 
+	/// <summary>
+	/// A key without translation gives a single space, as for countries and climates.
+	/// </summary>
 	public void LoadLocalization()
 	{
-		throw new NotImplementedException();
+		string value = LanguageManager.Instance.GetValue(localzationKey);
+		if (value != string.Empty)
+		{
+			interialName = value;
+		}
+		else
+		{
+			interialName = " ";
+		}
 	}
 
 	public void SaveObject(BinaryWriter writer)

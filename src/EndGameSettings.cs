@@ -46,9 +46,13 @@ public class EndGameSettings
     /// <summary>Game day of the end date, set by CalculateEndTime.</summary>
     public int DayWhenEnd { get; private set; }
 
+    /// <summary>
+    /// The end date as an absolute game day: today plus the days left to it.
+    /// </summary>
     public void CalculateEndTime()
     {
-        throw new NotImplementedException();
+        Timer timer = GlobalManager.Instance.timer;
+        DayWhenEnd = timer.GetCurentTime() + timer.GetDaysToDate(yearWhenGameEnds, monthWhenGameEnds, dayWhenGameEnds);
     }
 
     public void LoadLocalization()

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -31,6 +30,11 @@ public class GameData : MonoBehaviour
 	/// </summary>
 	public string GetCountryNamePrefixAt(int index, bool localize)
 	{
-		throw new NotImplementedException();
+		string key = newCoutryPrefixesKeys[index];
+		if (localize)
+		{
+			return LanguageManager.Instance.GetValue(key);
+		}
+		return key;
 	}
 }

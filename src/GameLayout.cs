@@ -11,7 +11,15 @@ public class GameLayout : MonoBehaviour
 
     public float eventWindowMaxHeight;
 
+    [SerializeField]
+    private bool basicTooltipVisible = true;
+
     public bool SchematicLayoutSet { get; private set; }
+
+    private void Awake()
+    {
+        Instance = this;
+    }
 
     public float DynamicMobileScaleW
     {
@@ -25,21 +33,27 @@ public class GameLayout : MonoBehaviour
 
     public void Switch()
     {
-        throw new NotImplementedException();
+        Switch(!SchematicLayoutSet);
     }
 
+    /// <summary>
+    /// Sets the schematic map layout; the map objects read SchematicLayoutSet.
+    /// </summary>
     public void Switch(bool schematic)
     {
-        throw new NotImplementedException();
+        SchematicLayoutSet = schematic;
     }
 
+    /// <summary>
+    /// Whether basic tooltips show on mobile.
+    /// </summary>
     public bool GetBasicTooltipVisible()
     {
-        throw new NotImplementedException();
+        return basicTooltipVisible;
     }
 
     public void SetBasicTooltipVisible(bool visible)
     {
-        throw new NotImplementedException();
+        basicTooltipVisible = visible;
     }
 }

@@ -72,7 +72,27 @@ public class GameSaver
 	/// </summary>
 	public void NewGame(bool loading = false)
 	{
-		throw new NotImplementedException();
+		GlobalManager manager = GlobalManager.Instance;
+		timer.StartNew();
+		// The players first: the managers after them build on the countries' players.
+		manager.Countries.StartNewSpecial(loading);
+		manager.relations.StartNew();
+		manager.blocks.StartNew();
+		manager.war.StartNew();
+		for (int i = 0; i < manager.terrorism.Count; i++)
+		{
+			manager.terrorism[i].StartNew();
+		}
+		manager.resolutionsManager.StartNew();
+		manager.programs.StartNew();
+		manager.events.StartNew();
+		manager.tasks.StartNew();
+		if (manager.tutorials != null)
+		{
+			manager.tutorials.StartNew();
+		}
+		manager.RankingManager.StartNewManager(true);
+		manager.FundingManager.OnStart();
 	}
 
 	public void LoadGameAfterSceneChange(SaveEntry saveToLoad)

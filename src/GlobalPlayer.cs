@@ -88,6 +88,60 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	#endregion
 
 	#region Parameters
+	/// <summary>
+	/// The parameters exist as soon as the player is instantiated; CountriesProvider writes the
+	/// start values right after Instantiate.
+	/// </summary>
+	private void Awake()
+	{
+		CreateParameters();
+	}
+
+	/// <summary>
+	/// Builds every parameter from the ParameterProvider definitions. Economy control comes before
+	/// the tax rate (the tax limits read it), and each parameter registers itself through
+	/// AddParameterMapping.
+	/// </summary>
+	private void CreateParameters()
+	{
+		ParameterProvider provider = GlobalManager.Instance.ParametersProvider;
+
+		ScorePoints = (PlayerScorePoints)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_SCORE, this);
+		ActionPoints = (PlayerActionPoints)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_ACTION_POINTS, this);
+		Population = (PlayerPopulation)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_POPULATION, this);
+		BadBoy = (PlayerWarmonger)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_WARMONGER, this);
+		WarExhaustion = (PlayerWarExhaustion)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_WAR_EXHAUSTION, this);
+
+		Economy = new GlobalPlayerEconomy();
+		EconomyControl = (PlayerEconomyControl)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_ECONOMY_CONTROL, this);
+		Economy.Money = (PlayerMoney)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_MONEY, this);
+		Economy.Debt = (PlayerDebt)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_DEBT, this);
+		Economy.GDP = (PlayerGDP)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_GDP, this);
+		Economy.NaturalResources = (PlayerResources)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_RESOURCES, this);
+		Economy.Unemployment = (PlayerUnemployment)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_UNEMPLOYMENT, this);
+		Economy.TaxRate = (PlayerTaxes)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_TAX_RATE, this);
+		Economy.HDI = (PlayerHDI)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_HDI, this);
+		Economy.ExportEffiency = (PlayerTrade)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_TRADE, this);
+		Economy.StockExchange = (PlayerStockExchange)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_STOCK_EXCHANGE, this);
+		Economy.EconomicDevelopment = (PlayerEconomicDevelopment)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_ECONOMIC_DEVELOPMENT, this);
+
+		Control = (PlayerPersonalControl)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_PERSONAL_CONTROL, this);
+		Militarism = (PlayerMilitarism)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_MILITARISM, this);
+		PoliticSystemValue = (PlayerPoliticSystem)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_POLITIC_SYSTEM, this);
+
+		Army = new Army();
+		Army.PlayerOwner = this;
+		Army.ArmyPower = (PlayerArmyPower)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_ARMY_POWER, this);
+		Army.ArmyCosts = (PlayerArmyCosts)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_ARMY_COSTS, this);
+
+		RelationModificators = (PlayerRelation)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_RELATION, this);
+		TotalUnhappy = (PlayerUnhappy)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_UNHAPPY, this);
+		CustomSettings = (PlayerCustomSettings)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_CUSTOM_SETTINGS, this);
+		NuclearPotential = (PlayerNuclearPotential)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_NUCLEAR_POTENTIAL, this);
+		Programs = (PlayerPrograms)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_PROGRAMS, this);
+		Buildings = (PlayerBuildings)provider.GetParameter(ParameterProvider.ParameterMappingType.PLAYER_BUILDINGS, this);
+	}
+
 	public PlayerActionPoints ActionPoints { get; private set; }
 	public PlayerPopulation Population { get; private set; }
 	public GlobalPlayerEconomy Economy { get; private set; }
@@ -142,24 +196,406 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	{
 		return provinces.Find(province => province.Prov.id == provinceId);
 	}
+
+	/// <summary>
+	/// Gives the country's provinces (Country.provinces) a runtime container each, linked to its
+	/// map province, and takes Country.capitalProvince as the capital.
+	/// </summary>
+	private void LoadProvincesFromCountry()
+	{
+		WorldDataProvider worldData = GlobalManager.Instance.WorldData;
+		for(int i = 0; i < Country.provinces.Count; i++)
+		{
+			Province province = worldData.GetProvince(Country.provinces[i].nameID);
+			if(province == null || GetProvince(province.id) != null)
+			{
+				continue;
+			}
+			PlayerProvince playerProvince = new PlayerProvince();
+			playerProvince.Load(province);
+			province.ProvinceContainer = playerProvince;
+			ProvinceOnMap provinceOnMap = worldData.MapContextView.GetMapProvinceFromId(province.id);
+			if(provinceOnMap != null)
+			{
+				provinceOnMap.PlayerProv = playerProvince;
+			}
+			playerProvince.InstanceOnMap = provinceOnMap;
+			AddPlayerProvince(playerProvince);
+		}
+
+		PlayerProvince capital = GetProvince(Country.capitalProvince);
+		if(capital != null)
+		{
+			CapialProvince = capital.InstanceOnMap;
+		}
+	}
+
+	/// <summary>
+	/// Makes this player the province's owner; the country's province list follows, as saves
+	/// rebuild the provinces from it.
+	/// </summary>
+	public void AddPlayerProvince(PlayerProvince province)
+	{
+		province.Owner = this;
+		if(!Country.ProvinceInCountry(province.Prov.id))
+		{
+			Country.provinces.Add(new Country.NameIndex(province.Prov.id));
+		}
+		if(!provinces.Contains(province))
+		{
+			provinces.Add(province);
+		}
+		if(!provincesOnMap.Contains(province.InstanceOnMap))
+		{
+			provincesOnMap.Add(province.InstanceOnMap);
+		}
+		if(OnProvinceGet != null)
+		{
+			OnProvinceGet(province);
+		}
+	}
+
+	/// <summary>
+	/// Takes a province nobody owns (its container, or a new one loaded from the definition).
+	/// </summary>
+	public void AddUnownedProvince(Province province, bool notify)
+	{
+		PlayerProvince playerProvince = province.ProvinceContainer;
+		if(playerProvince == null)
+		{
+			playerProvince = new PlayerProvince();
+			playerProvince.Load(province);
+			province.ProvinceContainer = playerProvince;
+			ProvinceOnMap provinceOnMap = GlobalManager.Instance.WorldData.MapContextView.GetMapProvinceFromId(province.id);
+			if(provinceOnMap != null)
+			{
+				provinceOnMap.PlayerProv = playerProvince;
+			}
+			playerProvince.InstanceOnMap = provinceOnMap;
+		}
+		AddPlayerProvince(playerProvince);
+		AfterChangeProvinceNumber();
+		if(notify)
+		{
+			GlobalManager.Instance.Countries.NotifyOnNewProvinceUnlocked(playerProvince);
+		}
+	}
+
+	public void AddProvinceToCountryCore(PlayerProvince province)
+	{
+		Country.AddCoreProvince(province, province.Owner);
+	}
+
+	/// <summary>
+	/// Totals of the provinces: population, GDP (each province truncated, as PlayerGDP.UpdateGDP
+	/// does), GDP per capita and natural resources; then the static unrest of the provinces.
+	/// </summary>
+	public void AfterChangeProvinceNumber()
+	{
+		float population = 0;
+		int gdp = 0;
+		int resources = 0;
+		for(int i = 0; i < provinces.Count; i++)
+		{
+			population += provinces[i].Population;
+			gdp += (int)provinces[i].GDP;
+			resources += provinces[i].Resources;
+		}
+		Population.ParameterValue = (int)population;
+		Economy.GDP.ParameterValue = gdp;
+		Economy.GDP.SetGDPPerCapita((float)Economy.GDP.ParameterValue / (float)Population.ParameterValue);
+		Economy.NaturalResources.ParameterValue = resources;
+		CalculateStaticUnhappy();
+	}
+
+	/// <summary>
+	/// Players owning a map province that borders one of ours over land.
+	/// </summary>
+	public void UpdateNeighbours()
+	{
+		neighboursList.Clear();
+		for(int i = 0; i < provincesOnMap.Count; i++)
+		{
+			if(provincesOnMap[i] == null)
+			{
+				continue;
+			}
+			List<ProvinceOnMap> landNeighbours = provincesOnMap[i].LandNeigbors;
+			for(int j = 0; j < landNeighbours.Count; j++)
+			{
+				if(landNeighbours[j] == null || landNeighbours[j].PlayerProv == null)
+				{
+					continue;
+				}
+				GlobalPlayer neighbour = landNeighbours[j].PlayerProv.Owner;
+				if(neighbour != null && neighbour != this && !neighboursList.Contains(neighbour))
+				{
+					neighboursList.Add(neighbour);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The other player's provinces that border one of this player's provinces over land.
+	/// </summary>
+	public List<PlayerProvince> GetProvincesAdjacentTo(GlobalPlayer other)
+	{
+		List<PlayerProvince> result = new List<PlayerProvince>();
+		for(int i = 0; i < other.Provinces.Count; i++)
+		{
+			ProvinceOnMap provinceOnMap = other.Provinces[i].InstanceOnMap;
+			if(provinceOnMap == null)
+			{
+				continue;
+			}
+			for(int j = 0; j < provinceOnMap.LandNeigbors.Count; j++)
+			{
+				ProvinceOnMap neighbour = provinceOnMap.LandNeigbors[j];
+				if(neighbour != null && neighbour.PlayerProv != null && neighbour.PlayerProv.Owner == this)
+				{
+					result.Add(other.Provinces[i]);
+					break;
+				}
+			}
+		}
+		return result;
+	}
+
+	public bool HasAdjacentProvinces(GlobalPlayer other)
+	{
+		return GetProvincesAdjacentTo(other).Count > 0;
+	}
+	#endregion
+
+	#region Start
+	/// <summary>
+	/// Called once the start values are written: the political system follows them.
+	/// </summary>
+	public void StartNew()
+	{
+		GetPoliticSystem();
+	}
+
+	/// <summary>
+	/// With loadProvinces the provinces come from the Country definition (a scenario country or a
+	/// loaded one); a created country has been given its province already. Then the totals, and
+	/// the daily update.
+	/// </summary>
+	public void OnStart(bool loadProvinces)
+	{
+		if(loadProvinces)
+		{
+			LoadProvincesFromCountry();
+		}
+		AfterChangeProvinceNumber();
+		GlobalManager.Instance.timer.AddObjectToUpdate(this, TimerLoop.Type.DaylyCountryUpdate);
+	}
+
+	/// <summary>
+	/// After every player has its provinces: development level (and its HDI part) from the GDP
+	/// per capita, and the trade relations with every other player.
+	/// </summary>
+	public void OnStartLate()
+	{
+		Economy.EconomicDevelopment.CheckEdLevel();
+		Economy.ExportEffiency.SetupStartRelation();
+	}
+
+	/// <summary>
+	/// The projects listed for the country start as implemented.
+	/// </summary>
+	public void ImplementDefaultProjects()
+	{
+		ImplementProjectsOnStart(Country.implementedProjects);
+	}
+
+	/// <summary>
+	/// Activates the listed projects (those already active are left as they are), then logs the
+	/// ones that run without a required project or beside a forbidden one.
+	/// </summary>
+	public void ImplementProjectsOnStart(List<string> projects)
+	{
+		for(int i = 0; i < projects.Count; i++)
+		{
+			Programs.UnlockProjectOnStart(projects[i], true);
+		}
+		for(int i = 0; i < projects.Count; i++)
+		{
+			Programs.VerifyProjectLog(projects[i]);
+		}
+	}
+
+	public void InitializeNuclearPotential()
+	{
+		NuclearPotential.InitializeNuclearPotential();
+	}
+
+	/// <summary>
+	/// The main culture is the first of the country's current cultures.
+	/// </summary>
+	public Culture GetCulture()
+	{
+		return Country.CurrentCultures[0];
+	}
+
+	public Civilization GetCivilization()
+	{
+		return GetCulture().CurrentCivilization;
+	}
+
+	/// <summary>
+	/// Recomputes the static unrest (foreign culture or civilization) of every province.
+	/// </summary>
+	public void CalculateStaticUnhappy()
+	{
+		for(int i = 0; i < provinces.Count; i++)
+		{
+			provinces[i].SetStaticUnheappy();
+		}
+	}
+
+	/// <summary>
+	/// The political system value is the mean of the three system parameters; the system is the
+	/// one with the highest minimum level that value reaches.
+	/// </summary>
+	public void GetPoliticSystem()
+	{
+		VotingRules voting = GlobalManager.Instance.voting;
+		int value = Round((EconomyControl.ParameterValueClamped + Control.ParameterValueClamped + Militarism.ParameterValueClamped) / 3f);
+		PoliticSystem system = null;
+		for(int i = 0; i < voting.politicSystems.Count; i++)
+		{
+			PoliticSystem candidate = voting.politicSystems[i];
+			if(candidate.minPolSystemLevel <= value && (system == null || candidate.minPolSystemLevel > system.minPolSystemLevel))
+			{
+				system = candidate;
+			}
+		}
+		PoliticSystem = system;
+		CurrentPoliticalSystem = system.type;
+		PoliticSystemValue.ParameterValue = value;
+		PoliticSystemValue.CalculateModificators();
+	}
+	#endregion
+
+	#region Block, war and relations
+	public bool InWar { get { return runningWars.Count > 0; } }
+
+	/// <summary>
+	/// The members of this player's block, or only this player when it is in none.
+	/// </summary>
+	public List<GlobalPlayer> PlayersInBlock
+	{
+		get
+		{
+			if(MemberOfBlock != null)
+			{
+				return MemberOfBlock.PlayersInBlock;
+			}
+			return new List<GlobalPlayer>() { this };
+		}
+	}
+
+	/// <summary>
+	/// The leader of this player's block, or this player when it is in none.
+	/// </summary>
+	public GlobalPlayer LeaderOfBlock
+	{
+		get
+		{
+			if(MemberOfBlock != null)
+			{
+				return MemberOfBlock.Leader;
+			}
+			return this;
+		}
+	}
+
+	public bool IsJoiningToBlockAvailable()
+	{
+		return GlobalManager.Instance.timer.GetCurentTime() >= DayWhenJoiningToBlockWillBeAvailable;
+	}
+
+	public float RelationWith(GlobalPlayer other)
+	{
+		return GlobalManager.Instance.relations.GetPlayerRelation(this, other);
+	}
+	#endregion
+
+	#region Daily update
+	/// <summary>
+	/// The country loop's daily tick: programs and projects (their monthly upkeep included),
+	/// buildings under construction, each province's unrest step and weather, then the national
+	/// unrest. On the first day of a month the monthly update follows.
+	/// </summary>
+	public void Tick()
+	{
+		Timer timer = GlobalManager.Instance.timer;
+		int currDay = timer.GetCurentTime();
+		Programs.Update();
+		Buildings.Update();
+		for(int i = 0; i < provinces.Count; i++)
+		{
+			provinces[i].UpdateProvinceUnhappy();
+			provinces[i].UpdateActualWeather(currDay);
+		}
+		TotalUnhappy.UpdateUnhappy();
+		if(timer.CurrDayIsLastInTheMonth)
+		{
+			MonthUpdate();
+		}
+	}
+
+	/// <summary>
+	/// Warmonger and war exhaustion decay by their monthly amounts, then the month's economy.
+	/// </summary>
+	private void MonthUpdate()
+	{
+		BadBoy.WarmongerDecreaseUpdate();
+		WarExhaustion.DecreaseWarLoses();
+		MonthEconomyUpdate();
+	}
+
+	/// <summary>
+	/// GDP, unemployment, population, money and action-point income, loans, resources, score and
+	/// the industry-requirement flags (the economy issue).
+	/// </summary>
+	private void MonthEconomyUpdate()
+	{
+		throw new NotImplementedException();
+	}
+
+	/// <summary>
+	/// Called when the warmonger value changes: the approved resolutions that pick their targets
+	/// by conditions check this player again.
+	/// </summary>
+	public void UpdateResolutions()
+	{
+		GlobalManager.Instance.resolutionsManager.UpdateResolutionsForTarget(this);
+	}
+
+	/// <summary>
+	/// The score points of the owned provinces, before the timeline multiplier (block bonuses
+	/// built from it are multiplied when read).
+	/// </summary>
+	public int GetScoreFromProvinces()
+	{
+		int score = 0;
+		for(int i = 0; i < provinces.Count; i++)
+		{
+			score += provinces[i].Prov.scorePoints;
+		}
+		return score;
+	}
 	#endregion
 
 	#region Not implemented yet
-	public bool InWar { get { throw new NotImplementedException(); } }
-	public List<GlobalPlayer> PlayersInBlock { get { throw new NotImplementedException(); } }
-	public GlobalPlayer LeaderOfBlock { get { throw new NotImplementedException(); } }
 	public int ScorePointsGrow { get { throw new NotImplementedException(); } }
 
-	public void Tick() { throw new NotImplementedException(); }
-	public void StartNew() { throw new NotImplementedException(); }
-	public void OnStart(bool loading) { throw new NotImplementedException(); }
-	public void OnStartLate() { throw new NotImplementedException(); }
 	public void SetupNewPlayer(GlobalPlayer liberator) { throw new NotImplementedException(); }
 	public void SetupNewPlayer(Country defaultSettings) { throw new NotImplementedException(); }
 	public void Die() { throw new NotImplementedException(); }
-	public void ImplementDefaultProjects() { throw new NotImplementedException(); }
-	public void ImplementProjectsOnStart(List<string> projects) { throw new NotImplementedException(); }
-	public void InitializeNuclearPotential() { throw new NotImplementedException(); }
 	public void GenerateNewAI(GlobalPlayer liberator) { throw new NotImplementedException(); }
 	public void LoadAiComponents() { throw new NotImplementedException(); }
 	public void LoadRioters() { throw new NotImplementedException(); }
@@ -176,40 +612,25 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void AddPopulation(int value) { throw new NotImplementedException(); }
 	public void AddUnhappy(float value) { throw new NotImplementedException(); }
 	public void AddScorePoints(int value) { throw new NotImplementedException(); }
-	public int GetScoreFromProvinces() { throw new NotImplementedException(); }
 	public int GetCalculatedScoreGrowth(UpperMenuElement tooltip) { throw new NotImplementedException(); }
 
-	public void AddPlayerProvince(PlayerProvince province) { throw new NotImplementedException(); }
-	public void AddUnownedProvince(Province province, bool notify) { throw new NotImplementedException(); }
-	public void AddProvinceToCountryCore(PlayerProvince province) { throw new NotImplementedException(); }
-	public void AfterChangeProvinceNumber() { throw new NotImplementedException(); }
 	public bool CanGiveProvince(string provinceId) { throw new NotImplementedException(); }
 	public bool CanTakeProvinces(string provinceId, GlobalPlayer from) { throw new NotImplementedException(); }
 	public void GiveProvinceToOtherPlayer(GlobalPlayer to, PlayerProvince province, bool a, bool b, bool c, bool d) { throw new NotImplementedException(); }
 	public void GiveAllProvincesToPlayer(GlobalPlayer to) { throw new NotImplementedException(); }
-	public List<PlayerProvince> GetProvincesAdjacentTo(GlobalPlayer other) { throw new NotImplementedException(); }
-	public bool HasAdjacentProvinces(GlobalPlayer other) { throw new NotImplementedException(); }
 	public float GetDistanceToCapital(GlobalPlayer other) { throw new NotImplementedException(); }
-	public void UpdateNeighbours() { throw new NotImplementedException(); }
 
-	public Culture GetCulture() { throw new NotImplementedException(); }
-	public Civilization GetCivilization() { throw new NotImplementedException(); }
-	public void CalculateStaticUnhappy() { throw new NotImplementedException(); }
 	public void NotifyProvinceCultureChanged(PlayerProvince province) { throw new NotImplementedException(); }
 	public bool CheckIfCultureIsAcceptable(PlayerProvince province) { throw new NotImplementedException(); }
 	public Culture GetRandomAcceptableCulture() { throw new NotImplementedException(); }
 	public void ChangeProvinceCultureToAcceptable(string provinceId) { throw new NotImplementedException(); }
 
-	public void GetPoliticSystem() { throw new NotImplementedException(); }
 	public void SetPreviousPoliticSystem(PoliticSystem system) { throw new NotImplementedException(); }
 	public void RefreshPoliticSystemParameters() { throw new NotImplementedException(); }
 	public bool CanRevokeAllVotingResult { get { throw new NotImplementedException(); } }
 	public bool CanRevokeOneParameterVotingResult { get { throw new NotImplementedException(); } }
 	public void ApplyVotingResults(VotingRules.ParametersTypeForRevoke revoke) { throw new NotImplementedException(); }
 
-	public bool IsJoiningToBlockAvailable() { throw new NotImplementedException(); }
-	public float RelationWith(GlobalPlayer other) { throw new NotImplementedException(); }
 	public void ChangeSpyOperationModifier(string operationName, int value) { throw new NotImplementedException(); }
-	public void UpdateResolutions() { throw new NotImplementedException(); }
 	#endregion
 }

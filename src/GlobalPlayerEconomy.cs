@@ -40,19 +40,41 @@ public class GlobalPlayerEconomy
 
 	public IndustryLevel CurrentIndustryLevel { get; private set; }
 
+	/// <summary>
+	/// Switches to the world economy's level of this type; without force only when the country
+	/// meets that level's requirements.
+	/// </summary>
 	public void SetIndustryLevel(IndustryLevel.Type type, bool force = false)
 	{
-		throw new NotImplementedException();
+		IndustryLevel level = GlobalManager.Instance.economy.industryLeveles.Find(industryLevel => industryLevel.type == type);
+		if(force || CheckIfMeetsRequirements(level))
+		{
+			CurrentIndustryLevel = level;
+		}
 	}
 
+	/// <summary>
+	/// Enough free natural resources and a high enough HDI for the level.
+	/// </summary>
 	public bool CheckIfMeetsRequirements(IndustryLevel level)
 	{
-		throw new NotImplementedException();
+		return NaturalResources.CheckIndustryLevelResources(level) && HDI.HdiLevel >= level.minimumHDILevel;
 	}
 
+	/// <summary>
+	/// Refreshes whether the current industry level's requirements are met, the industry part of
+	/// the GDP growth and the GDP growth.
+	/// </summary>
 	public void CalculateGrow()
 	{
-		throw new NotImplementedException();
+		IndustryLevelResourcesMeets = NaturalResources.CheckIndustryLevelResources(CurrentIndustryLevel);
+		IndustryLevelHDIMeets = HDI.HdiLevel >= CurrentIndustryLevel.minimumHDILevel;
+		CurIndustryLevelToGDP = CurrentIndustryLevel.bonusToGdpGrow;
+		if(!IndustryLevelResourcesMeets || !IndustryLevelHDIMeets)
+		{
+			CurIndustryLevelToGDP += CurrentIndustryLevel.loseToGdpGrow;
+		}
+		GDP.UpdateGdpGrow();
 	}
 
 	public void SaveState(BinaryWriter writer)

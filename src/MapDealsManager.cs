@@ -14,8 +14,17 @@ public class MapDealsManager
 
     public MapContextView.ContexView CurrentContextView { get; set; }
 
+    /// <summary>
+    /// Daily, from EventManager.Tick. Without source events (allowed, see EventManager.StartNew)
+    /// there is no deal to offer.
+    /// </summary>
     public void Tick()
     {
+        if (sourceEvents == null)
+        {
+            return;
+        }
+        // Offering deals from the source events is not worked out yet.
         throw new NotImplementedException();
     }
 }

@@ -33,6 +33,7 @@ public class MilitaryUnit : ElementForEditor
     }
 
     public string interialName = string.Empty;
+    public string localzationKey = string.Empty;
     public string description = string.Empty;
     public Texture icon;
     [SerializeField]
@@ -63,24 +64,43 @@ public class MilitaryUnit : ElementForEditor
         get { throw new NotImplementedException(); }
     }
 
+    /// <summary>A key without translation gives a single space, as for countries and climates.</summary>
     public void LoadLocalization()
     {
-        throw new NotImplementedException();
+        string value = LanguageManager.Instance.GetValue(localzationKey);
+        if (value != string.Empty)
+        {
+            interialName = value;
+        }
+        else
+        {
+            interialName = " ";
+        }
     }
 
+    /// <summary>The money price for this player, with its army's cost modifiers.</summary>
     public int GetRecruitmentCost(GlobalPlayer player)
     {
-        throw new NotImplementedException();
+        return player.Army.ArmyCosts.GetUnitCost(this);
     }
 
+    /// <summary>The attack bonus against the defender's unit type; 0 without a modifier for it.</summary>
     public int GetBasicVsAttack(MilitaryUnit defender)
     {
-        throw new NotImplementedException();
+        UnitVersusBattleModifier modifier = battleModyfier.Find(m => m.unitID == defender.id);
+        return modifier != null ? modifier.offensive : 0;
     }
 
     /// <summary>Fills the list with this unit's attack modifiers against other units.</summary>
     public void GetUnitAtackBonuses(List<ArmyUnit.UnitVsUnitAtackModificator> modificators)
     {
-        throw new NotImplementedException();
+        WorldDataProvider worldData = GlobalManager.Instance.WorldData;
+        for (int i = 0; i < battleModyfier.Count; i++)
+        {
+            ArmyUnit.UnitVsUnitAtackModificator modificator = new ArmyUnit.UnitVsUnitAtackModificator();
+            modificator.against = worldData.GetUnit(battleModyfier[i].unitID);
+            modificator.modificator = battleModyfier[i].offensive;
+            modificators.Add(modificator);
+        }
     }
 }

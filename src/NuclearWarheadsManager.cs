@@ -6,7 +6,7 @@ using UnityEngine;
 /// Scenario component with the warhead costs and times, the projects that unlock nuclear arms,
 /// the attack definitions and their conditions.
 /// </summary>
-public class NuclearWarheadsManager : MonoBehaviour
+public class NuclearWarheadsManager : MonoBehaviour, ITick
 {
     [SerializeField]
     private int moneyToBuildWarhead;
@@ -47,19 +47,45 @@ public class NuclearWarheadsManager : MonoBehaviour
         get { throw new NotImplementedException(); }
     }
 
+    public static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
+
+    /// <summary>Starts the daily warhead building, cooldowns and attack preparations.</summary>
     public void InitializeManager()
     {
-        throw new NotImplementedException();
+        GlobalManager.Instance.timer.AddObjectToUpdate(this, timerLoopType);
     }
 
     public void DisposeManager()
     {
-        throw new NotImplementedException();
+        GlobalManager.Instance.timer.ReleaseObjectToUpdate(this, timerLoopType);
+        playersWithStateChange.Clear();
     }
 
+    public void Tick()
+    {
+        List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+        for (int i = 0; i < players.Count; i++)
+        {
+            players[i].NuclearPotential.HandleBuildingTasks();
+        }
+    }
+
+    /// <summary>
+    /// A change of any player's nuclear state can change the attack conditions in every war, so
+    /// all players' conditions are recalculated once for the queued changes.
+    /// </summary>
     public void UpdatePlayersState()
     {
-        throw new NotImplementedException();
+        if (playersWithStateChange.Count == 0)
+        {
+            return;
+        }
+        playersWithStateChange.Clear();
+        List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+        for (int i = 0; i < players.Count; i++)
+        {
+            players[i].NuclearPotential.UpdateConditions();
+        }
     }
 
     /// <summary>Fresh copies of the attack definitions for the owner.</summary>

@@ -1,4 +1,4 @@
-using System;
+using UnityEngine;
 
 /// <summary>
 /// Null test that reports the given message when the object is missing.
@@ -7,6 +7,13 @@ public static class NullCheck
 {
 	public static bool IsNull(object obj, string message)
 	{
-		throw new NotImplementedException();
+		// A destroyed engine object counts as missing, as Unity's == null says.
+		Object engineObject = obj as Object;
+		bool isNull = engineObject is null ? obj == null : engineObject == null;
+		if (isNull)
+		{
+			Debug.LogError(message);
+		}
+		return isNull;
 	}
 }

@@ -44,9 +44,12 @@ public class PlayerHDI : IntParameter
 		get { return hdiValueFromBlockIntegration; }
 	}
 
+	/// <summary>
+	/// Basic level plus the effects' modifier plus the block part.
+	/// </summary>
 	public int HdiLevel
 	{
-		get { throw new NotImplementedException(); }
+		get { return hdiLevelBasic + hdiLevelMod + hdiValueFromBlockIntegration; }
 	}
 
 	public void RecalculateHdiFromBlock()

@@ -9,17 +9,23 @@ public class PlayerInfoProvider : MonoBehaviour
 {
 	public GlobalPlayer HumanPlayer
 	{
-		get { throw new NotImplementedException(); }
+		get { return GlobalManager.Instance.Player; }
 	}
 
+	/// <summary>
+	/// The owner of the province selected on the map.
+	/// </summary>
 	public GlobalPlayer SelectedPlayer
 	{
-		get { throw new NotImplementedException(); }
+		get { return GlobalManager.Instance.camSelector.SelectedPlayer; }
 	}
 
+	/// <summary>
+	/// Whether the player data exists (a human player has been set).
+	/// </summary>
 	public bool IsInitialized()
 	{
-		throw new NotImplementedException();
+		return GlobalManager.Instance != null && GlobalManager.Instance.Player != null;
 	}
 
 	/// <summary>
@@ -27,22 +33,25 @@ public class PlayerInfoProvider : MonoBehaviour
 	/// </summary>
 	public GlobalPlayer GetPlayer(bool human)
 	{
-		throw new NotImplementedException();
+		return human ? HumanPlayer : SelectedPlayer;
 	}
 
 	public int GetPlayerMoney(bool human)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Economy.Money.ParameterValue;
 	}
 
 	public int GetPlayerDebt(bool human)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Economy.Debt.ParameterValue;
 	}
 
+	/// <summary>
+	/// The monthly interest of the debt.
+	/// </summary>
 	public int GetPlayerDebtMaintence(bool human)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Economy.Debt.GetMonthlyCosts();
 	}
 
 	public int GetPlayerBlockMaintence(bool human)
@@ -52,7 +61,7 @@ public class PlayerInfoProvider : MonoBehaviour
 
 	public float GetGDPPerCapita(bool human)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Economy.GDP.PerCapita;
 	}
 
 	public EDlevel GetNextEconomicDevelopmentLevel(bool human)
@@ -62,12 +71,15 @@ public class PlayerInfoProvider : MonoBehaviour
 
 	public List<Culture> GetCountryCultureList(bool human)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Country.CurrentCultures;
 	}
 
+	/// <summary>
+	/// The army's upkeep, with its theatres and cost modifiers.
+	/// </summary>
 	public int GetArmyCost(bool human)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Army.ArmyCosts.GetArmyUpkeepCost();
 	}
 
 	public List<Army.BuildUnitTask> GetArmyTasks(bool human)
@@ -75,19 +87,25 @@ public class PlayerInfoProvider : MonoBehaviour
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Every unit type defined in the game data.
+	/// </summary>
 	public List<MilitaryUnit> GetAvailableMilitaryUnits()
 	{
-		throw new NotImplementedException();
+		return GlobalManager.Instance.Data.units;
 	}
 
 	public Dictionary<MilitaryUnit, ArmyUnit> GetUnitsList(bool human)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Army.Units;
 	}
 
+	/// <summary>
+	/// Units of this type at home.
+	/// </summary>
 	public int GetUnitAvailableAmountInArmy(bool human, MilitaryUnit unit)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Army.GetAvailableUnitsNumber(unit);
 	}
 
 	public int GetUnitAmountInBlock(bool human, MilitaryUnit unit, bool first, bool second)

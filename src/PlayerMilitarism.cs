@@ -51,9 +51,24 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 		get { throw new NotImplementedException(); }
 	}
 
+	/// <summary>
+	/// The target the next elections move militarism towards: the population growth mod, the
+	/// core-province mods and the war mod of the voting rules.
+	/// </summary>
 	public override void CalculateValue()
 	{
-		throw new NotImplementedException();
+		if (Owner == null)
+			return;
+
+		VotingRules rules = GlobalManager.Instance.voting;
+		int target = rules.PopulationGrowMod(Owner.Population.TotalPopulationGrow);
+		if (Owner.HaveCoreProvinceInOtherCountry)
+			target += rules.coreInOtherCntMilitaryMod;
+		if (Owner.OtherCountryHaveCoreProvineInIt)
+			target += rules.otherCntHaveCoreMilitaryMod;
+		if (Owner.InWar)
+			target += rules.warMilitaryMod;
+		TargetValue = target;
 	}
 
 	public int GetParameterChangeInNextElection()

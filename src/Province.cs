@@ -20,6 +20,8 @@ public class Province : ElementForEditor
 
 	public string interialName = string.Empty;
 
+	public string localzationKey = string.Empty;
+
 	public int population;
 
 	public int baseGDP;
@@ -50,21 +52,63 @@ public class Province : ElementForEditor
 
 	public PlayerProvince ProvinceContainer { get; set; }
 
+	/// <summary>
+	/// Links the terrains (the one with the largest share is the most common), the culture and its
+	/// civilization.
+	/// </summary>
 	public override void Setup(WorldDataProvider dataProvider)
 	{
-		throw new NotImplementedException();
-	}
+		Terrains = new List<Terrain>();
+		MostCommonTerrain = null;
+		float mostCommonParticipation = float.MinValue;
+		for (int i = 0; i < terrainTypes.Count; i++)
+		{
+			Terrain terrain = dataProvider.GetTerrain(terrainTypes[i].terrainID);
+			Terrains.Add(terrain);
+			if (terrainTypes[i].participation > mostCommonParticipation)
+			{
+				mostCommonParticipation = terrainTypes[i].participation;
+				MostCommonTerrain = terrain;
+			}
+		}
 
-	public void LoadLocalization()
-	{
-		throw new NotImplementedException();
+		CurrentCulture = dataProvider.GetCulture(cultureID);
+		CurrentCivilization = CurrentCulture.CurrentCivilization;
 	}
 
 	/// <summary>
-	/// Copies the editor settings of another definition of the same province.
+	/// A key without translation gives a single space, as for countries and climates.
+	/// </summary>
+	public void LoadLocalization()
+	{
+		string value = LanguageManager.Instance.GetValue(localzationKey);
+		if (value != string.Empty)
+		{
+			interialName = value;
+		}
+		else
+		{
+			interialName = " ";
+		}
+	}
+
+	/// <summary>
+	/// Copies the editor settings of another definition of the same province; the runtime
+	/// container (owner) is kept. Setup must run afterwards to relink.
 	/// </summary>
 	public void CloneSettings(Province source)
 	{
-		throw new NotImplementedException();
+		interialName = source.interialName;
+		localzationKey = source.localzationKey;
+		population = source.population;
+		baseGDP = source.baseGDP;
+		resources = source.resources;
+		scorePoints = source.scorePoints;
+		climateID = source.climateID;
+		cultureID = source.cultureID;
+		terrainTypes = new List<TerrainParticipation>(source.terrainTypes);
+		isSpaceProvince = source.isSpaceProvince;
+		haveBonus = source.haveBonus;
+		bonusText = source.bonusText;
 	}
 }

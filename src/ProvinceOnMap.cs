@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,6 +19,17 @@ public class ProvinceOnMap : MonoBehaviour
 	[SerializeField]
 	private bool haveAccessSea;
 
+	// Drawn state: fill colour, the two stripe layers and the selection highlight.
+	private Color color;
+
+	private Color stripColor;
+
+	private bool stripVisible;
+
+	private bool secondStripVisible;
+
+	private bool selected;
+
 	public string Id { get { return id; } }
 
 	public ProvinceOnMap ParentProvince { get { return parentProvince; } }
@@ -33,11 +43,42 @@ public class ProvinceOnMap : MonoBehaviour
 	public NewProvinceWidget MapProvinceName { get; set; }
 
 	/// <summary>
-	/// Whether the province reaches its owner's capital over land.
+	/// Whether the province reaches its owner's capital over land, through provinces of the same
+	/// owner (a copy counts as its parent).
 	/// </summary>
 	public bool HaveLandConnectionToCapital
 	{
-		get { throw new NotImplementedException(); }
+		get
+		{
+			GlobalPlayer owner = PlayerProv.Owner;
+			ProvinceOnMap capital = owner.CapialProvince;
+			ProvinceOnMap start = parentProvince != null ? parentProvince : this;
+
+			HashSet<ProvinceOnMap> visited = new HashSet<ProvinceOnMap>();
+			Queue<ProvinceOnMap> open = new Queue<ProvinceOnMap>();
+			visited.Add(start);
+			open.Enqueue(start);
+			while (open.Count > 0)
+			{
+				ProvinceOnMap current = open.Dequeue();
+				if (current.Id == capital.Id)
+				{
+					return true;
+				}
+
+				for (int i = 0; i < current.LandNeigbors.Count; i++)
+				{
+					ProvinceOnMap neighbor = current.LandNeigbors[i];
+					if (neighbor != null && !visited.Contains(neighbor) && neighbor.PlayerProv != null && neighbor.PlayerProv.Owner == owner)
+					{
+						visited.Add(neighbor);
+						open.Enqueue(neighbor);
+					}
+				}
+			}
+
+			return false;
+		}
 	}
 
 	/// <summary>
@@ -45,36 +86,53 @@ public class ProvinceOnMap : MonoBehaviour
 	/// </summary>
 	public Vector3 Pos
 	{
-		get { throw new NotImplementedException(); }
+		get { return transform.position; }
+	}
+
+	/// <summary>
+	/// Registers with the map context of the persistent GlobalManager as the map scene loads, before
+	/// SceneWasLoadTo links the provinces; an original province also gets its label from
+	/// GlobalManager.mapProvinceNamePrefab.
+	/// </summary>
+	private void Awake()
+	{
+		bool isNotCopy = parentProvince == null;
+		if (isNotCopy)
+		{
+			MapProvinceName = Instantiate(GlobalManager.Instance.mapProvinceNamePrefab, transform);
+		}
+
+		GlobalManager.Instance.WorldData.MapContextView.AddProvince(this, isNotCopy);
 	}
 
 	public void Select()
 	{
-		throw new NotImplementedException();
+		selected = true;
 	}
 
 	public void Deselect()
 	{
-		throw new NotImplementedException();
+		selected = false;
 	}
 
 	public void SetColors(Color color)
 	{
-		throw new NotImplementedException();
+		this.color = color;
 	}
 
 	public void SetStripColors(Color color)
 	{
-		throw new NotImplementedException();
+		stripColor = color;
 	}
 
 	public void SetStripRenderer(bool visible)
 	{
-		throw new NotImplementedException();
+		stripVisible = visible;
 	}
 
 	public void SetStripRenderer(bool visible, bool second)
 	{
-		throw new NotImplementedException();
+		stripVisible = visible;
+		secondStripVisible = second;
 	}
 }

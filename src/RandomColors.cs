@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -11,10 +10,16 @@ public class RandomColors
 	public static RandomColors Instance { get { return instance; } }
 
 	/// <summary>
-	/// A random colour that differs from the given one.
+	/// A random opaque colour that differs from the given one.
 	/// </summary>
 	public Color SetRandomColor(Color otherColor)
 	{
-		throw new NotImplementedException();
+		Color color;
+		do
+		{
+			color = new Color(Random.value, Random.value, Random.value, 1f);
+		}
+		while (color == otherColor);
+		return color;
 	}
 }

@@ -40,12 +40,30 @@ public class Scenario : MonoBehaviour
 	{
 		public string id = string.Empty;
 
+		public string nameKey = string.Empty;
+
 		public bool selectFirstSpecialScenario;
+
+		/// <summary>
+		/// The ids of the countries of this list.
+		/// </summary>
+		public List<string> countries = new List<string>();
 
 		public string NameText
 		{
-			get { throw new NotImplementedException(); }
+			get { return LanguageManager.Instance.GetValue(nameKey); }
 		}
+	}
+
+	/// <summary>
+	/// A flag a program may give a country, by id.
+	/// </summary>
+	[Serializable]
+	public class FlagToChange
+	{
+		public string id = string.Empty;
+
+		public Sprite flag;
 	}
 
 	public string id = string.Empty;
@@ -87,6 +105,20 @@ public class Scenario : MonoBehaviour
 	public List<string> defaultProjects = new List<string>();
 
 	public List<HistoricRelation> countriesForHistoricalRelation = new List<HistoricRelation>();
+
+	/// <summary>
+	/// The ids of the countries offered first on the choose-country screen.
+	/// </summary>
+	public List<string> countriesToChoose = new List<string>();
+
+	public List<AdditionalCountriesToChoose> additionalCountriesToChoose = new List<AdditionalCountriesToChoose>();
+
+	public List<FlagToChange> flagsToChange = new List<FlagToChange>();
+
+	/// <summary>
+	/// Effects given to the human player when the actual game begins.
+	/// </summary>
+	public List<EffectValue> startEffects = new List<EffectValue>();
 
 	public float defaultHistoricFriendRelation;
 
@@ -164,6 +196,11 @@ public class Scenario : MonoBehaviour
 	[SerializeField]
 	private SeparatismManager separatism;
 
+	/// <summary>
+	/// -1 for countriesToChoose, else the index in additionalCountriesToChoose.
+	/// </summary>
+	private int currCountriesListIndex = -1;
+
 	public List<string> AiNamesForDefaultProjects { get { return aiNamesForDefaultProjects; } }
 
 	public EndGameSettings GameEndSettings { get { return gameEndSettings; } }
@@ -217,23 +254,28 @@ public class Scenario : MonoBehaviour
 	/// </summary>
 	public bool HaveAdditionalCountries
 	{
-		get { throw new NotImplementedException(); }
+		get { return additionalCountriesToChoose.Count > 0; }
 	}
 
 	/// <summary>
-	/// Called by GlobalManager after GameData and the ProgramManager of this scenario exist.
+	/// Called by GlobalManager after GameData and the ProgramManager of this scenario exist:
+	/// the choose-country screen starts with the first countries list.
 	/// </summary>
 	public void OnStart()
 	{
-		throw new NotImplementedException();
+		ResetCountriesList();
 	}
 
 	/// <summary>
-	/// Applies the scenario's start effects when the actual game begins.
+	/// Applies the scenario's start effects to the human player when the actual game begins.
 	/// </summary>
 	public void RunStartEffects()
 	{
-		throw new NotImplementedException();
+		GlobalPlayer player = GlobalManager.Instance.Player;
+		for (int i = 0; i < startEffects.Count; i++)
+		{
+			startEffects[i].AppyCreate(player, null, null, scenarioName);
+		}
 	}
 
 	/// <summary>
@@ -254,22 +296,40 @@ public class Scenario : MonoBehaviour
 	/// </summary>
 	public List<string> GetCurrentCountriesList()
 	{
-		throw new NotImplementedException();
+		if (currCountriesListIndex < 0)
+		{
+			return countriesToChoose;
+		}
+		return additionalCountriesToChoose[currCountriesListIndex].countries;
 	}
 
+	/// <summary>
+	/// The settings of the additional list shown now, or null while the first list is shown.
+	/// </summary>
 	public AdditionalCountriesToChoose GetCurrAdditionalCountriesSettings()
 	{
-		throw new NotImplementedException();
+		if (currCountriesListIndex < 0)
+		{
+			return null;
+		}
+		return additionalCountriesToChoose[currCountriesListIndex];
 	}
 
 	public void ResetCountriesList()
 	{
-		throw new NotImplementedException();
+		currCountriesListIndex = -1;
 	}
 
+	/// <summary>
+	/// The next additional list; after the last one, the first list again.
+	/// </summary>
 	public void NextCountriesList()
 	{
-		throw new NotImplementedException();
+		currCountriesListIndex++;
+		if (currCountriesListIndex >= additionalCountriesToChoose.Count)
+		{
+			currCountriesListIndex = -1;
+		}
 	}
 
 	/// <summary>
@@ -285,6 +345,11 @@ public class Scenario : MonoBehaviour
 	/// </summary>
 	public Sprite GetFlagToChange(string flagId)
 	{
-		throw new NotImplementedException();
+		FlagToChange flagToChange = flagsToChange.Find((FlagToChange flag) => flag.id == flagId);
+		if (flagToChange == null)
+		{
+			return null;
+		}
+		return flagToChange.flag;
 	}
 }

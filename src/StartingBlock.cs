@@ -24,9 +24,24 @@ public class StartingBlock
 
     public string BlockNameText { get { return blockNameText; } set { blockNameText = value; } }
 
-    /// <summary>Checks the scenario data of this block.</summary>
+    /// <summary>
+    /// Logs what BlockManager.SetupBlocks cannot use: a leader that is not among the members, and
+    /// members that are not countries of the current scenario.
+    /// </summary>
     public void CheckIfIsSetupCorect()
     {
-        throw new NotImplementedException();
+        if (countriesInBlock.Find(c => c.countryId == leaderCountryId) == null)
+        {
+            Debug.LogError("Starting block " + id + " has leader " + leaderCountryId + " that is not in its countries");
+        }
+
+        List<Country> countries = GlobalManager.Instance.Scenario.countries;
+        for (int i = 0; i < countriesInBlock.Count; i++)
+        {
+            if (countries.Find(c => c.id == countriesInBlock[i].countryId) == null)
+            {
+                Debug.LogError("Starting block " + id + " has country " + countriesInBlock[i].countryId + " that is not in the scenario");
+            }
+        }
     }
 }

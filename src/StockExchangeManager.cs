@@ -74,6 +74,8 @@ public class StockExchangeManager : MonoBehaviour
 	[SerializeField]
 	private string aiStockExchangeClosedBySpyTitle = string.Empty;
 
+	private List<PlayerStockExchange> openStockExchanges = new List<PlayerStockExchange>();
+
 	public static StockExchangeManager Instance { get; private set; }
 
 	public List<string> RequiredProjects { get { return requiredProjects; } }
@@ -114,22 +116,41 @@ public class StockExchangeManager : MonoBehaviour
 
 	public void OnStart()
 	{
-		throw new NotImplementedException();
+		Instance = this;
 	}
 
 	public void ReleaseManager()
 	{
-		throw new NotImplementedException();
+		openStockExchanges.Clear();
+		if (Instance == this)
+		{
+			Instance = null;
+		}
 	}
 
+	/// <summary>
+	/// A new game opens, free and without notifications, the exchange of every country that
+	/// already has the required projects; a loaded game keeps the exchanges of the save.
+	/// </summary>
 	public void OpenDefaultStock(bool isLoadGame)
 	{
-		throw new NotImplementedException();
+		if (isLoadGame)
+		{
+			return;
+		}
+		List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+		for (int i = 0; i < players.Count; i++)
+		{
+			players[i].Economy.StockExchange.OpenStockExchange(true, false);
+		}
 	}
 
 	public void AddStockExchangeToList(PlayerStockExchange stockExchange)
 	{
-		throw new NotImplementedException();
+		if (!openStockExchanges.Contains(stockExchange))
+		{
+			openStockExchanges.Add(stockExchange);
+		}
 	}
 
 	public void RemoveStockExchangeFromList(PlayerStockExchange stockExchange, bool notifyListeners)

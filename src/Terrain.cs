@@ -16,14 +16,29 @@ public class Terrain : ElementForEditor
 		public int offensive;
 	}
 
+	public string interialName = string.Empty;
+
+	public string localzationKey = string.Empty;
+
 	public Color colorOnMap;
 
 	public List<UnitBattleModifier> attackerBattleModyfier = new List<UnitBattleModifier>();
 
 	public List<UnitBattleModifier> defenderBattleModyfier = new List<UnitBattleModifier>();
 
+	/// <summary>
+	/// A key without translation gives a single space, as for countries and climates.
+	/// </summary>
 	public void LoadLocalization()
 	{
-		throw new NotImplementedException();
+		string value = LanguageManager.Instance.GetValue(localzationKey);
+		if (value != string.Empty)
+		{
+			interialName = value;
+		}
+		else
+		{
+			interialName = " ";
+		}
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +7,6 @@ public class UIContextViewMenu : MonoBehaviour
 {
 	public void SetMapContex(MapContextView.ContexView contex)
 	{
-		throw new NotImplementedException();
+		GlobalManager.Instance.WorldData.MapContextView.SetContext(contex);
 	}
 }

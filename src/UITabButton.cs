@@ -1,16 +1,22 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// A two-state tab button of the interface.
+/// A two-state tab button of the interface; the active marker shows while it is active.
 /// </summary>
 public class UITabButton : MonoBehaviour
 {
+    [SerializeField]
+    private GameObject activeMarker;
+
     private bool active;
 
     public bool Active
     {
         get { return active; }
-        set { throw new NotImplementedException(); }
+        set
+        {
+            active = value;
+            activeMarker.SetActive(value);
+        }
     }
 }

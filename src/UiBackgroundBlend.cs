@@ -1,17 +1,34 @@
-using System;
-
 /// <summary>
 /// Darkened background behind windows; shows and closes are counted, so stacked windows share it.
 /// </summary>
 public class UiBackgroundBlend : UiBaseWindow
 {
-    public void ShowStacked()
+    private int stackedCount;
+
+    public override void OnSpawn()
     {
-        throw new NotImplementedException();
+        UnityUiRoot.Instance.BackgroundBlend = this;
     }
 
+    public void ShowStacked()
+    {
+        stackedCount++;
+        Show();
+    }
+
+    /// <summary>
+    /// Hides the blend when the last window that stacked it closes.
+    /// </summary>
     public void CloseStacked()
     {
-        throw new NotImplementedException();
+        if (stackedCount > 0)
+        {
+            stackedCount--;
+        }
+
+        if (stackedCount == 0)
+        {
+            HideWindow();
+        }
     }
 }

@@ -4,9 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// Base of every window: holds its main panel, its placement and depth settings, and the views
-/// inside it that it updates.
+/// inside it that it updates. A window is visible while its main panel is active; while visible it
+/// updates its views and itself on each tick of the timer's GUI loop.
 /// </summary>
-public class UiBaseWindow : UiBasicView
+public class UiBaseWindow : UiBasicView, ITick
 {
     public enum CanvasPlacement
     {
@@ -39,7 +40,10 @@ public class UiBaseWindow : UiBasicView
 
     private List<UiBasicView> uiViews = new List<UiBasicView>();
 
-    public bool IsWindowVisible { get; protected set; }
+    public bool IsWindowVisible
+    {
+        get { return mainPanel.activeInHierarchy; }
+    }
 
     public int DisplayPriority
     {
@@ -54,6 +58,11 @@ public class UiBaseWindow : UiBasicView
     public WindowsType WindowType
     {
         get { return windowType; }
+    }
+
+    private UiWindowsManager Manager
+    {
+        get { return UnityUiRoot.Instance != null ? UnityUiRoot.Instance.WindowsManager : null; }
     }
 
     protected GlobalPlayer HumanPlayer
@@ -84,6 +93,44 @@ public class UiBaseWindow : UiBasicView
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// Windows register on the UI root in OnSpawn, so it runs from Awake, as soon as the window
+    /// is instantiated.
+    /// </summary>
+    protected override void Awake()
+    {
+        base.Awake();
+        OnSpawn();
+    }
+
+    protected void Start()
+    {
+        OnStart();
+        GlobalManager.Instance.timer.AddObjectToUpdate(this, TimerLoop.Type.GuiUpdate);
+    }
+
+    /// <summary>
+    /// The GUI loop's tick: a visible window updates its active views, then itself.
+    /// </summary>
+    public void Tick()
+    {
+        if (!IsWindowVisible)
+        {
+            return;
+        }
+
+        UiBasicView[] views = uiViews.ToArray();
+        for (int i = 0; i < views.Length; i++)
+        {
+            if (views[i] != null && views[i].gameObject.activeInHierarchy)
+            {
+                views[i].UpdateMe();
+            }
+        }
+
+        OnGuiUpdate();
+    }
+
     public virtual void OnSpawn()
     {
     }
@@ -104,28 +151,83 @@ public class UiBaseWindow : UiBasicView
     {
     }
 
+    /// <summary>
+    /// Shows the main panel. An important main window asked to show while another one is visible
+    /// waits in the windows manager's queue instead, unless queueing is blocked.
+    /// </summary>
     public virtual void Show()
     {
-        throw new NotImplementedException();
+        UiWindowsManager manager = Manager;
+        if (manager != null && manager.QueueIfBusy(this))
+        {
+            return;
+        }
+
+        if (!mainPanel.activeSelf)
+        {
+            OnBeforeShowWindow();
+            mainPanel.SetActive(true);
+            ShowWindowSound();
+        }
+
+        if (manager != null)
+        {
+            manager.WindowShown(this);
+        }
     }
 
+    /// <summary>
+    /// Hides the main panel; a window already hidden is left as it is.
+    /// </summary>
     public virtual void HideWindow()
     {
-        throw new NotImplementedException();
+        if (!mainPanel.activeSelf)
+        {
+            return;
+        }
+
+        OnBeforeHideWindow();
+        mainPanel.SetActive(false);
+        HideWindowSound();
+
+        UiWindowsManager manager = Manager;
+        if (manager != null)
+        {
+            manager.WindowHidden(this);
+        }
     }
 
     protected virtual void ShowWindowSound()
     {
-        throw new NotImplementedException();
+        SoundsManager sm = CurrentSoundsManager;
+        if (sm != null && !string.IsNullOrEmpty(sm.DefaultOpenWindow))
+        {
+            sm.PlaySound(sm.DefaultOpenWindow);
+        }
     }
 
     protected virtual void HideWindowSound()
     {
-        throw new NotImplementedException();
+        SoundsManager sm = CurrentSoundsManager;
+        if (sm != null && !string.IsNullOrEmpty(sm.DefaultCloseWindow))
+        {
+            sm.PlaySound(sm.DefaultCloseWindow);
+        }
     }
 
     protected new virtual void OnDestroy()
     {
+        if (GlobalManager.Instance != null && GlobalManager.Instance.timer != null)
+        {
+            GlobalManager.Instance.timer.ReleaseObjectToUpdate(this, TimerLoop.Type.GuiUpdate);
+        }
+
+        UiWindowsManager manager = Manager;
+        if (manager != null)
+        {
+            manager.WindowHidden(this);
+        }
+
         base.OnDestroy();
     }
 }

@@ -27,8 +27,17 @@ public class UiCircleMenu : MonoBehaviour
 		throw new NotImplementedException();
 	}
 
+	UiCircleMenuButton[] menuButtons;
+
+	/// <summary>
+	/// Collects the button children, inactive ones too, and makes this their menu.
+	/// </summary>
 	public void CalculateButtons()
 	{
-		throw new NotImplementedException();
+		menuButtons = GetComponentsInChildren<UiCircleMenuButton>(true);
+		for (int i = 0; i < menuButtons.Length; i++)
+		{
+			menuButtons[i].CurrentMenu = this;
+		}
 	}
 }

@@ -1,24 +1,130 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// The shared OK and Yes/No popup window.
+/// The shared OK and Yes/No popup window. Popups go through the windows manager's queue, so one
+/// shows at a time; the answers are read from the shown description when a button is clicked.
 /// </summary>
 public class UiPopup : UiBaseWindow
 {
+    [SerializeField]
+    private Text titleLabel;
+
+    [SerializeField]
+    private Text messageLabel;
+
+    [SerializeField]
+    private Image iconImage;
+
+    [SerializeField]
+    private GameObject okButton;
+
+    [SerializeField]
+    private Text okButtonLabel;
+
+    [SerializeField]
+    private GameObject yesButton;
+
+    [SerializeField]
+    private GameObject noButton;
+
+    /// <summary>
+    /// Second button of an OK popup (e.g. a focus button); it calls the description's no action.
+    /// </summary>
+    [SerializeField]
+    private GameObject actionButton;
+
+    [SerializeField]
+    private Text actionButtonLabel;
+
+    private string okButtonDefaultText;
+    private string nextOpenSound;
+
+    public UiWindowsManager.PopupDescription CurrentPopup { get; private set; }
+
+    public override void OnSpawn()
+    {
+        UnityUiRoot.Instance.PopupWindow = this;
+        okButtonDefaultText = okButtonLabel.text;
+    }
+
     public UiWindowsManager.PopupDescription ShowOkPopup(Action actionAtOk, string title, string message,
         UiPopupSetupManager.PopupType popupType = UiPopupSetupManager.PopupType.empty, bool hideOnBack = true,
         Sprite icon = null, string actionButtonText = null, Sprite blockIcon = null)
     {
-        throw new NotImplementedException();
+        UiWindowsManager.PopupDescription popup = new UiWindowsManager.PopupDescription(title, message, actionAtOk, null,
+            false, false, icon != null ? icon : blockIcon, popupType, null, actionButtonText, null, null, TakeOpenSound());
+        AddToShow(popup);
+        return popup;
     }
 
     public void ShowYesNoPopup(Action actionAtYes, Action actionAtNo, string title, string message,
         UiPopupSetupManager.PopupType popupType = UiPopupSetupManager.PopupType.empty, bool hideOnBack = true,
         Sprite icon = null)
     {
-        throw new NotImplementedException();
+        UiWindowsManager.PopupDescription popup = new UiWindowsManager.PopupDescription(title, message, actionAtYes, actionAtNo,
+            false, false, icon, popupType, null, null, null, null, TakeOpenSound());
+        popup.IsYesNoPopup = true;
+        AddToShow(popup);
+    }
+
+    /// <summary>
+    /// Fills the window from the description and shows it.
+    /// </summary>
+    public void ShowPopup(UiWindowsManager.PopupDescription popup)
+    {
+        CurrentPopup = popup;
+
+        titleLabel.text = popup.Title;
+        messageLabel.text = popup.Description;
+
+        Sprite icon = popup.Icon;
+        if (icon == null && UiPopupSetupManager.Instance != null)
+        {
+            UiPopupSetupManager.PopupSetting setting = UiPopupSetupManager.Instance.GetPopupSetting(popup.PopupType);
+            if (setting != null)
+            {
+                icon = setting.icon;
+            }
+        }
+        iconImage.sprite = icon;
+        iconImage.gameObject.SetActive(icon != null);
+
+        okButton.SetActive(!popup.IsYesNoPopup);
+        okButtonLabel.text = string.IsNullOrEmpty(popup.OkButtonText) ? okButtonDefaultText : popup.OkButtonText;
+        yesButton.SetActive(popup.IsYesNoPopup);
+        noButton.SetActive(popup.IsYesNoPopup);
+
+        bool hasActionButton = !popup.IsYesNoPopup && !string.IsNullOrEmpty(popup.NoButtonText);
+        actionButton.SetActive(hasActionButton);
+        if (hasActionButton)
+        {
+            actionButtonLabel.text = popup.NoButtonText;
+        }
+
+        Show();
+    }
+
+    public void ClickOk()
+    {
+        Answer(true);
+    }
+
+    public void ClickYes()
+    {
+        Answer(true);
+    }
+
+    public void ClickNo()
+    {
+        Answer(false);
+    }
+
+    public void ClickAction()
+    {
+        Answer(false);
     }
 
     public void SetupEffects(List<EffectValue> effects, GlobalPlayer target, string noEffectText = null)
@@ -31,8 +137,67 @@ public class UiPopup : UiBaseWindow
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// The sound played when the next popup asked for opens.
+    /// </summary>
     public void SetupOpenSound(string soundName)
     {
-        throw new NotImplementedException();
+        nextOpenSound = soundName;
+    }
+
+    protected override void ShowWindowSound()
+    {
+        if (CurrentPopup != null && !string.IsNullOrEmpty(CurrentPopup.OpenSound))
+        {
+            SoundsManager sm = CurrentSoundsManager;
+            if (sm != null)
+            {
+                sm.PlaySound(CurrentPopup.OpenSound);
+            }
+        }
+        else
+        {
+            base.ShowWindowSound();
+        }
+    }
+
+    private string TakeOpenSound()
+    {
+        string sound = nextOpenSound;
+        nextOpenSound = null;
+        return sound;
+    }
+
+    private void AddToShow(UiWindowsManager.PopupDescription popup)
+    {
+        UiWindowsManager manager = UnityUiRoot.Instance != null ? UnityUiRoot.Instance.WindowsManager : null;
+        if (manager != null)
+        {
+            manager.AddPopupToShow(popup);
+        }
+        else
+        {
+            ShowPopup(popup);
+        }
+    }
+
+    /// <summary>
+    /// Hides the popup first, so the answer may open the next popup.
+    /// </summary>
+    private void Answer(bool ok)
+    {
+        UiWindowsManager.PopupDescription popup = CurrentPopup;
+        HideWindow();
+
+        if (popup == null)
+        {
+            return;
+        }
+
+        Action action = ok ? popup.ActionAtPopupOk : popup.ActionAtPopupNo;
+        if (action != null)
+        {
+            action();
+        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,15 +5,28 @@ using UnityEngine;
 /// </summary>
 public class UiWaitingScreen : MonoBehaviour
 {
+    [SerializeField]
+    private GameObject screen;
+
     public static UiWaitingScreen Instance { get; private set; }
+
+    public bool IsShown
+    {
+        get { return screen.activeSelf; }
+    }
+
+    private void Awake()
+    {
+        Instance = this;
+    }
 
     public void Show()
     {
-        throw new NotImplementedException();
+        screen.SetActive(true);
     }
 
     public void Hide()
     {
-        throw new NotImplementedException();
+        screen.SetActive(false);
     }
 }

@@ -28,6 +28,10 @@ public class UiWindowsManager : MonoBehaviour
         public List<EffectValue> Effects { get; set; }
         public GlobalPlayer EffectsTarget { get; set; }
         public string OpenSound { get; set; }
+        /// <summary>
+        /// Shown with Yes and No buttons instead of OK.
+        /// </summary>
+        public bool IsYesNoPopup { get; set; }
 
         public PopupDescription(string title, string description, Action actionAtPopupOk, Action actionAtPopupNo,
             bool displayAsNotification, bool fromNotification, Sprite icon, UiPopupSetupManager.PopupType popupType,
@@ -50,29 +54,149 @@ public class UiWindowsManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// While set, important windows are shown at once instead of waiting in the queue.
+    /// </summary>
     public bool BlockWindowsQueqing { get; set; }
 
-    public PopupDescription CurrentVisiblePopup { get; private set; }
+    private readonly List<UiBaseWindow> visibleWindows = new List<UiBaseWindow>();
+    private readonly List<UiBaseWindow> windowsToShow = new List<UiBaseWindow>();
+    private readonly Queue<PopupDescription> popupsToShow = new Queue<PopupDescription>();
 
-    public UiBaseWindow CurrentVisibleWindow { get; private set; }
+    private UiPopup PopupWindow
+    {
+        get { return UnityUiRoot.Instance != null ? UnityUiRoot.Instance.PopupWindow : null; }
+    }
+
+    /// <summary>
+    /// The popup on screen, or null while the popup window is hidden.
+    /// </summary>
+    public PopupDescription CurrentVisiblePopup
+    {
+        get
+        {
+            UiPopup popup = PopupWindow;
+            return popup != null && popup.IsWindowVisible ? popup.CurrentPopup : null;
+        }
+    }
+
+    /// <summary>
+    /// The main window shown last of those still visible.
+    /// </summary>
+    public UiBaseWindow CurrentVisibleWindow
+    {
+        get
+        {
+            visibleWindows.RemoveAll(w => w == null || !w.IsWindowVisible);
+            return visibleWindows.Count > 0 ? visibleWindows[visibleWindows.Count - 1] : null;
+        }
+    }
 
     public bool WindowIsVisible
     {
-        get { throw new NotImplementedException(); }
+        get { return CurrentVisibleWindow != null; }
     }
 
     public bool PopupsArentQuered
     {
-        get { throw new NotImplementedException(); }
+        get { return popupsToShow.Count == 0; }
     }
 
+    /// <summary>
+    /// Shows the popup now if the popup window is free and nothing waits before it, otherwise
+    /// queues it.
+    /// </summary>
     public void AddPopupToShow(PopupDescription popup)
     {
-        throw new NotImplementedException();
+        UiPopup popupWindow = PopupWindow;
+        if (popupWindow != null && popupsToShow.Count == 0 && !popupWindow.IsWindowVisible)
+        {
+            popupWindow.ShowPopup(popup);
+        }
+        else
+        {
+            popupsToShow.Enqueue(popup);
+        }
     }
 
+    /// <summary>
+    /// True when the window waits in the queue to be shown.
+    /// </summary>
     public bool IsWindowNextToShow(UiBaseWindow window)
     {
-        throw new NotImplementedException();
+        return windowsToShow.Contains(window);
+    }
+
+    /// <summary>
+    /// Queues an important main window asked to show while another important main window is
+    /// visible; returns true if it was queued.
+    /// </summary>
+    public bool QueueIfBusy(UiBaseWindow window)
+    {
+        if (BlockWindowsQueqing || window.WindowType != UiBaseWindow.WindowsType.ImportantMainWindow)
+        {
+            return false;
+        }
+
+        if (!IsImportantWindowVisible(window))
+        {
+            windowsToShow.Remove(window);
+            return false;
+        }
+
+        if (!windowsToShow.Contains(window))
+        {
+            windowsToShow.Add(window);
+        }
+        return true;
+    }
+
+    public void WindowShown(UiBaseWindow window)
+    {
+        if (window.WindowType == UiBaseWindow.WindowsType.NotMainWindow)
+        {
+            return;
+        }
+
+        visibleWindows.Remove(window);
+        visibleWindows.Add(window);
+    }
+
+    public void WindowHidden(UiBaseWindow window)
+    {
+        visibleWindows.Remove(window);
+    }
+
+    private bool IsImportantWindowVisible(UiBaseWindow except)
+    {
+        for (int i = 0; i < visibleWindows.Count; i++)
+        {
+            UiBaseWindow w = visibleWindows[i];
+            if (w != null && w != except && w.IsWindowVisible && w.WindowType == UiBaseWindow.WindowsType.ImportantMainWindow)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Each frame the next queued popup and window are shown once their place is free.
+    /// </summary>
+    private void Update()
+    {
+        UiPopup popupWindow = PopupWindow;
+        if (popupsToShow.Count > 0 && popupWindow != null && !popupWindow.IsWindowVisible)
+        {
+            popupWindow.ShowPopup(popupsToShow.Dequeue());
+        }
+
+        windowsToShow.RemoveAll(w => w == null);
+        if (windowsToShow.Count > 0 && !IsImportantWindowVisible(null))
+        {
+            UiBaseWindow next = windowsToShow[0];
+            windowsToShow.RemoveAt(0);
+            next.Show();
+        }
     }
 }

@@ -1,8 +1,8 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// The map's north border, which scenarios and programs move by levels.
+/// The map's north border, which scenarios and programs move by levels. The level is what the
+/// game reads back (and saves); the border's drawing is not part of the stand-in map.
 /// </summary>
 public class WorldBorders : MonoBehaviour
 {
@@ -17,6 +17,6 @@ public class WorldBorders : MonoBehaviour
 
 	public void SetNorthBorderLevel(int level)
 	{
-		throw new NotImplementedException();
+		CurrentNorthBorderLevel = level;
 	}
 }

@@ -29,6 +29,18 @@ public class WorldEconomy : MonoBehaviour, ITick
 	public float tradeImportExportModifier;
 	public float tradeInBlockBonus;
 
+	/// <summary>
+	/// The simulated world economy: world growth by game month (months since the scenario start).
+	/// </summary>
+	public AnimationCurve worldGrowByMonth = new AnimationCurve();
+
+	[Header("Curves")]
+	public AnimationCurve taxesToGdpGrowBonus = new AnimationCurve();
+	public AnimationCurve taxesToMoneyIncome = new AnimationCurve();
+	public AnimationCurve taxesToUnheappyMod = new AnimationCurve();
+	public AnimationCurve unemployedToPopulationGrow = new AnimationCurve();
+	public AnimationCurve gdpLeakToUnemployedGrow = new AnimationCurve();
+
 	private List<GlobalPlayer> playersByEconomy = new List<GlobalPlayer>();
 
 	/// <summary>
@@ -49,14 +61,33 @@ public class WorldEconomy : MonoBehaviour, ITick
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Reads the world growth for the current game month, so a new or loaded game gets the state
+	/// of its date.
+	/// </summary>
 	public void GetWorldEconomySimulationState()
 	{
-		throw new NotImplementedException();
+		WorldGrow = worldGrowByMonth.Evaluate(GlobalManager.Instance.timer.GetCurentTimeInMonths());
 	}
 
+	/// <summary>
+	/// Rebuilds the list when forced or when the number of countries changed; otherwise only sorts
+	/// it again.
+	/// </summary>
 	public void UpdateTopEconomyList(bool force)
 	{
-		throw new NotImplementedException();
+		List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+		if (force || playersByEconomy.Count != players.Count)
+		{
+			playersByEconomy.Clear();
+			playersByEconomy.AddRange(players);
+		}
+		playersByEconomy.Sort(ComparePlayersGdp);
+	}
+
+	private int ComparePlayersGdp(GlobalPlayer currentPlayer, GlobalPlayer nextPlayer)
+	{
+		return nextPlayer.Economy.GDP.ParameterValue.CompareTo(currentPlayer.Economy.GDP.ParameterValue);
 	}
 
 	/// <summary>
@@ -67,33 +98,42 @@ public class WorldEconomy : MonoBehaviour, ITick
 		return industryLeveles.Find(level => level.id == id);
 	}
 
+	/// <summary>
+	/// The level one step above (or below when lower) in the type order; null at either end.
+	/// </summary>
 	public IndustryLevel GetNextIndustryLevel(IndustryLevel.Type currentType, bool lower)
 	{
-		throw new NotImplementedException();
+		IndustryLevel.Type nextType = currentType + (lower ? -1 : 1);
+		return industryLeveles.Find(level => level.type == nextType);
 	}
 
+	/// <summary>GDP growth bonus at this tax rate.</summary>
 	public float GetBonusFromTaxes(float taxRate)
 	{
-		throw new NotImplementedException();
+		return taxesToGdpGrowBonus.Evaluate(taxRate);
 	}
 
+	/// <summary>Share of GDP paid as taxes at this tax rate.</summary>
 	public float GetMoneyIncomeFromTaxes(float taxRate)
 	{
-		throw new NotImplementedException();
+		return taxesToMoneyIncome.Evaluate(taxRate);
 	}
 
+	/// <summary>Province unrest at this tax rate.</summary>
 	public float GetUnheappyModFromTaxes(float taxRate)
 	{
-		throw new NotImplementedException();
+		return taxesToUnheappyMod.Evaluate(taxRate);
 	}
 
+	/// <summary>Population growth modifier at this unemployment.</summary>
 	public float GetUnemplyedToPopulationGrow(float unemployment)
 	{
-		throw new NotImplementedException();
+		return unemployedToPopulationGrow.Evaluate(unemployment);
 	}
 
+	/// <summary>Unemployment change for GDP growth above (or below) the development minimum.</summary>
 	public float GetUnemplyedGrowFromGdpLeak(float gdpGrowAboveMinimum)
 	{
-		throw new NotImplementedException();
+		return gdpLeakToUnemployedGrow.Evaluate(gdpGrowAboveMinimum);
 	}
 }

@@ -17,13 +17,13 @@ public class WorldEvent : TargetRandomizer
         ALL
     }
 
-    public string id;
+    public string id = string.Empty;
     /// <summary>Running number given when the event lists are built.</summary>
     public int eid;
-    public string interialName;
-    public string localzationKey;
-    public string interialText;
-    public string localzationKeyText;
+    public string interialName = string.Empty;
+    public string localzationKey = string.Empty;
+    public string interialText = string.Empty;
+    public string localzationKeyText = string.Empty;
     public Texture graphic;
     public Sprite eventSprite;
     public Texture eventIcon;
@@ -98,9 +98,25 @@ public class WorldEvent : TargetRandomizer
         options.Add(option);
     }
 
+    /// <summary>
+    /// Replaces the title, text and option texts with their translations; a text without a
+    /// translation keeps its current value.
+    /// </summary>
     public void LoadLocalization()
     {
-        throw new NotImplementedException();
+        LanguageManager lang = LanguageManager.Instance;
+        interialName = Localize(lang, localzationKey, interialName);
+        interialText = Localize(lang, localzationKeyText, interialText);
+        for (int i = 0; i < options.Count; i++)
+        {
+            options[i].interialText = Localize(lang, options[i].localzationKey, options[i].interialText);
+        }
+    }
+
+    private static string Localize(LanguageManager lang, string key, string current)
+    {
+        string value = lang.GetValue(key);
+        return value != string.Empty && value != key ? value : current;
     }
 
     public void ActivateCooldown()

@@ -8,8 +8,8 @@ using System.IO;
 [Serializable]
 public class WorldEventOption
 {
-    public string interialText;
-    public string localzationKey;
+    public string interialText = string.Empty;
+    public string localzationKey = string.Empty;
     /// <summary>Days the effects last.</summary>
     public int durationTime;
     /// <summary>Days before the effects are applied.</summary>
@@ -29,9 +29,16 @@ public class WorldEventOption
 
     public bool IsDoubleTargetOption { get; set; }
 
+    /// <summary>
+    /// A copy of the option that shares its effects, targets and callbacks with this one; only the
+    /// effect lists themselves are new.
+    /// </summary>
     public WorldEventOption GetCopyWithReferences()
     {
-        throw new NotImplementedException();
+        WorldEventOption copy = (WorldEventOption)MemberwiseClone();
+        copy.effects = new List<EffectValue>(effects);
+        copy.secondaryEffects = new List<EffectValue>(secondaryEffects);
+        return copy;
     }
 
     public void SaveObject(BinaryWriter writer)

@@ -25,8 +25,16 @@ namespace DLC
 			instance = this;
 		}
 
+		/// <summary>
+		/// Without a manager in the scene no add-on is loaded.
+		/// </summary>
 		public static bool IsDlcAvailable(EDlcType dlcType)
 		{
+			if (instance == null)
+			{
+				return false;
+			}
+			// Ownership and loading of an add-on are not worked out yet.
 			throw new NotImplementedException();
 		}
 

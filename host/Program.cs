@@ -1,0 +1,11 @@
+// The start: builds the first scene as Unity does and runs the player loop until the game quits.
+using UnityEngine;
+
+public static class Program
+{
+    public static void Main()
+    {
+        Scenes.BuildFirstScene(true);
+        while (!PlayerLoopRunner.IsQuitting) PlayerLoopRunner.Step();
+    }
+}

@@ -70,6 +70,7 @@ public class StartTests : IDisposable
 
         Assert.True((gm.timer.CurrDate - start).TotalDays >= 5, "days passed: " + (gm.timer.CurrDate - start).TotalDays + "\n" + Errors());
         Assert.Equal("ALPHA", gm.Player.Country.id);
+        Assert.Equal("Alpha", LanguageManager.Instance.GetValue(gm.Player.Country.localzationKey));
         Assert.True(gm.Player.IsHumanPlayer);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }

@@ -157,7 +157,8 @@ namespace UnityEngine.SceneManagement
                 PlayerLoopRunner.BuildObjects(load.Builder.Build);
                 if (load.Mode == LoadSceneMode.Additive && IsLoaded(previous.m_Handle)) s_ActiveScene = previous;
                 load.Operation.Complete();
-                sceneLoaded?.Invoke(scene, load.Mode);
+                try { sceneLoaded?.Invoke(scene, load.Mode); }
+                catch (Exception e) { PlayerLoopRunner.Report(e); }
             }
         }
 

@@ -72,6 +72,15 @@ public class StartTests : IDisposable
         Assert.Equal("ALPHA", gm.Player.Country.id);
         Assert.Equal("Alpha", LanguageManager.Instance.GetValue(gm.Player.Country.localzationKey));
         Assert.True(gm.Player.IsHumanPlayer);
+
+        // The speed buttons: pause stops the calendar, fast runs four days a second.
+        UiTimeControlView.Instance.PauseTime();
+        DateTime paused = gm.timer.CurrDate;
+        PlayerLoopRunner.RunFrames(60);
+        Assert.Equal(paused, gm.timer.CurrDate);
+        UiTimeControlView.Instance.FastTime();
+        PlayerLoopRunner.RunFrames(60);
+        Assert.True((gm.timer.CurrDate - paused).TotalDays >= 5, "days at fast speed: " + (gm.timer.CurrDate - paused).TotalDays);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

@@ -558,12 +558,24 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	}
 
 	/// <summary>
-	/// GDP, unemployment, population, money and action-point income, loans, resources, score and
-	/// the industry-requirement flags (the economy issue).
+	/// The month's money balance and action-point balance are booked; then the industry
+	/// requirement flags and GDP growth, the GDP compounding (with the development tier),
+	/// unemployment, the population growth rate, the natural resources and the political
+	/// targets are refreshed.
 	/// </summary>
 	private void MonthEconomyUpdate()
 	{
-		throw new NotImplementedException();
+		Economy.Money.ParameterValue += Economy.Money.GetMoneyBillanse();
+		ActionPoints.ParameterValue += ActionPoints.GetActionPointsIncome() - ActionPoints.GetActionPointsExpenses();
+
+		Economy.CalculateGrow();
+		Economy.GDP.CalculateValue();
+		Economy.Unemployment.UpdateUmployedLevel();
+		Population.CalculatePopulationGrow();
+		Economy.NaturalResources.UpdateResources();
+		EconomyControl.CalculateValue();
+		Control.CalculateValue();
+		Militarism.CalculateValue();
 	}
 
 	/// <summary>
@@ -611,7 +623,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void AddGDP(int value) { throw new NotImplementedException(); }
 	public void AddPopulation(int value) { throw new NotImplementedException(); }
 	public void AddUnhappy(float value) { throw new NotImplementedException(); }
-	public void AddScorePoints(int value) { throw new NotImplementedException(); }
+	public void AddScorePoints(int value) { ScorePoints.ParameterValue += value; }
 	public int GetCalculatedScoreGrowth(UpperMenuElement tooltip) { throw new NotImplementedException(); }
 
 	public bool CanGiveProvince(string provinceId) { throw new NotImplementedException(); }

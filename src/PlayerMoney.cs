@@ -33,24 +33,69 @@ public class PlayerMoney : IntParameter
 	}
 
 	/// <summary>
-	/// Monthly income; with a tooltip element it also fills that element's lines.
+	/// Monthly income: taxes, the own stock exchange's estimated income, the shares from the
+	/// exchanges this country is a member of, and the iterative money from effects. With a
+	/// tooltip element it also fills that element's lines.
 	/// </summary>
 	public int GetTotalMonthyIncome(UpperMenuElement tooltip = null)
 	{
-		throw new NotImplementedException();
+		GlobalPlayerEconomy economy = Owner.Economy;
+		int taxIncome = economy.TaxRate.GetIncome();
+		int stockIncome = economy.StockExchange.EstimatedMoneyIncome;
+		int membersIncome = 0;
+		for(int i = 0; i < economy.StockExchange.StockExchangeParticipation.Count; i++)
+		{
+			PlayerStockExchange exchange = economy.StockExchange.StockExchangeParticipation[i].CurrentStockExchange;
+			if(exchange != null && exchange != economy.StockExchange)
+			{
+				membersIncome += exchange.EstimatedMoneyIncomeForMember;
+			}
+		}
+		int iterative = IterativeAddedMoneyPerMonth;
+
+		if(tooltip != null)
+		{
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.taxIncome, taxIncome);
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.stockExchangeEstimatedMoneyIncome, stockIncome);
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.stockExchangeParticipationMembersIncome, membersIncome);
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.itereativeMoneyAdd, iterative);
+		}
+
+		return taxIncome + stockIncome + membersIncome + iterative;
 	}
 
 	/// <summary>
-	/// Monthly costs; with a tooltip element it also fills that element's lines.
+	/// Monthly costs: debt interest, project upkeep (scaled by the project cost mods and the
+	/// economy control's project cost bonus), army upkeep and warhead maintenance. With a tooltip
+	/// element it also fills that element's lines.
 	/// </summary>
 	public int GetTotalMonthyCost(UpperMenuElement tooltip = null)
 	{
-		throw new NotImplementedException();
+		GlobalPlayerEconomy economy = Owner.Economy;
+		int debtCost = economy.Debt.GetMonthlyCosts();
+		float projectMods = Owner.CustomSettings.ProjectMoneyCostMod * Owner.CustomSettings.NgoProjectMoneyCostMod
+			* GlobalManager.Instance.voting.GetProjectCostBonus(Owner.EconomyControl.ParameterValueClamped);
+		int projectCost = Mathf.CeilToInt(economy.ProjectMoneyCost * projectMods);
+		int armyCost = Owner.Army.ArmyCosts.GetArmyUpkeepCost();
+		int warheadsCost = Owner.NuclearPotential.WarheadsMaintenanceCost;
+
+		if(tooltip != null)
+		{
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.debtCost, debtCost, true);
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.ProjectMoneyTotalCost, projectCost, true);
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.ArmyUpkeepCost, armyCost, true);
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.warheadsCost, warheadsCost, true);
+		}
+
+		return debtCost + projectCost + armyCost + warheadsCost;
 	}
 
+	/// <summary>
+	/// The month's income less its costs.
+	/// </summary>
 	public int GetMoneyBillanse()
 	{
-		throw new NotImplementedException();
+		return GetTotalMonthyIncome() - GetTotalMonthyCost();
 	}
 
 	public void RecalculateGdpFromBlock()

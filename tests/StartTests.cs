@@ -103,4 +103,34 @@ public class StartTests : IDisposable
         Assert.False(gm.timer.IsTimeRunning);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+    [Fact]
+    public void MonthEndPaysTheBalance()
+    {
+        UiChooseCountryMenu menu = OpenChooseCountry();
+        ChooseAndStart(menu, "ALPHA");
+        GlobalManager gm = GlobalManager.Instance;
+        Run(() => gm.gameStage == GlobalManager.GameStage.actualyGame, "game started");
+        GlobalPlayer player = gm.Player;
+        UiTimeControlView.Instance.FastTime();
+
+        // Day by day the treasury stays put; on the month's turn it moves by the balance the
+        // upper menu showed the frame before.
+        int money = player.Economy.Money.ParameterValue;
+        int balance = player.Economy.Money.GetMoneyBillanse();
+        DateTime start = gm.timer.CurrDate;
+        int frames = 0;
+        while (player.Economy.Money.ParameterValue == money && frames < 600)
+        {
+            balance = player.Economy.Money.GetMoneyBillanse();
+            PlayerLoopRunner.Step();
+            frames++;
+        }
+
+        Assert.True(frames < 600, "no month end in " + (gm.timer.CurrDate - start).TotalDays + " days\n" + Errors());
+        Assert.NotEqual(0, balance);
+        Assert.Equal(money + balance, player.Economy.Money.ParameterValue);
+        Assert.True(gm.timer.CurrDayIsLastInTheMonth);
+        PlayerLoopRunner.RunFrames(30);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
 }

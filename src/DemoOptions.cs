@@ -47,7 +47,10 @@ public class DemoOptions : ScriptableObject
 
 	public bool IsDemoMode { get { return isDemoMode; } }
 
-	public string NotInDemoString { get { return notInDemoString; } }
+	/// <summary>
+	/// The refusal shown for what the demo does not allow, in the current language.
+	/// </summary>
+	public string NotInDemoString { get { return LanguageManager.Instance.GetValue(notInDemoString); } }
 
 	public Color ButtonColor { get { return buttonColor; } }
 

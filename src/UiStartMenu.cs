@@ -8,6 +8,22 @@ public class UiStartMenu : MonoBehaviour
     [SerializeField]
     private GameObject menuPanel;
 
+    [SerializeField]
+    private UiFirstRunLanguageSelect firstRunLanguageSelect;
+
+    /// <summary>
+    /// On the game's first run the language is chosen before the menu shows.
+    /// </summary>
+    private void Start()
+    {
+        if (GlobalManager.Instance.IsFirstTimeGame(GlobalManager.FIRST_RUN))
+        {
+            menuPanel.SetActive(false);
+            firstRunLanguageSelect.StartMenu = this;
+            firstRunLanguageSelect.Show();
+        }
+    }
+
     public void ShowMenu()
     {
         menuPanel.SetActive(true);

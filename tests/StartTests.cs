@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -16,59 +15,20 @@ public class StartTests : IDisposable
         PlayerLoopRunner.Reset();
     }
 
-    static string Errors()
-    {
-        return string.Join("\n", PlayerLoopRunner.Exceptions.Select(e => e.ToString()));
-    }
-
-    static void Run(Func<bool> cond, string what)
-    {
-        Assert.True(PlayerLoopRunner.RunUntil(cond, 600), what + "\n" + Errors());
-    }
-
-    /// <summary>The main menu, then New game: the choose-country screen with the scenario's countries.</summary>
-    static UiChooseCountryMenu OpenChooseCountry()
-    {
-        Scenes.BuildFirstScene(false);
-        PlayerPrefs.DeleteAll();
-        Run(() => GlobalManager.Instance != null && GlobalManager.Instance.Countries != null && UnityUiRoot.Instance != null, "main menu");
-        PlayerLoopRunner.RunFrames(30);
-        Assert.Equal(GlobalManager.GameStage.mainMenu, GlobalManager.Instance.gameStage);
-        UnityEngine.Object.FindObjectOfType<UiStartMenu>().NewGame();
-        Run(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance.ChooseCountryMenu != null
-            && GlobalManager.Instance.gameStage == GlobalManager.GameStage.chooseCountry
-            && UnityEngine.Object.FindObjectsOfType<UiCountryToChoose>().Length == 3, "choose country");
-        PlayerLoopRunner.RunFrames(30);
-        // The first run asks whether to play the tutorial: no.
-        if (UnityUiRoot.Instance.PopupWindow.IsWindowVisible) UnityUiRoot.Instance.PopupWindow.ClickNo();
-        PlayerLoopRunner.RunFrames(5);
-        return UnityUiRoot.Instance.ChooseCountryMenu;
-    }
-
-    static void ChooseAndStart(UiChooseCountryMenu menu, string countryId)
-    {
-        UnityEngine.Object.FindObjectsOfType<UiScenarioButton>().Single().SelectScenario();
-        UnityEngine.Object.FindObjectsOfType<UiCountryToChoose>().Single(b => b.CurrentCountry.id == countryId).SelectCountry();
-        PlayerLoopRunner.RunFrames(5);
-        menu.StartGame();
-        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
-        // A weak country is started only after the warning is confirmed.
-        if (popup.IsWindowVisible && GlobalManager.Instance.DemoOptions.IsCountryAvailable(countryId, GlobalManager.Instance.Scenario.id)) popup.ClickYes();
-        PlayerLoopRunner.RunFrames(10);
-    }
-
     [Fact]
     public void ChosenCountryStartsAndDaysPass()
     {
-        UiChooseCountryMenu menu = OpenChooseCountry();
-        ChooseAndStart(menu, "ALPHA");
+        GamePlayer.OpenMainMenu();
+        Assert.Equal(GlobalManager.GameStage.mainMenu, GlobalManager.Instance.gameStage);
+        GamePlayer.OpenChooseCountry();
+        GamePlayer.StartCountry("ALPHA");
         GlobalManager gm = GlobalManager.Instance;
-        Run(() => gm.gameStage == GlobalManager.GameStage.actualyGame, "game started");
+        GamePlayer.RunUntil(() => gm.gameStage == GlobalManager.GameStage.actualyGame, "game started");
         DateTime start = gm.timer.CurrDate;
 
         PlayerLoopRunner.RunFrames(300);
 
-        Assert.True((gm.timer.CurrDate - start).TotalDays >= 5, "days passed: " + (gm.timer.CurrDate - start).TotalDays + "\n" + Errors());
+        Assert.True((gm.timer.CurrDate - start).TotalDays >= 5, "days passed: " + (gm.timer.CurrDate - start).TotalDays + "\n" + GamePlayer.Errors());
         Assert.Equal("ALPHA", gm.Player.Country.id);
         Assert.Equal("Alpha", LanguageManager.Instance.GetValue(gm.Player.Country.localzationKey));
         Assert.True(gm.Player.IsHumanPlayer);
@@ -87,9 +47,11 @@ public class StartTests : IDisposable
     [Fact]
     public void CountryTheDemoDoesNotAllowIsRefused()
     {
-        UiChooseCountryMenu menu = OpenChooseCountry();
+        GamePlayer.OpenMainMenu();
+        Assert.Equal(GlobalManager.GameStage.mainMenu, GlobalManager.Instance.gameStage);
+        GamePlayer.OpenChooseCountry();
         GlobalManager gm = GlobalManager.Instance;
-        ChooseAndStart(menu, "GAMMA");
+        GamePlayer.StartCountry("GAMMA");
         PlayerLoopRunner.RunFrames(60);
 
         Assert.NotEqual(GlobalManager.GameStage.actualyGame, gm.gameStage);
@@ -106,10 +68,12 @@ public class StartTests : IDisposable
     [Fact]
     public void MonthEndPaysTheBalance()
     {
-        UiChooseCountryMenu menu = OpenChooseCountry();
-        ChooseAndStart(menu, "ALPHA");
+        GamePlayer.OpenMainMenu();
+        Assert.Equal(GlobalManager.GameStage.mainMenu, GlobalManager.Instance.gameStage);
+        GamePlayer.OpenChooseCountry();
+        GamePlayer.StartCountry("ALPHA");
         GlobalManager gm = GlobalManager.Instance;
-        Run(() => gm.gameStage == GlobalManager.GameStage.actualyGame, "game started");
+        GamePlayer.RunUntil(() => gm.gameStage == GlobalManager.GameStage.actualyGame, "game started");
         GlobalPlayer player = gm.Player;
         UiTimeControlView.Instance.FastTime();
 
@@ -126,7 +90,7 @@ public class StartTests : IDisposable
             frames++;
         }
 
-        Assert.True(frames < 600, "no month end in " + (gm.timer.CurrDate - start).TotalDays + " days\n" + Errors());
+        Assert.True(frames < 600, "no month end in " + (gm.timer.CurrDate - start).TotalDays + " days\n" + GamePlayer.Errors());
         Assert.NotEqual(0, balance);
         Assert.Equal(money + balance, player.Economy.Money.ParameterValue);
         Assert.True(gm.timer.CurrDayIsLastInTheMonth);

@@ -1,22 +1,6 @@
-using UnityEngine;
-
 /// <summary>
-/// A tab of the older NGUI statistics window; the active marker shows while it is active.
+/// A tab of the older NGUI statistics window: the same two-state tab as UITabButton.
 /// </summary>
-public class TabButton : MonoBehaviour
+public class TabButton : UITabButton
 {
-    [SerializeField]
-    private GameObject activeMarker;
-
-    private bool active;
-
-    public bool Active
-    {
-        get { return active; }
-        set
-        {
-            active = value;
-            activeMarker.SetActive(value);
-        }
-    }
 }

@@ -411,6 +411,7 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 			if(!loading)
 			{
 				player.ImplementDefaultProjects();
+				player.Army.AddStartingUnits(player.Country.army);
 			}
 			player.InitializeNuclearPotential();
 			player.Economy.NaturalResources.UpdateResources();

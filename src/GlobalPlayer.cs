@@ -526,7 +526,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	#region Daily update
 	/// <summary>
 	/// The country loop's daily tick: programs and projects (their monthly upkeep included),
-	/// buildings under construction, each province's unrest step and weather, then the national
+	/// buildings under construction, the army's recruitment, each province's unrest step and weather, then the national
 	/// unrest. On the first day of a month the monthly update follows.
 	/// </summary>
 	public void Tick()
@@ -535,6 +535,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		int currDay = timer.GetCurentTime();
 		Programs.Update();
 		Buildings.Update();
+		Army.Update();
 		for(int i = 0; i < provinces.Count; i++)
 		{
 			provinces[i].UpdateProvinceUnhappy();

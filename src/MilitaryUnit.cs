@@ -32,6 +32,9 @@ public class MilitaryUnit : ElementForEditor
         public int offensive;
     }
 
+    // Localization key of a unit kind: UNIT_TYPE_LAND, UNIT_TYPE_AIR, UNIT_TYPE_SEA.
+    private const string UNIT_TYPE_KEY = "UNIT_TYPE_";
+
     public string interialName = string.Empty;
     public string localzationKey = string.Empty;
     public string description = string.Empty;
@@ -61,7 +64,7 @@ public class MilitaryUnit : ElementForEditor
     /// <summary>Localized name of the unit's kind.</summary>
     public string UnitTypeName
     {
-        get { throw new NotImplementedException(); }
+        get { return LanguageManager.Instance.GetValue(UNIT_TYPE_KEY + unitType.ToString().ToUpperInvariant()); }
     }
 
     /// <summary>A key without translation gives a single space, as for countries and climates.</summary>

@@ -82,9 +82,12 @@ public class PlayerInfoProvider : MonoBehaviour
 		return GetPlayer(human).Army.ArmyCosts.GetArmyUpkeepCost();
 	}
 
+	/// <summary>
+	/// The army's recruitment queue.
+	/// </summary>
 	public List<Army.BuildUnitTask> GetArmyTasks(bool human)
 	{
-		throw new NotImplementedException();
+		return GetPlayer(human).Army.BuildTasks;
 	}
 
 	/// <summary>
@@ -108,18 +111,34 @@ public class PlayerInfoProvider : MonoBehaviour
 		return GetPlayer(human).Army.GetAvailableUnitsNumber(unit);
 	}
 
-	public int GetUnitAmountInBlock(bool human, MilitaryUnit unit, bool first, bool second)
+	public int GetUnitAmountInBlock(bool human, MilitaryUnit unit, bool ignorePlayerArmy, bool totalNumber)
 	{
-		throw new NotImplementedException();
+		return GetUnitAmountInBlock(GetPlayer(human), unit, ignorePlayerArmy, totalNumber);
 	}
 
-	public int GetUnitAmountInBlock(GlobalPlayer player, MilitaryUnit unit, bool first, bool second)
+	public int GetUnitAmountInBlock(GlobalPlayer player, MilitaryUnit unit, bool ignorePlayerArmy, bool totalNumber)
 	{
-		throw new NotImplementedException();
+		return GetUnitAmountInBlock(player, unit, ignorePlayerArmy, totalNumber, false);
 	}
 
-	public int GetUnitAmountInBlock(GlobalPlayer player, MilitaryUnit unit, bool first, bool second, bool third)
+	/// <summary>
+	/// Units of this type in the player's block (Block.GetUnitAmountInBlock), or in the player's
+	/// own army when it is in none; ignorePlayerArmy leaves the player's own units out.
+	/// </summary>
+	public int GetUnitAmountInBlock(GlobalPlayer player, MilitaryUnit unit, bool ignorePlayerArmy, bool totalNumber, bool inWar)
 	{
-		throw new NotImplementedException();
+		if(player.MemberOfBlock != null)
+		{
+			return player.MemberOfBlock.GetUnitAmountInBlock(unit, ignorePlayerArmy, player, totalNumber, inWar);
+		}
+		if(ignorePlayerArmy)
+		{
+			return 0;
+		}
+		if(inWar)
+		{
+			return player.Army.GetUnitNumber(unit) - player.Army.GetAvailableUnitsNumber(unit);
+		}
+		return totalNumber ? player.Army.GetUnitNumber(unit) : player.Army.GetAvailableUnitsNumber(unit);
 	}
 }

@@ -10,6 +10,7 @@ using UnityEngine;
 public class PlayerMilitarism : IntParameter, IVotingParameter
 {
 	protected int targetValue;
+	protected int attackMod;
 
 	public PlayerMilitarism()
 	{
@@ -44,11 +45,12 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 	}
 
 	/// <summary>
-	/// Attack bonus every unit of the country gets.
+	/// Attack bonus every unit of the country gets; effects change it by name.
 	/// </summary>
 	public int AttackMod
 	{
-		get { throw new NotImplementedException(); }
+		get { return attackMod; }
+		set { attackMod = value; }
 	}
 
 	/// <summary>
@@ -76,8 +78,11 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// A unit with an unlocking project can be recruited once that project is active.
+	/// </summary>
 	public bool IsUnitUnlocked(MilitaryUnit unit)
 	{
-		throw new NotImplementedException();
+		return string.IsNullOrEmpty(unit.unlockProjectId) || Owner.Programs.IsProjectActive(unit.unlockProjectId);
 	}
 }

@@ -90,7 +90,10 @@ public class UiBaseWindow : UiBasicView, ITick
     /// </summary>
     protected void CheckAndSetLabel(UnityEngine.UI.Text label, int value)
     {
-        throw new NotImplementedException();
+        if (label != null)
+        {
+            label.text = value.ToString();
+        }
     }
 
     /// <summary>
@@ -110,7 +113,9 @@ public class UiBaseWindow : UiBasicView, ITick
     }
 
     /// <summary>
-    /// The GUI loop's tick: a visible window updates its active views, then itself.
+    /// The GUI loop's tick: a visible window updates its views that are shown or hidden only by
+    /// themselves (a view such as the recruitment list hides itself while it has nothing to show
+    /// and must still be updated to show up again), then itself.
     /// </summary>
     public void Tick()
     {
@@ -122,7 +127,7 @@ public class UiBaseWindow : UiBasicView, ITick
         UiBasicView[] views = uiViews.ToArray();
         for (int i = 0; i < views.Length; i++)
         {
-            if (views[i] != null && views[i].gameObject.activeInHierarchy)
+            if (views[i] != null && (views[i].gameObject.activeInHierarchy || (views[i].transform.parent != null && views[i].transform.parent.gameObject.activeInHierarchy)))
             {
                 views[i].UpdateMe();
             }

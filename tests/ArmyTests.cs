@@ -88,6 +88,8 @@ public class ArmyTests : IDisposable
         Assert.Equal("Land", window.unitType.text);
         Assert.Equal("30", window.moneyCost.text);
         Assert.Equal("20", window.timeToImpl.text);
+        // Tanks attack infantry with +2.
+        Assert.Contains(window.GetComponentsInChildren<UiMilitaryUnitAttackMod>(), m => m.attackBonus.text == "2");
         window.ClickBuy();
         PlayerLoopRunner.RunFrames(3);
 
@@ -131,6 +133,12 @@ public class ArmyTests : IDisposable
         Assert.Equal(24, player.Army.ArmyPower.ParameterValue);
         Assert.True(player.Army.ArmyCosts.GetArmyUpkeepCost() < upkeep);
         Assert.StartsWith("24 / ", LabelOf<UiArmyPower>());
+
+        // Units sent to a theatre are not at home and cannot be discarded.
+        player.Army.TheatreTransfer(Unit("TANKS"), -4);
+        ClickUnitIcon("TANKS").ClickDiscard();
+        Assert.Equal(4, player.Army.GetUnitNumber(Unit("TANKS")));
+        Assert.Equal(0, player.Army.GetAvailableUnitsNumber(Unit("TANKS")));
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

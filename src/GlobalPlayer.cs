@@ -558,7 +558,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	}
 
 	/// <summary>
-	/// The month's money balance and action-point balance are booked; then the industry
+	/// The month's money balance, score growth and action-point balance are booked; then the industry
 	/// requirement flags and GDP growth, the GDP compounding (with the development tier),
 	/// unemployment, the population growth rate, the natural resources and the political
 	/// targets are refreshed.
@@ -566,6 +566,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	private void MonthEconomyUpdate()
 	{
 		Economy.Money.ParameterValue += Economy.Money.GetMoneyBillanse();
+		ScorePoints.ParameterValue += ScorePointsGrow;
 		ActionPoints.ParameterValue += ActionPoints.GetActionPointsIncome() - ActionPoints.GetActionPointsExpenses();
 
 		Economy.CalculateGrow();
@@ -603,7 +604,10 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	#endregion
 
 	#region Not implemented yet
-	public int ScorePointsGrow { get { throw new NotImplementedException(); } }
+	/// <summary>
+	/// The score the month's end adds.
+	/// </summary>
+	public int ScorePointsGrow { get { return GetCalculatedScoreGrowth(null); } }
 
 	public void SetupNewPlayer(GlobalPlayer liberator) { throw new NotImplementedException(); }
 	public void SetupNewPlayer(Country defaultSettings) { throw new NotImplementedException(); }
@@ -620,11 +624,66 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void LoadValuesNextPass() { throw new NotImplementedException(); }
 	public void RecoverEmptyMapProvinces() { throw new NotImplementedException(); }
 
-	public void AddGDP(int value) { throw new NotImplementedException(); }
-	public void AddPopulation(int value) { throw new NotImplementedException(); }
-	public void AddUnhappy(float value) { throw new NotImplementedException(); }
+	/// <summary>
+	/// Effects' GDP, shared equally by the provinces; the totals follow.
+	/// </summary>
+	public void AddGDP(int value)
+	{
+		for(int i = 0; i < provinces.Count; i++)
+		{
+			provinces[i].GDP += (float)value / provinces.Count;
+		}
+		AfterChangeProvinceNumber();
+	}
+
+	/// <summary>
+	/// Effects' population, shared equally by the provinces; the totals follow.
+	/// </summary>
+	public void AddPopulation(int value)
+	{
+		for(int i = 0; i < provinces.Count; i++)
+		{
+			provinces[i].Population += (float)value / provinces.Count;
+		}
+		AfterChangeProvinceNumber();
+	}
+
+	/// <summary>
+	/// Effects' unrest, added to every province's current unrest.
+	/// </summary>
+	public void AddUnhappy(float value)
+	{
+		for(int i = 0; i < provinces.Count; i++)
+		{
+			provinces[i].CurrentUnhappy += value;
+		}
+	}
 	public void AddScorePoints(int value) { ScorePoints.ParameterValue += value; }
-	public int GetCalculatedScoreGrowth(UpperMenuElement tooltip) { throw new NotImplementedException(); }
+
+	/// <summary>
+	/// The month's score growth: the provinces' points and the own stock exchange's score income
+	/// (both with the timeline multiplier), the block leader's integration bonus, then the bonus of
+	/// the score rank. With a tooltip element it also fills that element's lines.
+	/// </summary>
+	public int GetCalculatedScoreGrowth(UpperMenuElement tooltip)
+	{
+		GlobalManager manager = GlobalManager.Instance;
+		int fromProvinces = Mathf.CeilToInt(GetScoreFromProvinces() * manager.Countries.ScoreTimelineMultiplier);
+		int fromStockExchange = Economy.StockExchange.EstimatedScoreIncome;
+		int fromBlock = Mathf.CeilToInt(ScorePoints.ScoreBlockIntegrationBonus);
+		int growth = fromProvinces + fromStockExchange + fromBlock;
+		int fromRank = manager.RankingManager.GetScoreModifierByRank(CurrentScoreRank, growth);
+
+		if(tooltip != null)
+		{
+			tooltip.AddTooltipLine((int)UpperMenuScore.IconTypes.provinceGrowth, fromProvinces);
+			tooltip.AddTooltipLine((int)UpperMenuScore.IconTypes.StockExchange, fromStockExchange);
+			tooltip.AddTooltipLine((int)UpperMenuScore.IconTypes.blockIntegrationPoints, fromBlock);
+			tooltip.AddTooltipLine((int)UpperMenuScore.IconTypes.scoreFromScoreRank, fromRank);
+		}
+
+		return growth + fromRank;
+	}
 
 	public bool CanGiveProvince(string provinceId) { throw new NotImplementedException(); }
 	public bool CanTakeProvinces(string provinceId, GlobalPlayer from) { throw new NotImplementedException(); }

@@ -64,9 +64,15 @@ public class PlayerInfoProvider : MonoBehaviour
 		return GetPlayer(human).Economy.GDP.PerCapita;
 	}
 
+	/// <summary>
+	/// The development level above the player's; the highest level has none above it and gives
+	/// itself.
+	/// </summary>
 	public EDlevel GetNextEconomicDevelopmentLevel(bool human)
 	{
-		throw new NotImplementedException();
+		List<EDlevel> levels = GlobalManager.Instance.economy.edLeveles;
+		int next = GetPlayer(human).Economy.EconomicDevelopment.GetEDLevelValue() + 1;
+		return levels[Mathf.Min(next, levels.Count - 1)];
 	}
 
 	public List<Culture> GetCountryCultureList(bool human)

@@ -108,9 +108,26 @@ public class UiTooltip : MonoBehaviour
         return line;
     }
 
+    /// <summary>
+    /// Adds a line "name: value": a multiplier as "x1.5", a fraction as a percent ("0.05" as
+    /// "5%"), otherwise the value in the format.
+    /// </summary>
     public UiTooltipLine AddLineValueTextFloat(float value, string name, Sprite icon, bool multiply, bool percent, string format)
     {
-        throw new NotImplementedException();
+        string valueText;
+        if (multiply)
+        {
+            valueText = "x" + value.ToString(format);
+        }
+        else if (percent)
+        {
+            valueText = (value * 100f).ToString(format) + "%";
+        }
+        else
+        {
+            valueText = value.ToString(format);
+        }
+        return AddLine(string.Format("{0}: {1}", name, valueText), icon);
     }
 
     /// <summary>

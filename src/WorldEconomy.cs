@@ -56,9 +56,18 @@ public class WorldEconomy : MonoBehaviour, ITick
 		get { return playersByEconomy; }
 	}
 
+	private void Start()
+	{
+		GlobalManager.Instance.timer.AddObjectToUpdate(this, timerLoopType);
+	}
+
+	/// <summary>
+	/// Daily: the world growth of the current month and the ranking by GDP.
+	/// </summary>
 	public void Tick()
 	{
-		throw new NotImplementedException();
+		GetWorldEconomySimulationState();
+		UpdateTopEconomyList(false);
 	}
 
 	/// <summary>

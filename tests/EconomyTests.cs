@@ -1,0 +1,157 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The national economy from a started game: paying debt through its window, the month's
+// development level and score, and the upper menu.
+public class EconomyTests : IDisposable
+{
+    public EconomyTests()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    public void Dispose()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    static GlobalPlayer StartPaused()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        PlayerLoopRunner.RunFrames(10);
+        UiTimeControlView.Instance.PauseTime();
+        PlayerLoopRunner.RunFrames(5);
+        return gm.Player;
+    }
+
+    /// <summary>Runs the calendar fast until the month turns, calling before ahead of each frame.</summary>
+    static void RunToMonthEnd(Action before)
+    {
+        Timer timer = GlobalManager.Instance.timer;
+        UiTimeControlView.Instance.FastTime();
+        int frames = 0;
+        while (!timer.CurrDayIsLastInTheMonth && frames < 900)
+        {
+            before();
+            PlayerLoopRunner.Step();
+            frames++;
+        }
+        Assert.True(frames < 900, "no month end\n" + GamePlayer.Errors());
+        UiTimeControlView.Instance.PauseTime();
+    }
+
+    [Fact]
+    public void PayingPartOfTheDebtThroughTheWindow()
+    {
+        GlobalPlayer player = StartPaused();
+        UiDebtView debtView = UnityEngine.Object.FindObjectOfType<UiDebtView>();
+        int debt = player.Economy.Debt.ParameterValue;
+        int money = player.Economy.Money.ParameterValue;
+        Assert.True(debt > 0 && money > debt, debt + " " + money);
+        Assert.Equal(debt.ToString(), debtView.debt.text);
+        Assert.True(debtView.payDebtButton.interactable);
+
+        debtView.PayDebt();
+        UiPayDebtWindow window = UnityUiRoot.Instance.PayDabtWindow;
+        Assert.True(window.IsWindowVisible);
+        Assert.True(UnityUiRoot.Instance.BackgroundBlend.IsWindowVisible);
+        window.SetPayValue(0.5f);
+        int pay = Mathf.CeilToInt(debt * 0.5f);
+        Assert.Equal(pay + "/" + debt, window.debtValue.text);
+        window.ConfirmPay();
+
+        Assert.False(window.IsWindowVisible);
+        Assert.Equal(debt - pay, player.Economy.Debt.ParameterValue);
+        Assert.Equal(money - pay, player.Economy.Money.ParameterValue);
+
+        // The rest of the debt chosen, then the treasury falls below it before the confirm: refused.
+        debtView.PayDebt();
+        window.SetPayValue(1f);
+        player.Economy.Money.ParameterValue = 1;
+        window.ConfirmPay();
+        Assert.Equal(debt - pay, player.Economy.Debt.ParameterValue);
+        Assert.Equal(1, player.Economy.Money.ParameterValue);
+
+        // With no money the button is disabled; with the debt paid it is hidden.
+        player.Economy.Money.ParameterValue = 0;
+        PlayerLoopRunner.RunFrames(30);
+        Assert.False(debtView.payDebtButton.interactable);
+        player.Economy.Money.ParameterValue = 1000;
+        debtView.PayDebt();
+        window.SetPayValue(1f);
+        window.ConfirmPay();
+        Assert.Equal(0, player.Economy.Debt.ParameterValue);
+        PlayerLoopRunner.RunFrames(30);
+        Assert.False(debtView.payDebtButton.gameObject.activeSelf);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void MonthEndMovesDevelopmentLevelAndScore()
+    {
+        GlobalPlayer player = StartPaused();
+        PlayerEconomicDevelopment development = player.Economy.EconomicDevelopment;
+        WorldEconomy world = GlobalManager.Instance.economy;
+        Assert.Equal(0, development.GetEDLevelValue());
+        Assert.Equal(world.edLeveles[0].hdiBasicLevel, player.Economy.HDI.HdiLevelBasic);
+
+        // An effect's GDP, shared by the provinces, lifts GDP per capita past the next level.
+        float needed = world.edLeveles[1].minimumGDPpreCapita * player.Population.ParameterValue;
+        player.Economy.GDP.GdpEqually = Mathf.CeilToInt(needed);
+        Assert.True(player.Economy.GDP.PerCapita >= world.edLeveles[1].minimumGDPpreCapita);
+        Assert.Equal(0, development.GetEDLevelValue());
+
+        int score = player.ScorePoints.ParameterValue;
+        int growth = player.ScorePointsGrow;
+        RunToMonthEnd(() => growth = player.ScorePointsGrow);
+
+        Assert.True(growth >= player.GetScoreFromProvinces(), "growth " + growth);
+        Assert.Equal(score + growth, player.ScorePoints.ParameterValue);
+        Assert.Equal(1, development.GetEDLevelValue());
+        Assert.Equal(world.edLeveles[1].hdiBasicLevel, player.Economy.HDI.HdiLevelBasic);
+        PlayerLoopRunner.RunFrames(30);
+        UiEDLevel edView = UnityEngine.Object.FindObjectOfType<UiEDLevel>();
+        Assert.Equal(world.edLeveles[1].interialName, edView.Label.text);
+        Assert.Equal(world.edLeveles[1].hdiBasicLevel.ToString(), UnityEngine.Object.FindObjectOfType<UiHdi>().Label.text);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void UpperMenuShowsThePlayersValues()
+    {
+        GlobalPlayer player = StartPaused();
+        PlayerLoopRunner.RunFrames(30);
+
+        UpperMenuMoney money = UnityEngine.Object.FindObjectOfType<UpperMenuMoney>();
+        Assert.Equal(player.Economy.Money.ParameterValue + "\n(" + player.Economy.Money.GetMoneyBillanse() + ")", money.Label.text.Replace("<color=#ff0000ff>", "").Replace("</color>", ""));
+        Assert.Equal(player.ScorePoints.ParameterValue + "\n(" + player.ScorePointsGrow + ")", UnityEngine.Object.FindObjectOfType<UpperMenuScore>().Label.text);
+        Assert.Equal(player.Economy.HDI.HdiLevel.ToString(), UnityEngine.Object.FindObjectOfType<UpperMenuHdi>().Label.text);
+        Assert.Equal(player.Economy.NaturalResources.AvailableResources.ToString(), UnityEngine.Object.FindObjectOfType<UpperMenuResources>().Label.text);
+        Assert.Equal((player.Economy.GDP.TotalGdpGrow * 100).ToString("F2") + "%", UnityEngine.Object.FindObjectOfType<UpperMenuGdpGrow>().Label.text);
+        Assert.StartsWith(player.ActionPoints.ParameterValue + "\n", UnityEngine.Object.FindObjectOfType<UpperMenuActionPoints>().Label.text);
+
+        // Hovering the money shows its breakdown: the tax line carries this month's taxes.
+        money.OnPointerEnter(null);
+        Assert.True(UiTooltip.Instance.IsShow && UiTooltip.Instance.gameObject.activeInHierarchy);
+        string[] lines = UiTooltip.Instance.GetComponentsInChildren<UiTooltipLine>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.Label.text).ToArray();
+        Assert.Contains("Taxes: " + player.Economy.TaxRate.GetIncome(), lines);
+        Assert.Contains("Debt interest: -" + player.Economy.Debt.GetMonthlyCosts(), lines);
+
+        // The score's breakdown: the provinces' points.
+        UnityEngine.Object.FindObjectOfType<UpperMenuScore>().OnPointerEnter(null);
+        lines = UiTooltip.Instance.GetComponentsInChildren<UiTooltipLine>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.Label.text).ToArray();
+        Assert.Contains("Provinces: " + player.GetScoreFromProvinces(), lines);
+
+        // The world economy ranks the players by GDP each day.
+        UiTimeControlView.Instance.FastTime();
+        PlayerLoopRunner.RunFrames(60);
+        var ranked = GlobalManager.Instance.economy.PlayersByEconomy;
+        Assert.Equal(GlobalManager.Instance.Countries.Gplayers.Count, ranked.Count);
+        Assert.True(ranked.Zip(ranked.Skip(1), (a, b) => a.Economy.GDP.ParameterValue >= b.Economy.GDP.ParameterValue).All(x => x));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+}

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,13 +5,28 @@ using UnityEngine;
 /// </summary>
 public class TooltipsDescription : MonoBehaviour
 {
+	/// <summary>
+	/// NGUI colour codes: a warning line is shown in red.
+	/// </summary>
+	private const string WARNING_FORMAT = "[ff0000]{0}[-]";
+
+	[SerializeField]
+	private string text = string.Empty;
+
 	public void SetText(string text)
 	{
-		throw new NotImplementedException();
+		this.text = text;
 	}
 
+	/// <summary>
+	/// Adds the text on a new line (none before the first).
+	/// </summary>
 	public void AddText(string text, bool isWarning)
 	{
-		throw new NotImplementedException();
+		if (isWarning)
+		{
+			text = string.Format(WARNING_FORMAT, text);
+		}
+		this.text = string.IsNullOrEmpty(this.text) ? text : this.text + "\n" + text;
 	}
 }

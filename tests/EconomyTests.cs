@@ -154,4 +154,44 @@ public class EconomyTests : IDisposable
         Assert.True(ranked.Zip(ranked.Skip(1), (a, b) => a.Economy.GDP.ParameterValue >= b.Economy.GDP.ParameterValue).All(x => x));
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+
+    static string ChildText(Component root, string name)
+    {
+        return root.GetComponentsInChildren<Text>(true).First(t => t.gameObject.name == name).text;
+    }
+
+    [Fact]
+    public void EconomyPanelShowsTheEconomyAndTheControlSimulation()
+    {
+        GlobalPlayer player = StartPaused();
+        PlayerLoopRunner.RunFrames(30);
+
+        Assert.Equal(player.Economy.GDP.ParameterValue.ToString(), UnityEngine.Object.FindObjectOfType<UiGdpSize>().Label.text);
+        Assert.Equal((player.Economy.GDP.TotalGdpGrow * 100f).ToString("F2") + "%", UnityEngine.Object.FindObjectOfType<UiGdpGrowth>().Label.text);
+        UiEDLevel ed = UnityEngine.Object.FindObjectOfType<UiEDLevel>();
+        Assert.Equal(player.Economy.EconomicDevelopment.EDLevel.interialName, ed.Label.text);
+        Assert.EndsWith("/" + GlobalManager.Instance.economy.edLeveles[1].minimumGDPpreCapita.ToString("F2"), ChildText(ed, "nextEDLevelLabel"));
+        UiEconomyControl control = UnityEngine.Object.FindObjectOfType<UiEconomyControl>();
+        Assert.Equal(player.EconomyControl.ParameterValueClamped.ToString(), control.systemValue.text);
+
+        // The simulation at the top of the economy control: the voting rules' curves there.
+        control.ShowEconomyControlSimulationsMax();
+        UiSystemModificatorsWindow window = UnityUiRoot.Instance.SystemModificatorsWindow;
+        VotingRules voting = GlobalManager.Instance.voting;
+        Assert.True(window.IsWindowVisible);
+        Assert.Equal("Economy control", ChildText(window, "titleLabel"));
+        Assert.Equal((voting.GetGdpGrowBonus(GlobalPlayer.MAX_SYSTEM_PARAMETERS) * 100f).ToString("F2") + "%", ChildText(window, "gdpGrowLabel"));
+        Assert.Equal(voting.GetDebtBonus(GlobalPlayer.MAX_SYSTEM_PARAMETERS).ToString("F2") + "x", ChildText(window, "debtLabel"));
+        control.ShowEconomyControlSimulationsMin();
+        Assert.Equal(voting.GetDebtBonus(GlobalPlayer.MIN_SYSTEM_PARAMETERS).ToString("F2") + "x", ChildText(window, "debtLabel"));
+
+        // The GDP's modifier icons: each shown icon explains itself in the tooltip.
+        UiIconBarModificator[] icons = UnityEngine.Object.FindObjectsOfType<UiIconBarModificator>().Where(i => i.gameObject.activeInHierarchy).ToArray();
+        Assert.NotEmpty(icons);
+        icons[0].OnPointerEnter(null);
+        Assert.True(UiTooltip.Instance.IsShow);
+        string first = UiTooltip.Instance.GetComponentsInChildren<UiTooltipLine>(true).First(l => l.gameObject.name == "FirstLine").Label.text;
+        Assert.False(string.IsNullOrEmpty(first), "icon tooltip");
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
 }

@@ -41,12 +41,7 @@ public class IntParameter : BaseParameter
 		}
 		set
 		{
-			// The string is rebuilt from the old currentValue, before the new value is stored, so
-			// it shows the previous value.
-			if (value != currentValue)
-			{
-				SetStringValue();
-			}
+			bool changed = value != currentValue;
 			// Negative inputs become 0, and the configured min and max are then cast to int, which
 			// truncates them, for example a max of 9.7 becomes 9.
 			currentValue = Mathf.Clamp(value, 0, MAX_STUFF_VALUE);
@@ -57,6 +52,11 @@ public class IntParameter : BaseParameter
 			if (UseMaxValue && currentValue > (int)MaxValue)
 			{
 				currentValue = (int)MaxValue;
+			}
+			// The string is rebuilt from the stored new value.
+			if (changed)
+			{
+				SetStringValue();
 			}
 			CalculateModificators();
 		}

@@ -81,13 +81,14 @@ public class PlayerGDP : IntParameter
 
         set
         {
-            if (value != this.currentValue)
-            {
-                this.SetStringValue();
-            }
+            bool changed = value != this.currentValue;
             // Every assignment clamps to 0..MAX_STUFF_VALUE and reruns CalculateModificators,
             // including each += in the monthly province sum in UpdateGDP.
             this.currentValue = Mathf.Clamp(value, 0, MAX_STUFF_VALUE);
+            if (changed)
+            {
+                this.SetStringValue();
+            }
             this.CalculateModificators();
         }
     }

@@ -67,6 +67,8 @@ public class EconomyTests : IDisposable
         Assert.False(window.IsWindowVisible);
         Assert.Equal(debt - pay, player.Economy.Debt.ParameterValue);
         Assert.Equal(money - pay, player.Economy.Money.ParameterValue);
+        // The parameter's text follows the new value, not the previous one.
+        Assert.Equal((debt - pay).ToString(), player.Economy.Debt.StringValue);
 
         // The rest of the debt chosen, then the treasury falls below it before the confirm: refused.
         debtView.PayDebt();

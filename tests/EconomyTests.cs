@@ -173,6 +173,9 @@ public class EconomyTests : IDisposable
         UiEDLevel ed = UnityEngine.Object.FindObjectOfType<UiEDLevel>();
         Assert.Equal(player.Economy.EconomicDevelopment.EDLevel.interialName, ed.Label.text);
         Assert.EndsWith("/" + GlobalManager.Instance.economy.edLeveles[1].minimumGDPpreCapita.ToString("F2"), ChildText(ed, "nextEDLevelLabel"));
+        UiIndustryProfile industry = UnityEngine.Object.FindObjectOfType<UiIndustryProfile>();
+        Assert.Equal(player.Economy.CurrentIndustryLevel.interialName, industry.Label.text);
+        Assert.Equal(player.Economy.HDI.HdiLevel + "/" + player.Economy.CurrentIndustryLevel.minimumHDILevel, ChildText(industry, "hdiLabel"));
         UiEconomyControl control = UnityEngine.Object.FindObjectOfType<UiEconomyControl>();
         Assert.Equal(player.EconomyControl.ParameterValueClamped.ToString(), control.systemValue.text);
 

@@ -521,6 +521,14 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	{
 		return GlobalManager.Instance.relations.GetPlayerRelation(this, other);
 	}
+
+	/// <summary>
+	/// Map distance between this player's capital and the other player's capital.
+	/// </summary>
+	public float GetDistanceToCapital(GlobalPlayer other)
+	{
+		return Vector3.Distance(CapialProvince.Pos, other.CapialProvince.Pos);
+	}
 	#endregion
 
 	#region Daily update
@@ -570,6 +578,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 
 		Economy.CalculateGrow();
 		Economy.GDP.CalculateValue();
+		Economy.ExportEffiency.CalculateValue();
 		Economy.Unemployment.UpdateUmployedLevel();
 		Population.CalculatePopulationGrow();
 		Economy.NaturalResources.UpdateResources();
@@ -630,7 +639,6 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public bool CanTakeProvinces(string provinceId, GlobalPlayer from) { throw new NotImplementedException(); }
 	public void GiveProvinceToOtherPlayer(GlobalPlayer to, PlayerProvince province, bool a, bool b, bool c, bool d) { throw new NotImplementedException(); }
 	public void GiveAllProvincesToPlayer(GlobalPlayer to) { throw new NotImplementedException(); }
-	public float GetDistanceToCapital(GlobalPlayer other) { throw new NotImplementedException(); }
 
 	public void NotifyProvinceCultureChanged(PlayerProvince province) { throw new NotImplementedException(); }
 	public bool CheckIfCultureIsAcceptable(PlayerProvince province) { throw new NotImplementedException(); }

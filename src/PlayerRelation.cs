@@ -286,6 +286,7 @@ public class PlayerRelation : FloatParameter
 			SetModifierValue (realtionClass.HistoricEnemyFriend, HistoricalRelationModifier);
 			SetModifierValue (realtionClass.ToLiberatedCountryOldOwner, ToLiberatedCountryOldOwnerModifier);
 			SetModifierValue (realtionClass.StockExchangeMod, StockExchangeModifier);
+			SetModifierValue (realtionClass.BlockSpyOperation, BlockSpyOperationModifier);
 			SetModifierValue (realtionClass.RelationWithAll, RelationWithAll);
 		}
 	}
@@ -381,6 +382,7 @@ public class PlayerRelation : FloatParameter
 		HistoricalRelationModifier = staticModificator [14];
 		ToLiberatedCountryOldOwnerModifier = staticModificator[15];
 		StockExchangeModifier = staticModificator [16];
+		BlockSpyOperationModifier = staticModificator [17];
 		RelationWithAll = staticModificator [18];
 	}
 

@@ -112,6 +112,7 @@ public class PlayerTrade : FloatParameter
 
     public override void CalculateValue()
     {
+        UpdateTradeRelation();
     }
 
     public override Type ModifierTypes { get { return typeof(TradeModificators); } }
@@ -290,8 +291,8 @@ public class PlayerTrade : FloatParameter
 
         foreach (KeyValuePair<GlobalPlayer, TradeRelation> tr in internationlTrades)
         {
-            //Export bonus if not in war
-            if (GlobalManager.Instance.war.CountriesIsInWar(Owner, tr.Value.Partner) == null)
+            //Export bonus if not in war and not under embargo
+            if (GlobalManager.Instance.war.CountriesIsInWar(Owner, tr.Value.Partner) == null && !tr.Value.InEmbargo)
             {
                 tr.Value.TradeShare = tr.Value.TradeShareMax * GlobalManager.Instance.economy.tradeImportExportModifier;
 
@@ -319,6 +320,8 @@ public class PlayerTrade : FloatParameter
                 }
             }
         }
+        // The trade efficiency is the sum of the partners' shares.
+        ParameterValue = GetTradeEffiency();
     }
 
     float GetTradeEffiency()

@@ -167,6 +167,11 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
 	public void Tick()
 	{
         UpdateRelation(false);
+        // Land connections are refreshed when borders changed, and every interval of days.
+        if (UpdateLandBorders || GlobalManager.Instance.timer.IsIntervalueHit(updateLandConnectionsInterval))
+        {
+            UpdateLandConnections();
+        }
 	}
 	#endregion
     #endregion
@@ -590,6 +595,7 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
         // entries that already exist and hold fresh modifiers.
         UpdateRelation(true);
         SetupHistoricalScenarioRelation();
+        UpdateLandConnections();
     }
 
     void AddPlayersRelation(GlobalPlayer firstPlayer, GlobalPlayer secondPlayer, bool newPlayer)

@@ -66,13 +66,15 @@ public class RelationMod: iSaver, ISerializable
     {
         // Let put all serilizable values
         int count = System.Enum.GetNames(typeof(ModifierType)).Length;
-        // Only the dynamic part and the last-event time go through ISerializable; every other
-        // modifier comes back as 0, and the players and IDs stay unset.
+        // Only the IDs, the dynamic part and the last-event time go through ISerializable; every
+        // other modifier comes back as 0, and the players stay unset.
         for(int i = 0 ; i < count ; i++)
             {
                 mods.Add(0.0f);
             }
 
+        this.FirstPlayerID = info.GetInt32(FIRST_PLAYER_ID);
+        this.SecondPlayerID = info.GetInt32(SECOND_PLAYER_ID);
         this.RelationDyn = info.GetSingle(RELATION_DYNAMIC);
         this.LastTimeCriticalRelationEvent = info.GetInt32(LAST_TIME_CRITICAL_RELATIONS_EVENT);
     }
@@ -692,6 +694,8 @@ public class RelationMod: iSaver, ISerializable
     public void GetObjectData(SerializationInfo info, StreamingContext context)
     {
         // Here we should store scalar values
+        info.AddValue(FIRST_PLAYER_ID, this.FirstPlayerID);
+        info.AddValue(SECOND_PLAYER_ID, this.SecondPlayerID);
         info.AddValue(RELATION_DYNAMIC, this.RelationDyn);
         info.AddValue(LAST_TIME_CRITICAL_RELATIONS_EVENT, this.LastTimeCriticalRelationEvent);
     }

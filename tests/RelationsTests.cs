@@ -1,0 +1,141 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// Relations, trade and the non-aggression pact in a started game.
+public class RelationsTests : IDisposable
+{
+    public RelationsTests()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    public void Dispose()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    static GlobalPlayer P(string id)
+    {
+        return GlobalManager.Instance.Countries.GetPlayerFromCountryId(id);
+    }
+
+    static GlobalManager StartAlpha()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        UiTimeControlView.Instance.FastTime();
+        return gm;
+    }
+
+    static FloatPropertyWithTarget To(string countryId, float value)
+    {
+        return new FloatPropertyWithTarget { TargetId = countryId, Value = value };
+    }
+
+    [Fact]
+    public void RelationsFollowCultureHistoryEffectsAndDailyUpdates()
+    {
+        GlobalManager gm = StartAlpha();
+        RelationManager rel = gm.relations;
+        PlayerLoopRunner.RunFrames(60);
+
+        // All share the civilization; Beta and Gamma the culture too; Alpha and Gamma are historic enemies.
+        float alphaBeta = 50 + rel.sameCivilization;
+        Assert.Equal(alphaBeta, rel.GetPlayerRelation(P("ALPHA"), P("BETA")));
+        Assert.Equal(50 + rel.sameCivilization + rel.sameCulture, rel.GetPlayerRelation(P("GAMMA"), P("BETA")));
+        Assert.Equal(50 + rel.sameCivilization + gm.Scenario.defaultHistoricEnemyRelation, rel.GetPlayerRelation(P("ALPHA"), P("GAMMA")));
+        Assert.True(rel.GetRelationClass(P("ALPHA").ID, P("BETA").ID).IsConnectedByLand);
+
+        // The tooltip of Beta's relation to the selected Gamma breaks it down.
+        gm.camSelector.SelectProvince(P("GAMMA").CapialProvince);
+        PlayerRelation tooltip = P("BETA").RelationModificators;
+        tooltip.CalculateModificators();
+        Assert.Equal(rel.sameCulture, tooltip.StaticModificator[(int)PlayerRelation.RelationModificators.SameCulture].CurrentValue);
+        Assert.Equal(50f, tooltip.StaticModificator[(int)PlayerRelation.RelationModificators.Base].CurrentValue);
+
+        // Effects: a world-wide modifier of the human is taken in by the daily updates; a
+        // relation change is kept, clamped at 100.
+        float gammaBeta = rel.GetPlayerRelation(P("GAMMA"), P("BETA"));
+        P("BETA").RelationModificators.NgoRelationModifierWithAllToPlayer = -20;
+        Assert.Equal(alphaBeta, rel.GetPlayerRelation(P("ALPHA"), P("BETA")));
+        PlayerLoopRunner.RunFrames(120);
+        Assert.Equal(alphaBeta - 20, rel.GetPlayerRelation(P("ALPHA"), P("BETA")));
+        Assert.Equal(gammaBeta, rel.GetPlayerRelation(P("GAMMA"), P("BETA")));
+        P("ALPHA").RelationModificators.AddPlayerRelation = To("BETA", 10);
+        Assert.Equal(alphaBeta - 10, rel.GetPlayerRelation(P("BETA"), P("ALPHA")));
+        P("ALPHA").RelationModificators.AddPlayerRelation = To("BETA", 500);
+        Assert.Equal(RelationManager.MAX_RELATION, rel.GetPlayerRelation(P("BETA"), P("ALPHA")));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void EmbargoLowersTradeUntilLifted()
+    {
+        GlobalManager gm = StartAlpha();
+        PlayerTrade trade = P("ALPHA").Economy.ExportEffiency;
+        float before = trade.ParameterValue;
+        float betaShare = trade.GetTradeReltion(P("BETA")).TradeShareTotal;
+        Assert.True(betaShare > 0 && before >= betaShare, before + " " + betaShare);
+
+        trade.TradeEmbargoPlayer = To("BETA", 1);
+        Assert.True(P("ALPHA").RelationModificators.HaveEmbargoWithCountry("BETA", 0, true));
+        GamePlayer.RunUntil(() => gm.timer.CurrDayIsLastInTheMonth, "month end");
+        PlayerLoopRunner.RunFrames(30);
+        Assert.Equal(0f, trade.GetTradeReltion(P("BETA")).TradeShareTotal);
+        Assert.True(trade.ParameterValue < before, trade.ParameterValue + " < " + before);
+        Assert.StartsWith("0% / ", trade.GetEffiencyToPlayerStr(P("BETA")));
+
+        trade.TradeEmbargoPlayer = To("BETA", -1);
+        Assert.False(P("ALPHA").RelationModificators.HaveEmbargoWithCountry("BETA", 0, true));
+        GamePlayer.RunUntil(() => gm.timer.CurrDayIsLastInTheMonth, "next month end");
+        PlayerLoopRunner.RunFrames(30);
+        Assert.True(trade.GetTradeReltion(P("BETA")).TradeShareTotal > 0);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void PactSucceedsOrFailsByItsRoll()
+    {
+        GlobalManager gm = StartAlpha();
+        RelationManager rel = gm.relations;
+        float probability = rel.GetNonAggressionPactSuccessProbability(P("ALPHA"), P("BETA"));
+        Assert.InRange(probability, 1f, 99f);
+        bool sawSuccess = false, sawFailure = false;
+        for (int seed = 1; seed < 200 && !(sawSuccess && sawFailure); seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            float roll = UnityEngine.Random.Range(RelationManager.MIN_RELATION, RelationManager.MAX_RELATION);
+            UnityEngine.Random.InitState(seed);
+            bool success = rel.CheckNonAggressionPactForSuccess(P("ALPHA"), P("BETA"));
+            Assert.Equal(roll <= probability, success);
+            sawSuccess |= success;
+            sawFailure |= !success;
+        }
+        Assert.True(sawSuccess && sawFailure);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void PactProgramSetsTheCooldownByItsOutcome()
+    {
+        GlobalManager gm = StartAlpha();
+        RelationManager rel = gm.relations;
+        // (the host's own Program class hides the game's here)
+        var pact = gm.programs.Programs.Find(p => p.Type.ToString() == "nonAggressionPact");
+        GlobalPlayer beta = P("BETA");
+        Assert.True(rel.CanPact());
+        Assert.True(beta.Programs.CanImplementProgram(P("GAMMA"), pact));
+
+        // What the program window's confirm does, here for a computer country (no popups).
+        beta.Programs.ImplementProgram(pact, P("GAMMA"));
+        ProgramInProcess process = beta.Programs.GetRunningProgram(pact.Pid, P("GAMMA"));
+        int started = gm.timer.CurrTime;
+        GamePlayer.RunUntil(() => !rel.CanPact(), "pact decided");
+        int decided = gm.timer.CurrTime;
+        Assert.True(decided >= started + pact.InplementationTime);
+        Assert.Equal(decided + (process.WasFail ? pact.CooldownWhenFailed : pact.ColdownTime), rel.DayWhenPactWillBeAvailable);
+        Assert.False(P("ALPHA").Programs.CanImplementProgram(P("GAMMA"), pact));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+}

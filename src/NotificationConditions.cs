@@ -56,10 +56,9 @@ public class NotificationConditions : MonoBehaviour, ITick
 
 	private List<NotificationHandlerBase> notificationHandlers;
 	/// <summary>
-	/// Although Tick calls DailyUpdate on the handlers, this object is registered on the GUI update
-	/// loop.
+	/// Tick calls DailyUpdate on the handlers, so this object is registered on the daily loop.
 	/// </summary>
-	private static TimerLoop.Type timerLoopType = TimerLoop.Type.GuiUpdate;
+	private static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
 
 	#region Tick
 	public void Tick()
@@ -110,7 +109,11 @@ public class NotificationConditions : MonoBehaviour, ITick
 		}
 	}
 
-	private void Awake()
+	/// <summary>
+	/// Registers in Start: this object is made in the GlobalManager's Awake, before the Timer's
+	/// Awake has made the loops.
+	/// </summary>
+	private void Start()
 	{
 		CurrentGlobalManager = GlobalManager.Instance;
 		CurrentGlobalManager.timer.AddObjectToUpdate(this, timerLoopType);

@@ -22,18 +22,70 @@ public class UiSideNotificationIcon : UiBasicView
 
     public GlobalPlayer HumanPlayer { get { return GlobalManager.Instance.Player; } }
 
+    /// <summary>
+    /// Shows the notification with the icon settings of its icon type.
+    /// </summary>
     public virtual void SetNotification(GameNotification notification)
     {
-        throw new NotImplementedException();
+        CurrentNotification = notification;
+        IconSettings = GlobalManager.Instance.notificationCenter.IconSettings.GetIconSettings(notification.NotificationIconType);
+        notificationImage.sprite = IconSettings.iconSprite;
     }
 
+    /// <summary>
+    /// The icon's click: runs the notification's action, if it has one.
+    /// </summary>
     public virtual void NotificationAction()
     {
-        throw new NotImplementedException();
+        if (CurrentNotification != null)
+        {
+            CurrentNotification.ExecuteAction();
+        }
     }
 
+    public override void UpdateMe()
+    {
+        base.UpdateMe();
+        UpdateTooltip();
+    }
+
+    /// <summary>
+    /// The icon's text (its settings' key) line by line, then the notification's content.
+    /// </summary>
+    protected override bool SetupTooltip()
+    {
+        if (CurrentNotification == null)
+        {
+            return false;
+        }
+
+        CurrTooltip.Clear();
+        tooltipLines = SplitLines(Localizer.GetValue(IconSettings.textKey));
+        CurrTooltip.SetLine(string.Empty, null);
+        SetTooltipsLines(tooltipLines);
+        if (CurrentNotification.NotificationContent != null)
+        {
+            CurrTooltip.AddLine(CurrentNotification.NotificationContent);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// Adds the lines to the tooltip; a "[s]" line puts a separator after the line before it.
+    /// </summary>
     protected void SetTooltipsLines(string[] lines)
     {
-        throw new NotImplementedException();
+        UiTooltipLine lastLine = null;
+        for (int i = 0; i < lines.Length; i++)
+        {
+            if (lines[i] == SPEARATOR_LINE_KEYWORLD)
+            {
+                CurrTooltip.AddSeparator(lastLine);
+            }
+            else
+            {
+                lastLine = CurrTooltip.AddLine(lines[i], null, false);
+            }
+        }
     }
 }

@@ -56,8 +56,13 @@ public class NotificationTests : IDisposable
         GlobalManager gm = StartGame();
         Assert.Null(Icon(IconNotificationType.HIGH_UNEMPLOYMENT));
 
-        // Unemployment over the shipped 10% threshold: the next day's check shows the icon.
+        // Unemployment over the shipped 10% threshold: checked once a day, so not while paused;
+        // the next day's check shows the icon.
+        UiTimeControlView.Instance.PauseTime();
         gm.Player.Economy.Unemployment.ParameterValue = 0.2f;
+        PlayerLoopRunner.RunFrames(60);
+        Assert.Null(Icon(IconNotificationType.HIGH_UNEMPLOYMENT));
+        UiTimeControlView.Instance.NormalTime();
         GamePlayer.RunUntil(() => Icon(IconNotificationType.HIGH_UNEMPLOYMENT) != null, "unemployment icon");
         UiSideNotificationIcon icon = Icon(IconNotificationType.HIGH_UNEMPLOYMENT);
         icon.OnPointerEnter(null);

@@ -375,6 +375,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void StartNew()
 	{
 		GetPoliticSystem();
+		MonthWhenWillBeVoting = GlobalManager.Instance.timer.GetCurentTimeInMonths() + PoliticSystem.votingFrequency;
 	}
 
 	/// <summary>
@@ -545,6 +546,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		{
 			MonthUpdate();
 		}
+		HandleElections();
 	}
 
 	/// <summary>
@@ -637,11 +639,113 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public Culture GetRandomAcceptableCulture() { throw new NotImplementedException(); }
 	public void ChangeProvinceCultureToAcceptable(string provinceId) { throw new NotImplementedException(); }
 
-	public void SetPreviousPoliticSystem(PoliticSystem system) { throw new NotImplementedException(); }
-	public void RefreshPoliticSystemParameters() { throw new NotImplementedException(); }
-	public bool CanRevokeAllVotingResult { get { throw new NotImplementedException(); } }
-	public bool CanRevokeOneParameterVotingResult { get { throw new NotImplementedException(); } }
-	public void ApplyVotingResults(VotingRules.ParametersTypeForRevoke revoke) { throw new NotImplementedException(); }
+	/// <summary>
+	/// The system the player had before its last change (null when none was set).
+	/// </summary>
+	public PoliticSystem PreviousPoliticSystem { get; private set; }
+
+	/// <summary>
+	/// Whether the events before the coming elections were already rolled.
+	/// </summary>
+	public bool ElectionEventsAlreadyRandomized { get; set; }
+
+	public void SetPreviousPoliticSystem(PoliticSystem system)
+	{
+		PreviousPoliticSystem = system;
+	}
+
+	/// <summary>
+	/// Recomputes the targets the next elections move the three system parameters towards (war
+	/// and the other conditions changed).
+	/// </summary>
+	public void RefreshPoliticSystemParameters()
+	{
+		EconomyControl.CalculateValue();
+		Control.CalculateValue();
+		Militarism.CalculateValue();
+	}
+
+	/// <summary>
+	/// Systems that ban elections may revoke the whole result.
+	/// </summary>
+	public bool CanRevokeAllVotingResult
+	{
+		get { return PoliticSystem.electionInfluence == PoliticSystem.ElectionInfluence.BanElection; }
+	}
+
+	/// <summary>
+	/// Systems that ban parameters may revoke the change of one parameter.
+	/// </summary>
+	public bool CanRevokeOneParameterVotingResult
+	{
+		get { return PoliticSystem.electionInfluence == PoliticSystem.ElectionInfluence.BanParameter; }
+	}
+
+	/// <summary>
+	/// Daily: the events before elections are rolled once DaysBeforeElections days before the
+	/// voting month; from the voting month on (after the month's targets are computed) the player
+	/// has to react: the human gets the voting window, a computer player's ElectionsHandler reacts.
+	/// </summary>
+	private void HandleElections()
+	{
+		GlobalManager gm = GlobalManager.Instance;
+		Timer timer = gm.timer;
+		if(!ElectionEventsAlreadyRandomized && timer.GetDaysToGivenMonth(MonthWhenWillBeVoting) <= gm.events.DaysBeforeElections)
+		{
+			ElectionEventsAlreadyRandomized = true;
+			gm.events.HandlePlayerBeforeElections(this);
+		}
+		if(!ShouldReactElections && timer.GetCurentTimeInMonths() >= MonthWhenWillBeVoting)
+		{
+			ShouldReactElections = true;
+			if(IsHumanPlayer)
+			{
+				UnityUiRoot.Instance.VotingWindow.Show(this);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Settles the elections: each system parameter moves by its change in this election, except
+	/// the revoked one (none for All). Revoking fires the political system's ignore event (voting
+	/// or parameter). Then the system follows the new values and the next voting month is set.
+	/// </summary>
+	public void ApplyVotingResults(VotingRules.ParametersTypeForRevoke revoke)
+	{
+		VotingRules voting = GlobalManager.Instance.voting;
+		ShouldReactElections = false;
+		ElectionEventsAlreadyRandomized = false;
+		if(revoke == VotingRules.ParametersTypeForRevoke.All)
+		{
+			voting.PlayerIgnoredVoting(this);
+		}
+		else
+		{
+			if(revoke != VotingRules.ParametersTypeForRevoke.EconomyControl)
+			{
+				EconomyControl.ApplyVotingResult();
+			}
+			if(revoke != VotingRules.ParametersTypeForRevoke.PersonalControl)
+			{
+				Control.ApplyVotingResult();
+			}
+			if(revoke != VotingRules.ParametersTypeForRevoke.Militarism)
+			{
+				Militarism.ParameterValue += Militarism.GetParameterChangeInNextElection();
+			}
+			if(revoke != VotingRules.ParametersTypeForRevoke.None)
+			{
+				voting.PlayerIgnoredParameter(this);
+			}
+		}
+		PoliticSystem before = PoliticSystem;
+		GetPoliticSystem();
+		if(PoliticSystem != before)
+		{
+			SetPreviousPoliticSystem(before);
+		}
+		MonthWhenWillBeVoting = GlobalManager.Instance.timer.GetCurentTimeInMonths() + PoliticSystem.votingFrequency;
+	}
 
 	public void ChangeSpyOperationModifier(string operationName, int value) { throw new NotImplementedException(); }
 	#endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -14,9 +15,15 @@ public class MapDealsManager
 
     public MapContextView.ContexView CurrentContextView { get; set; }
 
+    private List<MapDeal> deals = new List<MapDeal>();
+
+    /// <summary>The deals on offer today.</summary>
+    public List<MapDeal> Deals { get { return deals; } }
+
     /// <summary>
     /// Daily, from EventManager.Tick. Without source events (allowed, see EventManager.StartNew)
-    /// there is no deal to offer.
+    /// there is no deal to offer. Otherwise the deals are built again: one for each source event
+    /// whose conditions hold for the human player and each country its target conditions select.
     /// </summary>
     public void Tick()
     {
@@ -24,7 +31,28 @@ public class MapDealsManager
         {
             return;
         }
-        // Offering deals from the source events is not worked out yet.
-        throw new NotImplementedException();
+        deals.Clear();
+        GlobalPlayer human = GlobalManager.Instance.Player;
+        List<WorldEvent> sourceList = sourceEvents.eventsList;
+        for (int i = 0; i < sourceList.Count; i++)
+        {
+            WorldEvent dealEvent = sourceList[i];
+            if (!dealEvent.CheckEvent(human))
+            {
+                continue;
+            }
+            dealEvent.CalculateTargets(human);
+            for (int j = 0; j < dealEvent.SelectedTargets.Count; j++)
+            {
+                GlobalPlayer target = dealEvent.SelectedTargets[j].TargetPlayer;
+                if (target != null)
+                {
+                    MapDeal deal = new MapDeal();
+                    deal.CurrentEvent = dealEvent;
+                    deal.Player = target;
+                    deals.Add(deal);
+                }
+            }
+        }
     }
 }

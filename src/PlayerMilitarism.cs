@@ -71,9 +71,14 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 		TargetValue = target;
 	}
 
+	/// <summary>
+	/// One election moves the value towards the target by at most maxParemetersChange, as for the
+	/// other system parameters.
+	/// </summary>
 	public int GetParameterChangeInNextElection()
 	{
-		throw new NotImplementedException();
+		VotingRules rules = GlobalManager.Instance.voting;
+		return Mathf.Clamp(TargetValueClamped - ParameterValueClamped, -rules.maxParemetersChange, rules.maxParemetersChange);
 	}
 
 	public bool IsUnitUnlocked(MilitaryUnit unit)

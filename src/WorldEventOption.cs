@@ -41,13 +41,59 @@ public class WorldEventOption
         return copy;
     }
 
+    /// <summary>
+    /// Texts, times, both effect lists and the two target players (their ids, -1 for none); the
+    /// callbacks are not saved.
+    /// </summary>
     public void SaveObject(BinaryWriter writer)
     {
-        throw new NotImplementedException();
+        writer.Write(interialText);
+        writer.Write(localzationKey);
+        writer.Write(durationTime);
+        writer.Write(applyTimeDuration);
+        SaveEffects(writer, effects);
+        SaveEffects(writer, secondaryEffects);
+        writer.Write(IsDoubleTargetOption);
+        writer.Write(TargetPlayer != null ? TargetPlayer.ID : -1);
+        writer.Write(SecondaryTargetPlayer != null ? SecondaryTargetPlayer.ID : -1);
     }
 
+    /// <summary>
+    /// Reads what SaveObject wrote, in the same order; target ids that no longer resolve give null.
+    /// </summary>
     public void LoadObject(BinaryReader reader)
     {
-        throw new NotImplementedException();
+        interialText = reader.ReadString();
+        localzationKey = reader.ReadString();
+        durationTime = reader.ReadInt32();
+        applyTimeDuration = reader.ReadInt32();
+        effects = LoadEffects(reader);
+        secondaryEffects = LoadEffects(reader);
+        IsDoubleTargetOption = reader.ReadBoolean();
+        CountriesProvider countries = GlobalManager.Instance.Countries;
+        TargetPlayer = countries.GetPlayerFromId(reader.ReadInt32());
+        SecondaryTargetPlayer = countries.GetPlayerFromId(reader.ReadInt32());
+    }
+
+    private static void SaveEffects(BinaryWriter writer, List<EffectValue> list)
+    {
+        writer.Write(list.Count);
+        for (int i = 0; i < list.Count; i++)
+        {
+            list[i].Serialize(writer);
+        }
+    }
+
+    private static List<EffectValue> LoadEffects(BinaryReader reader)
+    {
+        int count = reader.ReadInt32();
+        List<EffectValue> list = new List<EffectValue>();
+        for (int i = 0; i < count; i++)
+        {
+            EffectValue effect = new EffectValue();
+            effect.Deserialize(reader);
+            list.Add(effect);
+        }
+        return list;
     }
 }

@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// World events and elections in a started game: the event window and its options, the option's
+// effects applied after their delay and ended after their duration, the voting window.
+public class EventsElectionsTests : IDisposable
+{
+    public EventsElectionsTests()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    public void Dispose()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    static UiEventWindow WaitForEvent(string eventId)
+    {
+        UiEventWindow window = UnityUiRoot.Instance.EventWindow;
+        GamePlayer.RunUntil(() => window.IsWindowVisible && window.CurrEvent.id == eventId, "event window " + eventId);
+        return window;
+    }
+
+    /// <summary>Clicks the event's option once its button is enabled.</summary>
+    static void ChooseOption(UiEventWindow window, int index)
+    {
+        UiEventOption option = window.GetComponentsInChildren<UiEventOption>()
+            .Single(o => o.gameObject.activeSelf && o.CurrentEventOption == window.CurrEvent.options[index]);
+        GamePlayer.RunUntil(() => option.MainButton.enabled, "option enabled");
+        option.SelectOption();
+    }
+
+    [Fact]
+    public void FirstDayEventOptionStandsForItsDurationAndEnds()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        GlobalPlayer player = gm.Player;
+        UiEventWindow window = WaitForEvent("EV_NEW_GOVERNMENT");
+        Assert.Equal("A new government", window.eventTitle.text);
+        Assert.Equal(new[] { "Take the economy in hand", "Let the market decide" },
+            window.GetComponentsInChildren<UiEventOption>().Where(o => o.gameObject.activeSelf).Select(o => o.optionText.text));
+
+        int control = player.EconomyControl.ParameterValue;
+        ChooseOption(window, 0);
+        Assert.False(window.IsWindowVisible);
+        UiTimeControlView.Instance.FastTime();
+
+        GamePlayer.RunUntil(() => player.EconomyControl.ParameterValue == control + 1, "option applied");
+        int applied = gm.timer.CurrTime;
+        Assert.Contains(player.EconomyControl.DynamicModificator, m => m.EffectName == "A new government");
+        GamePlayer.RunUntil(() => player.EconomyControl.ParameterValue == control, "option ended");
+        Assert.Equal(10, gm.timer.CurrTime - applied);
+        Assert.DoesNotContain(player.EconomyControl.DynamicModificator, m => m.EffectName == "A new government");
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void ElectionMonthAppliesTheResultAndRevokingFiresTheEvent()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        GlobalPlayer player = gm.Player;
+        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        Assert.Equal(PoliticSystem.Type.Autoritarism, player.CurrentPoliticalSystem);
+        // The elections brought forward to the next month.
+        player.MonthWhenWillBeVoting = gm.timer.GetCurentTimeInMonths() + 1;
+        UiTimeControlView.Instance.FastTime();
+
+        UiVotingWindow voting = UnityUiRoot.Instance.VotingWindow;
+        GamePlayer.RunUntil(() => voting.IsWindowVisible, "voting window");
+        Assert.True(player.ShouldReactElections);
+        Assert.Equal("Election results", voting.title.text);
+        Button[] buttons = voting.GetComponentsInChildren<Button>().Where(b => b.gameObject.activeSelf).ToArray();
+        // An authoritarian system may revoke one parameter, not the whole elections.
+        Assert.Equal(new[] { "Accept the result", "Revoke the change of economy control", "Revoke the change of personal control", "Revoke the change of militarism" },
+            buttons.Select(b => b.GetComponentInChildren<Text>().text));
+
+        int economy = player.EconomyControl.ParameterValue;
+        int control = player.Control.ParameterValue;
+        int militarism = player.Militarism.ParameterValue;
+        int controlChange = player.Control.GetParameterChangeInNextElection();
+        int militarismChange = player.Militarism.GetParameterChangeInNextElection();
+        Assert.NotEqual(0, controlChange);
+        buttons[1].onClick.Invoke();
+
+        Assert.False(voting.IsWindowVisible);
+        Assert.False(player.ShouldReactElections);
+        Assert.Equal(economy, player.EconomyControl.ParameterValue);
+        Assert.Equal(control + controlChange, player.Control.ParameterValue);
+        Assert.Equal(militarism + militarismChange, player.Militarism.ParameterValue);
+        Assert.Equal(gm.timer.GetCurentTimeInMonths() + player.PoliticSystem.votingFrequency, player.MonthWhenWillBeVoting);
+
+        UiEventWindow window = WaitForEvent("EV_IGNORE_PARAMETER_AUTORITARISM");
+        int money = player.Economy.Money.ParameterValue;
+        ChooseOption(window, 0);
+        GamePlayer.RunUntil(() => player.Economy.Money.ParameterValue == money - 20, "revoke event applied");
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void DebugStarterTriggersAnEventOnlyWhenItsConditionHolds()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        DebugEventStarterWindow starter = UnityUiRoot.Instance.DebugEventStarterWindow;
+        starter.Show();
+        Assert.Contains("EV_EMPTY_TREASURY", starter.eventsLabel.text.Split('\n'));
+        starter.useConditions.isOn = true;
+
+        starter.TriggerEvent("EV_EMPTY_TREASURY");
+        UiTimeControlView.Instance.FastTime();
+        PlayerLoopRunner.RunFrames(60);
+        Assert.False(UnityUiRoot.Instance.EventWindow.IsWindowVisible);
+
+        gm.Player.Economy.Money.ParameterValue = 0;
+        starter.TriggerEvent("EV_EMPTY_TREASURY");
+        UiTimeControlView.Instance.FastTime();
+        WaitForEvent("EV_EMPTY_TREASURY");
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+}

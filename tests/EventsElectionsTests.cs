@@ -71,6 +71,13 @@ public class EventsElectionsTests : IDisposable
         player.MonthWhenWillBeVoting = gm.timer.GetCurentTimeInMonths() + 1;
         UiTimeControlView.Instance.FastTime();
 
+        // A month before, the system's pre-election event, with the system parameters shown.
+        UiEventWindow campaign = WaitForEvent("EV_ELECTION_CAMPAIGN");
+        Assert.Equal(player.EconomyControl.ParameterValueClamped + " -> " + player.EconomyControl.TargetValueClamped,
+            campaign.GetComponentsInChildren<UiEventWindowSystemParameter>()[0].GetComponentInChildren<Text>().text);
+        ChooseOption(campaign, 0);
+        UiTimeControlView.Instance.FastTime();
+
         UiVotingWindow voting = UnityUiRoot.Instance.VotingWindow;
         GamePlayer.RunUntil(() => voting.IsWindowVisible, "voting window");
         Assert.True(player.ShouldReactElections);

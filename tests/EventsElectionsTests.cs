@@ -45,6 +45,12 @@ public class EventsElectionsTests : IDisposable
         Assert.Equal(new[] { "Take the economy in hand", "Let the market decide" },
             window.GetComponentsInChildren<UiEventOption>().Where(o => o.gameObject.activeSelf).Select(o => o.optionText.text));
 
+        // The other countries are its targets, each shown with its relation to the player.
+        UiEventWindowCountryRelations[] relations = window.GetComponentsInChildren<UiEventWindowCountryRelations>();
+        Assert.Equal(new[] { "Beta", "Gamma" }, relations.Select(r => r.GetComponentsInChildren<Text>()[0].text));
+        Assert.Equal(gm.relations.GetPlayerRelation(player, gm.Countries.GetPlayerFromCountryId("BETA")).ToString("F0"),
+            relations[0].GetComponentsInChildren<Text>()[1].text);
+
         int control = player.EconomyControl.ParameterValue;
         ChooseOption(window, 0);
         Assert.False(window.IsWindowVisible);

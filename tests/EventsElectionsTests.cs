@@ -116,6 +116,35 @@ public class EventsElectionsTests : IDisposable
     }
 
     [Fact]
+    public void AcceptedElectionsMoveAllControlsAndChangeTheSystem()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        GlobalPlayer player = gm.Player;
+        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        player.MonthWhenWillBeVoting = gm.timer.GetCurentTimeInMonths() + 1;
+        UiTimeControlView.Instance.FastTime();
+        ChooseOption(WaitForEvent("EV_ELECTION_CAMPAIGN"), 0);
+        UiTimeControlView.Instance.FastTime();
+        UiVotingWindow voting = UnityUiRoot.Instance.VotingWindow;
+        GamePlayer.RunUntil(() => voting.IsWindowVisible, "voting window");
+
+        PoliticSystem before = player.PoliticSystem;
+        int[] after = { player.EconomyControl.GetParameterValueAfterNextElection(), player.Control.GetParameterValueAfterNextElection(),
+            player.Militarism.ParameterValue + player.Militarism.GetParameterChangeInNextElection() };
+        voting.GetComponentsInChildren<Button>()[0].onClick.Invoke();
+
+        Assert.Equal(after, new[] { player.EconomyControl.ParameterValue, player.Control.ParameterValue, player.Militarism.ParameterValue });
+        // The mean of the controls fell below the authoritarian level: a democracy, voting every 48 months.
+        Assert.Equal(PoliticSystem.Type.Democracy, player.CurrentPoliticalSystem);
+        Assert.Same(before, player.PreviousPoliticSystem);
+        Assert.Equal(gm.timer.GetCurentTimeInMonths() + 48, player.MonthWhenWillBeVoting);
+        PlayerLoopRunner.RunFrames(60);
+        Assert.False(UnityUiRoot.Instance.EventWindow.IsWindowVisible);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void DebugStarterTriggersAnEventOnlyWhenItsConditionHolds()
     {
         GamePlayer.OpenMainMenu();
@@ -132,6 +161,13 @@ public class EventsElectionsTests : IDisposable
         Assert.False(UnityUiRoot.Instance.EventWindow.IsWindowVisible);
 
         gm.Player.Economy.Money.ParameterValue = 0;
+        starter.TriggerEvent("EV_EMPTY_TREASURY");
+        UiTimeControlView.Instance.FastTime();
+        ChooseOption(WaitForEvent("EV_EMPTY_TREASURY"), 0);
+        GamePlayer.RunUntil(() => gm.Player.Economy.Money.ParameterValue == 50, "loan taken");
+
+        // Without the conditions checked it fires as the effects and tasks trigger it.
+        starter.useConditions.isOn = false;
         starter.TriggerEvent("EV_EMPTY_TREASURY");
         UiTimeControlView.Instance.FastTime();
         WaitForEvent("EV_EMPTY_TREASURY");

@@ -145,6 +145,24 @@ public class EventsElectionsTests : IDisposable
     }
 
     [Fact]
+    public void MapDealShowsItsEventWithTheDealCountry()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        UiTimeControlView.Instance.FastTime();
+        MapDealsManager deals = gm.events.MapDeals;
+        GamePlayer.RunUntil(() => deals.Deals.Count == 2, "deals offered");
+        Assert.Equal(new[] { "BETA", "GAMMA" }, deals.Deals.Select(d => d.Player.Country.id));
+
+        // What clicking the deal's marker does.
+        deals.Deals[1].Activate();
+        UiEventWindow window = WaitForEvent("EV_DEAL_TRADE");
+        Assert.Equal("Gamma", window.GetComponentsInChildren<UiEventWindowCountryRelations>().Single().GetComponentsInChildren<Text>()[0].text);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void DebugStarterTriggersAnEventOnlyWhenItsConditionHolds()
     {
         GamePlayer.OpenMainMenu();

@@ -194,7 +194,8 @@ public class UiSpawner : MonoBehaviour
       return 0;
     }
 
-    return -1;
+    // Elements that are not windows go below the windows, and compare equal among themselves.
+    return firstWindow == null ? (secondWindow == null ? 0 : -1) : 1;
   }
 
   private void SwitchElemntsOnList(List<Transform> listToHide, bool show)

@@ -90,7 +90,7 @@ public class EventsElectionsTests : IDisposable
         Assert.Equal("Election results", voting.title.text);
         Button[] buttons = voting.GetComponentsInChildren<Button>().Where(b => b.gameObject.activeSelf).ToArray();
         // An authoritarian system may revoke one parameter, not the whole elections.
-        Assert.Equal(new[] { "Accept the result", "Revoke the change of economy control", "Revoke the change of personal control", "Revoke the change of militarism" },
+        Assert.Equal(new[] { "Accept the result", "Revoke the change of Economy control", "Revoke the change of personal control", "Revoke the change of militarism" },
             buttons.Select(b => b.GetComponentInChildren<Text>().text));
 
         int economy = player.EconomyControl.ParameterValue;

@@ -105,4 +105,37 @@ public class MenusTests : IDisposable
         Assert.True(popup == null);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+    static string[] ShownRows(Component list)
+    {
+        return list.GetComponentsInChildren<UiProvinceStatisticsRow>().OrderBy(r => r.Index)
+            .Select(r => Field<Text>(r, "nameLabel").text).ToArray();
+    }
+
+    [Fact]
+    public void StatisticsColumnSortsTheProvinces()
+    {
+        GamePlayer.OpenMainMenu();
+        GamePlayer.NewGame("ALPHA");
+        UiStatisticsWindow window = UnityUiRoot.Instance.WindowStatistics;
+        window.Show();
+        PlayerLoopRunner.RunFrames(3);
+        Component provinces = window.transform.Find("Panel/Provinces");
+        Assert.Equal(new[] { "1. Coast", "2. Hills", "3. Island", "4. North", "5. South" }, ShownRows(provinces));
+
+        // The score column: first click puts the highest first, the second the lowest.
+        UiStatisticsColumnButton score = provinces.transform.Find("Columns/Column4").GetComponent<UiStatisticsColumnButton>();
+        score.ButtonClick();
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Equal(new[] { "1. North", "2. South", "3. Hills", "4. Coast", "5. Island" }, ShownRows(provinces));
+        score.ButtonClick();
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Equal("1. Island", ShownRows(provinces)[0]);
+
+        // The human player's own provinces and every country are listed too.
+        Assert.Equal(GlobalManager.Instance.Player.Provinces.Count, window.transform.Find("Panel/PlayerProvinces").GetComponent<UiProvincePlayerStatisticsList>().ValuesList.Count);
+        Assert.Equal(GlobalManager.Instance.Countries.Gplayers.Count, window.transform.Find("Panel/Countries").GetComponent<UiCountryStatisticsList>().ValuesList.Count);
+        window.HideWindow();
+        Assert.False(UnityUiRoot.Instance.BackgroundBlend.IsWindowVisible);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
 }

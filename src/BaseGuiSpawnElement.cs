@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -10,8 +9,20 @@ public class BaseGuiSpawnElement : MonoBehaviour
     {
     }
 
+    /// <summary>
+    /// Every label below root takes the game's interface font.
+    /// </summary>
     protected void SetupFonts(Transform root)
     {
-        throw new NotImplementedException();
+        if (GlobalManager.Instance == null)
+        {
+            return;
+        }
+
+        UILabel[] labels = root.GetComponentsInChildren<UILabel>(true);
+        for (int i = 0; i < labels.Length; i++)
+        {
+            labels[i].trueTypeFont = GlobalManager.Instance.guiFont;
+        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -11,7 +10,7 @@ public class CircleMenuButton : MonoBehaviour
     /// <summary>
     /// Whether the button shows when its menu opens.
     /// </summary>
-    public bool ShowInMenu { get; protected set; }
+    public bool ShowInMenu { get; protected set; } = true;
 
     /// <summary>
     /// Force-disabling overrides the stored value.
@@ -46,14 +45,43 @@ public class CircleMenuButton : MonoBehaviour
         get { return SelectedPlayer != null; }
     }
 
+    /// <summary>
+    /// The click sound, a dull one while disabled; subclasses then do their action.
+    /// </summary>
     public virtual void ButtonAction()
     {
-        throw new NotImplementedException();
+        SoundsManager soundManager = CurrentGlobalManager.SoundManager;
+        if (soundManager == null)
+        {
+            return;
+        }
+        if (IsEnabled)
+        {
+            soundManager.PlayCirculatMenuClick();
+        }
+        else
+        {
+            soundManager.PlayCirculatInactiveMenuClick();
+        }
     }
 
+    /// <summary>
+    /// Lets the subclass decide whether it shows and is enabled, then its tooltip; the button
+    /// clicks only while enabled.
+    /// </summary>
     public void UpdateButtonState()
     {
-        throw new NotImplementedException();
+        UIButton button = GetComponent<UIButton>();
+        UpdateButtonState(button);
+        TooltipsDescription tooltip = GetComponent<TooltipsDescription>();
+        if (tooltip != null)
+        {
+            UpdateButtonTooltip(tooltip);
+        }
+        if (button != null)
+        {
+            button.enabled = IsEnabled;
+        }
     }
 
     protected virtual void UpdateButtonState(UIButton button)
@@ -66,11 +94,11 @@ public class CircleMenuButton : MonoBehaviour
 
     public void ShowButton()
     {
-        throw new NotImplementedException();
+        gameObject.SetActive(true);
     }
 
     public void HideButton()
     {
-        throw new NotImplementedException();
+        gameObject.SetActive(false);
     }
 }

@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,13 +8,22 @@ public class GridCell : MonoBehaviour
 {
     public string storedData;
 
+    [SerializeField]
+    private UILabel label;
+
+    [SerializeField]
+    private List<GameObject> icons = new List<GameObject>();
+
     public void UpdateText()
     {
-        throw new NotImplementedException();
+        label.text = storedData;
     }
 
     public void HideIcons()
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < icons.Count; i++)
+        {
+            icons[i].SetActive(false);
+        }
     }
 }

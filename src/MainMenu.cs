@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -14,4 +15,29 @@ public class MainMenu : MonoBehaviour
     public StatisticsWindow StatisticsWindow { get; set; }
 
     public UnitedNationsWindow UnitedNationsWindow { get; set; }
+
+    [SerializeField]
+    private List<BaseGuiSpawnElement> elementsToSpawn = new List<BaseGuiSpawnElement>();
+
+    /// <summary>
+    /// Spawns the elements under itself; each registers in OnSpawn.
+    /// </summary>
+    private void Awake()
+    {
+        Instance = this;
+        for (int i = 0; i < elementsToSpawn.Count; i++)
+        {
+            BaseGuiSpawnElement element = Instantiate(elementsToSpawn[i]);
+            element.transform.SetParent(transform);
+            element.OnSpawn(this);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (Instance == this)
+        {
+            Instance = null;
+        }
+    }
 }

@@ -9,23 +9,60 @@ public class PopupWidget : BaseGuiSpawnElement
 {
     public GameObject root;
 
+    [SerializeField]
+    private UILabel textLabel;
+
+    private Action yesAction;
+
+    private Action noAction;
+
+    /// <summary>
+    /// The popup starts hidden.
+    /// </summary>
     protected void OnStart()
     {
-        throw new NotImplementedException();
+        Hide();
     }
 
     public void Show()
     {
-        throw new NotImplementedException();
+        root.SetActive(true);
     }
 
     public virtual void Show(Action YesAction, Action NoAction, string text)
     {
-        throw new NotImplementedException();
+        yesAction = YesAction;
+        noAction = NoAction;
+        if (textLabel != null)
+        {
+            textLabel.text = text;
+        }
+        Show();
     }
 
     public void Hide()
     {
-        throw new NotImplementedException();
+        root.SetActive(false);
+    }
+
+    /// <summary>
+    /// The yes button: hides the popup, then gives the answer.
+    /// </summary>
+    public void Yes()
+    {
+        Hide();
+        if (yesAction != null)
+        {
+            yesAction();
+        }
+    }
+
+    public void No()
+    {
+        Hide();
+        if (noAction != null)
+        {
+            noAction();
+        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,13 +5,25 @@ using UnityEngine;
 /// </summary>
 public class SimpleSprite : MonoBehaviour
 {
+    [SerializeField]
+    private MeshRenderer meshRenderer;
+
+    /// <summary>
+    /// With resize, the mesh takes the sprite's proportions, keeping its height.
+    /// </summary>
     public void SetSprite(Sprite sprite, bool resize)
     {
-        throw new NotImplementedException();
+        meshRenderer.material.mainTexture = sprite.texture;
+        if (resize && sprite.rect.height > 0)
+        {
+            Vector3 scale = transform.localScale;
+            scale.x = scale.y * sprite.rect.width / sprite.rect.height;
+            transform.localScale = scale;
+        }
     }
 
     public void SetColor(Color color)
     {
-        throw new NotImplementedException();
+        meshRenderer.material.color = color;
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,13 +6,24 @@ using UnityEngine;
 /// </summary>
 public class SingleRow : MonoBehaviour
 {
+    private List<string> data = new List<string>();
+
     public string getData(int column)
     {
-        throw new NotImplementedException();
+        return data[column];
     }
 
+    /// <summary>
+    /// The row's cells, in child order, show the values in the same order.
+    /// </summary>
     public void setData(List<string> data)
     {
-        throw new NotImplementedException();
+        this.data = data;
+        GridCell[] cells = GetComponentsInChildren<GridCell>(true);
+        for (int i = 0; i < cells.Length && i < data.Count; i++)
+        {
+            cells[i].storedData = data[i];
+            cells[i].UpdateText();
+        }
     }
 }

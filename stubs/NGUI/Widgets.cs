@@ -14,6 +14,10 @@ public class UILabel : UIWidget
     [SerializeField] protected string mText = "";
 
     public string text { get { return mText; } set { mText = value ?? ""; } }
+
+    [SerializeField] protected Font mTrueTypeFont;
+
+    public Font trueTypeFont { get { return mTrueTypeFont; } set { mTrueTypeFont = value; } }
 }
 
 public class UISprite : UIWidget { }

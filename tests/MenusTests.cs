@@ -138,4 +138,17 @@ public class MenusTests : IDisposable
         Assert.False(UnityUiRoot.Instance.BackgroundBlend.IsWindowVisible);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+    [Fact]
+    public void CreditsListTheTeamAndScroll()
+    {
+        GamePlayer.OpenMainMenu();
+        UiCreditsWindow credits = UnityEngine.Object.FindObjectOfType<UiCreditsWindow>();
+        credits.Show();
+        UiCreditsMember member = credits.GetComponentsInChildren<UiCreditsMember>().Single();
+        Assert.Equal("Team", Field<Text>(member, "header").text);
+        Assert.Contains(member.GetComponentsInChildren<Text>(), t => t.text == "The game's team");
+        PlayerLoopRunner.RunFrames(200);
+        Assert.True(Field<Scrollbar>(credits, "scroll").value < 1f);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -14,6 +13,9 @@ public class GameLayout : MonoBehaviour
     [SerializeField]
     private bool basicTooltipVisible = true;
 
+    [SerializeField]
+    private float mobileReferenceHeight = 720f;
+
     public bool SchematicLayoutSet { get; private set; }
 
     private void Awake()
@@ -21,14 +23,18 @@ public class GameLayout : MonoBehaviour
         Instance = this;
     }
 
+    /// <summary>
+    /// The mobile interface's reference resolution: a fixed height, and a width that follows the
+    /// screen's proportions.
+    /// </summary>
     public float DynamicMobileScaleW
     {
-        get { throw new NotImplementedException(); }
+        get { return mobileReferenceHeight * Screen.width / Screen.height; }
     }
 
     public float DynamicMobileScaleH
     {
-        get { throw new NotImplementedException(); }
+        get { return mobileReferenceHeight; }
     }
 
     public void Switch()

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -15,18 +14,41 @@ public class UiMobileSideButtonsPanel : MonoBehaviour
         get { return sideMenuWindow; }
     }
 
+    /// <summary>
+    /// Opens the window with the chosen tab's category buttons.
+    /// </summary>
     public void TabSelect(UiMobileSideTabButton tab)
     {
-        throw new NotImplementedException();
+        UiMobileSideTabButton[] tabs = GetComponentsInChildren<UiMobileSideTabButton>(true);
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            tabs[i].CategoriesRoot.SetActive(tabs[i] == tab);
+        }
+        sideMenuWindow.gameObject.SetActive(true);
     }
 
+    /// <summary>
+    /// Shows the chosen category's content and hides the others'.
+    /// </summary>
     public void TabSelect(UiMobileSideCategoryButton category)
     {
-        throw new NotImplementedException();
+        UiMobileSideCategoryButton[] categories = GetComponentsInChildren<UiMobileSideCategoryButton>(true);
+        for (int i = 0; i < categories.Length; i++)
+        {
+            categories[i].Content.SetActive(categories[i] == category);
+        }
     }
 
+    /// <summary>
+    /// The index counts the category buttons now shown; null past the last.
+    /// </summary>
     public UiMobileSideCategoryButton GetCategoryButton(int index)
     {
-        throw new NotImplementedException();
+        UiMobileSideCategoryButton[] categories = GetComponentsInChildren<UiMobileSideCategoryButton>();
+        if (index >= 0 && index < categories.Length)
+        {
+            return categories[index];
+        }
+        return null;
     }
 }

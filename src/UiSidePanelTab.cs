@@ -1,5 +1,5 @@
-using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// A scrollable tab of the desktop side panel.
@@ -9,14 +9,20 @@ public class UiSidePanelTab : MonoBehaviour
     [SerializeField]
     private RectTransform transRect;
 
+    [SerializeField]
+    private Scrollbar scrollbar;
+
     public RectTransform TransRect
     {
         get { return transRect; }
     }
 
+    /// <summary>
+    /// Height of the tab's scrolled content.
+    /// </summary>
     public float PanelHeight
     {
-        get { throw new NotImplementedException(); }
+        get { return transRect.rect.height; }
     }
 
     /// <summary>
@@ -24,6 +30,7 @@ public class UiSidePanelTab : MonoBehaviour
     /// </summary>
     public void ActivateObject(float scrollPosition)
     {
-        throw new NotImplementedException();
+        gameObject.SetActive(true);
+        scrollbar.value = scrollPosition;
     }
 }

@@ -15,6 +15,7 @@ public class MenusTests : IDisposable
 
     public void Dispose()
     {
+        Application.platform = RuntimePlatform.WindowsPlayer;
         UnityPurchasing.TestPaidProductIds.Clear();
         PlayerLoopRunner.Reset();
     }
@@ -71,6 +72,8 @@ public class MenusTests : IDisposable
         Assert.Equal("The map", Field<Text>(window, "titleLabel").text);
         Assert.Equal("The map shows every country.", Field<Text>(window, "pageTextLabel").text);
         Assert.Equal("1/3", Field<Text>(window, "pageNumberLabel").text);
+        // The side menu opens the tab holding the tutorial's element.
+        Assert.True(ImSideMenu.Instance.transform.Find("MapTab").gameObject.activeSelf);
 
         window.NextPage();
         Assert.Equal("Click a country to select it.", Field<Text>(window, "pageTextLabel").text);
@@ -149,6 +152,22 @@ public class MenusTests : IDisposable
         Assert.Contains(member.GetComponentsInChildren<Text>(), t => t.text == "The game's team");
         PlayerLoopRunner.RunFrames(200);
         Assert.True(Field<Scrollbar>(credits, "scroll").value < 1f);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+    [Fact]
+    public void OnMobileTheSidePanelOpensTheTutorialsCategoryAndTheInterfaceScales()
+    {
+        Application.platform = RuntimePlatform.Android;
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        Assert.Equal(new Vector2(1280f, 720f), UnityUiRoot.Instance.FirstCanvas.referenceResolution);
+
+        gm.tutorials.SetCurrentTutorial("TUTORIAL_MAP");
+        Transform menu = ImSideMenu.Instance.transform;
+        Assert.Equal("ImSideMenuMobile(Clone)", menu.name);
+        Assert.True(menu.Find("Window").gameObject.activeSelf);
+        Assert.True(menu.Find("Window/MapCategories").gameObject.activeSelf);
+        Assert.True(menu.Find("Window/Contents/Map").gameObject.activeSelf);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

@@ -39,6 +39,7 @@ public class MenusTests : IDisposable
         options.SetSoundVolume(0.25f);
         options.SetMusicVolume(0.5f);
         options.SetCitiesDetails(false);
+        Assert.False(CityParticles.Instance.gameObject.activeSelf);
 
         // Back to the menu, quit, start again.
         pause.QuitToMenu();

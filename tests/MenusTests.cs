@@ -109,6 +109,19 @@ public class MenusTests : IDisposable
         Assert.True(popup == null);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+    [Fact]
+    public void ProductAlreadyPaidShowsAsOwned()
+    {
+        UnityPurchasing.TestPaidProductIds.Add("ngo_addon");
+        GamePlayer.OpenMainMenu();
+        GameObject popup = UnityEngine.Object.FindObjectOfType<UiStartMenu>().transform.Find("PurchasePopUp").gameObject;
+        popup.SetActive(true);
+        ProductUI product = popup.GetComponentsInChildren<ProductUI>().Single();
+        Assert.False(Field<Button>(product, "buyButton").interactable);
+        Assert.True(Field<GameObject>(product, "purchasedMark").activeSelf);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
     static string[] ShownRows(Component list)
     {
         return list.GetComponentsInChildren<UiProvinceStatisticsRow>().OrderBy(r => r.Index)

@@ -75,6 +75,8 @@ public class MenusTests : IDisposable
         Assert.Equal("1/3", Field<Text>(window, "pageNumberLabel").text);
         // The side menu opens the tab holding the tutorial's element.
         Assert.True(ImSideMenu.Instance.transform.Find("MapTab").gameObject.activeSelf);
+        GameObject arrow = ImSideMenu.Instance.transform.Find("TutorialArrow/Arrow").gameObject;
+        Assert.True(arrow.activeSelf);
 
         window.NextPage();
         Assert.Equal("Click a country to select it.", Field<Text>(window, "pageTextLabel").text);
@@ -87,6 +89,7 @@ public class MenusTests : IDisposable
         // The task done, its tutorial closes.
         gm.tutorials.ClearTutorialHint("TUTORIAL_MAP");
         Assert.False(window.IsWindowVisible);
+        Assert.False(arrow.activeSelf);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

@@ -1,7 +1,7 @@
 // The start: builds the first scene as Unity does and runs the player loop until the game quits.
 using UnityEngine;
 
-public static class Program
+static class Program
 {
     public static void Main()
     {

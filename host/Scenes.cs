@@ -43,6 +43,7 @@ public static class Scenes
         try
         {
             ObjectBuilder.Assets.Clear();
+            Dictionary<ScriptableObject, JObject> assetRefs = new Dictionary<ScriptableObject, JObject>();
             foreach (string file in Directory.GetFiles(Path.Combine(DataPath, "assets"), "*.json").OrderBy(f => f))
             {
                 JObject spec = JObject.Parse(File.ReadAllText(file));
@@ -50,6 +51,7 @@ public static class Scenes
                 so.name = Path.GetFileNameWithoutExtension(file);
                 JsonUtility.FromJsonOverwrite(spec["fields"]?.ToString() ?? "{}", so);
                 ObjectBuilder.Assets[so.name] = so;
+                if (spec["refs"] is JObject refs) assetRefs[so] = refs;
             }
             s_Prefabs = new Dictionary<string, GameObject>();
             List<JObject> specs = new List<JObject>();
@@ -60,6 +62,7 @@ public static class Scenes
                 specs.Add(spec);
             }
             foreach (GameObject go in ObjectBuilder.Build(specs, s_Prefabs, s_Prefabs)) s_Prefabs[go.name] = go;
+            foreach (KeyValuePair<ScriptableObject, JObject> a in assetRefs) ObjectBuilder.SetRefs(a.Key, a.Value, s_Prefabs);
         }
         finally { PlayerLoopRunner.CreatingAssets = false; }
     }

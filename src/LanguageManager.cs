@@ -39,7 +39,7 @@ public class LanguageManager : MonoBehaviour
 	public string GetValue(string key)
 	{
 		string value;
-		if (texts.TryGetValue(key, out value))
+		if (key != null && texts.TryGetValue(key, out value))
 		{
 			return value;
 		}

@@ -183,6 +183,53 @@ public class ProgramManager : MonoBehaviour, iSaver
             spyOperations[i].LoadLocalization();
             spyOperations[i].Pid = ProgramManager.SpyOpertionOffset + (int)spyOperations[i].Type;
         }
+
+        LoadProjects(GlobalManager.Instance.Scenario.projectsAsset);
+    }
+
+    /// <summary>
+    /// Builds the project templates from the scenario's categories: each tree from its root
+    /// definitions, with pid ProjectStartOffset + category * ProjectMaxPerCategory + index in the
+    /// category, parent and child pids, and a setup tool with no overrides where none is set.
+    /// </summary>
+    private void LoadProjects(ProjectsDataBase projectsAsset)
+    {
+        projects.Clear();
+        BaseImplementationSlots = projectsAsset.BaseImplementationSlots;
+        List<NationalProjects> categories = projectsAsset.NationalProjects.ProjetCategories;
+        for (int c = 0; c < categories.Count; c++)
+        {
+            int index = 0;
+            for (int i = 0; i < categories[c].definitions.Count; i++)
+            {
+                AddProjectTree(categories[c].definitions[i], null, c, 0, ref index);
+            }
+        }
+    }
+
+    private void AddProjectTree(ProjectDefinition definition, Project parent, int category, int depth, ref int index)
+    {
+        definition.Pid = ProjectStartOffset + category * ProjectMaxPerCategory + index;
+        index++;
+        definition.DepthInTree = depth;
+        if (definition.SetupTool == null)
+        {
+            definition.SetupTool = ScriptableObject.CreateInstance<ProjectDefinitionSetupTool>();
+        }
+        definition.LoadLocalization();
+
+        Project project = new Project(definition);
+        if (parent != null)
+        {
+            project.ProjectParent = parent.Pid;
+            parent.ProjectChilds.Add(project.Pid);
+        }
+        projects.Add(project);
+
+        for (int i = 0; i < definition.list.Count; i++)
+        {
+            AddProjectTree(definition.list[i], project, category, depth + 1, ref index);
+        }
     }
 
     /// <summary>

@@ -21,6 +21,16 @@ public class ProjectsDataBase : ScriptableObject
 	private Sprite industryProfileCategoryIcon;
 	[SerializeField]
 	private List<ProjectsFilterSettings> projectsFiltersSettings = new List<ProjectsFilterSettings>();
+	[SerializeField]
+	private int baseImplementationSlots;
+
+	/// <summary>
+	/// Project implementation slots every player has before additional and score-rank slots.
+	/// </summary>
+	public int BaseImplementationSlots
+	{
+		get { return baseImplementationSlots; }
+	}
 
 	public NationalProjectsList NationalProjects
 	{

@@ -41,6 +41,8 @@ public class UiPopup : UiBaseWindow
 
     private string okButtonDefaultText;
     private string nextOpenSound;
+    private List<EffectValue> nextEffects;
+    private GlobalPlayer nextEffectsTarget;
 
     public UiWindowsManager.PopupDescription CurrentPopup { get; private set; }
 
@@ -56,6 +58,7 @@ public class UiPopup : UiBaseWindow
     {
         UiWindowsManager.PopupDescription popup = new UiWindowsManager.PopupDescription(title, message, actionAtOk, null,
             false, false, icon != null ? icon : blockIcon, popupType, null, actionButtonText, null, null, TakeOpenSound());
+        TakeEffects(popup);
         AddToShow(popup);
         return popup;
     }
@@ -67,6 +70,7 @@ public class UiPopup : UiBaseWindow
         UiWindowsManager.PopupDescription popup = new UiWindowsManager.PopupDescription(title, message, actionAtYes, actionAtNo,
             false, false, icon, popupType, null, null, null, null, TakeOpenSound());
         popup.IsYesNoPopup = true;
+        TakeEffects(popup);
         AddToShow(popup);
     }
 
@@ -127,14 +131,21 @@ public class UiPopup : UiBaseWindow
         Answer(false);
     }
 
+    /// <summary>
+    /// The effects (and the player they are for) the next popup asked for shows.
+    /// </summary>
     public void SetupEffects(List<EffectValue> effects, GlobalPlayer target, string noEffectText = null)
     {
-        throw new NotImplementedException();
+        nextEffects = effects;
+        nextEffectsTarget = target;
     }
 
+    /// <summary>
+    /// The next popup asked for shows this project: its owner's copies of its effects.
+    /// </summary>
     public void SetupProject(Project project)
     {
-        throw new NotImplementedException();
+        SetupEffects(project.OwnEffects, project.Owner);
     }
 
     /// <summary>
@@ -166,6 +177,14 @@ public class UiPopup : UiBaseWindow
         string sound = nextOpenSound;
         nextOpenSound = null;
         return sound;
+    }
+
+    private void TakeEffects(UiWindowsManager.PopupDescription popup)
+    {
+        popup.Effects = nextEffects;
+        popup.EffectsTarget = nextEffectsTarget;
+        nextEffects = null;
+        nextEffectsTarget = null;
     }
 
     private void AddToShow(UiWindowsManager.PopupDescription popup)

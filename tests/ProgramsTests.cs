@@ -52,9 +52,62 @@ public class ProgramsTests : IDisposable
         Assert.Equal(20, player.Economy.Money.IterativeAddedMoneyPerMonth);
         // The success popup with the program's effects, and a hint.
         UiWindowsManager.PopupDescription popup = UnityUiRoot.Instance.PopupWindow.CurrentPopup;
-        Assert.Equal("PROGRAM_SUCCESS", popup.Title);
+        Assert.Equal("Program succeeded", popup.Title);
         Assert.Equal(20, popup.Effects.Single().Value);
         Assert.Contains(gm.notificationCenter.HintNotifications, n => n is HintNotification);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void CancellingAProgramFromItsNotificationRefundsIt()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        GlobalPlayer beta = Other(gm, "BETA");
+        int money = player.Economy.Money.ParameterValue;
+        int ap = player.ActionPoints.ParameterValue;
+        gm.programs.ShowProgramWindow(player, beta, Program.ProgramType.tradePromote);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+
+        // The side notification the program handler makes for a running program, clicked.
+        ProgramInProcess running = player.Programs.GetRunningProgram(Program.ProgramType.tradePromote, beta);
+        new ProgramNotification(running, GameNotificationCategory.PROGRAM).ExecuteAction();
+        Assert.True(UnityUiRoot.Instance.ProgramWindow.IsWindowVisible);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+
+        // Half of the cost (30 money, 2 AP) comes back, and the program no longer runs.
+        Assert.Equal(money - 30 + 15, player.Economy.Money.ParameterValue);
+        Assert.Equal(ap - 2 + 1, player.ActionPoints.ParameterValue);
+        Assert.False(player.Programs.IsProgramRunning(beta, Program.ProgramType.tradePromote));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void ProjectTakesEffectAndBooksMaintenanceAndNeedsAFreeSlot()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        Project schools = player.Programs.GetProject("SCHOOLS");
+        Project roads = player.Programs.GetProject("ROADS");
+        int hdiMod = player.Economy.HDI.HdiLevelMod;
+        int money = player.Economy.Money.ParameterValue;
+
+        gm.programs.ShowProjektWindow(player, schools.Pid);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+        Assert.Equal(Program.ProgramState.Inplementing, schools.State);
+        Assert.Equal(money - 50, player.Economy.Money.ParameterValue);
+
+        // The only slot is taken: the second project is refused.
+        gm.programs.ShowProjektWindow(player, roads.Pid);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+        Assert.Equal(Program.ProgramState.Ready, roads.State);
+        Assert.Equal(money - 50, player.Economy.Money.ParameterValue);
+
+        GamePlayer.RunUntil(() => schools.IsProjectActive, "project active");
+        Assert.Equal(hdiMod + 5, player.Economy.HDI.HdiLevelMod);
+        Assert.Equal(4, player.Economy.ProjectMoneyCost);
+        Assert.Equal(1, player.Economy.ProjectAPCost);
+        Assert.Equal("Schools", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

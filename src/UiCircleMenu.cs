@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,19 +12,84 @@ public class UiCircleMenu : MonoBehaviour
 		set { transform.position = value; }
 	}
 
+	/// <summary>
+	/// Shared by all menus so HideAllMenus can close every open one.
+	/// </summary>
+	private static List<UiCircleMenu> visibleMenus = new List<UiCircleMenu>();
+
+	private bool isHidden = true;
+
+	private SoundsManager soundManager;
+
 	public static void HideAllMenus()
 	{
-		throw new NotImplementedException();
+		// Backwards, because HideMenu removes entries from this list.
+		for (int i = visibleMenus.Count - 1; i >= 0; i--)
+		{
+			visibleMenus[i].HideMenu();
+		}
 	}
 
+	/// <summary>
+	/// Opens the menu at the position with the buttons that show for the current selection.
+	/// </summary>
 	public void ShowMenu(Vector3 menuPosition)
 	{
-		throw new NotImplementedException();
+		visibleMenus.Add(this);
+		isHidden = false;
+		Position = menuPosition;
+		if (menuButtons != null)
+		{
+			for (int i = 0; i < menuButtons.Length; i++)
+			{
+				// Activated before the state update so it runs on a live object; buttons that do
+				// not show are switched off again.
+				menuButtons[i].gameObject.SetActive(true);
+				menuButtons[i].RefreshButtonState();
+				if (menuButtons[i].ShowInMenu)
+				{
+					menuButtons[i].ShowButton();
+				}
+				else
+				{
+					menuButtons[i].gameObject.SetActive(false);
+				}
+			}
+		}
+		if (soundManager == null)
+		{
+			soundManager = GlobalManager.Instance.SoundManager;
+		}
+		if (soundManager != null)
+		{
+			soundManager.PlayOpenCircularMenuSound();
+		}
 	}
 
 	public void HideMenu()
 	{
-		throw new NotImplementedException();
+		if (menuButtons != null && !isHidden)
+		{
+			for (int i = 0; i < menuButtons.Length; i++)
+			{
+				if (menuButtons[i] != null)
+				{
+					menuButtons[i].HideButton();
+				}
+			}
+		}
+		visibleMenus.Remove(this);
+		isHidden = true;
+	}
+
+	private void Awake()
+	{
+		CalculateButtons();
+	}
+
+	private void OnDestroy()
+	{
+		visibleMenus.Remove(this);
 	}
 
 	UiCircleMenuButton[] menuButtons;

@@ -59,6 +59,27 @@ public class ProgramsTests : IDisposable
     }
 
     [Fact]
+    public void CircleMenuOnAnotherCountryOpensTheProgramWindow()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Other(gm, "BETA");
+        gm.camSelector.SelectProvince(beta.CapialProvince);
+        UnityUiRoot.Instance.TryShowCircularMenu(true);
+        PlayerLoopRunner.RunFrames(2);
+
+        UiCircleOpenOtherMenu diplomatic = UnityEngine.Object.FindObjectOfType<UiCircleOpenOtherMenu>();
+        Assert.NotNull(diplomatic);
+        diplomatic.ButtonAction();
+        PlayerLoopRunner.RunFrames(2);
+        UiCircleStartProgram trade = UnityEngine.Object.FindObjectsOfType<UiCircleStartProgram>().Single(b => b.CurrProgram.Type == Program.ProgramType.tradePromote);
+        Assert.True(trade.IsEnabled);
+        trade.ButtonAction();
+        Assert.True(UnityUiRoot.Instance.ProgramWindow.IsWindowVisible);
+        Assert.False(trade.gameObject.activeSelf);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void CancellingAProgramFromItsNotificationRefundsIt()
     {
         GlobalManager gm = StartAlpha();

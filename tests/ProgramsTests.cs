@@ -125,10 +125,28 @@ public class ProgramsTests : IDisposable
         Assert.Equal(money - 50, player.Economy.Money.ParameterValue);
 
         GamePlayer.RunUntil(() => schools.IsProjectActive, "project active");
-        Assert.Equal(hdiMod + 5, player.Economy.HDI.HdiLevelMod);
+        Assert.Equal(hdiMod + 10, player.Economy.HDI.HdiLevelMod);
         Assert.Equal(4, player.Economy.ProjectMoneyCost);
         Assert.Equal(1, player.Economy.ProjectAPCost);
         Assert.Equal("Schools", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void IndustryProgramHoldsASlotAndKeepsTheLevelWhenItsRequirementsAreUnmet()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+
+        // Industry needs HDI 50 and more resources than Alpha has: the program runs, holds the
+        // project slot, then frees it and leaves the level as it was.
+        gm.programs.ShowProgramWindow(player, null, Program.ProgramType.industryToProduction);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+        Assert.Equal(0, player.Programs.AvailableSlots);
+        Assert.False(player.Programs.GetProject("ROADS").HaveResources(player, null));
+        GamePlayer.RunUntil(() => !player.Programs.IsProgramRunning(null, Program.ProgramType.industryToProduction), "industry program done");
+        Assert.Equal(IndustryLevel.Type.Agriculture, player.Economy.CurrentIndustryLevel.type);
+        Assert.Equal(1, player.Programs.AvailableSlots);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

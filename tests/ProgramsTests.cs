@@ -149,4 +149,46 @@ public class ProgramsTests : IDisposable
         Assert.Equal(1, player.Programs.AvailableSlots);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+
+    [Fact]
+    public void UniqueProjectClaimedByAnotherNationIsRefunded()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        GlobalPlayer beta = Other(gm, "BETA");
+        player.Programs.UnlockProjectOnStart("SCHOOLS");
+        beta.Programs.UnlockProjectOnStart("SCHOOLS");
+        Assert.True(beta.Programs.StartProject(beta.Programs.GetProject("UNIVERSITIES")));
+        PlayerLoopRunner.RunFrames(60);
+
+        Project universities = player.Programs.GetProject("UNIVERSITIES");
+        int money = player.Economy.Money.ParameterValue;
+        gm.programs.ShowProjektWindow(player, universities.Pid);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+        Assert.Equal(money - 60, player.Economy.Money.ParameterValue);
+
+        // Beta finishes first: Alpha's run is dismissed with half its cost back, and told so.
+        GamePlayer.RunUntil(() => beta.Programs.IsProjectActive("UNIVERSITIES"), "beta's project active");
+        Assert.Equal(beta, gm.programs.UniqueProjects[universities.Definition]);
+        Assert.Equal(Program.ProgramState.Ready, universities.State);
+        Assert.Equal(money - 60 + 30, player.Economy.Money.ParameterValue);
+        Assert.Equal("Unique project", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Title);
+        Assert.False(universities.HaveResources(player, null) && universities.IsUniqueProjectAvailable());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void HiddenProgramStartedByTheCodeCostsNothingAndShowsNothing()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        GlobalPlayer beta = Other(gm, "BETA");
+        int money = player.Economy.Money.ParameterValue;
+        gm.programs.ImplememntHiddenProgram(player, beta, Program.ProgramType.afterLeaveBlock);
+        Assert.Equal(money, player.Economy.Money.ParameterValue);
+        GamePlayer.RunUntil(() => player.Programs.GetRunningProgram(Program.ProgramType.afterLeaveBlock, beta).State == Program.ProgramState.Active, "hidden program active");
+        Assert.Equal(-5, player.Economy.Money.IterativeAddedMoneyPerMonth);
+        Assert.False(UnityUiRoot.Instance.PopupWindow.IsWindowVisible);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
 }

@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,15 +6,33 @@ using UnityEngine;
 /// </summary>
 public class ProgramList : MonoBehaviour
 {
+	/// <summary>
+	/// Height of the title row and of each project row.
+	/// </summary>
+	public float rowHeight = 30f;
+
+	private List<ProjectDefinition> definitions = new List<ProjectDefinition>();
+
 	public ProjectsMenu ProgramMenu { get; set; }
+
+	/// <summary>
+	/// The projects listed, in tree order.
+	/// </summary>
+	public List<ProjectDefinition> Definitions
+	{
+		get { return definitions; }
+	}
 
 	public void OnStart()
 	{
-		throw new NotImplementedException();
+		definitions.Clear();
 	}
 
+	/// <summary>
+	/// The title row and one row per project.
+	/// </summary>
 	public float GetHeight()
 	{
-		throw new NotImplementedException();
+		return (definitions.Count + 1) * rowHeight;
 	}
 }

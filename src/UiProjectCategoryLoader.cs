@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,13 +24,37 @@ public class UiProjectCategoryLoader : MonoBehaviour
 		get { return viewsDictionary; }
 	}
 
+	/// <summary>
+	/// Each project place of the category shows the player's project of its name.
+	/// </summary>
 	public void LoadProjectViews(UiProjectsWindow window)
 	{
-		throw new NotImplementedException();
+		viewsDictionary.Clear();
+		PlayerPrograms programs = GlobalManager.Instance.Player.Programs;
+		UiProjectPosition[] positions = GetComponentsInChildren<UiProjectPosition>(true);
+		for (int i = 0; i < positions.Length; i++)
+		{
+			string projectName = positions[i].ProjectName;
+			Project project = programs.GetProject(projectName);
+			if (project != null && positions[i].ProjectView != null)
+			{
+				positions[i].ProjectView.LoadProject(project);
+			}
+			if (!viewsDictionary.ContainsKey(projectName))
+			{
+				viewsDictionary.Add(projectName, positions[i]);
+			}
+		}
 	}
 
 	public void Refresh()
 	{
-		throw new NotImplementedException();
+		foreach (UiProjectPosition position in viewsDictionary.Values)
+		{
+			if (position.ProjectView != null)
+			{
+				position.ProjectView.GUIUpdate();
+			}
+		}
 	}
 }

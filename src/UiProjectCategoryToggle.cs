@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -9,6 +8,10 @@ public class UiProjectCategoryToggle : MonoBehaviour
 {
 	[SerializeField]
 	private Toggle currentToggle;
+	[SerializeField]
+	private Text nameLabel;
+	[SerializeField]
+	private Image iconImage;
 
 	public Toggle CurrentToggle
 	{
@@ -26,18 +29,36 @@ public class UiProjectCategoryToggle : MonoBehaviour
 
 	public UiIndustryProfileViewLoader IndustryProfileLoader { get; set; }
 
+	public NationalProjects Category { get; private set; }
+
 	public void LoadCategory(NationalProjects category, GameObject objectToToggle)
 	{
-		throw new NotImplementedException();
+		Category = category;
+		GameObjectToToggle = objectToToggle;
+		LoadContent(LanguageManager.Instance.GetValue(category.descriptionTextKey), null);
 	}
 
 	public void LoadContent(string categoryName, Sprite categoryIcon)
 	{
-		throw new NotImplementedException();
+		nameLabel.text = categoryName;
+		iconImage.sprite = categoryIcon;
 	}
 
+	/// <summary>
+	/// The toggle's handler: shows or hides the category's content; a shown category becomes the
+	/// window's current one and sizes the master content.
+	/// </summary>
 	public void StateChanged(bool isOn)
 	{
-		throw new NotImplementedException();
+		GameObjectToToggle.SetActive(isOn);
+		if (!isOn)
+		{
+			return;
+		}
+		if (MasterContent != null && CategoryContent != null)
+		{
+			MasterContent.sizeDelta = CategoryContent.sizeDelta;
+		}
+		UnityUiRoot.Instance.ProjectsWindow.SetCategoryToShow(Category, CategoryLoader);
 	}
 }

@@ -7,9 +7,19 @@ using UnityEngine;
 public class UiProjectPosition : MonoBehaviour
 {
 	[SerializeField]
+	private string projectName = string.Empty;
+	[SerializeField]
 	private UiSingleProjectView projectView;
 	[SerializeField]
 	private UiIndustryProfileView industryProfileView;
+
+	/// <summary>
+	/// The name of the project shown at this place.
+	/// </summary>
+	public string ProjectName
+	{
+		get { return projectName; }
+	}
 
 	public UiSingleProjectView ProjectView
 	{

@@ -23,6 +23,15 @@ public class UiSingleProjectView : UiBasicView
 	private Color disabledColor;
 	[SerializeField]
 	private Color activeColor;
+	[SerializeField]
+	private UiEffectIcon effectIconPrefab;
+	[SerializeField]
+	private RectTransform effectsRoot;
+	[SerializeField]
+	private GameObject canBeDisabledIcon;
+
+	private List<UiEffectIcon> effectIcons = new List<UiEffectIcon>();
+	private bool childViewsVisible = true;
 
 	public virtual event Action<Project> OnProjectClick;
 
@@ -55,46 +64,136 @@ public class UiSingleProjectView : UiBasicView
 
 	public virtual void LoadProject(Project currentProject)
 	{
-		throw new NotImplementedException();
+		if (CurrentProject != null)
+		{
+			CurrentProject.OnStateChange -= SetState;
+		}
+		CurrentProject = currentProject;
+		CurrentProject.OnStateChange += SetState;
+		projectNameLabel.text = currentProject.DisplayName;
+		projectIcon.sprite = currentProject.IconSprite;
+		CreateEffects(currentProject.OwnEffects);
+		SetState(currentProject.State);
 	}
 
 	public virtual void LoadProject(ProjectDefinition currentProject)
 	{
-		throw new NotImplementedException();
+		projectNameLabel.text = currentProject.displayName;
+		projectIcon.sprite = currentProject.iconSprite;
+		CreateEffects(currentProject.effects, false);
 	}
 
+	/// <summary>
+	/// The view's button: a ready project opens its start window, an active one its end window.
+	/// </summary>
 	public virtual void OnButtonClickAction()
 	{
-		throw new NotImplementedException();
+		if (OnProjectClick != null)
+		{
+			OnProjectClick(CurrentProject);
+		}
+		if (CurrentProject == null)
+		{
+			return;
+		}
+		ProgramManager programs = GlobalManager.Instance.programs;
+		if (CurrentProject.IsProjectReadyToActivation)
+		{
+			programs.ShowProjektWindow(GlobalManager.Instance.Player, CurrentProject.Pid);
+		}
+		else if (CurrentProject.IsProjectActive)
+		{
+			programs.ShowProjektEndWindow(GlobalManager.Instance.Player, CurrentProject.Pid);
+		}
 	}
 
 	public virtual void GUIUpdate()
 	{
-		throw new NotImplementedException();
+		if (CurrentProject != null)
+		{
+			SetState(CurrentProject.State);
+		}
 	}
 
+	/// <summary>
+	/// The view's fold button: shows or hides the views of the project's children.
+	/// </summary>
 	public virtual void OnToggleButtonClick()
 	{
-		throw new NotImplementedException();
+		childViewsVisible = !childViewsVisible;
+		ToggleChildViews(childViewsVisible);
 	}
 
+	/// <summary>
+	/// Shows or hides the views of the project's children, and theirs, in the open category.
+	/// </summary>
 	public virtual void ToggleChildViews(bool setActiveState)
 	{
-		throw new NotImplementedException();
+		UiProjectsWindow window = UnityUiRoot.Instance.ProjectsWindow;
+		if (CurrentProject == null || window == null || window.CurrentCategory == null)
+		{
+			return;
+		}
+		for (int i = 0; i < CurrentProject.ProjectChilds.Count; i++)
+		{
+			Project child = GlobalManager.Instance.Player.Programs.GetProject(CurrentProject.ProjectChilds[i]);
+			UiProjectPosition position;
+			if (child != null && window.CurrentCategory.ViewsDictionary.TryGetValue(child.Name, out position) && position.ProjectView != null)
+			{
+				position.ProjectView.gameObject.SetActive(setActiveState);
+				position.ProjectView.ToggleChildViews(setActiveState);
+			}
+		}
 	}
 
 	protected virtual void SetState(Program.ProgramState state)
 	{
-		throw new NotImplementedException();
+		switch (state)
+		{
+			case Program.ProgramState.Active:
+				backgroundImage.color = activeColor;
+				break;
+			case Program.ProgramState.Ready:
+			case Program.ProgramState.Inplementing:
+				backgroundImage.color = readyColor;
+				break;
+			default:
+				backgroundImage.color = disabledColor;
+				break;
+		}
+		HandleCanBeDisabledIcon();
 	}
 
+	/// <summary>
+	/// One effect row per effect; rows left from an earlier project are reused or hidden.
+	/// </summary>
 	protected void CreateEffects(List<EffectValue> effects, bool isRunningProject = true)
 	{
-		throw new NotImplementedException();
+		for (int i = effectIcons.Count; i < effects.Count; i++)
+		{
+			UiEffectIcon icon = Instantiate(effectIconPrefab);
+			icon.transform.SetParent(effectsRoot);
+			icon.transform.localScale = Vector3.one;
+			effectIcons.Add(icon);
+		}
+		for (int i = 0; i < effectIcons.Count; i++)
+		{
+			bool show = i < effects.Count;
+			effectIcons[i].gameObject.SetActive(show);
+			if (show)
+			{
+				effectIcons[i].LoadEffect(effects[i], false, null, null, null, isRunningProject ? CurrentProject.Owner : null);
+			}
+		}
 	}
 
+	/// <summary>
+	/// The end mark shows on an active project that can be ended now.
+	/// </summary>
 	protected void HandleCanBeDisabledIcon()
 	{
-		throw new NotImplementedException();
+		bool show = CurrentProject != null && CurrentProject.IsProjectActive && CurrentProject.CanBeEnded
+			&& CurrentProject.ProjectCanBeDisabled(CurrentProject.Owner);
+		canBeDisabledIcon.SetActive(show);
 	}
 }

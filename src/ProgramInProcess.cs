@@ -387,8 +387,11 @@ public class ProgramInProcess : iSaver, ISerializable
             }
         }
 
-        // This reads CurrentProgram.Pid before the riot fallback below runs, so a program found
-        // only through the riot lookup reaches this line while CurrentProgram is still null.
+        if (CurrentProgram == null)
+        {
+            CurrentProgram = manager.riot.GetProgram(programType);
+        }
+
         Pid = CurrentProgram.Pid;
         OtherPlayer = manager.Countries.GetPlayerFromId(otherPlayerId);
 
@@ -397,11 +400,6 @@ public class ProgramInProcess : iSaver, ISerializable
         if (OtherPlayer != null)
         {
             SelectedProvince = manager.Countries.GetPlayerProvinceById(selectedProvinceId);
-        }
-
-        if (CurrentProgram == null)
-        {
-            CurrentProgram = manager.riot.GetProgram(programType);
         }
     }
 
@@ -413,7 +411,7 @@ public class ProgramInProcess : iSaver, ISerializable
     public float GetProceessStage()
     {
         var daysToBeReady = (float)GetDaysToBeReady();
-        var implementationTime = (float)HumanPlayer.Programs.GetProjectImplementationTime(CurrentProgram);
+        var implementationTime = (float)Owner.Programs.GetProjectImplementationTime(CurrentProgram);
 
         // An annexation whose implementation time is 0 gets its time from the blocks manager. The
         // ratio below still uses the value read before this assignment.
@@ -775,6 +773,10 @@ public class ProgramInProcess : iSaver, ISerializable
             newEffect.ShowCalculatedValue = CurrentProgram.Effects[i].ShowCalculatedValue;
             newEffect.CalculatedValue = CurrentProgram.Effects[i].CalculatedValue;
             newEffect.ValueToShowMultiplier = CurrentProgram.Effects[i].ValueToShowMultiplier;
+            newEffect.EffectValueScale = CurrentProgram.Effects[i].EffectValueScale;
+            newEffect.DisplayPriority = CurrentProgram.Effects[i].DisplayPriority;
+            newEffect.SpriteValue = CurrentProgram.Effects[i].SpriteValue;
+            newEffect.DontActivateAaStartingProject = CurrentProgram.Effects[i].DontActivateAaStartingProject;
 
             Effects.Add(newEffect);
         }

@@ -191,4 +191,33 @@ public class ProgramsTests : IDisposable
         Assert.False(UnityUiRoot.Instance.PopupWindow.IsWindowVisible);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+
+    [Fact]
+    public void EndingAProjectTreeRevertsItsEffectsAndMaintenance()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        int hdiMod = player.Economy.HDI.HdiLevelMod;
+        int slots = player.Programs.TotalProjectImplementationSlots;
+        player.Programs.UnlockProjectOnStart("SCHOOLS");
+        player.Programs.UnlockProjectOnStart("UNIVERSITIES");
+        Project schools = player.Programs.GetProject("SCHOOLS");
+        Assert.Equal(slots + 1, player.Programs.TotalProjectImplementationSlots);
+        Assert.Equal(10, player.Economy.ProjectMoneyCost);
+        Assert.False(schools.ProjectCanBeDisabled(player));
+
+        // A parent cannot be disabled while its child runs; ending the tree ends both.
+        player.Programs.EndProjectTree("SCHOOLS");
+        Assert.Equal(Program.ProgramState.Cooldown, schools.State);
+        Assert.Equal(Program.ProgramState.Cooldown, player.Programs.GetProject("UNIVERSITIES").State);
+        Assert.Equal(hdiMod, player.Economy.HDI.HdiLevelMod);
+        Assert.Equal(slots, player.Programs.TotalProjectImplementationSlots);
+        Assert.Equal(0, player.Economy.ProjectMoneyCost);
+        Assert.Equal(0, player.Economy.ProjectAPCost);
+
+        // After the cooldown the root can be started again.
+        GamePlayer.RunUntil(() => schools.IsProjectReadyToActivation, "cooldown over");
+        Assert.True(schools.HaveResources(player, null));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
 }

@@ -155,13 +155,37 @@ public class Army : ISerializable
         throw new NotImplementedException();
     }
 
+    /// <summary>
+    /// The units, each as ArmyUnit writes itself. A unit whose type the world data no longer
+    /// has is left out.
+    /// </summary>
     public void LoadObject(BinaryReader reader)
     {
-        throw new NotImplementedException();
+        units.Clear();
+        unitsList.Clear();
+        int count = reader.ReadInt32();
+        for (int i = 0; i < count; i++)
+        {
+            ArmyUnit unit = new ArmyUnit();
+            unit.LoadObject(reader);
+            if (unit.UnitDeff == null)
+            {
+                continue;
+            }
+            // Linked after reading, so the loaded count is not charged to a player's resources
+            // again (the saved resources already hold it).
+            unit.Army = this;
+            units[unit.UnitDeff] = unit;
+            unitsList.Add(unit);
+        }
     }
 
     public void SaveObject(BinaryWriter writer)
     {
-        throw new NotImplementedException();
+        writer.Write(unitsList.Count);
+        for (int i = 0; i < unitsList.Count; i++)
+        {
+            unitsList[i].SaveObject(writer);
+        }
     }
 }

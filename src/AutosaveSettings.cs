@@ -6,4 +6,8 @@ using System;
 [Serializable]
 public class AutosaveSettings
 {
+	/// <summary>
+	/// Days of play between two autosaves; 0 turns the autosave off.
+	/// </summary>
+	public int intervalInDays;
 }

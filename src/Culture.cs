@@ -39,13 +39,22 @@ public class Culture : ElementForEditor
 		}
 	}
 
+	/// <summary>
+	/// Loading looks the culture up again by id (Country.LoadValues), so the ids are what counts.
+	/// </summary>
 	public void SaveObject(BinaryWriter writer)
 	{
-		throw new NotImplementedException();
+		writer.Write(id);
+		writer.Write(interialName);
+		writer.Write(localzationKey);
+		writer.Write(cuvilizationId);
 	}
 
 	public void LoadObject(BinaryReader reader)
 	{
-		throw new NotImplementedException();
+		id = reader.ReadString();
+		interialName = reader.ReadString();
+		localzationKey = reader.ReadString();
+		cuvilizationId = reader.ReadString();
 	}
 }

@@ -11,6 +11,7 @@ public class EnvironmentManager : MonoBehaviour
     [Serializable]
     public class EnvironmentManagerState
     {
+        public float EnvironmentDamage { get; set; }
     }
 
     /// <summary>
@@ -73,7 +74,7 @@ public class EnvironmentManager : MonoBehaviour
 
     public EnvironmentManagerState GetManagerSaveState()
     {
-        throw new NotImplementedException();
+        return new EnvironmentManagerState() { EnvironmentDamage = CurrentEnvironmentDamage };
     }
 
     private void ApplyCurrentState(GlobalPlayer player)

@@ -610,15 +610,244 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void Die() { throw new NotImplementedException(); }
 	public void GenerateNewAI(GlobalPlayer liberator) { throw new NotImplementedException(); }
 	public void LoadAiComponents() { throw new NotImplementedException(); }
-	public void LoadRioters() { throw new NotImplementedException(); }
+
+	/// <summary>
+	/// The riot player saved with this player is one of the temporary players, which exist once
+	/// the countries are loaded.
+	/// </summary>
+	public void LoadRioters()
+	{
+		if(loadedDefinition != null && loadedDefinition.RiotId >= 0)
+		{
+			RiotPlayer = GlobalManager.Instance.Countries.GetTemoraryPlayerFromId(loadedDefinition.RiotId);
+		}
+	}
 	public void RemoveRiot() { throw new NotImplementedException(); }
 
-	public void SaveState(BinaryWriter writer) { throw new NotImplementedException(); }
-	public void LoadState(BinaryReader reader) { throw new NotImplementedException(); }
-	public void CopyValuesToDefinition(GlobalPlayerDefinition definition) { throw new NotImplementedException(); }
-	public void LoadValuesFromDefinition(GlobalPlayerDefinition definition) { throw new NotImplementedException(); }
-	public void LoadValuesNextPass() { throw new NotImplementedException(); }
-	public void RecoverEmptyMapProvinces() { throw new NotImplementedException(); }
+	/// <summary>
+	/// The older positional save of the player (CountriesProvider.SaveState/LoadState): its
+	/// definition, as the current save writes it.
+	/// </summary>
+	public void SaveState(BinaryWriter writer)
+	{
+		GlobalPlayerDefinition definition = new GlobalPlayerDefinition();
+		CopyValuesToDefinition(definition);
+		definition.SaveObject(writer);
+	}
+
+	public void LoadState(BinaryReader reader)
+	{
+		GlobalPlayerDefinition definition = new GlobalPlayerDefinition();
+		definition.LoadObject(reader);
+		LoadValuesFromDefinition(definition);
+		LoadValuesNextPass();
+	}
+
+	/// <summary>
+	/// The definition a save writes: this player's own parameter objects and values.
+	/// </summary>
+	public void CopyValuesToDefinition(GlobalPlayerDefinition definition)
+	{
+		definition.ID = ID;
+		definition.ScorePoints = ScorePoints;
+		definition.ActionPoints = ActionPoints;
+		definition.Population = Population;
+		definition.CurrentPoliticalSystem = CurrentPoliticalSystem;
+		definition.DayWhenJoiningToBlockWillBeAvailable = DayWhenJoiningToBlockWillBeAvailable;
+		definition.EconomyControl = EconomyControl;
+		definition.Control = Control;
+		definition.Militarism = Militarism;
+		definition.CustomSettings = CustomSettings;
+		definition.NuclearPotential = NuclearPotential;
+		definition.PoliticSystemValue = PoliticSystemValue;
+		definition.MonthWhenWillBeVoting = MonthWhenWillBeVoting;
+		definition.BadBoy = BadBoy;
+		definition.WarExhaustion = WarExhaustion;
+		definition.TotalUnhappy = TotalUnhappy;
+		definition.HaveCoreProvinceInOtherCountry = HaveCoreProvinceInOtherCountry;
+		definition.OtherCountryHaveCoreProvineInIt = OtherCountryHaveCoreProvineInIt;
+		definition.Army = Army;
+		definition.ArmyPower = Army.ArmyPower;
+		definition.ArmyCosts = Army.ArmyCosts;
+		definition.Economy = Economy;
+		definition.IsHumanPlayer = IsHumanPlayer;
+		definition.IsTemporaryPlayer = IsTemporaryPlayer;
+		definition.IsRiotPlayer = IsRiotPlayer;
+		definition.ShouldReactElections = ShouldReactElections;
+		definition.CurIndustryLevelToAP = CurIndustryLevelToAP;
+		definition.Programs = Programs;
+		definition.NoneExist = NoneExist;
+		definition.IsGameFinished = IsGameFinished;
+		definition.Money = Economy.Money;
+		definition.Debt = Economy.Debt;
+		definition.GDP = Economy.GDP;
+		definition.NaturalResources = Economy.NaturalResources;
+		definition.ExportEffiency = Economy.ExportEffiency;
+		definition.IndustryLevelResourcesMeets = Economy.IndustryLevelResourcesMeets;
+		definition.IndustryLevelHDIMeets = Economy.IndustryLevelHDIMeets;
+		definition.Unemployment = Economy.Unemployment;
+		definition.TaxRate = Economy.TaxRate;
+		definition.ProjectMoneyCost = Economy.ProjectMoneyCost;
+		definition.ProjectAPCost = Economy.ProjectAPCost;
+		definition.EconomicDevelopment = Economy.EconomicDevelopment;
+		definition.HDI = Economy.HDI;
+		definition.StockExchange = Economy.StockExchange;
+		definition.CurIndustryLevelToGDP = Economy.CurIndustryLevelToGDP;
+		definition.DebtPercentage = Economy.DebtPercentage;
+		definition.CurrentIndustryLevel = (int)Economy.CurrentIndustryLevel.type;
+		definition.PlayerCountry = Country;
+		definition.PlayerLiberatorId = PlayerLiberator != null ? PlayerLiberator.ID : PlayerLiberatorId;
+		definition.WasRelationSetToLiberator = WasRelationSetToLiberator;
+		definition.PlayerOldOwnerId = PlayerOldOwner != null ? PlayerOldOwner.ID : -1;
+		definition.ChangedFlagId = ChangedFlagId ?? string.Empty;
+		definition.Provinces = new List<PlayerProvince>(provinces);
+		definition.RiotId = RiotPlayer != null ? RiotPlayer.ID : -1;
+	}
+
+	/// <summary>
+	/// Set by LoadValuesFromDefinition, for the passes that need every player loaded first
+	/// (LoadRioters, LoadValuesNextPass).
+	/// </summary>
+	private GlobalPlayerDefinition loadedDefinition;
+
+	/// <summary>
+	/// Takes the saved values: the country, the saved provinces (taken from whoever holds them
+	/// now), then each parameter from its saved counterpart.
+	/// </summary>
+	public void LoadValuesFromDefinition(GlobalPlayerDefinition definition)
+	{
+		loadedDefinition = definition;
+		IsTemporaryPlayer = definition.IsTemporaryPlayer;
+		IsRiotPlayer = definition.IsRiotPlayer;
+		NoneExist = definition.NoneExist;
+		IsGameFinished = definition.IsGameFinished;
+		ChangedFlagId = definition.ChangedFlagId;
+		CurrentPoliticalSystem = definition.CurrentPoliticalSystem;
+		DayWhenJoiningToBlockWillBeAvailable = definition.DayWhenJoiningToBlockWillBeAvailable;
+		MonthWhenWillBeVoting = definition.MonthWhenWillBeVoting;
+		ShouldReactElections = definition.ShouldReactElections;
+		CurIndustryLevelToAP = definition.CurIndustryLevelToAP;
+		HaveCoreProvinceInOtherCountry = definition.HaveCoreProvinceInOtherCountry;
+		OtherCountryHaveCoreProvineInIt = definition.OtherCountryHaveCoreProvineInIt;
+		PlayerLiberatorId = definition.PlayerLiberatorId;
+		WasRelationSetToLiberator = definition.WasRelationSetToLiberator;
+		if(Country != definition.PlayerCountry)
+		{
+			Country.LoadValues(definition.PlayerCountry, this);
+		}
+
+		WorldDataProvider worldData = GlobalManager.Instance.WorldData;
+		for(int i = 0; i < definition.Provinces.Count; i++)
+		{
+			PlayerProvince saved = definition.Provinces[i];
+			Province province = worldData.GetProvince(saved.SavedProvinceID);
+			if(province == null)
+			{
+				continue;
+			}
+			PlayerProvince live = province.ProvinceContainer;
+			if(live == null)
+			{
+				AddUnownedProvince(province, false);
+				live = province.ProvinceContainer;
+			}
+			else if(live.Owner != this)
+			{
+				if(live.Owner != null)
+				{
+					live.Owner.Provinces.Remove(live);
+					live.Owner.ProvincesOnMap.Remove(live.InstanceOnMap);
+				}
+				AddPlayerProvince(live);
+			}
+			live.LoadValues(saved);
+		}
+
+		Economy.IndustryLevelResourcesMeets = definition.IndustryLevelResourcesMeets;
+		Economy.IndustryLevelHDIMeets = definition.IndustryLevelHDIMeets;
+		Economy.ProjectMoneyCost = definition.ProjectMoneyCost;
+		Economy.ProjectAPCost = definition.ProjectAPCost;
+		Economy.CurIndustryLevelToGDP = definition.CurIndustryLevelToGDP;
+		Economy.DebtPercentage = definition.DebtPercentage;
+		Economy.SetIndustryLevel((IndustryLevel.Type)definition.CurrentIndustryLevel, true);
+
+		ScorePoints.LoadValues(definition);
+		ActionPoints.LoadValues(definition);
+		Population.LoadValues(definition);
+		EconomyControl.LoadValues(definition);
+		Control.LoadValues(definition);
+		Militarism.LoadValues(definition);
+		CustomSettings.LoadValues(definition);
+		NuclearPotential.LoadValues(definition);
+		PoliticSystemValue.LoadValues(definition);
+		BadBoy.LoadValues(definition);
+		WarExhaustion.LoadValues(definition);
+		TotalUnhappy.LoadValues(definition);
+		Economy.Money.LoadValues(definition);
+		Economy.Debt.LoadValues(definition);
+		Economy.GDP.LoadValues(definition);
+		Economy.NaturalResources.LoadValues(definition);
+		Economy.ExportEffiency.LoadValues(definition);
+		Economy.Unemployment.LoadValues(definition);
+		Economy.TaxRate.LoadValues(definition);
+		Economy.EconomicDevelopment.LoadValues(definition);
+		Economy.HDI.LoadValues(definition);
+		Economy.StockExchange.LoadValues(definition);
+		// The loaded army takes the place of the current one, with this player's army power and
+		// costs, which take their saved values.
+		PlayerArmyPower armyPower = Army.ArmyPower;
+		PlayerArmyCosts armyCosts = Army.ArmyCosts;
+		Army = definition.Army;
+		Army.PlayerOwner = this;
+		armyPower.LoadValues(definition, Army);
+		armyCosts.LoadValues(definition, Army);
+		Programs.LoadValues(definition);
+	}
+
+	/// <summary>
+	/// Once every player has its values: the projects of the programs' second pass and the links
+	/// to the other players. Without values loaded since the last pass it does nothing.
+	/// </summary>
+	public void LoadValuesNextPass()
+	{
+		if(loadedDefinition == null)
+		{
+			return;
+		}
+		Programs.LoadValuesSecondPass(loadedDefinition);
+		CountriesProvider countries = GlobalManager.Instance.Countries;
+		PlayerLiberator = countries.GetPlayerFromId(loadedDefinition.PlayerLiberatorId);
+		PlayerOldOwner = countries.GetPlayerFromId(loadedDefinition.PlayerOldOwnerId);
+		loadedDefinition = null;
+	}
+
+	/// <summary>
+	/// Links each province and its map province again where the load left a link empty.
+	/// </summary>
+	public void RecoverEmptyMapProvinces()
+	{
+		MapContextView map = GlobalManager.Instance.WorldData.MapContextView;
+		for(int i = 0; i < provinces.Count; i++)
+		{
+			PlayerProvince province = provinces[i];
+			if(province.InstanceOnMap == null)
+			{
+				province.InstanceOnMap = map.GetMapProvinceFromId(province.Prov.id);
+			}
+			if(province.InstanceOnMap == null)
+			{
+				continue;
+			}
+			if(province.InstanceOnMap.PlayerProv == null)
+			{
+				province.InstanceOnMap.PlayerProv = province;
+			}
+			if(!provincesOnMap.Contains(province.InstanceOnMap))
+			{
+				provincesOnMap.Add(province.InstanceOnMap);
+			}
+		}
+	}
 
 	public void AddGDP(int value) { throw new NotImplementedException(); }
 	public void AddPopulation(int value) { throw new NotImplementedException(); }
@@ -632,7 +861,17 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void GiveAllProvincesToPlayer(GlobalPlayer to) { throw new NotImplementedException(); }
 	public float GetDistanceToCapital(GlobalPlayer other) { throw new NotImplementedException(); }
 
-	public void NotifyProvinceCultureChanged(PlayerProvince province) { throw new NotImplementedException(); }
+	/// <summary>
+	/// A province's culture changed: separatism, which follows the cultures, is told, as when a
+	/// culture joins the country (PlayerCustomSettings.AddCultureToCountry).
+	/// </summary>
+	public void NotifyProvinceCultureChanged(PlayerProvince province)
+	{
+		if(GlobalManager.Instance.Separatism != null)
+		{
+			GlobalManager.Instance.Separatism.OnCountryCultureChanged();
+		}
+	}
 	public bool CheckIfCultureIsAcceptable(PlayerProvince province) { throw new NotImplementedException(); }
 	public Culture GetRandomAcceptableCulture() { throw new NotImplementedException(); }
 	public void ChangeProvinceCultureToAcceptable(string provinceId) { throw new NotImplementedException(); }

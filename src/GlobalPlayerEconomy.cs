@@ -77,13 +77,16 @@ public class GlobalPlayerEconomy
 		GDP.UpdateGdpGrow();
 	}
 
+	/// <summary>
+	/// Writes nothing: every part of the economy (its parameters, the flags, the costs and the
+	/// industry level) is written by the player definition beside it (GlobalPlayerDefinition.
+	/// SaveObject), so the pair only keeps its place in the stream.
+	/// </summary>
 	public void SaveState(BinaryWriter writer)
 	{
-		throw new NotImplementedException();
 	}
 
 	public void LoadState(BinaryReader reader)
 	{
-		throw new NotImplementedException();
 	}
 }

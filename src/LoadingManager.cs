@@ -125,7 +125,29 @@ public class LoadingManager : MonoBehaviour
 	/// </summary>
 	public void StarAutoSave(GameSaver.SaveEntry save, Action<GameSaver.SaveEntry> onEnd = null)
 	{
-		throw new NotImplementedException();
+		StartCoroutine(AutoSave(save, onEnd));
+	}
+
+	/// <summary>
+	/// The saving frame is drawn for a frame before the game stops to write the file.
+	/// </summary>
+	private IEnumerator AutoSave(GameSaver.SaveEntry save, Action<GameSaver.SaveEntry> onEnd)
+	{
+		UiAutosSavingFrame frame = UnityUiRoot.Instance != null ? UnityUiRoot.Instance.AutosSavingFrame : null;
+		if (frame != null)
+		{
+			frame.Show();
+		}
+		yield return new WaitForEndOfFrame();
+		GlobalManager.Instance.saver.SaveGame(save);
+		if (frame != null)
+		{
+			frame.Hide();
+		}
+		if (onEnd != null)
+		{
+			onEnd(save);
+		}
 	}
 
 	private bool IsGameSceneActive()

@@ -232,9 +232,9 @@ public class PlayerUnhappy : FloatParameter
     {
         base.LoadValues(playerSource);
         PlayerUnhappy source = playerSource.TotalUnhappy;
-        // Goes through the ParameterValue setter, so the source value is handed to
-        // Owner.AddUnhappy rather than copied straight into currentValue.
-        ParameterValue = source.ParameterValue;
+        // Copied straight into currentValue: the setter would hand it to Owner.AddUnhappy and add
+        // it again to the provinces, which have their own unrest loaded already.
+        currentValue = source.ParameterValue;
         AdditionalUnhappy = source.AdditionalUnhappy;
 
         DifferentCultureUnhappyValue = source.DifferentCultureUnhappyValue;

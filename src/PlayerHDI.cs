@@ -56,4 +56,10 @@ public class PlayerHDI : IntParameter
 	{
 		throw new NotImplementedException();
 	}
+
+	public override void LoadValues(GlobalPlayerDefinition playerSource)
+	{
+		base.LoadValues(playerSource);
+		ParameterValue = playerSource.HDI.ParameterValue;
+	}
 }

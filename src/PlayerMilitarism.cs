@@ -10,6 +10,7 @@ using UnityEngine;
 public class PlayerMilitarism : IntParameter, IVotingParameter
 {
 	protected int targetValue;
+	protected int attackMod;
 
 	public PlayerMilitarism()
 	{
@@ -25,6 +26,12 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 
 	public PlayerMilitarism(SerializationInfo info, StreamingContext context) : base(info, context)
 	{
+	}
+
+	public override void LoadValues(GlobalPlayerDefinition playerSource)
+	{
+		base.LoadValues(playerSource);
+		ParameterValue = playerSource.Militarism.ParameterValue;
 	}
 
 	public int ParameterValueClamped
@@ -44,11 +51,12 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 	}
 
 	/// <summary>
-	/// Attack bonus every unit of the country gets.
+	/// Attack bonus every unit of the country gets; effects change it by name.
 	/// </summary>
 	public int AttackMod
 	{
-		get { throw new NotImplementedException(); }
+		get { return attackMod; }
+		set { attackMod = value; }
 	}
 
 	/// <summary>

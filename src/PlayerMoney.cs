@@ -102,4 +102,10 @@ public class PlayerMoney : IntParameter
 	{
 		throw new NotImplementedException();
 	}
+
+	public override void LoadValues(GlobalPlayerDefinition playerSource)
+	{
+		base.LoadValues(playerSource);
+		ParameterValue = playerSource.Money.ParameterValue;
+	}
 }

@@ -158,9 +158,15 @@ public class StockExchangeManager : MonoBehaviour
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Every open exchange estimates its income again (members are not paid here).
+	/// </summary>
 	public void RecalculateIncome()
 	{
-		throw new NotImplementedException();
+		for (int i = 0; i < openStockExchanges.Count; i++)
+		{
+			openStockExchanges[i].RecalculateIncome(false);
+		}
 	}
 
 	public void HandlePlayerAttractionFactors(GlobalPlayer player)

@@ -122,9 +122,8 @@ public class UiSaveWindow : UiBaseWindow
 
     public void CreateNewSave()
     {
-        // Passing true skips the existence check, so an existing file of that name is overwritten
-        // without a popup.
-        CreateNewSaveAction(true);
+        // An existing file of that name is overwritten only after the popup's yes.
+        CreateNewSaveAction(false);
     }
 
     protected override void OnBeforeShowWindow()

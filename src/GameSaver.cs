@@ -219,7 +219,7 @@ public class GameSaver : ITick
 
 	/// <summary>
 	/// A new entry for a save of the running game under this name; null for an empty name. The
-	/// file itself is written by LoadingManager.StarAutoSave.
+	/// file itself (and the entry's details) is written by LoadingManager.StarAutoSave.
 	/// </summary>
 	public SaveEntry CreateNewSaveFile(string fileName)
 	{
@@ -229,7 +229,6 @@ public class GameSaver : ITick
 		}
 		SaveEntry save = new SaveEntry();
 		save.FileName = fileName;
-		save.FillWithCurrent();
 		return save;
 	}
 
@@ -309,18 +308,18 @@ public class GameSaver : ITick
 		}
 		SaveEntry save = new SaveEntry();
 		save.FileName = AutosaveFileName;
-		save.FillWithCurrent();
 		SaveGame(save);
 		daysFromAutosave = 0;
 	}
 
 	/// <summary>
-	/// Writes the running game into the entry's file: the entry part, then the calendar, the
-	/// countries, the environment and each manager.
+	/// Writes the running game into the entry's file: the entry part (filled from the game now),
+	/// then the calendar, the countries, the environment and each manager.
 	/// </summary>
 	internal void SaveGame(SaveEntry save)
 	{
 		GlobalManager manager = GlobalManager.Instance;
+		save.FillWithCurrent();
 		Directory.CreateDirectory(GetSavesFolder());
 		using (FileStream stream = File.Create(GetSavePath(save.FileName)))
 		using (BinaryWriter writer = new BinaryWriter(stream))
@@ -373,7 +372,6 @@ public class GameSaver : ITick
 		}
 		SaveEntry save = new SaveEntry();
 		save.FileName = AutosaveFileName;
-		save.FillWithCurrent();
 		LoadingManager.Instance.StarAutoSave(save);
 	}
 }

@@ -86,4 +86,120 @@ public class SaveTests : IDisposable
         Assert.Equal(savedDate, gm.timer.CurrDate);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+
+    [Fact]
+    public void SameNameAsksBeforeOverwriteAndDeleteRemovesTheFile()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        string name = SaveFromPauseMenu();
+        string path = gm.saver.GetSavePath(name);
+        DateTime written = File.GetLastWriteTimeUtc(path);
+
+        // The same name again: the window asks; no keeps the file, yes writes it again.
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        SaveWindow.GetComponentInChildren<UnityEngine.UI.InputField>(true).text = name;
+        SaveWindow.CreateNewSave();
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        Assert.True(popup.IsWindowVisible);
+        popup.ClickNo();
+        PlayerLoopRunner.RunFrames(5);
+        Assert.Equal(written, File.GetLastWriteTimeUtc(path));
+        SaveWindow.GetComponentInChildren<UnityEngine.UI.InputField>(true).text = name;
+        SaveWindow.CreateNewSave();
+        popup.ClickYes();
+        GamePlayer.RunUntil(() => !SaveWindow.IsWindowVisible, "overwritten");
+        Assert.Single(gm.saver.Entries);
+
+        // Delete from the load list: the row and the file go.
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        Rows().Single().DeleteEntry();
+        popup.ClickYes();
+        PlayerLoopRunner.RunFrames(5);
+        Assert.False(File.Exists(path));
+        Assert.Empty(Rows());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void AddOnSaveIsRefusedWithoutTheAddOn()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        SaveFromPauseMenu();
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        UiSaveEntry row = Rows().Single();
+        row.CurrentSave.IsNgoEnabled = true;
+        UnityUiRoot before = UnityUiRoot.Instance;
+
+        row.LoadSaveEntry();
+        PlayerLoopRunner.RunFrames(30);
+
+        Assert.True(UnityUiRoot.Instance.PopupWindow.IsWindowVisible);
+        Assert.Same(before, UnityUiRoot.Instance);
+        Assert.Equal(GlobalManager.GameStage.actualyGame, gm.gameStage);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void AutosaveFollowsTheChosenInterval()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        // The options step through the choices and back: every 30 days.
+        gm.NextAutosaveSettings();
+        gm.PreviousAutosaveSettings();
+        Assert.Equal(30, gm.CurrentAutosaveSettings.intervalInDays);
+        Assert.Equal(0, PlayerPrefs.GetInt("AUTOSAVE_SETTINGS"));
+
+        UiTimeControlView.Instance.FastTime();
+        GamePlayer.RunUntil(() => gm.saver.IsSaveExist(gm.saver.AutosaveFileName), "autosave");
+        GamePlayer.RunUntil(() => gm.saver.IsSaveExist(gm.saver.PreviousAutosaveFileName), "second autosave");
+        UiTimeControlView.Instance.PauseTime();
+
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        Assert.Equal(new[] { "Autosave", "Previous autosave" }, Rows().Select(r => r.GetComponentInChildren<UnityEngine.UI.Text>(true).text).ToArray());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void CloudSaveRoundTrip()
+    {
+        Application.platform = RuntimePlatform.WindowsEditor;
+        ISN_GameSaves.FolderPath = Path.Combine(Scenes.DataPath, "Saves", "iCloud");
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        string name = SaveFromPauseMenu();
+        string path = gm.saver.GetSavePath(name);
+        byte[] saved = File.ReadAllBytes(path);
+
+        // Upload from the local list, then the local file is deleted.
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        Rows().Single().CloudSave();
+        PlayerLoopRunner.RunFrames(5);
+        Rows().Single().DeleteEntry();
+        UnityUiRoot.Instance.PopupWindow.ClickYes();
+        PlayerLoopRunner.RunFrames(5);
+        Assert.False(File.Exists(path));
+
+        // The cloud list shows it; downloading brings the file back.
+        UiCloudSaveWindow window = (UiCloudSaveWindow)SaveWindow;
+        window.ShitchSaveCloudLocalView();
+        PlayerLoopRunner.RunFrames(5);
+        UiSaveEntry cloudRow = Rows().Single();
+        Assert.Equal(name, cloudRow.CurrentSave.FileName);
+        cloudRow.CloudLoad();
+        PlayerLoopRunner.RunFrames(5);
+        Assert.Equal(saved, File.ReadAllBytes(path));
+
+        Rows().Single().CloudDelete();
+        PlayerLoopRunner.RunFrames(5);
+        Assert.Empty(Rows());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
 }

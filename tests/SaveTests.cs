@@ -94,9 +94,9 @@ public class SaveTests : IDisposable
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
         string name = SaveFromPauseMenu();
         string path = gm.saver.GetSavePath(name);
-        DateTime written = File.GetLastWriteTimeUtc(path);
+        byte[] written = File.ReadAllBytes(path);
 
-        // The same name again: the window asks; no keeps the file, yes writes it again.
+        // The same name again: the window asks, and no keeps the file.
         UnityUiRoot.Instance.PauseMenu.Show();
         UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
         SaveWindow.GetComponentInChildren<UnityEngine.UI.InputField>(true).text = name;
@@ -105,11 +105,13 @@ public class SaveTests : IDisposable
         Assert.True(popup.IsWindowVisible);
         popup.ClickNo();
         PlayerLoopRunner.RunFrames(5);
-        Assert.Equal(written, File.GetLastWriteTimeUtc(path));
-        SaveWindow.GetComponentInChildren<UnityEngine.UI.InputField>(true).text = name;
-        SaveWindow.CreateNewSave();
+        Assert.Equal(written, File.ReadAllBytes(path));
+
+        // The row's save button asks too; yes writes the file again.
+        Rows().Single().LoadSaveEntry();
         popup.ClickYes();
-        GamePlayer.RunUntil(() => !SaveWindow.IsWindowVisible, "overwritten");
+        GamePlayer.RunUntil(() => !File.ReadAllBytes(path).SequenceEqual(written), "overwritten");
+        gm.saver.RefreshSaves();
         Assert.Single(gm.saver.Entries);
 
         // Delete from the load list: the row and the file go.
@@ -200,6 +202,32 @@ public class SaveTests : IDisposable
         Rows().Single().CloudDelete();
         PlayerLoopRunner.RunFrames(5);
         Assert.Empty(Rows());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void SaveLoadedFromAnotherGameGivesBackItsCountry()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        gm.Player.Economy.Money.ParameterValue = 777;
+        string name = SaveFromPauseMenu();
+
+        // Quit to the menu and play the other country.
+        UnityUiRoot.Instance.PauseMenu.QuitToMenu();
+        GamePlayer.WaitForMainMenu();
+        gm = GamePlayer.NewGame("BETA");
+        Assert.Equal("BETA", gm.Player.Country.id);
+
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        Rows().Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
+        WaitForLoadedGame(gm);
+
+        Assert.Equal("ALPHA", gm.Player.Country.id);
+        Assert.Equal(777, gm.Player.Economy.Money.ParameterValue);
+        Assert.False(gm.Countries.GetPlayerFromCountryId("BETA").IsHumanPlayer);
+        Assert.Equal(3, gm.Countries.Gplayers.Count);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

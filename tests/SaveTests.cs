@@ -151,11 +151,11 @@ public class SaveTests : IDisposable
     {
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        // The options step through the choices and back: every 30 days.
+        // Off at first; the options' next choice: every 30 days, kept in the preferences.
+        Assert.Equal(0, gm.CurrentAutosaveSettings.intervalInDays);
         gm.NextAutosaveSettings();
-        gm.PreviousAutosaveSettings();
         Assert.Equal(30, gm.CurrentAutosaveSettings.intervalInDays);
-        Assert.Equal(0, PlayerPrefs.GetInt("AUTOSAVE_SETTINGS"));
+        Assert.Equal(1, PlayerPrefs.GetInt("AUTOSAVE_SETTINGS"));
 
         UiTimeControlView.Instance.FastTime();
         GamePlayer.RunUntil(() => gm.saver.IsSaveExist(gm.saver.AutosaveFileName), "autosave");

@@ -28,6 +28,12 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 	{
 	}
 
+	public override void LoadValues(GlobalPlayerDefinition playerSource)
+	{
+		base.LoadValues(playerSource);
+		ParameterValue = playerSource.Militarism.ParameterValue;
+	}
+
 	public int ParameterValueClamped
 	{
 		get { return Mathf.Clamp(ParameterValue, GlobalPlayer.MIN_SYSTEM_PARAMETERS, GlobalPlayer.MAX_SYSTEM_PARAMETERS); }

@@ -1054,6 +1054,20 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		MonthWhenWillBeVoting = GlobalManager.Instance.timer.GetCurentTimeInMonths() + PoliticSystem.votingFrequency;
 	}
 
-	public void ChangeSpyOperationModifier(string operationName, int value) { throw new NotImplementedException(); }
+	/// <summary>
+	/// Adds value to this country's success modifier of the operation (a ProgramId), creating it
+	/// on first use; SpyOperation.GetChanceToFailUseByPlayer adds it to the fail chance.
+	/// </summary>
+	public void ChangeSpyOperationModifier(string operationName, int value)
+	{
+		OperationSuccessMod mod = operationSucessMods.Find(m => m.operationName == operationName);
+		if (mod == null)
+		{
+			mod = new OperationSuccessMod();
+			mod.operationName = operationName;
+			operationSucessMods.Add(mod);
+		}
+		mod.succesMod += value;
+	}
 	#endregion
 }

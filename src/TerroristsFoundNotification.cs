@@ -15,9 +15,13 @@ public class TerroristsFoundNotification : GameNotification
         private set { this.currentPreparation = value; }
     }
 
+    public override void UpdateState()
+    {
+        UpdateExpired();
+    }
+
     /// <summary>
-    /// Not an override of UpdateState, so the base per-update call does not run it; callers must
-    /// invoke it. Expires at 100 progress or once confirmed.
+    /// Run by UpdateState on every update. Expires at 100 progress or once confirmed.
     /// </summary>
     public void UpdateExpired()
     {

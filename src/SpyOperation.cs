@@ -78,7 +78,7 @@ public class SpyOperation : Program
         // penalty before the hidden program runs, so the value left there is whatever the last
         // failed operation wrote.
         Program edi = GlobalManager.Instance.programs.GetProgram(5);
-        edi.Effects[0].CurrentValue = loseRelationAfterFail;
+        edi.Effects[0].Value = loseRelationAfterFail;
         GlobalManager.Instance.programs.ImplememntHiddenProgram(player, other, Program.ProgramType.afterSpyFailRelation);
 
         ShowFailPopup(player, other);

@@ -18,13 +18,13 @@ public class SpyTerrorismTests : IDisposable
         PlayerLoopRunner.Reset();
     }
 
-    /// <summary>Opens the circle menu on Beta and returns its spy button (create dissent).</summary>
-    static UiCircleStartSpyOperation SpyButtonOnBeta(GlobalManager gm)
+    /// <summary>Opens the circle menu on Beta's capital and returns the button of the operation.</summary>
+    static UiCircleStartSpyOperation SpyButtonOnBeta(GlobalManager gm, Program.ProgramType type = Program.ProgramType.spyCreateDissent)
     {
         gm.camSelector.SelectProvince(gm.Countries.GetPlayerFromCountryId("BETA").CapialProvince);
         UnityUiRoot.Instance.TryShowCircularMenu(true);
         PlayerLoopRunner.RunFrames(2);
-        return UnityEngine.Object.FindObjectsOfType<UiCircleStartSpyOperation>().Single();
+        return UnityEngine.Object.FindObjectsOfType<UiCircleStartSpyOperation>().Single(b => b.CurrSpy.Type == type);
     }
 
     [Fact]
@@ -70,6 +70,7 @@ public class SpyTerrorismTests : IDisposable
         GlobalPlayer beta = gm.Countries.GetPlayerFromCountryId("BETA");
         player.CustomSettings.ChanceToSpyOperationFail = new IntPropertyWithTarget { TargetId = "SPY_CREATE_DISSENT", Value = 100 };
         int badBoy = player.BadBoy.ParameterValue;
+        float relationWithAll = player.RelationModificators.RelationModifierWithAll;
         int betaIncome = beta.Economy.Money.IterativeAddedMoneyPerMonth;
 
         UiCircleStartSpyOperation spy = SpyButtonOnBeta(gm);
@@ -81,10 +82,46 @@ public class SpyTerrorismTests : IDisposable
         GamePlayer.RunUntil(() => process.WasFail, "operation failed");
 
         Assert.Equal(badBoy + 5, player.BadBoy.ParameterValue);
-        Assert.True(player.Programs.IsProgramRunning(beta, Program.ProgramType.afterSpyFailRelation));
+        ProgramInProcess caught = player.Programs.GetRunningProgram(Program.ProgramType.afterSpyFailRelation, beta);
+        GamePlayer.RunUntil(() => caught.State == Program.ProgramState.Active, "relation penalty");
+        Assert.Equal(relationWithAll - 10, player.RelationModificators.RelationModifierWithAll);
         Assert.Equal(betaIncome, beta.Economy.Money.IterativeAddedMoneyPerMonth);
         Assert.Equal("Spy operation failed", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Title);
         Assert.Equal("Our spies were caught in Beta during Create dissent.", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void MakeCoreOperationAsksForAProvinceOnTheMapAndClaimsIt()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        GlobalPlayer player = gm.Player;
+        GlobalPlayer beta = gm.Countries.GetPlayerFromCountryId("BETA");
+        player.CustomSettings.ChanceToSpyOperationFail = new IntPropertyWithTarget { TargetId = "SPY_MAKE_CORE_PROVINCE", Value = -100 };
+
+        UiCircleStartSpyOperation spy = SpyButtonOnBeta(gm, Program.ProgramType.spyMakeCoreProvince);
+        Assert.True(spy.IsEnabled, GamePlayer.Errors());
+        spy.ButtonAction();
+        UiChooseCountriesConfirm choose = UnityUiRoot.Instance.ChooseCountriesConfirm;
+        Assert.True(choose.IsWindowVisible);
+        Assert.True(gm.timer.IsPaused);
+
+        // Beta's coast borders Alpha's hills: picked on the map and confirmed, the operation's window opens.
+        ProvinceOnMap coast = beta.ProvincesOnMap.Single(p => p.PlayerProv.Prov.id == "P_COAST");
+        gm.camSelector.SelectProvince(coast);
+        Assert.Equal("Coast", choose.GetComponentsInChildren<Text>(true).First(t => t.name == "Province").text);
+        choose.ConfirmProvinceAction();
+        Assert.False(choose.IsWindowVisible);
+        Assert.True(UnityUiRoot.Instance.ProgramWindow.IsWindowVisible);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+
+        ProgramInProcess process = player.Programs.GetRunningProgram(Program.ProgramType.spyMakeCoreProvince, beta);
+        UiTimeControlView.Instance.FastTime();
+        GamePlayer.RunUntil(() => process.State != Program.ProgramState.Inplementing, "operation done");
+        Assert.False(process.WasFail);
+        Assert.True(player.Country.ProvinceInCountryCore("P_COAST"));
+        Assert.False(player.Country.ProvinceInCountryCore("P_SOUTH"));
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

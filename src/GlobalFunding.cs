@@ -940,13 +940,13 @@ public class GlobalFunding : IElementWithEffects, ISerializable
             // nothing.
             if (funder.TimesFunded > 0 && rewardsIndex < RewardEffects.Count)
             {
-                funder.Rewards = RewardEffects[rewardsIndex];
+                funder.Rewards = CopyRewards(RewardEffects[rewardsIndex]);
                 // FinalPosition is 1-based. The loaders subtract 1 to index RewardEffects again,
                 // so the tier order must stay the same between save and load.
                 funder.FinalPosition = rewardsIndex + 1;
 
                 //activate rewards for player
-                ActivateEffects(funder.Player, RewardEffects[rewardsIndex].EffectsList);
+                ActivateEffects(funder.Player, funder.Rewards.EffectsList);
                 WinnersList.Add(funder);
                 //if ex aequo is disable, or not ex aequo so enlarge the variable
                 if (DisableExAequo || nextFunder == null || nextFunder.TimesFunded < funder.TimesFunded)
@@ -985,6 +985,20 @@ public class GlobalFunding : IElementWithEffects, ISerializable
         }
     }
 
+    /// <summary>
+    /// A winner's own copy of a reward tier: the running modifiers live on the effect objects, so
+    /// winners sharing the definition's effects would leave all but the last winner's modifiers in
+    /// place when the rewards end.
+    /// </summary>
+    private FundingRewards CopyRewards(FundingRewards source)
+    {
+        FundingRewards copy = new FundingRewards();
+        for (int i = 0; i < source.EffectsList.Count; i++)
+        {
+            copy.EffectsList.Add(source.EffectsList[i].GetCopy());
+        }
+        return copy;
+    }
     /// <summary>
     /// Activate effects using global manager
     /// </summary>
@@ -1144,7 +1158,7 @@ public class GlobalFunding : IElementWithEffects, ISerializable
                 // activate effects
                 if (rewardId >= 0 && rewardId < winnersCount)
                 {
-                    funder.Rewards = RewardEffects[rewardId];
+                    funder.Rewards = CopyRewards(RewardEffects[rewardId]);
                     WinnersList.Add(funder);
                     if (shouldActivateEffect)
                     {
@@ -1312,7 +1326,7 @@ public class GlobalFunding : IElementWithEffects, ISerializable
                 // activate effects
                 if (rewardId >= 0 && rewardId < winnersCount)
                 {
-                    funder.Rewards = RewardEffects[rewardId];
+                    funder.Rewards = CopyRewards(RewardEffects[rewardId]);
                     WinnersList.Add(funder);
                     if (shouldActivateEffect)
                     {

@@ -7,6 +7,7 @@ public class ProvinceBuildingNotification : GameNotification
         : base(GameNotificationType.SIDE_NOTIFICATION, GameNotificationCategory.PROGRAM, IconNotificationType.PROVINCE_BUILDING)
     {
         CurrentProcess = buildingProcess;
+        NotificationAction = new ShowBuildingRefundAction(CurrentProcess);
     }
 
     public ProvinceBuildingProcess CurrentProcess { get; private set; }

@@ -22,9 +22,19 @@ public class UiCircleMenu : MonoBehaviour
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Hides each of the menu's buttons.
+	/// </summary>
 	public void HideMenu()
 	{
-		throw new NotImplementedException();
+		if (menuButtons == null)
+		{
+			return;
+		}
+		for (int i = 0; i < menuButtons.Length; i++)
+		{
+			menuButtons[i].HideButton();
+		}
 	}
 
 	UiCircleMenuButton[] menuButtons;

@@ -1,0 +1,225 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Province buildings (the building circle menu, the building window, the daily construction, the refund)
+// and global fundings (started by an effect, paid into through the funding window, ranked and rewarded).
+public class BuildingsFundingTests : IDisposable
+{
+    public BuildingsFundingTests()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    public void Dispose()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    static GlobalPlayer StartAlpha()
+    {
+        GamePlayer.Launch();
+        GamePlayer.WaitForMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        PlayerLoopRunner.RunFrames(10);
+        UiTimeControlView.Instance.PauseTime();
+        return gm.Player;
+    }
+
+    static GlobalPlayer P(string id)
+    {
+        return GlobalManager.Instance.Countries.GetPlayerFromCountryId(id);
+    }
+
+    static void RunDays(int days)
+    {
+        Timer timer = GlobalManager.Instance.timer;
+        UiTimeControlView.Instance.FastTime();
+        int end = timer.GetCurentTime() + days;
+        GamePlayer.RunUntil(() => timer.GetCurentTime() >= end, days + " days");
+        UiTimeControlView.Instance.PauseTime();
+    }
+
+    /// <summary>Selects the province on the map and clicks the mine's entry of the building circle menu.</summary>
+    static UiProvinceBuildingWindow ClickMineInCircleMenu(PlayerProvince province)
+    {
+        GlobalManager.Instance.camSelector.SelectProvince(province.InstanceOnMap);
+        UiCircleBuildingAtProvince entry = MineEntry();
+        entry.RefreshButtonState();
+        Assert.True(entry.ShowInMenu);
+        entry.ButtonAction();
+        PlayerLoopRunner.RunFrames(3);
+        UiProvinceBuildingWindow window = UnityUiRoot.Instance.ProvinceBuildingWindow;
+        Assert.True(window.IsWindowVisible);
+        return window;
+    }
+
+    static UiCircleBuildingAtProvince MineEntry()
+    {
+        return UnityUiRoot.Instance.BuildingInProvinceCircularMenu.GetComponentsInChildren<UiCircleBuildingAtProvince>(true).Single();
+    }
+
+    static ProvinceBuildingNotification BuildingNotification()
+    {
+        return GlobalManager.Instance.notificationCenter.SideNotifications.OfType<ProvinceBuildingNotification>().SingleOrDefault();
+    }
+
+    [Fact]
+    public void BuildingStartedFromTheCircleMenuCompletesAndChangesItsProvince()
+    {
+        GlobalPlayer player = StartAlpha();
+        PlayerProvince province = player.Provinces[0];
+        int money = player.Economy.Money.ParameterValue;
+        int ap = player.ActionPoints.ParameterValue;
+        int available = player.Economy.NaturalResources.AvailableResources;
+        int provinceResources = province.Resources;
+
+        ClickMineInCircleMenu(province).ConfirmButton();
+        Assert.False(UnityUiRoot.Instance.ProvinceBuildingWindow.IsWindowVisible);
+        // The mine costs 10 money, 1 action point and reserves 4 resources.
+        Assert.Equal(money - 10, player.Economy.Money.ParameterValue);
+        Assert.Equal(ap - 1, player.ActionPoints.ParameterValue);
+        Assert.Equal(available - 4, player.Economy.NaturalResources.AvailableResources);
+        Assert.NotNull(BuildingNotification());
+
+        RunDays(6);
+        Assert.True(province.IsBuildingActive("MINE"));
+        Assert.Empty(province.BuildingProcessList);
+        Assert.Equal(provinceResources + 10, province.Resources);
+        Assert.Equal("Mine built in " + province.Prov.interialName, UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
+        // A built mine is no longer offered in that province.
+        MineEntry().RefreshButtonState();
+        Assert.False(MineEntry().ShowInMenu);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void RefundFromTheNotificationReturnsMoneyAndResourcesButNotActionPoints()
+    {
+        GlobalPlayer player = StartAlpha();
+        PlayerProvince province = player.Provinces[0];
+        int money = player.Economy.Money.ParameterValue;
+        int ap = player.ActionPoints.ParameterValue;
+        int available = player.Economy.NaturalResources.AvailableResources;
+        int provinceResources = province.Resources;
+        ClickMineInCircleMenu(province).ConfirmButton();
+
+        // Clicking the building's side notification opens the refund view.
+        BuildingNotification().ExecuteAction();
+        UiProvinceBuildingWindow window = UnityUiRoot.Instance.ProvinceBuildingWindow;
+        Assert.True(window.IsWindowVisible);
+        window.ConfirmRefundButton();
+
+        Assert.False(window.IsWindowVisible);
+        Assert.Equal(money, player.Economy.Money.ParameterValue);
+        Assert.Equal(ap - 1, player.ActionPoints.ParameterValue);
+        Assert.Equal(available, player.Economy.NaturalResources.AvailableResources);
+        Assert.Empty(province.BuildingProcessList);
+        RunDays(6);
+        Assert.False(province.IsBuildingActive("MINE"));
+        Assert.Equal(provinceResources, province.Resources);
+        Assert.Null(BuildingNotification());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void BuildingWindowRefusesABuildTheMissingActionPointsCannotPay()
+    {
+        GlobalPlayer player = StartAlpha();
+        PlayerProvince province = player.Provinces[0];
+        player.ActionPoints.ParameterValue = 0;
+        int money = player.Economy.Money.ParameterValue;
+
+        UiProvinceBuildingWindow window = ClickMineInCircleMenu(province);
+        Assert.False(window.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "ConfirmButton").enabled);
+        window.ConfirmButton();
+        Assert.Empty(province.BuildingProcessList);
+        Assert.Equal(money, player.Economy.Money.ParameterValue);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    /// <summary>Starts the shipped funding as an event's effect does, showing its window.</summary>
+    static GlobalFunding StartFunding(GlobalPlayer player)
+    {
+        EffectValue effect = new EffectValue
+        {
+            ParameterMapping = ParameterProvider.ParameterMappingType.PLAYER_CUSTOM_SETTINGS,
+            ParameterToModify = "StartFundingAndShowWindow",
+            StringValue = "WORLD_HEALTH_FUND",
+            Behaviour = EffectValue.EffBehaviour.applyOnce,
+        };
+        effect.AppyCreate(player, null);
+        effect.ApplyStart(player);
+        PlayerLoopRunner.RunFrames(3);
+        return GlobalManager.Instance.FundingManager.FundingList.Single();
+    }
+
+    static int ApBonus(GlobalPlayer player)
+    {
+        return player.ActionPoints.IterativeAddedActionPointsPerMonth;
+    }
+
+    [Fact]
+    public void FundingRunsToItsEndAndRewardsItsFundersByRankForTheRewardPeriod()
+    {
+        GlobalPlayer alpha = StartAlpha();
+        GlobalPlayer beta = P("BETA");
+        int alphaBonus = ApBonus(alpha), betaBonus = ApBonus(beta);
+        GlobalFunding funding = StartFunding(alpha);
+        UiFundingWindow window = UnityUiRoot.Instance.FundingWindow;
+        Assert.True(window.IsWindowVisible);
+        Assert.Single(GlobalManager.Instance.notificationCenter.SideNotifications.OfType<FundingNotification>());
+
+        int money = alpha.Economy.Money.ParameterValue, ap = alpha.ActionPoints.ParameterValue;
+        window.FundButton();
+        // Paying in costs 5 money and 1 action point; a second payment waits for the cooldown.
+        Assert.Equal(money - 5, alpha.Economy.Money.ParameterValue);
+        Assert.Equal(ap - 1, alpha.ActionPoints.ParameterValue);
+        window.FundButton();
+        Assert.Equal(1, funding.GetFunder(alpha).TimesFunded);
+        RunDays(3);
+        window.FundButton();
+        Assert.True(funding.GetFunder(beta).Fund());
+
+        RunDays(10);
+        Assert.True(funding.FundingFinished);
+        Assert.Empty(GlobalManager.Instance.FundingManager.FundingList);
+        Assert.True(window.IsWindowVisible);
+        // Two payments give the first tier (+2), one the second (+1).
+        Assert.Equal(1, funding.GetFunder(alpha).FinalPosition);
+        Assert.Equal(alphaBonus + 2, ApBonus(alpha));
+        Assert.Equal(betaBonus + 1, ApBonus(beta));
+
+        RunDays(32);
+        Assert.Empty(GlobalManager.Instance.FundingManager.FinishedFundingList);
+        Assert.Equal(alphaBonus, ApBonus(alpha));
+        Assert.Equal(betaBonus, ApBonus(beta));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void TiedFundersShareTheFirstTierAndARewardWonAgainRunsItsOwnPeriod()
+    {
+        GlobalPlayer alpha = StartAlpha();
+        GlobalPlayer beta = P("BETA");
+        int modifiers = alpha.ActionPoints.DynamicModificator.Count;
+        int betaBonus = ApBonus(beta);
+        GlobalFunding funding = StartFunding(alpha);
+        UnityUiRoot.Instance.FundingWindow.FundButton();
+        funding.GetFunder(beta).Fund();
+        RunDays(12);
+        Assert.Equal(1, funding.GetFunder(alpha).FinalPosition);
+        Assert.Equal(1, funding.GetFunder(beta).FinalPosition);
+        Assert.Equal(betaBonus + 2, ApBonus(beta));
+        RunDays(32);
+        Assert.Equal(modifiers, alpha.ActionPoints.DynamicModificator.Count);
+
+        // The same funding again: the new reward's days left count from its own start.
+        GlobalFunding again = StartFunding(alpha);
+        UnityUiRoot.Instance.FundingWindow.FundButton();
+        RunDays(12);
+        Assert.Equal(again.DayWhenStarted + again.EffectsDuration, alpha.ActionPoints.DynamicModificator.Last().DayWhenEnd);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+}

@@ -41,23 +41,26 @@ public class BuildingsFundingTests : IDisposable
         UiTimeControlView.Instance.PauseTime();
     }
 
-    /// <summary>Selects the province on the map and clicks the mine's entry of the building circle menu.</summary>
-    static UiProvinceBuildingWindow ClickMineInCircleMenu(PlayerProvince province)
+    /// <summary>Clicks the province on the map, opening the building circle menu there.</summary>
+    static UiCircleBuildingAtProvince OpenBuildingMenu(PlayerProvince province)
     {
         GlobalManager.Instance.camSelector.SelectProvince(province.InstanceOnMap);
-        UiCircleBuildingAtProvince entry = MineEntry();
-        entry.RefreshButtonState();
-        Assert.True(entry.ShowInMenu);
+        UnityUiRoot.Instance.TryShowCircularMenu(true);
+        PlayerLoopRunner.RunFrames(3);
+        return UnityUiRoot.Instance.BuildingInProvinceCircularMenu.GetComponentsInChildren<UiCircleBuildingAtProvince>(true).Single();
+    }
+
+    /// <summary>Clicks the mine's entry of the building circle menu of the province.</summary>
+    static UiProvinceBuildingWindow ClickMineInCircleMenu(PlayerProvince province)
+    {
+        UiCircleBuildingAtProvince entry = OpenBuildingMenu(province);
+        Assert.True(entry.gameObject.activeSelf);
         entry.ButtonAction();
         PlayerLoopRunner.RunFrames(3);
+        Assert.False(entry.gameObject.activeSelf);
         UiProvinceBuildingWindow window = UnityUiRoot.Instance.ProvinceBuildingWindow;
         Assert.True(window.IsWindowVisible);
         return window;
-    }
-
-    static UiCircleBuildingAtProvince MineEntry()
-    {
-        return UnityUiRoot.Instance.BuildingInProvinceCircularMenu.GetComponentsInChildren<UiCircleBuildingAtProvince>(true).Single();
     }
 
     static ProvinceBuildingNotification BuildingNotification()
@@ -89,8 +92,8 @@ public class BuildingsFundingTests : IDisposable
         Assert.Equal(provinceResources + 10, province.Resources);
         Assert.Equal("Mine built in " + province.Prov.interialName, UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
         // A built mine is no longer offered in that province.
-        MineEntry().RefreshButtonState();
-        Assert.False(MineEntry().ShowInMenu);
+        UnityUiRoot.Instance.PopupWindow.ClickOk();
+        Assert.False(OpenBuildingMenu(province).gameObject.activeSelf);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

@@ -172,7 +172,10 @@ public class BuildingsFundingTests : IDisposable
         GlobalFunding funding = StartFunding(alpha);
         UiFundingWindow window = UnityUiRoot.Instance.FundingWindow;
         Assert.True(window.IsWindowVisible);
-        Assert.Single(GlobalManager.Instance.notificationCenter.SideNotifications.OfType<FundingNotification>());
+        // Its side notification opens the window again.
+        window.HideWindow();
+        GlobalManager.Instance.notificationCenter.SideNotifications.OfType<FundingNotification>().Single().ExecuteAction();
+        Assert.True(window.IsWindowVisible);
 
         int money = alpha.Economy.Money.ParameterValue, ap = alpha.ActionPoints.ParameterValue;
         window.FundButton();
@@ -190,7 +193,7 @@ public class BuildingsFundingTests : IDisposable
         Assert.Empty(GlobalManager.Instance.FundingManager.FundingList);
         Assert.True(window.IsWindowVisible);
         // Two payments give the first tier (+2), one the second (+1).
-        Assert.Equal(1, funding.GetFunder(alpha).FinalPosition);
+        Assert.Equal("Final position: 1", window.GetComponentsInChildren<UnityEngine.UI.Text>(true).Single(t => t.name == "Label").text);
         Assert.Equal(alphaBonus + 2, ApBonus(alpha));
         Assert.Equal(betaBonus + 1, ApBonus(beta));
 

@@ -360,7 +360,7 @@ public class Army : ISerializable
     /// <summary>
     /// Pays for one unit and queues it; a unit type already in recruitment takes it into its task.
     /// </summary>
-    private void BuyUnit(MilitaryUnit unitDefinition)
+    public void BuyUnit(MilitaryUnit unitDefinition)
     {
         if (!CanBuyUnit(unitDefinition))
         {

@@ -1,7 +1,14 @@
-using System;
+using System.Collections.Generic;
+using UnityEngine;
 
+/// <summary>
+/// Every handlerInterval days pays into each running funding, as the funding window's pay-in
+/// button does, when the country has the money for it.
+/// </summary>
 public class FundingHandler : ActionHandler
 {
+    public int handlerInterval = 10;
+
     public FundingHandler()
     {
         handlerName = "Funding Handler";
@@ -10,11 +17,31 @@ public class FundingHandler : ActionHandler
 
     public override ActionHandler GetCopyFor(AIPlayer aiPlayer)
     {
-        throw new NotImplementedException();
+        GameObject handlerObject = new GameObject();
+        FundingHandler copy = handlerObject.AddComponent<FundingHandler>();
+
+        copy.handlerInterval = handlerInterval;
+
+        copy.Initialize(aiPlayer);
+
+        return copy;
     }
 
     public override void HandleAction()
     {
-        throw new NotImplementedException();
+        GlobalFundingManager fundingManager = GlobalManager.Instance.FundingManager;
+        if (fundingManager == null || GlobalManager.Instance.timer.IsIntervalueHit(handlerInterval) == false)
+        {
+            return;
+        }
+
+        List<GlobalFunding> fundings = fundingManager.FundingList;
+        for (int i = 0; i < fundings.Count; i++)
+        {
+            if (fundings[i].FundingFinished == false && CurrentPlayer.Economy.Money.ParameterValue >= fundings[i].FundingMoneyCost)
+            {
+                fundings[i].GetFunder(CurrentPlayer).Fund();
+            }
+        }
     }
 }

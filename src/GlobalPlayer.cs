@@ -625,7 +625,21 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void SetupNewPlayer(Country defaultSettings) { throw new NotImplementedException(); }
 	public void Die() { throw new NotImplementedException(); }
 	public void GenerateNewAI(GlobalPlayer liberator) { throw new NotImplementedException(); }
-	public void LoadAiComponents() { throw new NotImplementedException(); }
+	/// <summary>
+	/// Called once the AI manager has made its AIs: of the AIs made for this player (the human's
+	/// AI settings), the one the save names by its index becomes its AIController (the first in a
+	/// new game; none for an index out of range).
+	/// </summary>
+	public void LoadAiComponents()
+	{
+		List<AIPlayer> ownAis = GlobalManager.Instance.AI.aiPlayers.FindAll(ai => ai.Player == this);
+		if (ownAis.Count > 0)
+		{
+			AIController = humanPlayerAiControllerIndex >= 0 && humanPlayerAiControllerIndex < ownAis.Count ? ownAis[humanPlayerAiControllerIndex] : null;
+		}
+	}
+
+	private int humanPlayerAiControllerIndex;
 
 	/// <summary>
 	/// The riot player saved with this player is one of the temporary players, which exist once
@@ -718,6 +732,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		definition.ChangedFlagId = ChangedFlagId ?? string.Empty;
 		definition.Provinces = new List<PlayerProvince>(provinces);
 		definition.RiotId = RiotPlayer != null ? RiotPlayer.ID : -1;
+		definition.HumanPlayerAiControllerIndex = GlobalManager.Instance.AI != null && AIController != null ? GlobalManager.Instance.AI.aiPlayers.FindAll(ai => ai.Player == this).IndexOf(AIController) : -1;
 	}
 
 	/// <summary>
@@ -733,6 +748,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void LoadValuesFromDefinition(GlobalPlayerDefinition definition)
 	{
 		loadedDefinition = definition;
+		humanPlayerAiControllerIndex = definition.HumanPlayerAiControllerIndex;
 		IsTemporaryPlayer = definition.IsTemporaryPlayer;
 		IsRiotPlayer = definition.IsRiotPlayer;
 		NoneExist = definition.NoneExist;

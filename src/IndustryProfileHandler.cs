@@ -1,7 +1,14 @@
-using System;
+using UnityEngine;
 
+/// <summary>
+/// Every handlerInterval days starts the industry program that turns the country to the profile's
+/// industry, while the country has another one and can start that program.
+/// </summary>
 public class IndustryProfileHandler : ActionHandler
 {
+    public IndustryLevel.Type industryProfile = IndustryLevel.Type.Mining_Production;
+    public int handlerInterval = 30;
+
     public IndustryProfileHandler()
     {
         handlerName = "Industry Profile Handler";
@@ -10,11 +17,42 @@ public class IndustryProfileHandler : ActionHandler
 
     public override ActionHandler GetCopyFor(AIPlayer aiPlayer)
     {
-        throw new NotImplementedException();
+        GameObject handlerObject = new GameObject();
+        IndustryProfileHandler copy = handlerObject.AddComponent<IndustryProfileHandler>();
+
+        copy.industryProfile = industryProfile;
+        copy.handlerInterval = handlerInterval;
+
+        copy.Initialize(aiPlayer);
+
+        return copy;
     }
 
     public override void HandleAction()
     {
-        throw new NotImplementedException();
+        if (GlobalManager.Instance.timer.IsIntervalueHit(handlerInterval) == false || CurrentPlayer.Economy.CurrentIndustryLevel.type == industryProfile)
+        {
+            return;
+        }
+
+        Program program = GlobalManager.Instance.programs.GetProgram(GetProgramType());
+        PlayerPrograms programs = CurrentPlayer.Programs;
+        if (program != null && programs.AvailableSlots > 0 && programs.CanImplementProgram(null, program))
+        {
+            programs.ImplementProgram(program, null);
+        }
+    }
+
+    private Program.ProgramType GetProgramType()
+    {
+        switch (industryProfile)
+        {
+            case IndustryLevel.Type.Agriculture:
+                return Program.ProgramType.industryToAgricultre;
+            case IndustryLevel.Type.Mining_Production:
+                return Program.ProgramType.industryToProduction;
+            default:
+                return Program.ProgramType.industryToServices;
+        }
     }
 }

@@ -190,6 +190,8 @@ public class SpyTerrorismTests : IDisposable
     {
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        // The computer countries stay idle here: a unique project of theirs would show its popup first.
+        gm.AI.aiPlayers.ForEach(ai => ai.RemoveFromUpdate());
         TerroristsFoundNotification notification = TerroristsFound(gm);
         PlayerProvince province = notification.CurrentPreparation.Province;
 

@@ -39,10 +39,18 @@ public class UiPopup : UiBaseWindow
     [SerializeField]
     private Text actionButtonLabel;
 
+    [SerializeField]
+    private UiEffectIcon effectIconPrefab;
+
+    [SerializeField]
+    private RectTransform effectsRoot;
+
     private string okButtonDefaultText;
     private string nextOpenSound;
     private List<EffectValue> nextEffects;
     private GlobalPlayer nextEffectsTarget;
+    private string nextNoEffectText;
+    private List<UiEffectIcon> effectIcons = new List<UiEffectIcon>();
 
     public UiWindowsManager.PopupDescription CurrentPopup { get; private set; }
 
@@ -107,6 +115,7 @@ public class UiPopup : UiBaseWindow
         {
             actionButtonLabel.text = popup.NoButtonText;
         }
+        ShowEffects(popup);
 
         Show();
     }
@@ -138,6 +147,7 @@ public class UiPopup : UiBaseWindow
     {
         nextEffects = effects;
         nextEffectsTarget = target;
+        nextNoEffectText = noEffectText;
     }
 
     /// <summary>
@@ -183,8 +193,34 @@ public class UiPopup : UiBaseWindow
     {
         popup.Effects = nextEffects;
         popup.EffectsTarget = nextEffectsTarget;
+        popup.NoEffectText = nextNoEffectText;
         nextEffects = null;
         nextEffectsTarget = null;
+        nextNoEffectText = null;
+    }
+
+    /// <summary>
+    /// One effect row per effect of the popup, with the flag of the player they are for; rows
+    /// left from an earlier popup are reused or hidden.
+    /// </summary>
+    private void ShowEffects(UiWindowsManager.PopupDescription popup)
+    {
+        int count = popup.Effects != null ? popup.Effects.Count : 0;
+        for (int i = effectIcons.Count; i < count; i++)
+        {
+            UiEffectIcon icon = Instantiate(effectIconPrefab);
+            icon.transform.SetParent(effectsRoot);
+            icon.transform.localScale = Vector3.one;
+            effectIcons.Add(icon);
+        }
+        for (int i = 0; i < effectIcons.Count; i++)
+        {
+            effectIcons[i].gameObject.SetActive(i < count);
+            if (i < count)
+            {
+                effectIcons[i].LoadEffect(popup.Effects[i], false, popup.EffectsTarget, null, popup.NoEffectText);
+            }
+        }
     }
 
     private void AddToShow(UiWindowsManager.PopupDescription popup)

@@ -27,6 +27,10 @@ public class UiWindowsManager : MonoBehaviour
         public string NoButtonText { get; set; }
         public List<EffectValue> Effects { get; set; }
         public GlobalPlayer EffectsTarget { get; set; }
+        /// <summary>
+        /// Shown in place of each effect's own text when set.
+        /// </summary>
+        public string NoEffectText { get; set; }
         public string OpenSound { get; set; }
         /// <summary>
         /// Shown with Yes and No buttons instead of OK.

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Programs and national projects: started from their windows, run day by day, cancelled and refunded.
@@ -25,6 +26,24 @@ public class ProgramsTests : IDisposable
     static void RunDaysUntil(Func<bool> cond, string what)
     {
         GamePlayer.RunUntil(cond, what);
+    }
+
+    /// <summary>The side bar icon (of type T) whose notification matches.</summary>
+    static T SideIcon<T>(Func<GameNotification, bool> match) where T : UiSideNotificationIcon
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(i => match(i.CurrentNotification));
+    }
+
+    /// <summary>The text of the shown effect rows below a view or window.</summary>
+    static string[] EffectRows(Component root)
+    {
+        return root.GetComponentsInChildren<UiEffectIcon>().Where(i => i.gameObject.activeInHierarchy)
+            .Select(i => i.effectName.text + " " + i.effectValue.text).ToArray();
+    }
+
+    static string ChildText(Component root, string name)
+    {
+        return root.GetComponentsInChildren<Text>(true).First(t => t.gameObject.name == name).text;
     }
 
     static GlobalManager StartAlpha()
@@ -54,6 +73,7 @@ public class ProgramsTests : IDisposable
         UiWindowsManager.PopupDescription popup = UnityUiRoot.Instance.PopupWindow.CurrentPopup;
         Assert.Equal("Program succeeded", popup.Title);
         Assert.Equal(20, popup.Effects.Single().Value);
+        Assert.Equal(new[] { "Monthly income +20" }, EffectRows(UnityUiRoot.Instance.PopupWindow));
         Assert.Contains(gm.notificationCenter.HintNotifications, n => n is HintNotification);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
@@ -90,9 +110,9 @@ public class ProgramsTests : IDisposable
         gm.programs.ShowProgramWindow(player, beta, Program.ProgramType.tradePromote);
         UnityUiRoot.Instance.ProgramWindow.Confirm();
 
-        // The side notification the program handler makes for a running program, clicked.
-        ProgramInProcess running = player.Programs.GetRunningProgram(Program.ProgramType.tradePromote, beta);
-        new ProgramNotification(running, GameNotificationCategory.PROGRAM).ExecuteAction();
+        // The side bar icon of the notification the program handler pushes for a running program, clicked.
+        GamePlayer.RunUntil(() => SideIcon<UiSideNotificationIcon>(n => n is ProgramNotification) != null, "program icon");
+        SideIcon<UiSideNotificationIcon>(n => n is ProgramNotification).NotificationAction();
         Assert.True(UnityUiRoot.Instance.ProgramWindow.IsWindowVisible);
         UnityUiRoot.Instance.ProgramWindow.Confirm();
 
@@ -138,8 +158,8 @@ public class ProgramsTests : IDisposable
         GlobalManager gm = StartAlpha();
         GlobalPlayer player = gm.Player;
 
-        // Industry needs HDI 50 and more resources than Alpha has: the program runs, holds the
-        // project slot, then frees it and leaves the level as it was.
+        // Industry needs HDI 50, Alpha has 40: the program runs, holds the project slot, then
+        // frees it and leaves the level as it was.
         gm.programs.ShowProgramWindow(player, null, Program.ProgramType.industryToProduction);
         UnityUiRoot.Instance.ProgramWindow.Confirm();
         Assert.Equal(0, player.Programs.AvailableSlots);
@@ -218,6 +238,61 @@ public class ProgramsTests : IDisposable
         // After the cooldown the root can be started again.
         GamePlayer.RunUntil(() => schools.IsProjectReadyToActivation, "cooldown over");
         Assert.True(schools.HaveResources(player, null));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void ProjectsWindowFromTheSlotIconStartsAProjectFromItsView()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        GamePlayer.RunUntil(() => SideIcon<UiEmptyProjectSlot>(n => true) != null, "free slot icon");
+        SideIcon<UiEmptyProjectSlot>(n => true).NotificationAction();
+        UiProjectsWindow window = UnityUiRoot.Instance.ProjectsWindow;
+        Assert.True(window.IsWindowVisible, GamePlayer.Errors());
+
+        // The society category's toggle shows its project views, each with its effect rows.
+        UiProjectCategoryToggle society = UnityEngine.Object.FindObjectsOfType<UiProjectCategoryToggle>()
+            .Single(t => t.Category != null && t.Category.descriptionTextKey == "PROJECTS_SOCIETY");
+        society.CurrentToggle.isOn = true;
+        society.StateChanged(true);
+        UiSingleProjectView schools = window.CurrentCategory.ViewsDictionary["SCHOOLS"].ProjectView;
+        Assert.True(schools.gameObject.activeInHierarchy);
+        Assert.Equal(new[] { "HDI +10" }, EffectRows(schools));
+        Assert.Equal(new[] { "Project slots +1" }, EffectRows(window.CurrentCategory.ViewsDictionary["UNIVERSITIES"].ProjectView));
+
+        schools.OnButtonClickAction();
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+        Assert.Equal(Program.ProgramState.Inplementing, schools.CurrentProject.State);
+        GamePlayer.RunUntil(() => schools.CurrentProject.IsProjectActive, "project active");
+        Assert.Equal(schools.ActiveColor, schools.BackgroundImage.color);
+        Assert.Equal(new[] { "HDI +10" }, EffectRows(UnityUiRoot.Instance.PopupWindow));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void IndustryProfilesInTheProjectsWindowAndTheIndustryProgramReachingOne()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        UiProjectsWindowDetails window = UnityUiRoot.Instance.ProjectFullscreenWindow;
+        window.Show();
+        UiIndustryProfileView industry = UnityEngine.Object.FindObjectsOfType<UiIndustryProfileView>().Single(v => v.Label.text == "Industry");
+        industry.ShowDetails();
+        UiIndustryProfileView details = UnityEngine.Object.FindObjectsOfType<UiIndustryProfileView>().Single(v => v != industry && v.Label.text == "Industry");
+        Assert.Equal("40/50", ChildText(details, "hdiLabel"));
+        window.HideWindow();
+
+        // The schools project lifts Alpha's HDI to the 50 industry needs; the program then reaches it.
+        Project schools = player.Programs.GetProject("SCHOOLS");
+        Assert.True(player.Programs.StartProject(schools));
+        GamePlayer.RunUntil(() => schools.IsProjectActive, "schools active");
+        UnityUiRoot.Instance.PopupWindow.ClickOk();
+        gm.programs.ShowProgramWindow(player, null, Program.ProgramType.industryToProduction);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+        GamePlayer.RunUntil(() => player.Economy.CurrentIndustryLevel.type == IndustryLevel.Type.Mining_Production, "industry reached");
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance.PopupWindow.IsWindowVisible && UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description == "Industry", "industry popup");
+        Assert.Equal(1, player.Programs.AvailableSlots);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

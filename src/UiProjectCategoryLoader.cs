@@ -25,7 +25,8 @@ public class UiProjectCategoryLoader : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each project place of the category shows the player's project of its name.
+	/// Each project place of the category shows the player's project of its name; a view's click
+	/// opens the project's details in the window.
 	/// </summary>
 	public void LoadProjectViews(UiProjectsWindow window)
 	{
@@ -39,6 +40,8 @@ public class UiProjectCategoryLoader : MonoBehaviour
 			if (project != null && positions[i].ProjectView != null)
 			{
 				positions[i].ProjectView.LoadProject(project);
+				positions[i].ProjectView.OnProjectClick -= window.LoadProjectDetails;
+				positions[i].ProjectView.OnProjectClick += window.LoadProjectDetails;
 			}
 			if (!viewsDictionary.ContainsKey(projectName))
 			{

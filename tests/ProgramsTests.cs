@@ -261,7 +261,18 @@ public class ProgramsTests : IDisposable
         Assert.Equal(new[] { "HDI +10" }, EffectRows(schools));
         Assert.Equal(new[] { "Project slots +1" }, EffectRows(window.CurrentCategory.ViewsDictionary["UNIVERSITIES"].ProjectView));
 
+        PlayerLoopRunner.RunFrames(2);
+        UiSimplifiedProjectView[] rows = UnityEngine.Object.FindObjectsOfType<UiSimplifiedProjectView>();
+        Assert.Equal(new[] { "Schools", "Universities" }, rows.Select(r => ChildText(r, "projectNameLabel")));
+        // A row of the list shows its project in the category views.
+        rows[1].OnClick();
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Same(society.CategoryLoader, window.CurrentCategory);
+
+        // Clicking the view shows its details and opens the start window.
         schools.OnButtonClickAction();
+        UiSingleProjectView details = UnityEngine.Object.FindObjectsOfType<UiSingleProjectView>().Single(v => v != schools && v.CurrentProject == schools.CurrentProject);
+        Assert.Equal("Schools", ChildText(details, "projectNameLabel"));
         UnityUiRoot.Instance.ProgramWindow.Confirm();
         Assert.Equal(Program.ProgramState.Inplementing, schools.CurrentProject.State);
         GamePlayer.RunUntil(() => schools.CurrentProject.IsProjectActive, "project active");

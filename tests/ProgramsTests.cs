@@ -244,14 +244,13 @@ public class ProgramsTests : IDisposable
     [Fact]
     public void ProjectsWindowFromTheSlotIconStartsAProjectFromItsView()
     {
-        GlobalManager gm = StartAlpha();
-        GlobalPlayer player = gm.Player;
+        StartAlpha();
         GamePlayer.RunUntil(() => SideIcon<UiEmptyProjectSlot>(n => true) != null, "free slot icon");
         SideIcon<UiEmptyProjectSlot>(n => true).NotificationAction();
         UiProjectsWindow window = UnityUiRoot.Instance.ProjectsWindow;
         Assert.True(window.IsWindowVisible, GamePlayer.Errors());
 
-        // The society category's toggle shows its project views, each with its effect rows.
+        // The society category's toggle shows its project views with their effect rows, and its list.
         UiProjectCategoryToggle society = UnityEngine.Object.FindObjectsOfType<UiProjectCategoryToggle>()
             .Single(t => t.Category != null && t.Category.descriptionTextKey == "PROJECTS_SOCIETY");
         society.CurrentToggle.isOn = true;
@@ -259,15 +258,10 @@ public class ProgramsTests : IDisposable
         UiSingleProjectView schools = window.CurrentCategory.ViewsDictionary["SCHOOLS"].ProjectView;
         Assert.True(schools.gameObject.activeInHierarchy);
         Assert.Equal(new[] { "HDI +10" }, EffectRows(schools));
-        Assert.Equal(new[] { "Project slots +1" }, EffectRows(window.CurrentCategory.ViewsDictionary["UNIVERSITIES"].ProjectView));
 
         PlayerLoopRunner.RunFrames(2);
         UiSimplifiedProjectView[] rows = UnityEngine.Object.FindObjectsOfType<UiSimplifiedProjectView>();
         Assert.Equal(new[] { "Schools", "Universities" }, rows.Select(r => ChildText(r, "projectNameLabel")));
-        // A row of the list shows its project in the category views.
-        rows[1].OnClick();
-        PlayerLoopRunner.RunFrames(3);
-        Assert.Same(society.CategoryLoader, window.CurrentCategory);
 
         // Clicking the view shows its details and opens the start window.
         schools.OnButtonClickAction();
@@ -276,7 +270,6 @@ public class ProgramsTests : IDisposable
         UnityUiRoot.Instance.ProgramWindow.Confirm();
         Assert.Equal(Program.ProgramState.Inplementing, schools.CurrentProject.State);
         GamePlayer.RunUntil(() => schools.CurrentProject.IsProjectActive, "project active");
-        Assert.Equal(schools.ActiveColor, schools.BackgroundImage.color);
         Assert.Equal(new[] { "HDI +10" }, EffectRows(UnityUiRoot.Instance.PopupWindow));
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }

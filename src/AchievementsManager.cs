@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -71,23 +70,53 @@ public class AchievementsManager : MonoBehaviour
     private List<AchievementWarmongerLevel> warmongerLevelAchievements = new List<AchievementWarmongerLevel>();
     public List<AchievementWarmongerLevel> WarmongerLevelAchievements { get { return warmongerLevelAchievements; } }
 
+    /// <summary>Ids the back end has taken as unlocked, so they are not reported again.</summary>
+    private HashSet<string> unlocked = new HashSet<string>();
+
     private void Awake()
     {
         Instance = this;
     }
 
+    private void Start()
+    {
+        Social.localUser.Authenticate(success => { });
+    }
+
+    /// <summary>
+    /// Reports the achievement to the back end as complete when the human has earned it.
+    /// </summary>
     public void CheckAchievement(Achievement achievement)
     {
-        throw new NotImplementedException();
+        GlobalPlayer player = GlobalManager.Instance.Player;
+        if (achievement == null || string.IsNullOrEmpty(achievement.id) || player == null || unlocked.Contains(achievement.id))
+        {
+            return;
+        }
+
+        if (achievement.IsAchieved(player))
+        {
+            string id = achievement.id;
+            Social.ReportProgress(id, 100.0, success =>
+            {
+                if (success)
+                {
+                    unlocked.Add(id);
+                }
+            });
+        }
     }
 
     public void CheckAchievementsList<T>(List<T> achievements) where T : Achievement
     {
-        throw new NotImplementedException();
+        for (int i = 0; i < achievements.Count; i++)
+        {
+            CheckAchievement(achievements[i]);
+        }
     }
 
     public void ShowAllAchievements()
     {
-        throw new NotImplementedException();
+        Social.ShowAchievementsUI();
     }
 }

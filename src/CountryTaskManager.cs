@@ -621,7 +621,7 @@ public class CountryTaskManager : MonoBehaviour, ITick
 				int day = int.Parse(array[3]);
 				// The deadline, like TimeWhenEnd, is stored as the current day plus the days left
 				// until the parsed date.
-				task.WhenTimeRestrictionFails = currentDay + GameTimer.GetDaysToDate(day, month, year);
+				task.WhenTimeRestrictionFails = currentDay + GameTimer.GetDaysToDate(year, month, day);
 			}
 			else
 			{
@@ -658,7 +658,7 @@ public class CountryTaskManager : MonoBehaviour, ITick
 		// Passing true makes sure a load never resets the player's gold or action points.
 		InitTimeAndLocalization(true);
 		Task task = null;
-		NewTask = source.NewTask;
+		NewTask = source.NewTaskFancy;
 		ActiveTasks.Clear();
 		List<Task> activeTasksFancy = source.ActiveTasksFancy;
 		// Saved tasks are matched to the configured tasks by uniqueId; saved ids that have no

@@ -55,8 +55,21 @@ public class EndGameSettings
         DayWhenEnd = timer.GetCurentTime() + timer.GetDaysToDate(yearWhenGameEnds, monthWhenGameEnds, dayWhenGameEnds);
     }
 
+    /// <summary>Localized texts of the end window, set by LoadLocalization.</summary>
+    public string SuccessTitle { get; private set; }
+    public string SuccessText { get; private set; }
+    public string FailTitle { get; private set; }
+    public string FailText { get; private set; }
+
+    /// <summary>
+    /// Looks up the end window's texts from their keys in the current language.
+    /// </summary>
     public void LoadLocalization()
     {
-        throw new NotImplementedException();
+        LanguageManager languageManager = LanguageManager.Instance;
+        SuccessTitle = languageManager.GetValue(successTitleKey);
+        SuccessText = languageManager.GetValue(successTextKey);
+        FailTitle = languageManager.GetValue(failTitleKey);
+        FailText = languageManager.GetValue(failTextKey);
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -8,8 +7,28 @@ public class LeaderboardsManager : MonoBehaviour
 {
     public static LeaderboardsManager Instance { get; private set; }
 
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    /// <summary>
+    /// Shows the platform's leaderboards, signing the player in first when needed.
+    /// </summary>
     public void ShowLeaderboarsGui()
     {
-        throw new NotImplementedException();
+        if (Social.localUser.authenticated)
+        {
+            Social.ShowLeaderboardUI();
+            return;
+        }
+
+        Social.localUser.Authenticate(success =>
+        {
+            if (success)
+            {
+                Social.ShowLeaderboardUI();
+            }
+        });
     }
 }

@@ -16,13 +16,45 @@ public class ScoreRankRewards
     /// <summary>The rank these rewards were last given for.</summary>
     public int Rank { get; set; }
 
+    /// <summary>The player holding these rewards, until Deactivate.</summary>
+    private GlobalPlayer Owner { get; set; }
+
+    /// <summary>
+    /// Starts every reward effect on the player for the duration, named after the ranking. When
+    /// restoring (ignoreApplyOnce) the one-time effects are skipped, as they were already applied.
+    /// </summary>
     public void ActivateOnPlayer(GlobalPlayer player, int rank, int duration, string title, Sprite icon, bool ignoreApplyOnce)
     {
-        throw new NotImplementedException();
+        Owner = player;
+        Rank = rank;
+        for (int i = 0; i < rewardsList.Count; i++)
+        {
+            if (ignoreApplyOnce && rewardsList[i].Behaviour == EffectValue.EffBehaviour.applyOnce)
+            {
+                continue;
+            }
+
+            // The end day is counted again from today, as the same rewards return every cycle.
+            rewardsList[i].DayWhenEnd = 0;
+            rewardsList[i].AppyCreate(player, null, duration, null, null, title, null, icon, null, null);
+            rewardsList[i].ApplyStart(player, null);
+        }
     }
 
+    /// <summary>
+    /// Ends the reward effects on the player that holds them.
+    /// </summary>
     public void Deactivate()
     {
-        throw new NotImplementedException();
+        if (Owner == null)
+        {
+            return;
+        }
+
+        for (int i = 0; i < rewardsList.Count; i++)
+        {
+            rewardsList[i].ApplyEnd(Owner, null);
+        }
+        Owner = null;
     }
 }

@@ -34,6 +34,8 @@ public class TasksRankingTests : IDisposable
     public void Dispose()
     {
         Social.Active = platform;
+        string saves = System.IO.Path.Combine(Scenes.DataPath, "Saves");
+        if (System.IO.Directory.Exists(saves)) System.IO.Directory.Delete(saves, true);
         PlayerLoopRunner.Reset();
     }
 
@@ -195,6 +197,35 @@ public class TasksRankingTests : IDisposable
 
         end.ClickMainMenu();
         GamePlayer.WaitForMainMenu();
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void SavedGameKeepsTheRankingRewardAndTheActiveTask()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        Dictionary<string, int> before = gm.Countries.Gplayers.ToDictionary(p => p.Country.id, p => p.Economy.Money.IterativeAddedMoneyPerMonth);
+        UiTimeControlView.Instance.FastTime();
+        RunUntil(() => gm.RankingManager.PreviousRanking != null && gm.tasks.ActiveTasks.Count == 1, "ranking ended, task offered");
+        string top = gm.RankingManager.PreviousRanking.WinnersDictionary.Keys.Single().Country.id;
+        UiTimeControlView.Instance.PauseTime();
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        string name = UnityUiRoot.Instance.SaveWindow.GetComponentInChildren<InputField>(true).text;
+        UnityUiRoot.Instance.SaveWindow.CreateNewSave();
+        PlayerLoopRunner.RunFrames(5);
+
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        UnityUiRoot ui = UnityUiRoot.Instance;
+        UnityUiRoot.Instance.SaveWindow.GetComponentsInChildren<UiSaveEntry>().Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
+        RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != ui && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+
+        GlobalPlayer winner = gm.RankingManager.PreviousRanking.WinnersDictionary.Keys.Single();
+        Assert.Equal(top, winner.Country.id);
+        Assert.Equal(before[top] + 20, winner.Economy.Money.IterativeAddedMoneyPerMonth);
+        Assert.Equal("TASK_ROADS", gm.tasks.ActiveTasks.Single().uniqueId);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

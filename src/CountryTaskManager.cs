@@ -621,7 +621,7 @@ public class CountryTaskManager : MonoBehaviour, ITick
 				int day = int.Parse(array[3]);
 				// The deadline, like TimeWhenEnd, is stored as the current day plus the days left
 				// until the parsed date.
-				task.WhenTimeRestrictionFails = currentDay + GameTimer.GetDaysToDate(year, month, day);
+				task.WhenTimeRestrictionFails = currentDay + GameTimer.GetDaysToDate(day, month, year);
 			}
 			else
 			{

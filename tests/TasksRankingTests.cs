@@ -13,15 +13,17 @@ public class TasksRankingTests : IDisposable
     class RecordingPlatform : ISocialPlatform, ILocalUser
     {
         public readonly List<string> Reported = new List<string>();
-        public bool authenticated { get { return true; } }
+        public readonly List<string> Shown = new List<string>();
+        public bool SignsIn = true;
+        public bool authenticated { get; private set; }
         public string userName { get { return "tester"; } }
         public string id { get { return "1"; } }
         public ILocalUser localUser { get { return this; } }
-        public void Authenticate(Action<bool> callback) { callback(true); }
+        public void Authenticate(Action<bool> callback) { authenticated = SignsIn; callback(SignsIn); }
         public void ReportProgress(string achievementID, double progress, Action<bool> callback) { Reported.Add(achievementID); callback(true); }
         public void ReportScore(long score, string board, Action<bool> callback) { callback(true); }
-        public void ShowAchievementsUI() { }
-        public void ShowLeaderboardUI() { }
+        public void ShowAchievementsUI() { Shown.Add("achievements"); }
+        public void ShowLeaderboardUI() { Shown.Add("leaderboards"); }
     }
 
     readonly ISocialPlatform platform = Social.Active;
@@ -185,13 +187,14 @@ public class TasksRankingTests : IDisposable
     }
 
     [Fact]
-    public void MiniCampaignIsLostAtItsEndDateAndGoesBackToTheMenu()
+    public void MiniCampaignIsLostAtItsTaskDeadlineAndGoesBackToTheMenu()
     {
         GlobalManager gm = StartBetaCampaign("BETA_RAILWAYS");
         UiScoreRankingEndGame end = UnityUiRoot.Instance.ScoreRankEndgameWindow;
         RunUntil(() => end.IsWindowVisible, "end window");
         Assert.False(end.IsWin);
-        Assert.Equal(new DateTime(2020, 1, 20), gm.timer.CurrDate);
+        // The task's deadline (the tenth) ends it before the campaign's end date (the twentieth).
+        Assert.Equal(new DateTime(2020, 1, 11), gm.timer.CurrDate);
         Assert.Contains("Too late", Texts(end));
         Assert.Contains("The railways were not built in time.", Texts(end));
 
@@ -226,6 +229,26 @@ public class TasksRankingTests : IDisposable
         Assert.Equal(top, winner.Country.id);
         Assert.Equal(before[top] + 20, winner.Economy.Money.IterativeAddedMoneyPerMonth);
         Assert.Equal("TASK_ROADS", gm.tasks.ActiveTasks.Single().uniqueId);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void PauseMenuShowsThePlatformsAchievementsAndLeaderboardsOnlyWhenSignedIn()
+    {
+        GamePlayer.OpenMainMenu();
+        GamePlayer.NewGame("ALPHA");
+        UiPauseMenu menu = UnityUiRoot.Instance.PauseMenu;
+        menu.Show();
+        RecordingPlatform refused = new RecordingPlatform { SignsIn = false };
+        Social.Active = refused;
+        menu.ShowLeaderboards();
+        Assert.Empty(refused.Shown);
+
+        RecordingPlatform recorder = new RecordingPlatform();
+        Social.Active = recorder;
+        menu.ShowAchievements();
+        menu.ShowLeaderboards();
+        Assert.Equal(new[] { "achievements", "leaderboards" }, recorder.Shown);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

@@ -124,6 +124,7 @@ public class TasksRankingTests : IDisposable
 
         window.GetComponentsInChildren<Button>().Single(b => b.name == "Resign").onClick.Invoke();
         int score = gm.Player.ScorePoints.ParameterValue;
+        Assert.Equal("You will lose 20 score points", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
         UnityUiRoot.Instance.PopupWindow.ClickYes();
         Assert.Equal(score - 20, gm.Player.ScorePoints.ParameterValue);
         Assert.DoesNotContain(task, gm.tasks.ActiveTasks);

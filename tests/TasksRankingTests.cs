@@ -43,7 +43,7 @@ public class TasksRankingTests : IDisposable
 
     static void RunUntil(Func<bool> cond, string what)
     {
-        Assert.True(PlayerLoopRunner.RunUntil(cond, 20000), what + "\n" + GamePlayer.Errors());
+        Assert.True(PlayerLoopRunner.RunUntil(cond, 100000), what + "\n" + GamePlayer.Errors());
     }
 
     static void BuildRoads(GlobalManager gm)

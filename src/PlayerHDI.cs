@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.Serialization;
+using UnityEngine;
 
 /// <summary>
 /// Human development index: a basic level from the economic development tier, a modifier from
@@ -11,6 +12,7 @@ public class PlayerHDI : IntParameter
 	private int hdiLevelBasic;
 	private int hdiLevelMod;
 	private int hdiValueFromBlockIntegration;
+	private float hdiFromBlockIntegrationModifier;
 
 	public PlayerHDI()
 	{
@@ -52,8 +54,50 @@ public class PlayerHDI : IntParameter
 		get { return hdiLevelBasic + hdiLevelMod + hdiValueFromBlockIntegration; }
 	}
 
+	/// <summary>
+	/// Effect hook of the block integrators (as GdpFromBlockIntegrationModifier on the GDP): the
+	/// share of the other members' HDI that the block leader gets.
+	/// </summary>
+	public float HdiFromBlockIntegrationModifier
+	{
+		get { return hdiFromBlockIntegrationModifier; }
+		set
+		{
+			hdiFromBlockIntegrationModifier = value;
+			RecalculateHdiFromBlock();
+		}
+	}
+
 	public void RecalculateHdiFromBlock()
 	{
-		throw new NotImplementedException();
+		hdiValueFromBlockIntegration = RecalculateBlock(hdiFromBlockIntegrationModifier);
+	}
+
+	/// <summary>
+	/// Only the block leader gets a part: each other member's HDI (without its own block part)
+	/// times the modifier, rounded per member. Example: members at 40 and 25 with 0.1 give 4 + 3 = 7.
+	/// </summary>
+	public int RecalculateBlock(float modifier)
+	{
+		if (Owner == null)
+		{
+			return 0;
+		}
+		Block block = Owner.MemberOfBlock;
+		int result = 0;
+		if (block != null && block.Leader == Owner)
+		{
+			for (int i = 0; i < block.PlayersInBlock.Count; i++)
+			{
+				GlobalPlayer member = block.PlayersInBlock[i];
+				if (member == null || member == Owner)
+				{
+					continue;
+				}
+				PlayerHDI memberHdi = member.Economy.HDI;
+				result += Mathf.RoundToInt((memberHdi.HdiLevelBasic + memberHdi.HdiLevelMod) * modifier);
+			}
+		}
+		return result;
 	}
 }

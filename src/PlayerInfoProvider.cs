@@ -54,9 +54,14 @@ public class PlayerInfoProvider : MonoBehaviour
 		return GetPlayer(human).Economy.Debt.GetMonthlyCosts();
 	}
 
+	/// <summary>
+	/// The monthly block upkeep in money; only a block leader pays one.
+	/// </summary>
 	public int GetPlayerBlockMaintence(bool human)
 	{
-		throw new NotImplementedException();
+		PlayerMoney money = GetPlayer(human).Economy.Money;
+		money.RecalculateGdpFromBlock();
+		return money.BlockMaintenanceCost;
 	}
 
 	public float GetGDPPerCapita(bool human)

@@ -11,6 +11,8 @@ public class PlayerMoney : IntParameter
 	[SerializeField]
 	private int iterativeAddedMoneyPerMonth;
 
+	private int blockMaintenanceCost;
+
 	public PlayerMoney()
 	{
 	}
@@ -65,14 +67,24 @@ public class PlayerMoney : IntParameter
 	}
 
 	/// <summary>
-	/// Monthly costs: debt interest, project upkeep (scaled by the project cost mods and the
-	/// economy control's project cost bonus), army upkeep and warhead maintenance. With a tooltip
-	/// element it also fills that element's lines.
+	/// The block upkeep in money, as of the last RecalculateGdpFromBlock.
+	/// </summary>
+	public int BlockMaintenanceCost
+	{
+		get { return blockMaintenanceCost; }
+	}
+
+	/// <summary>
+	/// Monthly costs: debt interest, block upkeep, project upkeep (scaled by the project cost mods
+	/// and the economy control's project cost bonus), army upkeep and warhead maintenance. With a
+	/// tooltip element it also fills that element's lines.
 	/// </summary>
 	public int GetTotalMonthyCost(UpperMenuElement tooltip = null)
 	{
 		GlobalPlayerEconomy economy = Owner.Economy;
 		int debtCost = economy.Debt.GetMonthlyCosts();
+		RecalculateGdpFromBlock();
+		int blockCost = blockMaintenanceCost;
 		float projectMods = Owner.CustomSettings.ProjectMoneyCostMod * Owner.CustomSettings.NgoProjectMoneyCostMod
 			* GlobalManager.Instance.voting.GetProjectCostBonus(Owner.EconomyControl.ParameterValueClamped);
 		int projectCost = Mathf.CeilToInt(economy.ProjectMoneyCost * projectMods);
@@ -82,12 +94,13 @@ public class PlayerMoney : IntParameter
 		if(tooltip != null)
 		{
 			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.debtCost, debtCost, true);
+			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.blockCost, blockCost, true);
 			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.ProjectMoneyTotalCost, projectCost, true);
 			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.ArmyUpkeepCost, armyCost, true);
 			tooltip.AddTooltipLine((int)UpperMenuMoney.IconTypes.warheadsCost, warheadsCost, true);
 		}
 
-		return debtCost + projectCost + armyCost + warheadsCost;
+		return debtCost + blockCost + projectCost + armyCost + warheadsCost;
 	}
 
 	/// <summary>
@@ -98,8 +111,27 @@ public class PlayerMoney : IntParameter
 		return GetTotalMonthyIncome() - GetTotalMonthyCost();
 	}
 
+	/// <summary>
+	/// The block upkeep in money: only the leader pays it, maintenceMoneyPercentGPD of each other
+	/// member's GDP (the maintenance the block window shows for a member), e.g. GDP 1000 and 500
+	/// at 0.01 give 15.
+	/// </summary>
 	public void RecalculateGdpFromBlock()
 	{
-		throw new NotImplementedException();
+		blockMaintenanceCost = 0;
+		Block block = Owner == null ? null : Owner.MemberOfBlock;
+		if (block != null && block.Leader == Owner)
+		{
+			float percent = GlobalManager.Instance.blocks.maintenceMoneyPercentGPD;
+			float cost = 0f;
+			for (int i = 0; i < block.PlayersInBlock.Count; i++)
+			{
+				if (block.PlayersInBlock[i] != Owner)
+				{
+					cost += block.PlayersInBlock[i].Economy.GDP.ParameterValue * percent;
+				}
+			}
+			blockMaintenanceCost = Mathf.RoundToInt(cost);
+		}
 	}
 }

@@ -40,10 +40,11 @@ public class RelationsTests : IDisposable
         RelationManager rel = gm.relations;
         PlayerLoopRunner.RunFrames(60);
 
-        // All share the civilization; Beta and Gamma the culture too; Alpha and Gamma are historic enemies.
+        // All share the civilization; Beta and Gamma the culture too, and the starting block led by Beta;
+        // Alpha and Gamma are historic enemies.
         float alphaBeta = 50 + rel.sameCivilization;
         Assert.Equal(alphaBeta, rel.GetPlayerRelation(P("ALPHA"), P("BETA")));
-        Assert.Equal(50 + rel.sameCivilization + rel.sameCulture, rel.GetPlayerRelation(P("GAMMA"), P("BETA")));
+        Assert.Equal(50 + rel.sameCivilization + rel.sameCulture + rel.joinLeaveBlockRelationsLeader, rel.GetPlayerRelation(P("GAMMA"), P("BETA")));
         Assert.Equal(50 + rel.sameCivilization + gm.Scenario.defaultHistoricEnemyRelation, rel.GetPlayerRelation(P("ALPHA"), P("GAMMA")));
         Assert.True(rel.GetRelationClass(P("ALPHA").ID, P("BETA").ID).IsConnectedByLand);
 

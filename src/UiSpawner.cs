@@ -194,7 +194,9 @@ public class UiSpawner : MonoBehaviour
       return 0;
     }
 
-    return -1;
+    // Without a window on both sides there is no depth to compare: equal. A fixed -1 here put such
+    // an element below everything and below itself, and the sort fails on a longer list.
+    return 0;
   }
 
   private void SwitchElemntsOnList(List<Transform> listToHide, bool show)

@@ -297,6 +297,8 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
                     CalculateBonusIntegrator(currentIntegrator);
                     currentIntegrator.OnActivation(true);
                     CalculateBonusIntegrator(currentIntegrator);
+                    // No longer being implemented: its implementation notification ends.
+                    CurrentBlockIntegrator = null;
                 }
             }
             else if (currentIntegrator.CurrState == BlockIntergrator.State.cooldown)

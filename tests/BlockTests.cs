@@ -27,6 +27,7 @@ public class BlockTests : IDisposable
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("BETA");
         UiTimeControlView.Instance.FastTime();
+        PlayerLoopRunner.RunFrames(5);
         return gm;
     }
 
@@ -113,6 +114,66 @@ public class BlockTests : IDisposable
         Assert.Null(alpha.MemberOfBlock);
         Assert.Equal(2, block.PlayersInBlock.Count);
         Assert.Equal(alphaBeta, rel.GetPlayerRelation(alpha, beta));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    // The bloc button of the circle menu on a fellow member: the bloc's integration window.
+    static UiBlockIntegrationWindow BlockWindowOn(string countryId)
+    {
+        GlobalManager gm = GlobalManager.Instance;
+        gm.camSelector.SelectProvince(P(countryId).CapialProvince);
+        UiBlockIntegrationWindow w = UnityUiRoot.Instance.BlockWindow;
+        w.CurrBlock = gm.Player.MemberOfBlock;
+        w.Show();
+        PlayerLoopRunner.RunFrames(2);
+        return UnityUiRoot.Instance.BlockWindow;
+    }
+
+    [Fact]
+    public void IntegratorActivatesItsBonusStandsAndStopsIntoCooldown()
+    {
+        GlobalManager gm = StartBeta();
+        GlobalPlayer beta = gm.Player, gamma = P("GAMMA");
+        Block block = beta.MemberOfBlock;
+        BlockIntergrator integrator = gm.blocks.Integrators.Single();
+        float needed = block.MinimumNeededRelation;
+
+        UiBlockIntegrationWindow window = BlockWindowOn("GAMMA");
+        Assert.True(window.IsWindowVisible, GamePlayer.Errors());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+        window.ActiveCurrentIntergrator();
+        Assert.Equal(BlockIntergrator.State.inplementing, integrator.CurrState);
+
+        // Its side icon cancels it, once confirmed.
+        GamePlayer.RunUntil(() => UnityEngine.Object.FindObjectOfType<UiBlockIntegratorNotificationIcon>() != null, "integrator icon");
+        UnityEngine.Object.FindObjectOfType<UiBlockIntegratorNotificationIcon>().NotificationAction();
+        UnityUiRoot.Instance.PopupWindow.ClickYes();
+        Assert.Equal(BlockIntergrator.State.ready, integrator.CurrState);
+        Assert.Null(gm.blocks.CurrentBlockIntegrator);
+
+        window.ActiveCurrentIntergrator();
+        Assert.Same(integrator, gm.blocks.CurrentBlockIntegrator);
+        RunDays(gm.blocks.itegratorInplementationDuration + 1);
+        Assert.Equal(BlockIntergrator.State.active, integrator.CurrState);
+        Assert.Null(gm.blocks.CurrentBlockIntegrator);
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        Assert.True(popup.IsWindowVisible);
+        popup.ClickOk();
+        Assert.Equal(needed + integrator.addedMinimalBlockRelation, block.MinimumNeededRelation);
+        Assert.Equal(0.5f, beta.Economy.GDP.GdpFromBlockIntegrationModifier);
+        int hdiPart = Mathf.RoundToInt((gamma.Economy.HDI.HdiLevelBasic + gamma.Economy.HDI.HdiLevelMod) * 0.2f);
+        Assert.Equal(hdiPart, beta.Economy.HDI.HdiValueFromBlockIntegration);
+        RunDays(40);
+        Assert.Equal(BlockIntergrator.State.active, integrator.CurrState);
+        Assert.Equal(0.5f, beta.Economy.GDP.GdpFromBlockIntegrationModifier);
+
+        // Stopping it ends its effects and starts the cooldown; then it is ready again.
+        window.ActiveCurrentIntergrator();
+        Assert.Equal(BlockIntergrator.State.cooldown, integrator.CurrState);
+        Assert.Equal(needed, block.MinimumNeededRelation);
+        Assert.Equal(0f, beta.Economy.GDP.GdpFromBlockIntegrationModifier);
+        RunDays(gm.blocks.cooldownAfterIntegratorEnd + 1);
+        Assert.Equal(BlockIntergrator.State.ready, integrator.CurrState);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

@@ -518,9 +518,8 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
     }
     private void AddFailureCooldown(GlobalPlayer leader)
     {
-        // Uses GetCurentDay, while the failure paths in CerateNewBlock and JoinPlayerToBlock use
-        // GetCurentTime for the same field.
-        leader.DayWhenJoiningToBlockWillBeAvailable = GlobalManager.Instance.timer.GetCurentDay() + CooldownAfterInvitationFailure;
+        // The game day, as on the failure paths of CerateNewBlock and JoinPlayerToBlock.
+        leader.DayWhenJoiningToBlockWillBeAvailable = GlobalManager.Instance.timer.GetCurentTime() + CooldownAfterInvitationFailure;
     }
 
     private void AddMemberToBlock(GlobalPlayer blockLeader, GlobalPlayer newMember)

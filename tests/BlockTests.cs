@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Blocs: the starting bloc, creating, joining and leaving through the bloc window, integrators.
@@ -174,6 +175,89 @@ public class BlockTests : IDisposable
         Assert.Equal(0f, beta.Economy.GDP.GdpFromBlockIntegrationModifier);
         RunDays(gm.blocks.cooldownAfterIntegratorEnd + 1);
         Assert.Equal(BlockIntergrator.State.ready, integrator.CurrState);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void LeaderRenamesTheBlocFromItsWindowAndRestoresTheStartingName()
+    {
+        GlobalManager gm = StartBeta();
+        Block block = gm.Player.MemberOfBlock;
+        UiBlockIntegrationWindow window = BlockWindowOn("GAMMA");
+        PlayerLoopRunner.RunFrames(2);
+        UiBlockMember info = window.GetComponentInChildren<UiBlockMember>();
+        Assert.Equal("Southern Pact", info.Label.text);
+        Assert.Equal("-" + gm.PlayerInfo.GetPlayerBlockMaintence(true), window.GetComponentInChildren<UiBlockCost>().Label.text);
+
+        info.ShowBlocChangeNameWindow();
+        UiBlockChangeNameWindow rename = UnityUiRoot.Instance.BlockChangeNameWindow;
+        Assert.True(rename.IsWindowVisible);
+        InputField field = rename.GetComponentInChildren<InputField>(true);
+        Assert.Equal("Southern Pact", field.text);
+        // A name must begin with a letter.
+        field.text = "1 Beta Union";
+        Assert.Equal("Beta Union", field.text);
+        rename.ConfirmBlocChangeName();
+        Assert.False(rename.IsWindowVisible);
+        Assert.Equal("Beta Union", block.BlockName);
+        PlayerLoopRunner.RunFrames(2);
+        Assert.Equal("Beta Union", info.Label.text);
+
+        rename.ShowWindow();
+        rename.RestoreDefaultName();
+        rename.ConfirmBlocChangeName();
+        Assert.Equal("Southern Pact", block.BlockName);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void RefusedOfferKeepsItsCostAndPutsTheLeaderOnCooldown()
+    {
+        GlobalManager gm = StartBeta();
+        GlobalPlayer beta = gm.Player, alpha = P("ALPHA");
+        Accept(BlockButtonOn("GAMMA"));
+        Assert.Null(beta.MemberOfBlock);
+
+        // No chance of success: the roll refuses.
+        gm.blocks.sameCivilizaitonAdditionalProbability = -1000;
+        int money = beta.Economy.Money.ParameterValue;
+        UiBlockJoinWindow window = BlockButtonOn("ALPHA");
+        window.BlockOperationAccept();
+        PlayerLoopRunner.RunFrames(2);
+        Assert.Null(beta.MemberOfBlock);
+        Assert.Null(alpha.MemberOfBlock);
+        Assert.Equal(money - gm.blocks.creationMonyCost, beta.Economy.Money.ParameterValue);
+        Assert.Equal(gm.timer.GetCurentTime() + gm.blocks.CooldownAfterInvitationFailure, beta.DayWhenJoiningToBlockWillBeAvailable);
+        Assert.True(UnityUiRoot.Instance.PopupWindow.IsWindowVisible);
+        Assert.Contains(gm.notificationCenter.HintNotifications, n => n.NotificationTitle.Contains("Alpha"));
+        Assert.False(BlockButtonOn("ALPHA").BlockData.AllowToApplyOperation);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void AnAiLeaderInvitesThePlayerWhoRefusesThenAccepts()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        UiTimeControlView.Instance.FastTime();
+        GlobalPlayer alpha = gm.Player, beta = P("BETA");
+        Block block = beta.MemberOfBlock;
+
+        // The AI leader's invitation asks the player; No puts the leader on cooldown.
+        gm.blocks.AddPlayerToBlock(beta, alpha);
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        Assert.True(popup.IsWindowVisible);
+        popup.ClickNo();
+        Assert.Null(alpha.MemberOfBlock);
+        Assert.Equal(gm.timer.GetCurentTime() + gm.blocks.CooldownAfterInvitationFailure, beta.DayWhenJoiningToBlockWillBeAvailable);
+        gm.blocks.AddPlayerToBlock(beta, alpha);
+        Assert.False(popup.IsWindowVisible);
+
+        RunDays(gm.blocks.CooldownAfterInvitationFailure);
+        gm.blocks.AddPlayerToBlock(beta, alpha);
+        popup.ClickYes();
+        Assert.Same(block, alpha.MemberOfBlock);
+        Assert.Equal(3, block.PlayersInBlock.Count);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

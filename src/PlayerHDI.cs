@@ -100,4 +100,10 @@ public class PlayerHDI : IntParameter
 		}
 		return result;
 	}
+
+	public override void LoadValues(GlobalPlayerDefinition playerSource)
+	{
+		base.LoadValues(playerSource);
+		ParameterValue = playerSource.HDI.ParameterValue;
+	}
 }

@@ -28,6 +28,12 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 	{
 	}
 
+	public override void LoadValues(GlobalPlayerDefinition playerSource)
+	{
+		base.LoadValues(playerSource);
+		ParameterValue = playerSource.Militarism.ParameterValue;
+	}
+
 	public int ParameterValueClamped
 	{
 		get { return Mathf.Clamp(ParameterValue, GlobalPlayer.MIN_SYSTEM_PARAMETERS, GlobalPlayer.MAX_SYSTEM_PARAMETERS); }
@@ -73,9 +79,14 @@ public class PlayerMilitarism : IntParameter, IVotingParameter
 		TargetValue = target;
 	}
 
+	/// <summary>
+	/// One election moves the value towards the target by at most maxParemetersChange, as for the
+	/// other system parameters.
+	/// </summary>
 	public int GetParameterChangeInNextElection()
 	{
-		throw new NotImplementedException();
+		VotingRules rules = GlobalManager.Instance.voting;
+		return Mathf.Clamp(TargetValueClamped - ParameterValueClamped, -rules.maxParemetersChange, rules.maxParemetersChange);
 	}
 
 	/// <summary>

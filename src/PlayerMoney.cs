@@ -134,4 +134,10 @@ public class PlayerMoney : IntParameter
 			blockMaintenanceCost = Mathf.RoundToInt(cost);
 		}
 	}
+
+	public override void LoadValues(GlobalPlayerDefinition playerSource)
+	{
+		base.LoadValues(playerSource);
+		ParameterValue = playerSource.Money.ParameterValue;
+	}
 }

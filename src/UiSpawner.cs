@@ -194,9 +194,8 @@ public class UiSpawner : MonoBehaviour
       return 0;
     }
 
-    // Without a window on both sides there is no depth to compare: equal. A fixed -1 here put such
-    // an element below everything and below itself, and the sort fails on a longer list.
-    return 0;
+    // Elements that are not windows go below the windows, and compare equal among themselves.
+    return firstWindow == null ? (secondWindow == null ? 0 : -1) : 1;
   }
 
   private void SwitchElemntsOnList(List<Transform> listToHide, bool show)

@@ -32,13 +32,38 @@ public class BlockTests : IDisposable
         return gm;
     }
 
-    // The bloc button of the circle menu on a country: opens the bloc window for the operation offered.
+    // What a player closes first: popups are confirmed, an event gets its first option.
+    static void DismissWindows()
+    {
+        for (int n = 0; n < 5 && UnityUiRoot.Instance.WindowsManager.WindowIsVisible; n++)
+        {
+            UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+            if (popup.IsWindowVisible) popup.ClickOk();
+            UiEventWindow ev = UnityUiRoot.Instance.EventWindow;
+            if (ev != null && ev.IsWindowVisible) ev.GetComponentsInChildren<UiEventOption>().First(o => o.gameObject.activeSelf).SelectOption();
+            PlayerLoopRunner.RunFrames(2);
+        }
+    }
+
+    // The circle menu on a country, its diplomatic submenu, then the shown bloc button (of the mode asked).
+    static void ClickBlockButton(string countryId, bool blockWindowButton)
+    {
+        DismissWindows();
+        GlobalManager.Instance.camSelector.SelectProvince(P(countryId).CapialProvince);
+        UnityUiRoot.Instance.TryShowCircularMenu(true);
+        PlayerLoopRunner.RunFrames(2);
+        UnityEngine.Object.FindObjectOfType<UiCircleOpenOtherMenu>().ButtonAction();
+        PlayerLoopRunner.RunFrames(2);
+        UiCircleBlockOperation button = UnityEngine.Object.FindObjectsOfType<UiCircleBlockOperation>()
+            .Single(b => b.gameObject.name == (blockWindowButton ? "BlockWindow" : "BlockOperation"));
+        button.ButtonAction();
+        PlayerLoopRunner.RunFrames(2);
+    }
+
+    // The bloc button on a country: the bloc window for the operation offered.
     static UiBlockJoinWindow BlockButtonOn(string countryId)
     {
-        GlobalManager gm = GlobalManager.Instance;
-        gm.camSelector.SelectProvince(P(countryId).CapialProvince);
-        gm.blocks.ShowBlockWindow(gm.Player, P(countryId), gm.blocks.GetBlockOperationFromPlayers(gm.Player, P(countryId)));
-        PlayerLoopRunner.RunFrames(2);
+        ClickBlockButton(countryId, false);
         return UnityUiRoot.Instance.BlockJoiWindow;
     }
 
@@ -118,15 +143,10 @@ public class BlockTests : IDisposable
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
-    // The bloc button of the circle menu on a fellow member: the bloc's integration window.
+    // The bloc window button on a fellow member: the bloc's integration window.
     static UiBlockIntegrationWindow BlockWindowOn(string countryId)
     {
-        GlobalManager gm = GlobalManager.Instance;
-        gm.camSelector.SelectProvince(P(countryId).CapialProvince);
-        UiBlockIntegrationWindow w = UnityUiRoot.Instance.BlockWindow;
-        w.CurrBlock = gm.Player.MemberOfBlock;
-        w.Show();
-        PlayerLoopRunner.RunFrames(2);
+        ClickBlockButton(countryId, true);
         return UnityUiRoot.Instance.BlockWindow;
     }
 
@@ -200,8 +220,7 @@ public class BlockTests : IDisposable
         rename.ConfirmBlocChangeName();
         Assert.False(rename.IsWindowVisible);
         Assert.Equal("Beta Union", block.BlockName);
-        PlayerLoopRunner.RunFrames(2);
-        Assert.Equal("Beta Union", info.Label.text);
+        GamePlayer.RunUntil(() => info.Label.text == "Beta Union", "the new name shown");
 
         rename.ShowWindow();
         rename.RestoreDefaultName();

@@ -130,6 +130,8 @@ public class BlockTests : IDisposable
         Accept(window);
         Assert.Same(block, gamma.MemberOfBlock);
         Assert.Equal(3, block.PlayersInBlock.Count);
+        Assert.Contains(gm.notificationCenter.HintNotifications, n => n is HintNotification h
+            && h.NotificationTitle == gm.notificationCenter.HintsLocalizationKeys.AddCountryToBlock && h.FirstString == "Gamma");
         int upkeep = Mathf.RoundToInt((alpha.Economy.GDP.ParameterValue + gamma.Economy.GDP.ParameterValue) * gm.blocks.maintenceMoneyPercentGPD);
         Assert.Equal(upkeep, gm.PlayerInfo.GetPlayerBlockMaintence(true));
 
@@ -161,7 +163,9 @@ public class BlockTests : IDisposable
 
         UiBlockIntegrationWindow window = BlockWindowOn("GAMMA");
         Assert.True(window.IsWindowVisible, GamePlayer.Errors());
-        Assert.Empty(PlayerLoopRunner.Exceptions);
+        // The members' rows leave out the leader.
+        GamePlayer.RunUntil(() => window.GetComponentsInChildren<UiBlockMemberView>().Length == 1, "member rows");
+        Assert.Contains(window.GetComponentInChildren<UiBlockMemberView>().GetComponentsInChildren<Text>(), t => t.text == "Gamma");
         window.ActiveCurrentIntergrator();
         Assert.Equal(BlockIntergrator.State.inplementing, integrator.CurrState);
 
@@ -188,8 +192,8 @@ public class BlockTests : IDisposable
         Assert.Equal(BlockIntergrator.State.active, integrator.CurrState);
         Assert.Equal(0.5f, beta.Economy.GDP.GdpFromBlockIntegrationModifier);
 
-        // Stopping it ends its effects and starts the cooldown; then it is ready again.
-        window.ActiveCurrentIntergrator();
+        // Stopping it from its list entry ends its effects and starts the cooldown; then it is ready again.
+        window.GetComponentInChildren<UiBlockIntegratorView>().ActiveIntergrator();
         Assert.Equal(BlockIntergrator.State.cooldown, integrator.CurrState);
         Assert.Equal(needed, block.MinimumNeededRelation);
         Assert.Equal(0f, beta.Economy.GDP.GdpFromBlockIntegrationModifier);
@@ -277,6 +281,31 @@ public class BlockTests : IDisposable
         popup.ClickYes();
         Assert.Same(block, alpha.MemberOfBlock);
         Assert.Equal(3, block.PlayersInBlock.Count);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void PlayerJoinsTheStartingBlocAndLeavesIt()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        PlayerLoopRunner.RunFrames(5);
+        GlobalPlayer alpha = gm.Player, beta = P("BETA");
+        Block block = beta.MemberOfBlock;
+        float before = gm.relations.GetPlayerRelation(alpha, beta);
+
+        UiBlockJoinWindow window = BlockButtonOn("BETA");
+        Assert.Equal(BlockManager.BlockOperation.JoinTo, window.BlockData.operationType);
+        Accept(window);
+        Assert.Same(block, alpha.MemberOfBlock);
+        Assert.Equal(before + gm.relations.joinLeaveBlockRelationsLeader, gm.relations.GetPlayerRelation(alpha, beta));
+
+        window = BlockButtonOn("BETA");
+        Assert.Equal(BlockManager.BlockOperation.LeaveFrom, window.BlockData.operationType);
+        Accept(window);
+        Assert.Null(alpha.MemberOfBlock);
+        Assert.Equal(2, block.PlayersInBlock.Count);
+        Assert.Equal(before, gm.relations.GetPlayerRelation(alpha, beta));
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

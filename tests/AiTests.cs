@@ -34,7 +34,7 @@ public class AiTests : IDisposable
     static GlobalManager StartAlpha()
     {
         GamePlayer.OpenMainMenu();
-        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        GlobalManager gm = GamePlayer.NewGame("ALPHA", true);
         UiTimeControlView.Instance.PauseTime();
         return gm;
     }

@@ -22,8 +22,6 @@ public class BuildingsFundingTests : IDisposable
         GamePlayer.Launch();
         GamePlayer.WaitForMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        // The computer countries stay idle here: their funding handler would pay in too.
-        gm.AI.aiPlayers.ForEach(ai => ai.RemoveFromUpdate());
         PlayerLoopRunner.RunFrames(10);
         UiTimeControlView.Instance.PauseTime();
         return gm.Player;

@@ -81,7 +81,7 @@ public static class GamePlayer
 
     /// <summary>New game from the main menu, the country chosen and started, any warning confirmed;
     /// returns once the game runs.</summary>
-    public static GlobalManager NewGame(string countryId)
+    public static GlobalManager NewGame(string countryId, bool computersAct = false)
     {
         OpenChooseCountry();
         PickAndPressStart(countryId);
@@ -89,6 +89,8 @@ public static class GamePlayer
         if (popup.IsWindowVisible) popup.ClickYes();
         GlobalManager gm = GlobalManager.Instance;
         RunUntil(() => gm.gameStage == GlobalManager.GameStage.actualyGame, "game started " + countryId);
+        // Unless asked, the computer countries' AIs are taken off the timer, so a test sees only its own job act.
+        if (!computersAct) gm.AI.aiPlayers.ForEach(ai => ai.RemoveFromUpdate());
         return gm;
     }
 

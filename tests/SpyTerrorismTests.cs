@@ -190,8 +190,6 @@ public class SpyTerrorismTests : IDisposable
     {
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        // The computer countries stay idle here: a unique project of theirs would show its popup first.
-        gm.AI.aiPlayers.ForEach(ai => ai.RemoveFromUpdate());
         TerroristsFoundNotification notification = TerroristsFound(gm);
         PlayerProvince province = notification.CurrentPreparation.Province;
 

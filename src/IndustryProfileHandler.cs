@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Every handlerInterval days starts the industry program that turns the country to the profile's
-/// industry, while the country has another one and can start that program.
+/// industry, while the country has another one and can start that program (as the program
+/// window's confirm does).
 /// </summary>
 public class IndustryProfileHandler : ActionHandler
 {
@@ -37,7 +38,7 @@ public class IndustryProfileHandler : ActionHandler
 
         Program program = GlobalManager.Instance.programs.GetProgram(GetProgramType());
         PlayerPrograms programs = CurrentPlayer.Programs;
-        if (program != null && programs.AvailableSlots > 0 && programs.CanImplementProgram(null, program))
+        if (program != null && programs.CanImplementProgram(null, program))
         {
             programs.ImplementProgram(program, null);
         }

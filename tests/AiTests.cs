@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// AI players: the scenario's AI manager gives every computer country its handlers, which act on the days.
+// AI players: the scenario's AI manager gives every computer country the default profile's handlers,
+// which act on the days through the calls the player's windows use.
 public class AiTests : IDisposable
 {
     public AiTests()
@@ -14,11 +17,21 @@ public class AiTests : IDisposable
     public void Dispose()
     {
         PlayerLoopRunner.Reset();
+        string saves = Path.Combine(Scenes.DataPath, "Saves");
+        if (Directory.Exists(saves)) Directory.Delete(saves, true);
     }
 
     static GlobalPlayer Country(string id)
     {
         return GlobalManager.Instance.Countries.GetPlayerFromCountryId(id);
+    }
+
+    static GlobalManager StartAlpha()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA", true);
+        UiTimeControlView.Instance.PauseTime();
+        return gm;
     }
 
     static void RunDays(int days)
@@ -31,29 +44,76 @@ public class AiTests : IDisposable
         UiTimeControlView.Instance.PauseTime();
     }
 
-    static GlobalManager StartAlpha()
-    {
-        GamePlayer.OpenMainMenu();
-        GlobalManager gm = GamePlayer.NewGame("ALPHA", true);
-        UiTimeControlView.Instance.PauseTime();
-        return gm;
-    }
-
     [Fact]
     public void ComputerCountriesActOverMonths()
     {
         GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country("BETA"), gamma = Country("GAMMA");
+        // The human gets no AI (the scenario ships no player AI); each computer country its own.
         Assert.Null(gm.Player.AIController);
-        GlobalPlayer beta = Country("BETA");
-        Assert.NotNull(beta.AIController);
+        Assert.Equal(new[] { beta, gamma }, gm.AI.aiPlayers.Select(ai => ai.Player));
+        Assert.Equal(0.25f, beta.Economy.TaxRate.FloatValue);
         int debt = beta.Economy.Debt.ParameterValue;
         int army = beta.Army.ArmyPower.ParameterValue;
+        List<string> programs = new List<string>();
+        beta.Programs.OnProgramChange += p => programs.Add("BETA " + p.Type);
+        gamma.Programs.OnProgramChange += p => programs.Add("GAMMA " + p.Type);
 
         RunDays(120);
 
         Assert.Empty(PlayerLoopRunner.Exceptions);
+        // Debt paid, the profile's tax rate, units recruited, projects started, blocs joined.
         Assert.True(beta.Economy.Debt.ParameterValue < debt, "debt " + debt + " -> " + beta.Economy.Debt.ParameterValue);
+        Assert.Equal(0.3f, beta.Economy.TaxRate.FloatValue);
         Assert.True(beta.Army.ArmyPower.ParameterValue + beta.Army.GetUnitNumberInBuild() > army, "army");
+        Assert.True(beta.Army.ArmyPower.ParameterValue + beta.Army.GetUnitNumberInBuild() <= beta.Army.ArmyPower.TotalPowerLimit / 2 + 1, "army within the peace share");
         Assert.Contains(beta.Programs.Projects, p => p.State != Program.ProgramState.Ready);
+        Assert.NotNull(beta.MemberOfBlock);
+        // The industry program towards production, and a spy operation on Alpha, whom Gamma likes least.
+        Assert.Contains("BETA " + Program.ProgramType.industryToProduction, programs);
+        Assert.Contains("GAMMA " + Program.ProgramType.spyCreateDissent, programs);
+        Assert.DoesNotContain("BETA " + Program.ProgramType.spyCreateDissent, programs);
+    }
+
+    [Fact]
+    public void ComputerCountrySettlesItsElections()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country("BETA");
+        beta.MonthWhenWillBeVoting = gm.timer.GetCurentTimeInMonths() + 1;
+
+        RunDays(45);
+
+        Assert.False(beta.ShouldReactElections);
+        Assert.Equal(gm.timer.GetCurentTimeInMonths() + beta.PoliticSystem.votingFrequency, beta.MonthWhenWillBeVoting);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void LoadedGameGivesTheComputerCountriesTheirAiAgain()
+    {
+        GlobalManager gm = StartAlpha();
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        UiSaveWindow window = UnityUiRoot.Instance.SaveWindow;
+        string name = window.GetComponentInChildren<UnityEngine.UI.InputField>(true).text;
+        window.CreateNewSave();
+        GamePlayer.RunUntil(() => !window.IsWindowVisible, "saved");
+
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        UnityUiRoot before = UnityUiRoot.Instance;
+        window.GetComponentsInChildren<UiSaveEntry>(false).Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
+            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+
+        GlobalPlayer beta = Country("BETA");
+        // The AIs of the game left went with its scene.
+        Assert.Equal(new[] { beta, Country("GAMMA") }, gm.AI.aiPlayers.Where(ai => ai != null).Select(ai => ai.Player));
+        Assert.NotNull(beta.AIController);
+        int debt = beta.Economy.Debt.ParameterValue;
+        RunDays(30);
+        Assert.True(beta.Economy.Debt.ParameterValue < debt, "debt");
+        Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

@@ -569,14 +569,15 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	}
 
 	/// <summary>
-	/// The month's money balance, score growth and action-point balance are booked; then the industry
+	/// The month's money balance (less the stock exchange incomes), score growth and action-point balance are booked; then the industry
 	/// requirement flags and GDP growth, the GDP compounding (with the development tier),
 	/// unemployment, the population growth rate, the natural resources and the political
 	/// targets are refreshed.
 	/// </summary>
 	private void MonthEconomyUpdate()
 	{
-		Economy.Money.ParameterValue += Economy.Money.GetMoneyBillanse();
+		// The stock exchange incomes are paid by the exchanges themselves (StockExchangeManager.Tick).
+		Economy.Money.ParameterValue += Economy.Money.GetMoneyBillanse() - Economy.StockExchange.EstimatedMoneyIncome - Economy.Money.GetStockExchangeMembersIncome();
 		ScorePoints.ParameterValue += ScorePointsGrow;
 		ActionPoints.ParameterValue += ActionPoints.GetActionPointsIncome() - ActionPoints.GetActionPointsExpenses();
 

@@ -42,15 +42,7 @@ public class PlayerMoney : IntParameter
 		GlobalPlayerEconomy economy = Owner.Economy;
 		int taxIncome = economy.TaxRate.GetIncome();
 		int stockIncome = economy.StockExchange.EstimatedMoneyIncome;
-		int membersIncome = 0;
-		for(int i = 0; i < economy.StockExchange.StockExchangeParticipation.Count; i++)
-		{
-			PlayerStockExchange exchange = economy.StockExchange.StockExchangeParticipation[i].CurrentStockExchange;
-			if(exchange != null && exchange != economy.StockExchange)
-			{
-				membersIncome += exchange.EstimatedMoneyIncomeForMember;
-			}
-		}
+		int membersIncome = GetStockExchangeMembersIncome();
 		int iterative = IterativeAddedMoneyPerMonth;
 
 		if(tooltip != null)
@@ -62,6 +54,25 @@ public class PlayerMoney : IntParameter
 		}
 
 		return taxIncome + stockIncome + membersIncome + iterative;
+	}
+
+	/// <summary>
+	/// The shares from the exchanges this country is a member of; those exchanges pay them at the
+	/// month's end.
+	/// </summary>
+	public int GetStockExchangeMembersIncome()
+	{
+		GlobalPlayerEconomy economy = Owner.Economy;
+		int membersIncome = 0;
+		for(int i = 0; i < economy.StockExchange.StockExchangeParticipation.Count; i++)
+		{
+			PlayerStockExchange exchange = economy.StockExchange.StockExchangeParticipation[i].CurrentStockExchange;
+			if(exchange != null && exchange != economy.StockExchange)
+			{
+				membersIncome += exchange.EstimatedMoneyIncomeForMember;
+			}
+		}
+		return membersIncome;
 	}
 
 	/// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Placeholder for an unfilled member slot; clicking it currently does nothing.
+/// Placeholder for an unfilled member slot; clicking it opens the selection of countries to invite.
 /// </summary>
 public class StockExchangeEmptySlotView : MonoBehaviour
 {
@@ -9,5 +9,6 @@ public class StockExchangeEmptySlotView : MonoBehaviour
 
   public void OnSlotClick()
   {
+    CurrentView.ShowCountrySelection();
   }
 }

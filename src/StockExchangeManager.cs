@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,7 +5,7 @@ using UnityEngine;
 /// Scenario settings of the stock exchanges and the list of open exchanges with their world
 /// totals.
 /// </summary>
-public class StockExchangeManager : MonoBehaviour
+public class StockExchangeManager : MonoBehaviour, ITick
 {
 	[Header("Opening")]
 	[SerializeField]
@@ -119,12 +118,45 @@ public class StockExchangeManager : MonoBehaviour
 		Instance = this;
 	}
 
+	/// <summary>
+	/// Registers the manager for its daily work; the timer's loops exist only from here on, as the
+	/// manager is first made during the GlobalManager's own awakening.
+	/// </summary>
+	private void Start()
+	{
+		GlobalManager.Instance.timer.AddObjectToUpdate(this, TimerLoop.Type.DailyUpdate);
+	}
+
 	public void ReleaseManager()
 	{
 		openStockExchanges.Clear();
+		GlobalManager.Instance.timer.ReleaseObjectToUpdate(this, TimerLoop.Type.DailyUpdate);
 		if (Instance == this)
 		{
 			Instance = null;
+		}
+	}
+
+	/// <summary>
+	/// Daily: slot cooldowns and member degrading of every exchange. On the last day of a month
+	/// each open exchange pays its owner and members, then the incomes are estimated again.
+	/// </summary>
+	public void Tick()
+	{
+		List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+		for (int i = 0; i < players.Count; i++)
+		{
+			players[i].Economy.StockExchange.HandleMembersDegrade();
+		}
+		if (GlobalManager.Instance.timer.CurrDayIsLastInTheMonth)
+		{
+			List<PlayerStockExchange> exchanges = new List<PlayerStockExchange>(openStockExchanges);
+			for (int i = 0; i < exchanges.Count; i++)
+			{
+				exchanges[i].UpdateStockExchange(WorldGDP);
+			}
+			RecalculateIncome();
+			OnMembersCalculationChanged();
 		}
 	}
 
@@ -153,23 +185,121 @@ public class StockExchangeManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A closed exchange leaves the list; with notifyListeners the other exchanges' incomes, which
+	/// shared the world's attraction with it, are estimated again.
+	/// </summary>
 	public void RemoveStockExchangeFromList(PlayerStockExchange stockExchange, bool notifyListeners)
 	{
-		throw new NotImplementedException();
+		openStockExchanges.Remove(stockExchange);
+		if (notifyListeners)
+		{
+			RecalculateIncome();
+			OnMembersCalculationChanged();
+		}
 	}
 
+	/// <summary>
+	/// World GDP, every country's attraction to the open exchanges, then each open exchange's
+	/// estimated income and their sum, the global stock exchange value.
+	/// </summary>
 	public void RecalculateIncome()
 	{
-		throw new NotImplementedException();
+		List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+		int worldGdp = 0;
+		for (int i = 0; i < players.Count; i++)
+		{
+			worldGdp += players[i].Economy.GDP.ParameterValue;
+		}
+		WorldGDP = worldGdp;
+		for (int i = 0; i < players.Count; i++)
+		{
+			HandlePlayerAttractionFactors(players[i]);
+		}
+		for (int i = 0; i < openStockExchanges.Count; i++)
+		{
+			openStockExchanges[i].RecalculateIncome(addIncomeToMembers: false);
+		}
+		CalculateGlobalStockExchangeValue();
 	}
 
+	private void CalculateGlobalStockExchangeValue()
+	{
+		float globalValue = 0f;
+		for (int i = 0; i < openStockExchanges.Count; i++)
+		{
+			globalValue += openStockExchanges[i].EstimatedMoneyIncome;
+		}
+		GlobalStockExchangeValue = globalValue;
+	}
+
+	/// <summary>
+	/// The player's attraction to each open exchange: one, raised by the exchange owner's modifier
+	/// for members and, while the player is a member, by its upgrade level; none to an exchange the
+	/// player has an embargo on. The player's members take their exchange's value and the sum is
+	/// its global attraction, which its GDP is shared by.
+	/// </summary>
 	public void HandlePlayerAttractionFactors(GlobalPlayer player)
 	{
-		throw new NotImplementedException();
+		PlayerStockExchange playerExchange = player.Economy.StockExchange;
+		Dictionary<PlayerStockExchange, StockExchangeAttractionContainer> factors = playerExchange.AttractionFactors;
+		List<PlayerStockExchange> known = new List<PlayerStockExchange>(factors.Keys);
+		for (int i = 0; i < known.Count; i++)
+		{
+			if (!openStockExchanges.Contains(known[i]))
+			{
+				factors.Remove(known[i]);
+			}
+		}
+		float globalAttraction = 0f;
+		for (int i = 0; i < openStockExchanges.Count; i++)
+		{
+			PlayerStockExchange exchange = openStockExchanges[i];
+			StockExchangeAttractionContainer container;
+			if (!factors.TryGetValue(exchange, out container))
+			{
+				container = new StockExchangeAttractionContainer();
+				factors.Add(exchange, container);
+			}
+			float value = 0f;
+			if (!playerExchange.IsEmbargoActive(exchange))
+			{
+				value = 1f + exchange.AttractionFactorModifierForMembers;
+				StockExchangeMember member = exchange.GetMember(player);
+				if (member != null)
+				{
+					value *= member.GetAttractionFactorModifier();
+				}
+			}
+			container.AttractionFactorValue = Mathf.Max(0f, value);
+			globalAttraction += container.AttractionFactorValue;
+		}
+		List<StockExchangeMember> participation = playerExchange.StockExchangeParticipation;
+		for (int i = 0; i < participation.Count; i++)
+		{
+			StockExchangeAttractionContainer container;
+			factors.TryGetValue(participation[i].CurrentStockExchange, out container);
+			participation[i].AttractionFactorContainer = container;
+			participation[i].AttractionFactor = (container != null) ? container.AttractionFactorValue : 0f;
+		}
+		playerExchange.SetGlobalAttraction(globalAttraction);
 	}
 
+	/// <summary>
+	/// Members or their attraction changed: every open exchange, as its members share their GDP
+	/// among the exchanges, estimates its income again, and the open exchange window shows them.
+	/// </summary>
 	public void OnMembersCalculationChanged()
 	{
-		throw new NotImplementedException();
+		for (int i = 0; i < openStockExchanges.Count; i++)
+		{
+			openStockExchanges[i].CalculateEstimatedIncome();
+		}
+		CalculateGlobalStockExchangeValue();
+		UiStockExchangeWindow window = UnityUiRoot.Instance.StockExchangeWindow;
+		if (window != null && window.IsWindowVisible)
+		{
+			window.UpdateViews();
+		}
 	}
 }

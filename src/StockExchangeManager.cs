@@ -162,15 +162,26 @@ public class StockExchangeManager : MonoBehaviour, ITick
 
 	/// <summary>
 	/// A new game opens, free and without notifications, the exchange of every country that
-	/// already has the required projects; a loaded game keeps the exchanges of the save.
+	/// already has the required projects; a loaded game keeps the exchanges of the save, whose
+	/// incomes, not saved, are estimated again. The list holds only this game's players'
+	/// exchanges, as the manager outlives the games.
 	/// </summary>
 	public void OpenDefaultStock(bool isLoadGame)
 	{
+		List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+		openStockExchanges.Clear();
 		if (isLoadGame)
 		{
+			for (int i = 0; i < players.Count; i++)
+			{
+				if (players[i].Economy.StockExchange.IsStockExchangeOpen)
+				{
+					AddStockExchangeToList(players[i].Economy.StockExchange);
+				}
+			}
+			RecalculateIncome();
 			return;
 		}
-		List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
 		for (int i = 0; i < players.Count; i++)
 		{
 			players[i].Economy.StockExchange.OpenStockExchange(true, false);

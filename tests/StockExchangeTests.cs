@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -58,7 +59,7 @@ public class StockExchangeTests : IDisposable
     {
         PlayerLoopRunner.RunFrames(1);
         return UnityEngine.Object.FindObjectsOfType<Text>()
-            .Where(t => t.gameObject.name == "Name" && t.text == player.Country.interialName && t.transform.parent.Find("Remove") != null)
+            .Where(t => t.gameObject.name == "Name" && t.text == player.Country.interialName)
             .Select(t => t.transform.parent.gameObject).SingleOrDefault();
     }
 
@@ -118,8 +119,7 @@ public class StockExchangeTests : IDisposable
         PlayerStockExchange exchange = player.Economy.StockExchange;
         OpenAndInvite(gm, beta);
         Assert.Equal(1, exchange.GetAvailableSlotNumber());
-        GameObject ownerRow = MemberRow(player);
-        Assert.False(ownerRow.transform.Find("Remove").GetComponent<Button>().interactable);
+        Assert.False(MemberRow(player).transform.Find("Remove").GetComponent<Button>().interactable);
 
         MemberRow(beta).transform.Find("Remove").GetComponent<Button>().onClick.Invoke();
         Assert.Null(exchange.GetMember(beta));
@@ -188,7 +188,7 @@ public class StockExchangeTests : IDisposable
         int money = player.Economy.Money.ParameterValue;
         Window.Show();
         PlayerLoopRunner.RunFrames(1);
-        Assert.Equal("Stock exchange", GetText(Window, "missingProjectsText").text);
+        Assert.Equal("Stock exchange", GetField<Text>(Window, "missingProjectsText").text);
         Assert.False(GetField<Button>(Window, "toggleButton").interactable);
         Window.ToggleStockExchange();
         Assert.False(exchange.IsStockExchangeOpen);
@@ -204,7 +204,7 @@ public class StockExchangeTests : IDisposable
         GlobalPlayer beta = Other(gm, "BETA");
         OpenAndInvite(gm, beta);
         Assert.True(exchange.IsStockExchangeOpen);
-        Assert.Equal("Close the stock exchange", GetText(Window, "toggleButtonText").text);
+        Assert.Equal("Close the stock exchange", GetField<Text>(Window, "toggleButtonText").text);
 
         // The spy effect ends the required project, which closes the exchange and frees its members.
         exchange.SpyDisableStock = 1f;
@@ -268,6 +268,31 @@ public class StockExchangeTests : IDisposable
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
+    [Fact]
+    public void ALoadedGameKeepsTheExchangeItsMembersAndIncome()
+    {
+        GlobalManager gm = StartWithProject();
+        GlobalPlayer beta = Other(gm, "BETA");
+        OpenAndInvite(gm, beta);
+        int income = gm.Player.Economy.StockExchange.EstimatedMoneyIncome;
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        string name = UnityUiRoot.Instance.SaveWindow.GetComponentInChildren<InputField>(true).text;
+        UnityUiRoot.Instance.SaveWindow.CreateNewSave();
+        GamePlayer.RunUntil(() => gm.saver.IsSaveExist(name), "saved");
+
+        UnityUiRoot before = UnityUiRoot.Instance;
+        gm.saver.RefreshSaves();
+        gm.saver.LoadedSavedGame(gm.saver.Entries.Single(e => e.FileName == name));
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
+            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+        PlayerStockExchange exchange = gm.Player.Economy.StockExchange;
+        Assert.True(exchange.IsStockExchangeOpen, GamePlayer.Errors());
+        Assert.NotNull(exchange.GetMember(Other(gm, "BETA")));
+        Assert.Equal(income, exchange.EstimatedMoneyIncome);
+        File.Delete(gm.saver.GetSavePath(name));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
     static UiSideNotificationIcon Icon(IconNotificationType type)
     {
         return UnityEngine.Object.FindObjectsOfType<UiSideNotificationIcon>().FirstOrDefault(i => i.CurrentNotification.NotificationIconType == type);
@@ -276,10 +301,5 @@ public class StockExchangeTests : IDisposable
     static T GetField<T>(object holder, string name)
     {
         return (T)holder.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(holder);
-    }
-
-    static Text GetText(object holder, string name)
-    {
-        return GetField<Text>(holder, name);
     }
 }

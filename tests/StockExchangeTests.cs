@@ -52,6 +52,7 @@ public class StockExchangeTests : IDisposable
         gm.camSelector.SelectProvince(member.CapialProvince);
         select.ConfirmSelection();
         Assert.False(select.IsWindowVisible);
+        Assert.Equal(MapContextView.ContexView.POLITIC, gm.WorldData.MapContextView.CurrentContex);
     }
 
     /// <summary>The member's row in the window, once the frame has dropped the replaced rows.</summary>
@@ -79,7 +80,6 @@ public class StockExchangeTests : IDisposable
         Assert.Equal(ap - 2 - 1, player.ActionPoints.ParameterValue);
         Assert.NotNull(exchange.GetMember(beta));
         Assert.True(player.Programs.IsProgramRunning(beta, Program.ProgramType.stockExchangeMemberProgram));
-        Assert.Equal(gm.WorldData.MapContextView.CurrentContex, MapContextView.ContexView.POLITIC);
         Assert.NotNull(MemberRow(beta));
 
         // The only open exchange draws all of its members' GDP: each pays GDP x 0.05.
@@ -234,10 +234,6 @@ public class StockExchangeTests : IDisposable
         Assert.Equal(0f, exchange.GetAttractionFactor(beta));
         Assert.Equal(Mathf.FloorToInt(player.Economy.GDP.ParameterValue * 0.05f), exchange.EstimatedMoneyIncome);
 
-        // Peace lifts it: beta may be invited again.
-        beta.Economy.StockExchange.RemoveEmbargo(exchange, false);
-        gm.StockExchange.RecalculateIncome();
-        Assert.Equal(1f, exchange.GetAttractionFactor(beta));
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

@@ -757,8 +757,31 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
 
 #endregion
 
+    /// <summary>
+    /// A new game starts with no council, votes, resolutions or cooldowns; the first tick elects
+    /// the members. The lobby points and active flags left on the shared assets are cleared.
+    /// </summary>
     public void StartNew()
     {
+        CurrentMembers.Clear();
+        CurrentPropositions.Clear();
+        ApprovedResolutions.Clear();
+        PlayersOnCooldown.Clear();
+        nextElectionTime = 0;
+        NextAiPropositionTime = DaysBetweenAiPropositions;
+        CurrentLobbyCooldown = 0;
+        AvailableResolutionDefinitions = null;
+        for (int i = 0; i < availableResolutions.Count; i++)
+        {
+            availableResolutions[i].Rating.LobbyPoints.Clear();
+            for (int j = 0; j < availableResolutions[i].Effects.Count; j++)
+            {
+                if (availableResolutions[i].Effects[j] != null)
+                {
+                    availableResolutions[i].Effects[j].AlreadyActive = false;
+                }
+            }
+        }
     }
 
     public int GetVotingTime()
@@ -977,9 +1000,17 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
         }
     }
 
-    public void OnStart()
+    /// <summary>
+    /// Registers in Start: this object is made in the GlobalManager's Awake, before the Timer's
+    /// Awake has made the loops, so a registration in OnStart would be lost.
+    /// </summary>
+    private void Start()
     {
         GlobalManager.Instance.timer.AddObjectToUpdate(this, timerLoopType);
+    }
+
+    public void OnStart()
+    {
         NextAiPropositionTime = DaysBetweenAiPropositions;
         bool isTutorial = GlobalManager.Instance.Scenario.isTutorial;
         for (int i = 0; i < availableResolutions.Count; ++i)
@@ -1275,6 +1306,12 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
             {
                 ResolutionProposition proposition = currentAvailableResolutions[i].GetResolutionProposition();
                 proposition.Proposer = member;
+                // As for the human's proposal of a resolution without chosen targets, every country
+                // is a defined target; the conditions pick the targets from them.
+                if (!proposition.TargetSelectedByPlayer)
+                {
+                    proposition.DefinedTargetPlayers = new List<GlobalPlayer>(CurrentManager.Countries.Gplayers);
+                }
                 if (CheckIfShouldProposeBySupportersPercentage(proposition))
                 {
                     AddResolutionProposition(proposition, false);
@@ -1871,8 +1908,8 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
     }
 
     /// <summary>
-    /// This is the inverse of GetPlayerSaveID. Only IDs strictly greater than the offset are looked
-    /// up among temporary players, so 10003 goes to GetTemoraryPlayerFromId and 3 goes to
+    /// This is the inverse of GetPlayerSaveID. IDs from the offset up are temporary players with
+    /// the offset taken off, so 10003 goes to GetTemoraryPlayerFromId(3) and 3 goes to
     /// GetPlayerFromId. It returns null when no countries provider exists yet.
     /// </summary>
     public static GlobalPlayer GetPlayerFromID(int id)
@@ -1882,9 +1919,9 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
         {
             return null;
         }
-        if (id > SAVE_TEMP_PLAYER_ID_OFFSET)
+        if (id >= SAVE_TEMP_PLAYER_ID_OFFSET)
         {
-            return countriesProvider.GetTemoraryPlayerFromId(id);
+            return countriesProvider.GetTemoraryPlayerFromId(id - SAVE_TEMP_PLAYER_ID_OFFSET);
         }
         return countriesProvider.GetPlayerFromId(id);
     }

@@ -67,6 +67,12 @@ public class UnitedNationsTests : IDisposable
         Assert.True(PlayerLoopRunner.RunUntil(cond, 3000), what + "\n" + GamePlayer.Errors());
     }
 
+    /// <summary>A text of the UN window, by the name of the field showing it.</summary>
+    static string WindowText(Component view, string field)
+    {
+        return view.GetComponentsInChildren<Text>(true).Single(t => t.name == field).text;
+    }
+
     [Fact]
     public void ProposedResolutionIsVotedByRatingAndItsEffectStandsOnTheTarget()
     {
@@ -90,6 +96,8 @@ public class UnitedNationsTests : IDisposable
         Assert.Equal(new[] { alpha, beta }, proposition.SupportersList);
         float sum;
         Assert.Contains("We are a target: -50", proposition.GetMessages(gamma, out sum).Value);
+        UiUNCurrentVotingResolution votingPanel = UnityEngine.Object.FindObjectOfType<UiUNCurrentVotingResolution>();
+        Assert.Equal("67% / 50%", WindowText(votingPanel, "propositionProgressBarText"));
 
         // After the voting days the resolution is active and its effect cuts Gamma's army limit.
         RunDaysUntil(() => un.ApprovedResolutions.Contains(proposition), "resolution approved");
@@ -103,7 +111,125 @@ public class UnitedNationsTests : IDisposable
         money = alpha.Economy.Money.ParameterValue;
         Propose("UN_WARMONGER_SANCTIONS");
         Assert.Null(un.GetPropositionFromPlayer(alpha));
+        Assert.StartsWith("You can propose again in", WindowText(UnityUiRoot.Instance.UnityNationsWindow.AviableList, "alreadyVotingText"));
         Assert.Equal(money, alpha.Economy.Money.ParameterValue);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void LobbyingWinsOverAMemberWhoThenVotesFor()
+    {
+        GlobalManager gm = StartGame();
+        ResolutionsManager un = gm.resolutionsManager;
+        GlobalPlayer alpha = gm.Player, beta = Player("BETA"), gamma = Player("GAMMA");
+        Propose("UN_DEMILITARIZATION", "Beta");
+        ResolutionProposition proposition = un.GetPropositionFromPlayer(alpha);
+        Assert.Equal(new[] { alpha }, proposition.SupportersList);
+        Assert.False(proposition.IsVotingIsPositive());
+
+        // Every roll succeeds: both members get the lobby points; paid once for the two of them.
+        un.LobbySuccessProbability = 1f;
+        int actionPoints = alpha.ActionPoints.ParameterValue;
+        UnityEngine.Object.FindObjectOfType<UiUNCurrentVotingResolution>().LobbyClick();
+        Assert.Equal(actionPoints - 2, alpha.ActionPoints.ParameterValue);
+        Assert.Equal(un.LobbyCooldown, un.CurrentLobbyCooldown);
+        Assert.True(UnityUiRoot.Instance.LobbingResultWindow.IsWindowVisible);
+
+        // Gamma now accepts, Beta, the target, still does not; the vote passes.
+        RunDaysUntil(() => proposition.SupportersList.Contains(gamma), "lobbied member supports");
+        Assert.DoesNotContain(beta, proposition.SupportersList);
+        RunDaysUntil(() => un.ApprovedResolutions.Contains(proposition), "resolution approved");
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void ActiveResolutionIsCancelledByAVoteAndItsEffectLifted()
+    {
+        GlobalManager gm = StartGame();
+        ResolutionsManager un = gm.resolutionsManager;
+        GlobalPlayer alpha = gm.Player, beta = Player("BETA"), gamma = Player("GAMMA");
+        int armyLose = gamma.Army.ArmyPower.ArmyDemilitarisationLose;
+        Propose("UN_DEMILITARIZATION", "Gamma");
+        ResolutionProposition resolution = un.GetPropositionFromPlayer(alpha);
+        RunDaysUntil(() => un.ApprovedResolutions.Contains(resolution) && un.GetProposerCooldown(alpha) == 0, "approved, cooldown over");
+        UnityUiRoot.Instance.PopupWindow.ClickOk();
+
+        // The active list's detail panel: cancel, confirmed in the yes/no popup, opens a cancel vote.
+        UiUnitedNationWindow window = UnityUiRoot.Instance.UnityNationsWindow;
+        window.ActiveList.ResolutionsSlots[0].SelectMe();
+        UnityEngine.Object.FindObjectOfType<UiUNCurrentActiveResolution>().CloseResolution();
+        UnityUiRoot.Instance.PopupWindow.ClickYes();
+        Assert.True(resolution.VoteForCancel);
+        Assert.Equal(alpha, resolution.CancelProposer);
+
+        // Gamma, the target, supports the cancel; Beta, who wanted it, does not: 2 of 3 cancel it.
+        Assert.Equal(new[] { alpha, gamma }, resolution.SupportersList);
+        RunDaysUntil(() => !un.ApprovedResolutions.Contains(resolution), "resolution cancelled");
+        Assert.Equal(armyLose, gamma.Army.ArmyPower.ArmyDemilitarisationLose);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void AiMemberProposesAgainstTheWarmongerAndTheNewCouncilIsAnnounced()
+    {
+        GlobalManager gm = StartGame();
+        ResolutionsManager un = gm.resolutionsManager;
+        GlobalPlayer alpha = gm.Player, beta = Player("BETA"), gamma = Player("GAMMA");
+        alpha.BadBoy.ParameterValue = 10;
+        // The AI proposes at its first chance and whatever the support it expects.
+        un.AvailableResolutions[1].ProposeProbability.ProposeProbability.ForEach(r => r.Value = 1f);
+        un.AiProposeProbabilityBySupport = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+
+        RunDaysUntil(() => un.CurrentPropositions.Count > 0, "AI proposal");
+        ResolutionProposition proposition = un.CurrentPropositions.Values.Single();
+        Assert.Equal("UN_WARMONGER_SANCTIONS", proposition.ResolutionId);
+        Assert.Equal(beta, proposition.Proposer);
+
+        // The human member votes in the window's voting panel, and may take the vote back.
+        UiUnitedNationWindow window = UnityUiRoot.Instance.UnityNationsWindow;
+        window.Show();
+        PlayerLoopRunner.RunFrames(3);
+        window.VotingList.ResolutionsSlots[0].SelectMe();
+        UiUNCurrentVotingResolution votingPanel = UnityEngine.Object.FindObjectOfType<UiUNCurrentVotingResolution>();
+        votingPanel.ApproveWidgetHandle(true);
+        Assert.Contains(alpha, proposition.SupportersList);
+        votingPanel.ApproveWidgetHandle(false);
+        Assert.DoesNotContain(alpha, proposition.SupportersList);
+
+        // Gamma, on bad terms with Alpha, supports; the warmonger Alpha becomes the target.
+        RunDaysUntil(() => un.ApprovedResolutions.Contains(proposition), "resolution approved");
+        Assert.Equal(new[] { alpha }, proposition.TargetPlayers);
+        Assert.True(un.IsPlayerAffectByCasusBelliResolution(alpha));
+        Assert.Contains(gm.notificationCenter.SideNotifications, n => n.NotificationIconType == IconNotificationType.ATTACK_RESOLUTION);
+
+        // The next council is elected after the cadence, with a notification.
+        RunDaysUntil(() => gm.notificationCenter.SideNotifications.Any(n => n.NotificationIconType == IconNotificationType.UNITED_NATION_VOTING_RESULTS), "new council");
+        Assert.Equal(3, un.CurrentMembers.Count);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void NewGameStartsWithoutTheLastGamesLobbying()
+    {
+        GlobalManager gm = StartGame();
+        Propose("UN_DEMILITARIZATION", "Beta");
+        gm.resolutionsManager.LobbySuccessProbability = 1f;
+        UnityEngine.Object.FindObjectOfType<UiUNCurrentVotingResolution>().LobbyClick();
+        ResolutionRating rating = gm.resolutionsManager.AvailableResolutions[0].Rating;
+        Assert.NotEmpty(rating.LobbyPoints);
+
+        UiPauseMenu pause = UnityUiRoot.Instance.PauseMenu;
+        pause.Show();
+        PlayerLoopRunner.RunFrames(5);
+        pause.QuitToMenu();
+        GamePlayer.WaitForMainMenu();
+        gm = GamePlayer.NewGame("ALPHA");
+        GamePlayer.RunUntil(() => gm.resolutionsManager.CurrentMembers.Count == 3, "council elected");
+
+        // The rating is the shipped asset, shared by the games: its lobby points are gone.
+        Assert.Same(rating, gm.resolutionsManager.AvailableResolutions[0].Rating);
+        Assert.Empty(rating.LobbyPoints);
+        Assert.Empty(gm.resolutionsManager.CurrentPropositions);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

@@ -90,7 +90,7 @@ public class UiUNVotingFlag : UiBasicView
 		if (currPlayer != null && currPlayer.CapialProvince != null && GlobalManager.Instance.camSelector != null)
 		{
 			GlobalManager.Instance.camSelector.SetTarget(currPlayer.CapialProvince.Pos);
-			GlobalManager.Instance.camSelector.SelectProvince(CurrentPlayer.CapialProvince);
+			GlobalManager.Instance.camSelector.SelectProvince(currPlayer.CapialProvince);
 		}
 	}
 }

@@ -98,6 +98,13 @@ public class UnitedNationsTests : IDisposable
         Assert.Contains("We are a target: -50", proposition.GetMessages(gamma, out sum).Value);
         UiUNCurrentVotingResolution votingPanel = UnityEngine.Object.FindObjectOfType<UiUNCurrentVotingResolution>();
         Assert.Equal("67% / 50%", WindowText(votingPanel, "propositionProgressBarText"));
+        // A supporter's flag: its tooltip gives the reasons, a click selects its capital.
+        UiUNVotingFlag betaFlag = votingPanel.GetComponentsInChildren<UiUNVotingFlag>().Single(f => f.gameObject.activeInHierarchy
+            && f.GetComponentsInChildren<Image>(true).Any(i => i.sprite == beta.Country.flagSprite));
+        betaFlag.OnPointerEnter(null);
+        Assert.Contains("Total : 13%", string.Join("\n", UnityEngine.Object.FindObjectsOfType<UiTooltipLine>().Select(l => l.Label.text)));
+        betaFlag.OnClickAction();
+        Assert.Equal(beta.CapialProvince, gm.camSelector.SelectedProvince);
 
         // After the voting days the resolution is active and its effect cuts Gamma's army limit.
         RunDaysUntil(() => un.ApprovedResolutions.Contains(proposition), "resolution approved");

@@ -156,6 +156,8 @@ public class UnitedNationsTests : IDisposable
         ResolutionsManager un = gm.resolutionsManager;
         GlobalPlayer alpha = gm.Player, beta = Player("BETA"), gamma = Player("GAMMA");
         int armyLose = gamma.Army.ArmyPower.ArmyDemilitarisationLose;
+        // The AI members do not ask to cancel it themselves while Alpha's cooldown runs.
+        un.AvailableResolutions[0].ProposeProbability.CancelProbability.ForEach(r => r.Value = 0f);
         Propose("UN_DEMILITARIZATION", "Gamma");
         ResolutionProposition resolution = un.GetPropositionFromPlayer(alpha);
         RunDaysUntil(() => un.ApprovedResolutions.Contains(resolution) && un.GetProposerCooldown(alpha) == 0, "approved, cooldown over");

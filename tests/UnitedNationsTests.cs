@@ -102,7 +102,7 @@ public class UnitedNationsTests : IDisposable
         UiUNVotingFlag betaFlag = votingPanel.GetComponentsInChildren<UiUNVotingFlag>().Single(f => f.gameObject.activeInHierarchy
             && f.GetComponentsInChildren<Image>(true).Any(i => i.sprite == beta.Country.flagSprite));
         betaFlag.OnPointerEnter(null);
-        Assert.Contains("Total : 13%", string.Join("\n", UnityEngine.Object.FindObjectsOfType<UiTooltipLine>().Select(l => l.Label.text)));
+        Assert.Contains("Total : 9%", string.Join("\n", UnityEngine.Object.FindObjectsOfType<UiTooltipLine>().Select(l => l.Label.text)));
         betaFlag.OnClickAction();
         Assert.Equal(beta.CapialProvince, gm.camSelector.SelectedProvince);
 

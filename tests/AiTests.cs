@@ -62,17 +62,20 @@ public class AiTests : IDisposable
         RunDays(120);
 
         Assert.Empty(PlayerLoopRunner.Exceptions);
-        // Debt paid, the profile's tax rate, units recruited, projects started, blocs joined.
+        // Debt paid, the profile's tax rate, units recruited, projects started.
         Assert.True(beta.Economy.Debt.ParameterValue < debt, "debt " + debt + " -> " + beta.Economy.Debt.ParameterValue);
         Assert.Equal(0.3f, beta.Economy.TaxRate.FloatValue);
         Assert.True(beta.Army.ArmyPower.ParameterValue + beta.Army.GetUnitNumberInBuild() > army, "army");
         Assert.True(beta.Army.ArmyPower.ParameterValue + beta.Army.GetUnitNumberInBuild() <= beta.Army.ArmyPower.TotalPowerLimit / 2 + 1, "army within the peace share");
         Assert.Contains(beta.Programs.Projects, p => p.State != Program.ProgramState.Ready);
-        Assert.NotNull(beta.MemberOfBlock);
         // The industry program towards production, and a spy operation on Alpha, whom Gamma likes least.
         Assert.Contains("BETA " + Program.ProgramType.industryToProduction, programs);
         Assert.Contains("GAMMA " + Program.ProgramType.spyCreateDissent, programs);
         Assert.DoesNotContain("BETA " + Program.ProgramType.spyCreateDissent, programs);
+        // Gamma's stock exchange, opened once its project stood, with the other two as members.
+        Assert.True(gamma.Economy.StockExchange.IsStockExchangeOpen);
+        Assert.NotNull(gamma.Economy.StockExchange.GetMember(beta));
+        Assert.NotNull(gamma.Economy.StockExchange.GetMember(gm.Player));
     }
 
     [Fact]

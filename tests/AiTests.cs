@@ -79,6 +79,23 @@ public class AiTests : IDisposable
     }
 
     [Fact]
+    public void ProjectsEndedByASpyOperationAreBuiltAgain()
+    {
+        StartAlpha();
+        GlobalPlayer gamma = Country("GAMMA");
+        Project project = gamma.Programs.GetProject("STOCK_EXCHANGE_PROJECT");
+        RunDays(120);
+        Assert.True(gamma.Economy.StockExchange.IsStockExchangeOpen);
+
+        // The stock-closing operation's effect ends the exchange's project tree; the AI starts it again.
+        gamma.Economy.StockExchange.SpyDisableStock = 1;
+        Assert.False(project.IsProjectActive);
+        RunDays(90);
+        Assert.Contains(project.State, new[] { Program.ProgramState.Inplementing, Program.ProgramState.Active });
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void ComputerCountrySettlesItsElections()
     {
         GlobalManager gm = StartAlpha();

@@ -77,8 +77,9 @@ public class Fight : ISerializable
 
 	public void LoadUnits()
 	{
-		attackerSide = CurrentOperation.OperationInitiator.CurrentArmy.GetOperationUnits( CurrentOperation );
-		defenderSide = CurrentOperation.OperationInitiator.Opponent.CurrentArmy.GetOperationUnits( CurrentOperation );
+		// Copies: each army refills one list on every GetOperationUnits call, for any operation.
+		attackerSide = new List<OperationUnits>( CurrentOperation.OperationInitiator.CurrentArmy.GetOperationUnits( CurrentOperation ) );
+		defenderSide = new List<OperationUnits>( CurrentOperation.OperationInitiator.Opponent.CurrentArmy.GetOperationUnits( CurrentOperation ) );
 	}
 
 	public void GetObjectData( SerializationInfo info, StreamingContext context ) 

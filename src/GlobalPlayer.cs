@@ -621,11 +621,55 @@ public class GlobalPlayer : MonoBehaviour, ITick
 
 	public void SetupNewPlayer(GlobalPlayer liberator) { throw new NotImplementedException(); }
 	public void SetupNewPlayer(Country defaultSettings) { throw new NotImplementedException(); }
-	public void Die() { throw new NotImplementedException(); }
+	/// <summary>
+	/// The country leaves the game: its wars end without a peace treaty, its riot goes with it, its
+	/// war fire goes out and it no longer ticks.
+	/// </summary>
+	public void Die()
+	{
+		NoneExist = true;
+		List<War> wars = new List<War>(runningWars);
+		for(int i = 0; i < wars.Count; i++)
+		{
+			wars[i].WarEnd(true);
+			GlobalManager.Instance.war.EndWar(wars[i]);
+		}
+		if(RiotPlayer != null)
+		{
+			RemoveRiot();
+		}
+		if(WarParticleEffect != null && ParticleManager.Instance != null)
+		{
+			ParticleManager.Instance.RemoveEffect(WarParticleEffect);
+			WarParticleEffect = null;
+		}
+		GlobalManager.Instance.timer.ReleaseObjectToUpdate(this, TimerLoop.Type.DaylyCountryUpdate);
+	}
 	public void GenerateNewAI(GlobalPlayer liberator) { throw new NotImplementedException(); }
 	public void LoadAiComponents() { throw new NotImplementedException(); }
 	public void LoadRioters() { throw new NotImplementedException(); }
-	public void RemoveRiot() { throw new NotImplementedException(); }
+	/// <summary>
+	/// Ends this country's riot: the rebels' province comes back to this country and the temporary
+	/// rebel country and its AI are removed.
+	/// </summary>
+	public void RemoveRiot()
+	{
+		GlobalPlayer riot = RiotPlayer;
+		RiotPlayer = null;
+		if(riot == null)
+		{
+			return;
+		}
+		for(int i = 0; i < riot.Provinces.Count; i++)
+		{
+			if(provinces.Contains(riot.Provinces[i]))
+			{
+				riot.Provinces[i].Owner = this;
+			}
+		}
+		GlobalManager.Instance.AI.RemoveAI(riot.AIController);
+		GlobalManager.Instance.Countries.RemoveTemporaryGlobalPlayer(riot);
+	}
 
 	public void SaveState(BinaryWriter writer) { throw new NotImplementedException(); }
 	public void LoadState(BinaryReader reader) { throw new NotImplementedException(); }
@@ -695,10 +739,81 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		return growth + fromRank;
 	}
 
-	public bool CanGiveProvince(string provinceId) { throw new NotImplementedException(); }
-	public bool CanTakeProvinces(string provinceId, GlobalPlayer from) { throw new NotImplementedException(); }
-	public void GiveProvinceToOtherPlayer(GlobalPlayer to, PlayerProvince province, bool a, bool b, bool c, bool d) { throw new NotImplementedException(); }
-	public void GiveAllProvincesToPlayer(GlobalPlayer to) { throw new NotImplementedException(); }
+	/// <summary>
+	/// A province can leave the country when the country owns it and it is not the capital.
+	/// </summary>
+	public bool CanGiveProvince(string provinceId)
+	{
+		PlayerProvince province = GetProvince(provinceId);
+		return province != null && !province.IsCapitalProvince;
+	}
+
+	/// <summary>
+	/// A province of the other country can be taken when it borders one of this country's
+	/// provinces over land.
+	/// </summary>
+	public bool CanTakeProvinces(string provinceId, GlobalPlayer from)
+	{
+		return from != null && GetProvincesAdjacentTo(from).Exists(province => province.Prov.id == provinceId);
+	}
+
+	/// <summary>
+	/// Hands the province over. updateNeighbours refreshes the neighbours and land borders at once
+	/// (a bulk transfer does it once at its end); saveTransfer records the transfer for saves (a
+	/// load replaying the records passes false). A country left without provinces is removed.
+	/// </summary>
+	public void GiveProvinceToOtherPlayer(GlobalPlayer to, PlayerProvince province, bool updateNeighbours, bool b, bool c, bool saveTransfer)
+	{
+		bool wasCapital = province.IsCapitalProvince;
+		provinces.Remove(province);
+		provincesOnMap.Remove(province.InstanceOnMap);
+		Country.provinces.RemoveAll(index => index.nameID == province.Prov.id);
+		if(OnProvinceGive != null)
+		{
+			OnProvinceGive(province);
+		}
+		to.AddPlayerProvince(province);
+		to.AfterChangeProvinceNumber();
+
+		CountriesProvider countries = GlobalManager.Instance.Countries;
+		if(saveTransfer)
+		{
+			countries.AddGiveProvinceOperation(new CountriesProvider.GiveProvinceOperation(ID, to.ID, province.Prov.id));
+		}
+		if(updateNeighbours)
+		{
+			countries.UpdateNeighbours();
+			GlobalManager.Instance.relations.UpdateLandBorders = true;
+			GlobalManager.Instance.WorldData.MapContextView.DrawContext();
+		}
+
+		if(provinces.Count == 0)
+		{
+			countries.RemoveGlobalPlayer(this);
+			return;
+		}
+		if(wasCapital)
+		{
+			CapialProvince = provinces[0].InstanceOnMap;
+		}
+		AfterChangeProvinceNumber();
+	}
+
+	/// <summary>
+	/// Annexation: every province goes to the other country, the capital last.
+	/// </summary>
+	public void GiveAllProvincesToPlayer(GlobalPlayer to)
+	{
+		List<PlayerProvince> toGive = new List<PlayerProvince>(provinces);
+		toGive.Sort((first, second) => first.IsCapitalProvince.CompareTo(second.IsCapitalProvince));
+		for(int i = 0; i < toGive.Count; i++)
+		{
+			GiveProvinceToOtherPlayer(to, toGive[i], false, false, false, true);
+		}
+		GlobalManager.Instance.Countries.UpdateNeighbours();
+		GlobalManager.Instance.relations.UpdateLandBorders = true;
+		GlobalManager.Instance.WorldData.MapContextView.DrawContext();
+	}
 
 	public void NotifyProvinceCultureChanged(PlayerProvince province) { throw new NotImplementedException(); }
 	public bool CheckIfCultureIsAcceptable(PlayerProvince province) { throw new NotImplementedException(); }

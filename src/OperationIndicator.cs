@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,13 +5,20 @@ using UnityEngine;
 /// </summary>
 public class OperationIndicator : MonoBehaviour
 {
+    /// <summary>
+    /// The unit's name and description in the tooltip at the indicator.
+    /// </summary>
     public void ShowTooltips(MilitaryUnit unit, bool isAttacker)
     {
-        throw new NotImplementedException();
+        UiTooltip tooltip = UiTooltip.Instance;
+        tooltip.Clear();
+        tooltip.SetLine(unit.interialName, null);
+        tooltip.AddLine(unit.description, null, false);
+        tooltip.Show(transform.position);
     }
 
     public void TooltipsHide()
     {
-        throw new NotImplementedException();
+        UiTooltip.Instance.Hide();
     }
 }

@@ -373,9 +373,8 @@ public class OperationOfWar : ISerializable
 			for (int i = 0; i < attackForces.Count; i++)
 			{
 				MilitaryUnit tmpUnit = GlobalManager.Instance.WorldData.GetUnit(attackForces[i].unitID);
-				// The bonus is cleared on the defender side's army, while StartOperation set it on
-				// the initiator's army.
-				TheatreUnits tmpTheatreUnit =  DefenderSide.CurrentArmy.GetUnits(tmpUnit);
+				// The bonus is cleared on the initiator's army, where StartOperation set it.
+				TheatreUnits tmpTheatreUnit =  OperationInitiator.CurrentArmy.GetUnits(tmpUnit);
 				tmpTheatreUnit.AttackFromDeffensiveOperation = 0;
 			}
 		}

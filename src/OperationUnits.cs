@@ -126,6 +126,7 @@ public class OperationUnits : ISerializable
 			theatreUnits.KillUnits(val, false);
 			UnitDied = true;
 			TheatreUnits.UnitDied = true;
+			AddPlyerWarEuxhaustion(val);
 		}
 	}
 

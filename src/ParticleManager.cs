@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -23,13 +23,25 @@ public class ParticleManager : MonoBehaviour
         instance = this;
     }
 
+    /// <summary>
+    /// The effect prefab of each type, in the order of EffectType.
+    /// </summary>
+    [SerializeField]
+    private List<GameObject> effectPrefabs = new List<GameObject>();
+
+    /// <summary>
+    /// A new instance of the type's effect at the position, under this manager.
+    /// </summary>
     public GameObject SpawnEffect(EffectType effectType, Vector3 position)
     {
-        throw new NotImplementedException();
+        GameObject effect = Instantiate(effectPrefabs[(int)effectType]);
+        effect.transform.SetParent(transform);
+        effect.transform.position = position;
+        return effect;
     }
 
     public void RemoveEffect(GameObject effect)
     {
-        throw new NotImplementedException();
+        Destroy(effect);
     }
 }

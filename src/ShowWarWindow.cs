@@ -1,4 +1,3 @@
-using System;
 
 /// <summary>
 /// Notification action: opens the theatre window of a war.
@@ -12,8 +11,23 @@ public class ShowWarWindow : BaseAction
         CurrentWar = war;
     }
 
+    /// <summary>
+    /// A theatre still being set up opens its create window, a running one its running window.
+    /// </summary>
     public override void Execute()
     {
-        throw new NotImplementedException();
+        TheatreOfWar theatre = CurrentWar.Theatre;
+        if (theatre == null)
+        {
+            return;
+        }
+        if (theatre.TheatreState == TheatreOfWar.State.JustCreated)
+        {
+            UnityUiRoot.Instance.CreateTheatreWindow.Show(theatre);
+        }
+        else if (theatre.TheatreState == TheatreOfWar.State.WasStarted)
+        {
+            UnityUiRoot.Instance.RunningTheatreWindow.Show(theatre);
+        }
     }
 }

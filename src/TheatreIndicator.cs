@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -8,8 +7,10 @@ public class TheatreIndicator : MonoBehaviour
 {
     public UISlider sliderProcess;
 
+    /// <summary>
+    /// The plain indicator's button does nothing; indicators with an action override it.
+    /// </summary>
     public virtual void OnButton(UIButton src)
     {
-        throw new NotImplementedException();
     }
 }

@@ -406,7 +406,7 @@ public class TheatreParticipator : ISerializable
 		bool canStart = false;
 		int progress = this.CurrentTheatre.GetProgressForParticipator(this);
 		bool isSurrender = progress < 0;
-		bool isFinalAttack = this.CurrentTheatre.GetProgressForParticipator(this) >= (int)GlobalManager.Instance.war.operationFinalAttackState;
+		bool isFinalAttack = this.CurrentTheatre.GetProgressForParticipator(this) >= (int)(GlobalManager.Instance.war.operationFinalAttackState * TheatreOfWar.ScoreToWinTheatre);
 		// A side with negative progress counts as having transport even when it needs transport
 		// and has none.
 		bool isTransportAvailable = !this.CurrentArmy.IsTransportUnitRequired || this.CurrentArmy.TransportUnitsAvailable() || isSurrender;

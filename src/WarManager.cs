@@ -796,8 +796,7 @@ public class WarManager : MonoBehaviour, iSaver
     {
         for (int i = 0; i < GlobalManager.Instance.Player.RunningWars.Count; i++)
         {
-            if (GlobalManager.Instance.Player.RunningWars[i].Theatre != null &&
-                GlobalManager.Instance.Player.RunningWars[i].Theatre.TheatreState == TheatreOfWar.State.JustCreated)
+            if (GlobalManager.Instance.Player.RunningWars[i].Theatre == null)
             {
                 // The human player's side is taken from whether the attacking leader is human.
                 GlobalManager.Instance.Player.RunningWars[i].StartTheatre(GlobalManager.Instance.Player.RunningWars[i].AttackersLider.IsHumanPlayer ? TheatreOfWar.ConflictSide.Attacker : TheatreOfWar.ConflictSide.Defender);

@@ -44,9 +44,17 @@ public class WarTests : IDisposable
         UiTimeControlView.Instance.PauseTime();
     }
 
-    /// <summary>Opens the circle menu on the country's capital.</summary>
+    /// <summary>Opens the circle menu on the country's capital (after answering any event shown).</summary>
     static void OpenCircleMenuOn(GlobalManager gm, GlobalPlayer country)
     {
+        UiEventWindow events = UnityUiRoot.Instance.EventWindow;
+        while (events.IsWindowVisible)
+        {
+            UiEventOption option = events.GetComponentsInChildren<UiEventOption>().First(o => o.gameObject.activeSelf);
+            GamePlayer.RunUntil(() => option.MainButton.enabled, "event option enabled");
+            option.SelectOption();
+            PlayerLoopRunner.RunFrames(2);
+        }
         gm.camSelector.SelectProvince(country.CapialProvince);
         UnityUiRoot.Instance.TryShowCircularMenu(true);
         PlayerLoopRunner.RunFrames(2);
@@ -67,6 +75,35 @@ public class WarTests : IDisposable
     static void SendUnits(UiBaseWindow window, string unitId, int number)
     {
         window.GetComponentsInChildren<UiTheatreUnitRow>(true).Single(r => r.Unit.id == unitId).SetUnitsNumber(number);
+    }
+
+    /// <summary>Declares war on BETA, sends ALPHA's whole army and BETA's infantry (as BETA's AI would)
+    /// and runs the calendar until the theatre has started.</summary>
+    static War StartTheatreAgainstBeta(GlobalManager gm)
+    {
+        War war = DeclareWarOnBeta(gm);
+        UiCreateTheatreWindow create = UnityUiRoot.Instance.CreateTheatreWindow;
+        SendUnits(create, "INFANTRY", 20);
+        SendUnits(create, "TANKS", 5);
+        create.AcceptTheatre();
+        war.Theatre.GetParticipator(Country(gm, "BETA")).AddUnitsToTheatre(Unit("INFANTRY"), 15);
+        RunDaysUntil(() => war.Theatre.TheatreState == TheatreOfWar.State.WasStarted, "theatre started");
+        PlayerLoopRunner.RunFrames(3);
+        return war;
+    }
+
+    /// <summary>Clicks the operation in the running theatre window and runs the calendar until it is
+    /// decided; the result popup is closed.</summary>
+    static void RunOperation(War war, string operation)
+    {
+        UiRunningTheatreView running = UnityUiRoot.Instance.RunningTheatreWindow;
+        running.GetComponentsInChildren<UiTheatreOperationRow>().Single(r => r.CurrentOperation.name == operation).ClickStart();
+        TheatreParticipator side = war.Theatre.GetParticipator(GlobalManager.Instance.Player);
+        Assert.NotNull(side.CurrentOperation);
+        RunDaysUntil(() => side.CurrentOperation == null, operation + " decided");
+        PlayerLoopRunner.RunFrames(3);
+        UnityUiRoot.Instance.PopupWindow.ClickOk();
+        PlayerLoopRunner.RunFrames(3);
     }
 
     [Fact]
@@ -104,10 +141,56 @@ public class WarTests : IDisposable
         Assert.True(alpha.Army.GetUnitNumber(Unit("INFANTRY")) + alpha.Army.GetUnitNumber(Unit("TANKS")) < 25);
         Assert.True(beta.Army.GetUnitNumber(Unit("INFANTRY")) < 15);
         Assert.True(alpha.WarExhaustion.ParameterValue > 0 || beta.WarExhaustion.ParameterValue > 0);
-        System.IO.File.WriteAllText("/tmp/wardebug.txt", string.Format("alpha inf {0} tanks {1} beta inf {2} wm {3}->{4} exh {5} {6} progress {7} won {8} day {9} money {10} ap {11} dist {12} popup {13}",
-            alpha.Army.GetUnitNumber(Unit("INFANTRY")), alpha.Army.GetUnitNumber(Unit("TANKS")), beta.Army.GetUnitNumber(Unit("INFANTRY")), warmonger, alpha.BadBoy.ParameterValue,
-            alpha.WarExhaustion.ParameterValue, beta.WarExhaustion.ParameterValue, war.Theatre.Progress, string.Join(",", alphaSide.OperationsWon.Select(o => o.name)), gm.timer.GetCurentTime(), war.Theatre.StartingMoneyCost, war.Theatre.StartingAPCost, war.MinimalDistanceBetween,
-            UnityUiRoot.Instance.WindowsManager.CurrentVisiblePopup == null ? "" : UnityUiRoot.Instance.WindowsManager.CurrentVisiblePopup.Title + "|" + UnityUiRoot.Instance.WindowsManager.CurrentVisiblePopup.Description));
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
+    public void AtWarTheCircleMenuOffersTheTheatreAndPeaceInsteadOfADeclaration()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country(gm, "BETA");
+        OpenCircleMenuOn(gm, beta);
+        Assert.True(UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>(true).gameObject.activeSelf);
+        Assert.False(UnityEngine.Object.FindObjectOfType<UiCircleWarTheatre>(true).gameObject.activeSelf);
+
+        War war = StartTheatreAgainstBeta(gm);
+        UnityUiRoot.Instance.RunningTheatreWindow.HideWindow();
+        OpenCircleMenuOn(gm, beta);
+        Assert.False(UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>(true).gameObject.activeSelf);
+        Assert.True(UnityEngine.Object.FindObjectOfType<UiCirclePeaceNegotiation>(true).gameObject.activeSelf);
+        UnityEngine.Object.FindObjectOfType<UiCircleWarTheatre>().ButtonAction();
+        Assert.True(UnityUiRoot.Instance.RunningTheatreWindow.IsWindowVisible);
+        Assert.Same(war.Theatre, UnityUiRoot.Instance.RunningTheatreWindow.CurTheatre);
+        // A second declaration on the same country makes no second war.
+        Assert.Null(gm.war.CreateWar(gm.Player, beta, true));
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
+    public void WinningTheOperationsAndTheFinalOffensiveWinsTheTheatre()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer alpha = gm.Player;
+        GlobalPlayer beta = Country(gm, "BETA");
+        War war = StartTheatreAgainstBeta(gm);
+
+        RunOperation(war, "FRONT_ATTACK");
+        Assert.Equal(50, war.Theatre.Progress);
+        // The losing side's capital burns.
+        Assert.NotNull(beta.WarParticleEffect);
+        RunOperation(war, "FLANK_ATTACK");
+        Assert.Equal(95, war.Theatre.Progress);
+        // Past the final-attack threshold only the final offensive is offered.
+        UiTheatreOperationRow[] offered = UnityUiRoot.Instance.RunningTheatreWindow.GetComponentsInChildren<UiTheatreOperationRow>();
+        Assert.Equal(new[] { "FINAL_OFFENSIVE", "HOLD_THE_LINE" }, offered.Select(r => r.CurrentOperation.name).OrderBy(n => n));
+        RunOperation(war, "FINAL_OFFENSIVE");
+
+        Assert.Equal(TheatreOfWar.State.WasEnded, war.Theatre.TheatreState);
+        Assert.True(war.TheatreFinish);
+        Assert.Null(beta.WarParticleEffect);
+        // The surviving units are home again; the war waits for the peace.
+        Assert.Equal(alpha.Army.GetUnitNumber(Unit("INFANTRY")), alpha.Army.GetAvailableUnitsNumber(Unit("INFANTRY")));
+        Assert.Contains(war, alpha.RunningWars);
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 }

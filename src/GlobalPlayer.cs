@@ -662,14 +662,15 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		{
 			return;
 		}
-		for(int i = 0; i < riot.Provinces.Count; i++)
+		List<PlayerProvince> riotProvinces = new List<PlayerProvince>(riot.Provinces);
+		for(int i = 0; i < riotProvinces.Count; i++)
 		{
-			if(provinces.Contains(riot.Provinces[i]))
-			{
-				riot.Provinces[i].Owner = this;
-			}
+			riot.GiveProvinceToOtherPlayer(this, riotProvinces[i], true, false, false, false);
 		}
-		GlobalManager.Instance.AI.RemoveAI(riot.AIController);
+		if(riot.AIController != null)
+		{
+			GlobalManager.Instance.AI.RemoveAI(riot.AIController);
+		}
 		GlobalManager.Instance.Countries.RemoveTemporaryGlobalPlayer(riot);
 	}
 

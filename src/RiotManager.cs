@@ -20,7 +20,7 @@ public class RiotManager : MonoBehaviour
     private List<TerrorismManager.TerroristsUnit> riotUnits = new List<TerrorismManager.TerroristsUnit>();
 
     /// <summary>
-    /// The province rises as a temporary rebel country with its own army, at war with the country
+    /// The province rises as a temporary rebel country (holding it as its capital) with its own army, at war with the country
     /// (the country attacks, the rebels defend); the rebels' whole army is in the theatre at once.
     /// </summary>
     public void CreateRiot(GlobalPlayer player, PlayerProvince province, float unhappy)
@@ -39,7 +39,8 @@ public class RiotManager : MonoBehaviour
         riotCountry.flagSprite = player.FlagForRiots;
         riotCountry.SetupCountryName();
 
-        riotPlayer.AddPlayerProvince(province);
+        player.GiveProvinceToOtherPlayer(riotPlayer, province, true, false, false, false);
+        riotPlayer.CapialProvince = province.InstanceOnMap;
         player.RiotPlayer = riotPlayer;
 
         WorldDataProvider worldData = GlobalManager.Instance.WorldData;
@@ -85,12 +86,12 @@ public class RiotManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The program goes to the country of the internal war, the side that is not the rebels.
+    /// The program goes to the country of the internal war, the side that is not the rebels; as
+    /// the rebels are removed when the war ends, the country is also its other side.
     /// </summary>
     private void ImplementProgram(War war, Program.ProgramType programType)
     {
         GlobalPlayer country = war.AttackersLider.IsRiotPlayer ? war.DefendersLider : war.AttackersLider;
-        GlobalPlayer rebels = war.AttackersLider.IsRiotPlayer ? war.AttackersLider : war.DefendersLider;
-        GlobalManager.Instance.programs.ImplementHiddenProgram(country, rebels, GetProgram(programType));
+        GlobalManager.Instance.programs.ImplementHiddenProgram(country, country, GetProgram(programType));
     }
 }

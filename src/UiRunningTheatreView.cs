@@ -75,8 +75,16 @@ public class UiRunningTheatreView : UiBaseWindow
         Show();
     }
 
+    /// <summary>
+    /// A theatre that has ended closes its window.
+    /// </summary>
     protected override void OnGuiUpdate()
     {
+        if (CurTheatre.TheatreState == TheatreOfWar.State.WasEnded)
+        {
+            HideWindow();
+            return;
+        }
         UpdateView();
     }
 

@@ -193,4 +193,42 @@ public class WarTests : IDisposable
         Assert.Contains(war, alpha.RunningWars);
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
+
+    [Fact]
+    public void RebelsBeatenInTheirTheatreGiveTheProvinceBack()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer alpha = gm.Player;
+        PlayerProvince hills = alpha.GetProvince("P_HILLS");
+        int score = alpha.ScorePoints.ParameterValue;
+        gm.riot.CreateRiot(alpha, hills, hills.CurrentUnhappy);
+
+        GlobalPlayer rebels = alpha.RiotPlayer;
+        Assert.True(rebels.IsRiotPlayer);
+        Assert.Same(rebels, hills.Owner);
+        War war = Assert.Single(alpha.RunningWars);
+        Assert.True(war.IsInternalWar);
+        // The rebels' whole army is in the theatre at once.
+        Assert.InRange(war.Theatre.GetParticipator(rebels).CurrentArmy.TotalUnitsInTheatreNr, 5, 10);
+
+        PlayerLoopRunner.RunFrames(3);
+        UiCreateTheatreWindow create = UnityUiRoot.Instance.CreateTheatreWindow;
+        Assert.True(create.IsWindowVisible);
+        SendUnits(create, "INFANTRY", 20);
+        SendUnits(create, "TANKS", 5);
+        create.AcceptTheatre();
+        RunDaysUntil(() => war.Theatre.TheatreState == TheatreOfWar.State.WasStarted, "theatre started");
+        PlayerLoopRunner.RunFrames(3);
+        RunOperation(war, "FRONT_ATTACK");
+        RunOperation(war, "FLANK_ATTACK");
+        RunOperation(war, "FINAL_OFFENSIVE");
+
+        Assert.Null(alpha.RiotPlayer);
+        Assert.Same(alpha, hills.Owner);
+        Assert.Empty(alpha.RunningWars);
+        Assert.DoesNotContain(rebels, gm.Countries.TemoraryPlayers);
+        // The riot manager's program for a won internal war: +5 score.
+        RunDaysUntil(() => alpha.ScorePoints.ParameterValue == score + 5, "internal war won program");
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
 }

@@ -145,7 +145,7 @@ public class WarTests : IDisposable
     }
 
     [Fact]
-    public void AtWarTheCircleMenuOffersTheTheatreAndPeaceInsteadOfADeclaration()
+    public void AtWarTheWarIconAndTheCircleMenuOpenTheTheatreAndNoSecondDeclarationIsOffered()
     {
         GlobalManager gm = StartAlpha();
         GlobalPlayer beta = Country(gm, "BETA");
@@ -154,13 +154,21 @@ public class WarTests : IDisposable
         Assert.False(UnityEngine.Object.FindObjectOfType<UiCircleWarTheatre>(true).gameObject.activeSelf);
 
         War war = StartTheatreAgainstBeta(gm);
-        UnityUiRoot.Instance.RunningTheatreWindow.HideWindow();
+        UiRunningTheatreView running = UnityUiRoot.Instance.RunningTheatreWindow;
+        running.HideWindow();
+        // The war's side icon opens the theatre again.
+        UiSideNotificationIcon warIcon = UnityEngine.Object.FindObjectsOfType<UiSideNotificationIcon>()
+            .Single(i => i.CurrentNotification is WarNotification && ((WarNotification)i.CurrentNotification).CurrentWar == war);
+        warIcon.NotificationAction();
+        Assert.True(running.IsWindowVisible);
+        running.HideWindow();
+
         OpenCircleMenuOn(gm, beta);
         Assert.False(UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>(true).gameObject.activeSelf);
         Assert.True(UnityEngine.Object.FindObjectOfType<UiCirclePeaceNegotiation>(true).gameObject.activeSelf);
         UnityEngine.Object.FindObjectOfType<UiCircleWarTheatre>().ButtonAction();
-        Assert.True(UnityUiRoot.Instance.RunningTheatreWindow.IsWindowVisible);
-        Assert.Same(war.Theatre, UnityUiRoot.Instance.RunningTheatreWindow.CurTheatre);
+        Assert.True(running.IsWindowVisible);
+        Assert.Same(war.Theatre, running.CurTheatre);
         // A second declaration on the same country makes no second war.
         Assert.Null(gm.war.CreateWar(gm.Player, beta, true));
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
@@ -229,6 +237,24 @@ public class WarTests : IDisposable
         Assert.DoesNotContain(rebels, gm.Countries.TemoraryPlayers);
         // The riot manager's program for a won internal war: +5 score.
         RunDaysUntil(() => alpha.ScorePoints.ParameterValue == score + 5, "internal war won program");
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
+    public void AWarDeclaredOnThePlayerOpensTheDefenceTheatreOnceThePopupIsClosed()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country(gm, "BETA");
+        War war = gm.war.CreateWar(beta, gm.Player, true);
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Equal("Beta has declared war on you", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
+        Assert.Null(war.Theatre);
+
+        UnityUiRoot.Instance.PopupWindow.ClickOk();
+        PlayerLoopRunner.RunFrames(3);
+        // The player defends on the theatre's left side.
+        Assert.Same(gm.Player, war.Theatre.LeftSidePlayer.Player);
+        Assert.True(UnityUiRoot.Instance.CreateTheatreWindow.IsWindowVisible);
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 }

@@ -208,7 +208,7 @@ public class WarTests : IDisposable
         GlobalManager gm = StartAlpha();
         GlobalPlayer alpha = gm.Player;
         PlayerProvince hills = alpha.GetProvince("P_HILLS");
-        int score = alpha.ScorePoints.ParameterValue;
+        int money = alpha.Economy.Money.ParameterValue;
         gm.riot.CreateRiot(alpha, hills, hills.CurrentUnhappy);
 
         GlobalPlayer rebels = alpha.RiotPlayer;
@@ -231,12 +231,13 @@ public class WarTests : IDisposable
         RunOperation(war, "FLANK_ATTACK");
         RunOperation(war, "FINAL_OFFENSIVE");
 
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
         Assert.Null(alpha.RiotPlayer);
         Assert.Same(alpha, hills.Owner);
         Assert.Empty(alpha.RunningWars);
         Assert.DoesNotContain(rebels, gm.Countries.TemoraryPlayers);
-        // The riot manager's program for a won internal war: +5 score.
-        RunDaysUntil(() => alpha.ScorePoints.ParameterValue == score + 5, "internal war won program");
+        // The riot manager's program for a won internal war: +20 money, told in a popup.
+        Assert.Equal(money + 20, alpha.Economy.Money.ParameterValue);
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 

@@ -949,8 +949,8 @@ public class PeaceNegotiation : ISerializable {
 
     /// <summary>
     /// Order matters: the state becomes DecisionTaken before CheckWindowsToShow so a human proposer
-    /// gets the result popup, and the terms are applied after the theatre ends but before the war
-    /// is closed and removed.
+    /// gets the result popup, and the terms are applied while the theatre still holds the war
+    /// score (white peace reads it), then the theatre ends and the war is closed and removed.
     /// </summary>
     public void AcceptPeacePropose() {
         wasAcepted = true;
@@ -960,9 +960,9 @@ public class PeaceNegotiation : ISerializable {
 
         CheckWindowsToShow();
 
-        currWar.EndTheatre();
         // The returned result is not used.
         bool liberationOccur = ApplyPeacePorposition();
+        currWar.EndTheatre();
 
         currWar.WarEnd(false, true);
         GlobalManager.Instance.war.EndWar(CurrWar);

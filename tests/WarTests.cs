@@ -17,7 +17,7 @@ public class WarTests : IDisposable
         PlayerLoopRunner.Reset();
     }
 
-    static GlobalManager StartAlpha()
+    internal static GlobalManager StartAlpha()
     {
         GamePlayer.Launch();
         GamePlayer.WaitForMainMenu();
@@ -27,25 +27,25 @@ public class WarTests : IDisposable
         return gm;
     }
 
-    static GlobalPlayer Country(GlobalManager gm, string id)
+    internal static GlobalPlayer Country(GlobalManager gm, string id)
     {
         return gm.Countries.Gplayers.Single(p => p.Country.id == id);
     }
 
-    static MilitaryUnit Unit(string id)
+    internal static MilitaryUnit Unit(string id)
     {
         return GlobalManager.Instance.WorldData.GetUnit(id);
     }
 
-    static void RunDaysUntil(Func<bool> cond, string what)
+    internal static void RunDaysUntil(Func<bool> cond, string what)
     {
         UiTimeControlView.Instance.FastTime();
         GamePlayer.RunUntil(cond, what);
         UiTimeControlView.Instance.PauseTime();
     }
 
-    /// <summary>Opens the circle menu on the country's capital (after answering any event shown).</summary>
-    static void OpenCircleMenuOn(GlobalManager gm, GlobalPlayer country)
+    /// <summary>Answers the events shown (their first option).</summary>
+    internal static void AnswerEvents()
     {
         UiEventWindow events = UnityUiRoot.Instance.EventWindow;
         while (events.IsWindowVisible)
@@ -55,6 +55,12 @@ public class WarTests : IDisposable
             option.SelectOption();
             PlayerLoopRunner.RunFrames(2);
         }
+    }
+
+    /// <summary>Opens the circle menu on the country's capital (after answering any event shown).</summary>
+    internal static void OpenCircleMenuOn(GlobalManager gm, GlobalPlayer country)
+    {
+        AnswerEvents();
         gm.camSelector.SelectProvince(country.CapialProvince);
         UnityUiRoot.Instance.TryShowCircularMenu(true);
         PlayerLoopRunner.RunFrames(2);
@@ -79,7 +85,7 @@ public class WarTests : IDisposable
 
     /// <summary>Declares war on BETA, sends ALPHA's whole army and BETA's infantry (as BETA's AI would)
     /// and runs the calendar until the theatre has started.</summary>
-    static War StartTheatreAgainstBeta(GlobalManager gm)
+    internal static War StartTheatreAgainstBeta(GlobalManager gm)
     {
         War war = DeclareWarOnBeta(gm);
         UiCreateTheatreWindow create = UnityUiRoot.Instance.CreateTheatreWindow;
@@ -94,7 +100,7 @@ public class WarTests : IDisposable
 
     /// <summary>Clicks the operation in the running theatre window and runs the calendar until it is
     /// decided; the result popup is closed.</summary>
-    static void RunOperation(War war, string operation)
+    internal static void RunOperation(War war, string operation)
     {
         UiRunningTheatreView running = UnityUiRoot.Instance.RunningTheatreWindow;
         running.GetComponentsInChildren<UiTheatreOperationRow>().Single(r => r.CurrentOperation.name == operation).ClickStart();

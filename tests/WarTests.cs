@@ -146,7 +146,9 @@ public class WarTests : IDisposable
         RunDaysUntil(() => alphaSide.CurrentOperation == null, "operation decided");
         Assert.True(alpha.Army.GetUnitNumber(Unit("INFANTRY")) + alpha.Army.GetUnitNumber(Unit("TANKS")) < 25);
         Assert.True(beta.Army.GetUnitNumber(Unit("INFANTRY")) < 15);
-        Assert.True(alpha.WarExhaustion.ParameterValue > 0 || beta.WarExhaustion.ParameterValue > 0);
+        // Lost units and the lost operation weigh on both countries.
+        Assert.True(alpha.WarExhaustion.ParameterValue > 0);
+        Assert.True(beta.WarExhaustion.ParameterValue > alpha.WarExhaustion.ParameterValue);
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 

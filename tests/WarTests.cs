@@ -124,6 +124,8 @@ public class WarTests : IDisposable
         Assert.NotNull(war);
         Assert.True(alpha.BadBoy.ParameterValue > warmonger);
         Assert.Contains(beta, alpha.InWarWith);
+        // BETA's block partner GAMMA is in the war on BETA's side.
+        Assert.Same(war, gm.war.CountriesIsInWar(alpha, Country(gm, "GAMMA")));
 
         // The theatre's window: all units sent, then accepted.
         UiCreateTheatreWindow create = UnityUiRoot.Instance.CreateTheatreWindow;

@@ -17,6 +17,7 @@ public class ArmyTests : IDisposable
 
     public void Dispose()
     {
+        Application.platform = RuntimePlatform.WindowsPlayer;
         PlayerLoopRunner.Reset();
     }
 
@@ -35,12 +36,13 @@ public class ArmyTests : IDisposable
         return GlobalManager.Instance.WorldData.GetUnit(id);
     }
 
-    /// <summary>Shows the army panel (the window holding the army views) and lets it update.</summary>
+    /// <summary>Opens the side menu's army tab (the window holding the army views) and lets it update.</summary>
     static UiBaseWindow ShowArmyPanel()
     {
-        UiBaseWindow panel = UnityEngine.Object.FindObjectOfType<UiMilitaryUnitsView>(true).GetComponentInParent<UiBaseWindow>(true);
-        panel.Show();
+        ImSideMenu.Instance.TeleportToElement("SIDE_ARMY");
         PlayerLoopRunner.RunFrames(5);
+        UiBaseWindow panel = UnityEngine.Object.FindObjectOfType<UiMilitaryUnitsView>().GetComponentInParent<UiBaseWindow>();
+        Assert.True(panel.IsWindowVisible);
         return panel;
     }
 
@@ -116,6 +118,21 @@ public class ArmyTests : IDisposable
         Assert.True(player.Army.ArmyCosts.GetArmyUpkeepCost() > upkeep);
         Assert.StartsWith("26 / ", LabelOf<UiArmyPower>());
         Assert.False(tasksView.gameObject.activeSelf);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void OnMobileTheSideMenusArmyCategoryShowsTheArmy()
+    {
+        Application.platform = RuntimePlatform.Android;
+        GlobalPlayer player = StartAlpha();
+        Transform menu = ImSideMenu.Instance.transform;
+        menu.Find("Tabs/ArmyTab").GetComponent<UiMobileSideTabButton>().Click();
+        menu.Find("Window/ArmyCategories/Army").GetComponent<UiMobileSideCategoryButton>().Click();
+        PlayerLoopRunner.RunFrames(5);
+
+        Assert.True(menu.Find("Window/Contents/Army").GetComponent<UiBaseWindow>().IsWindowVisible);
+        Assert.Equal("25 / " + player.Army.ArmyPower.TotalPowerLimit, LabelOf<UiArmyPower>());
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

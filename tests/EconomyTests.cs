@@ -28,6 +28,14 @@ public class EconomyTests : IDisposable
         return gm.Player;
     }
 
+    /// <summary>Opens the side menu's economy tab, the window holding the economy views.</summary>
+    static void OpenEconomyTab()
+    {
+        ImSideMenu.Instance.TeleportToElement("SIDE_ECONOMY");
+        PlayerLoopRunner.RunFrames(5);
+        Assert.True(UnityEngine.Object.FindObjectOfType<UiGdpSize>().GetComponentInParent<UiBaseWindow>().IsWindowVisible);
+    }
+
     /// <summary>Runs the calendar fast until the month turns, calling before ahead of each frame.</summary>
     static void RunToMonthEnd(Action before)
     {
@@ -48,6 +56,7 @@ public class EconomyTests : IDisposable
     public void PayingPartOfTheDebtThroughTheWindow()
     {
         GlobalPlayer player = StartPaused();
+        OpenEconomyTab();
         UiDebtView debtView = UnityEngine.Object.FindObjectOfType<UiDebtView>();
         int debt = player.Economy.Debt.ParameterValue;
         int money = player.Economy.Money.ParameterValue;
@@ -96,6 +105,7 @@ public class EconomyTests : IDisposable
     public void MonthEndMovesDevelopmentLevelAndScore()
     {
         GlobalPlayer player = StartPaused();
+        OpenEconomyTab();
         PlayerEconomicDevelopment development = player.Economy.EconomicDevelopment;
         WorldEconomy world = GlobalManager.Instance.economy;
         Assert.Equal(0, development.GetEDLevelValue());
@@ -166,6 +176,7 @@ public class EconomyTests : IDisposable
     public void EconomyPanelShowsTheEconomyAndTheControlSimulation()
     {
         GlobalPlayer player = StartPaused();
+        OpenEconomyTab();
         PlayerLoopRunner.RunFrames(30);
 
         Assert.Equal(player.Economy.GDP.ParameterValue.ToString(), UnityEngine.Object.FindObjectOfType<UiGdpSize>().Label.text);

@@ -163,6 +163,23 @@ public class TasksRankingTests : IDisposable
     }
 
     [Fact]
+    public void ScoreRankInTheProjectsWindowOpensTheRanking()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        UiProjectsWindow projects = UnityUiRoot.Instance.ProjectsWindow;
+        projects.Show();
+        PlayerLoopRunner.RunFrames(5);
+        UiScoreRankView rank = projects.GetComponentInChildren<UiScoreRankView>();
+        Assert.Equal(gm.Player.CurrentScoreRank.ToString(), rank.GetComponentInChildren<Text>().text);
+
+        rank.OnScoreRankClick();
+        Assert.False(projects.IsWindowVisible);
+        Assert.True(UnityUiRoot.Instance.RankingWindow.IsWindowVisible);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void MiniCampaignIsWonWhenItsTasksAreDone()
     {
         GlobalManager gm = StartBetaCampaign("BETA_ROADS");

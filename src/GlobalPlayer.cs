@@ -621,10 +621,69 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	/// </summary>
 	public int ScorePointsGrow { get { return GetCalculatedScoreGrowth(null); } }
 
-	public void SetupNewPlayer(GlobalPlayer liberator) { throw new NotImplementedException(); }
-	public void SetupNewPlayer(Country defaultSettings) { throw new NotImplementedException(); }
+	/// <summary>
+	/// A country created from a province: the scenario's starting money and action points, the
+	/// liberator's tax rate, unemployment and system parameters, the scenario's default army, its
+	/// nuclear potential and an AI.
+	/// </summary>
+	public void SetupNewPlayer(GlobalPlayer liberator)
+	{
+		Scenario scenario = GlobalManager.Instance.Scenario;
+		Economy.Money.SetStartValue(scenario.startingMoney);
+		ActionPoints.SetStartValue(scenario.startingActionPoints);
+		Economy.SetIndustryLevel(Country.startingIndustryProfile, true);
+		if(liberator != null)
+		{
+			Economy.TaxRate.SetStartValue(liberator.Economy.TaxRate.FloatValue);
+			Economy.Unemployment.SetStartValue(liberator.Economy.Unemployment.ParameterValue);
+			EconomyControl.SetStartValue(liberator.EconomyControl.ParameterValue);
+			Control.SetStartValue(liberator.Control.ParameterValue);
+			Militarism.SetStartValue(liberator.Militarism.ParameterValue);
+		}
+		// Country.Setup writes the same default army into Country.army after this call.
+		Army.AddStartingUnits(scenario.defaultArmy);
+		InitializeNuclearPotential();
+		GenerateNewAI(liberator);
+	}
+
+	/// <summary>
+	/// A country created from a province with given settings: its points, economy, system
+	/// parameters and army, as a scenario country starts, its nuclear potential and an AI.
+	/// </summary>
+	public void SetupNewPlayer(Country defaultSettings)
+	{
+		Scenario scenario = GlobalManager.Instance.Scenario;
+		Economy.Money.SetStartValue(defaultSettings.overwritePointsSettings ? defaultSettings.startingMoney : scenario.startingMoney);
+		ActionPoints.SetStartValue(defaultSettings.overwritePointsSettings ? defaultSettings.startingActionPoints : scenario.startingActionPoints);
+		Economy.SetIndustryLevel(defaultSettings.startingIndustryProfile, true);
+		Economy.TaxRate.SetStartValue(defaultSettings.taxingRate);
+		Economy.Debt.SetStartValue(defaultSettings.startingDebt);
+		Economy.Unemployment.SetStartValue(defaultSettings.unemployedRate);
+		EconomyControl.SetStartValue(defaultSettings.economyControl);
+		Control.SetStartValue(defaultSettings.control);
+		Militarism.SetStartValue(defaultSettings.militarism);
+		Army.AddStartingUnits(defaultSettings.army);
+		InitializeNuclearPotential();
+		GenerateNewAI(null);
+	}
 	public void Die() { throw new NotImplementedException(); }
-	public void GenerateNewAI(GlobalPlayer liberator) { throw new NotImplementedException(); }
+	/// <summary>
+	/// A created country is run by the scenario's default AI profile, when the scenario has an AI
+	/// manager and a default profile.
+	/// </summary>
+	public void GenerateNewAI(GlobalPlayer liberator)
+	{
+		AIManager ai = GlobalManager.Instance.AI;
+		if(ai == null)
+		{
+			return;
+		}
+		AIBehaviourObject behaviour = ai.GetDefaultBehaviour();
+		if(behaviour != null)
+		{
+			ai.SetAIBehaviour(Country.id, behaviour, true, this);
+		}
+	}
 	public void LoadAiComponents() { throw new NotImplementedException(); }
 	public void LoadRioters() { throw new NotImplementedException(); }
 	public void RemoveRiot() { throw new NotImplementedException(); }
@@ -702,10 +761,53 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void GiveProvinceToOtherPlayer(GlobalPlayer to, PlayerProvince province, bool a, bool b, bool c, bool d) { throw new NotImplementedException(); }
 	public void GiveAllProvincesToPlayer(GlobalPlayer to) { throw new NotImplementedException(); }
 
-	public void NotifyProvinceCultureChanged(PlayerProvince province) { throw new NotImplementedException(); }
-	public bool CheckIfCultureIsAcceptable(PlayerProvince province) { throw new NotImplementedException(); }
-	public Culture GetRandomAcceptableCulture() { throw new NotImplementedException(); }
-	public void ChangeProvinceCultureToAcceptable(string provinceId) { throw new NotImplementedException(); }
+	/// <summary>
+	/// A province changed its culture: its separatism follows.
+	/// </summary>
+	public void NotifyProvinceCultureChanged(PlayerProvince province)
+	{
+		if(GlobalManager.Instance.Separatism != null)
+		{
+			GlobalManager.Instance.Separatism.OnProvinceCultureChanged(province);
+		}
+	}
+
+	/// <summary>
+	/// A province's culture is acceptable when it is one of the country's cultures.
+	/// </summary>
+	public bool CheckIfCultureIsAcceptable(PlayerProvince province)
+	{
+		return Country.CultureInCountry(province.Prov.CurrentCulture);
+	}
+
+	/// <summary>
+	/// One of the country's cultures, or null when it has none.
+	/// </summary>
+	public Culture GetRandomAcceptableCulture()
+	{
+		List<Culture> cultures = Country.CurrentCultures;
+		if(cultures.Count == 0)
+		{
+			return null;
+		}
+		return cultures[UnityEngine.Random.Range(0, cultures.Count)];
+	}
+
+	/// <summary>
+	/// An own province of an unacceptable culture takes one of the country's cultures.
+	/// </summary>
+	public void ChangeProvinceCultureToAcceptable(string provinceId)
+	{
+		PlayerProvince province = GetProvince(provinceId);
+		if(province != null && !CheckIfCultureIsAcceptable(province))
+		{
+			Culture culture = GetRandomAcceptableCulture();
+			if(culture != null)
+			{
+				province.ChangeCulture(culture);
+			}
+		}
+	}
 
 	/// <summary>
 	/// The system the player had before its last change (null when none was set).

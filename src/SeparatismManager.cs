@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Realpolitiks.Separatism
 {
     /// <summary>
-    /// Scenario manager of province separatism and culture conversion.
+    /// Scenario manager of province separatism and culture conversion. Once the game starts every
+    /// owned province gets its ProvinceSeparatism; each day they move on, the human's provinces at
+    /// the high level are listed, and a side notification points at them.
     /// </summary>
-    public class SeparatismManager : MonoBehaviour
+    public class SeparatismManager : MonoBehaviour, ITick
     {
         [SerializeField]
         private string startConversionPopupKey;
@@ -15,23 +18,131 @@ namespace Realpolitiks.Separatism
         [SerializeField]
         private string refuseConversionPopupKey;
 
+        [SerializeField]
+        private List<SeparatismLevel> levels = new List<SeparatismLevel>();
+        [SerializeField]
+        private float dailyGrowth;
+        [SerializeField]
+        private int highSeparatismLevelIndex;
+        [SerializeField]
+        private int conversionMoneyCost;
+        [SerializeField]
+        private int conversionApCost;
+        [SerializeField]
+        private int conversionDays;
+        [SerializeField]
+        private float conversionAnxiety;
+
+        private readonly SeparatismListManager listManager = new SeparatismListManager();
+        private bool initialized;
+
         public string StartConversionPopupKey { get { return startConversionPopupKey; } }
         public string StartConversionDifferentCulturePopupKey { get { return startConversionDifferentCulturePopupKey; } }
         public string RefuseConversionPopupKey { get { return refuseConversionPopupKey; } }
 
+        public List<SeparatismLevel> Levels { get { return levels; } }
+        public float DailyGrowth { get { return dailyGrowth; } }
+        public int ConversionMoneyCost { get { return conversionMoneyCost; } }
+        public int ConversionApCost { get { return conversionApCost; } }
+        public int ConversionDays { get { return conversionDays; } }
+        public float ConversionAnxiety { get { return conversionAnxiety; } }
+        public SeparatismListManager ListManager { get { return listManager; } }
+
+        /// <summary>
+        /// Gives every owned province its separatism and starts the daily update.
+        /// </summary>
         public void InitManager(bool isLoad)
         {
-            throw new NotImplementedException();
+            for (int i = 0; i < levels.Count; i++)
+            {
+                levels[i].IsFirst = i == 0;
+            }
+            List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+            for (int i = 0; i < players.Count; i++)
+            {
+                for (int j = 0; j < players[i].Provinces.Count; j++)
+                {
+                    GetSeparatism(players[i].Provinces[j]);
+                }
+            }
+            GlobalManager.Instance.timer.AddObjectToUpdate(this, TimerLoop.Type.DailyUpdate);
+            initialized = true;
         }
 
         public void ReleaseManager()
         {
-            throw new NotImplementedException();
+            if (!initialized)
+            {
+                return;
+            }
+            GlobalManager.Instance.timer.ReleaseObjectToUpdate(this, TimerLoop.Type.DailyUpdate);
+            initialized = false;
         }
 
+        /// <summary>
+        /// The province's separatism, made when the province has none yet (a province of a
+        /// country created after the start).
+        /// </summary>
+        public ProvinceSeparatism GetSeparatism(PlayerProvince province)
+        {
+            if (province.Separatism == null)
+            {
+                province.Separatism = new ProvinceSeparatism(province, this);
+            }
+            return province.Separatism;
+        }
+
+        public void Tick()
+        {
+            List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+            for (int i = 0; i < players.Count; i++)
+            {
+                List<PlayerProvince> provinces = players[i].Provinces;
+                for (int j = provinces.Count - 1; j >= 0 && j < provinces.Count; j--)
+                {
+                    GetSeparatism(provinces[j]).DailyUpdate();
+                }
+            }
+            OnSeparatismChanged();
+        }
+
+        /// <summary>
+        /// A country's cultures changed: each province's separatism follows its culture.
+        /// </summary>
         public void OnCountryCultureChanged()
         {
-            throw new NotImplementedException();
+            List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+            for (int i = 0; i < players.Count; i++)
+            {
+                for (int j = 0; j < players[i].Provinces.Count; j++)
+                {
+                    GetSeparatism(players[i].Provinces[j]).OnCultureChanged();
+                }
+            }
+            OnSeparatismChanged();
+        }
+
+        public void OnProvinceCultureChanged(PlayerProvince province)
+        {
+            if (!initialized)
+            {
+                return;
+            }
+            GetSeparatism(province).OnCultureChanged();
+            OnSeparatismChanged();
+        }
+
+        /// <summary>
+        /// Lists the human's provinces at the high level; when the list fills, the side
+        /// notification is pushed.
+        /// </summary>
+        public void OnSeparatismChanged()
+        {
+            GlobalManager manager = GlobalManager.Instance;
+            if (listManager.Refresh(manager.Player, highSeparatismLevelIndex) && manager.notificationCenter != null)
+            {
+                manager.notificationCenter.PushNotification(new SeparatismLevelNotification(listManager));
+            }
         }
     }
 }

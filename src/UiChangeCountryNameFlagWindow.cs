@@ -141,7 +141,7 @@ using UnityEngine.UI;
 	public void ConformWindowToCurrentPlayer()
 	{
 		Country currentCountry = CurrentPlayer.Country;
-		originalCountryName =  LanguageManager.Instance.GetValue(currentCountry.id);
+		originalCountryName =  LanguageManager.Instance.GetValue(currentCountry.localzationKey);
 		if (this.checkForHumanPlayer)
 			newCountryName.text = currentCountry.interialName;
 		

@@ -991,7 +991,6 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	public void GiveAllProvincesToPlayer(GlobalPlayer to) { throw new NotImplementedException(); }
 
 	/// <summary>
-	/// A province changed its culture: its separatism follows.
 	/// A province's culture changed: separatism, which follows the cultures, is told, as when a
 	/// culture joins the country (PlayerCustomSettings.AddCultureToCountry).
 	/// </summary>
@@ -999,10 +998,9 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	{
 		if(GlobalManager.Instance.Separatism != null)
 		{
-			GlobalManager.Instance.Separatism.OnProvinceCultureChanged(province);
+			GlobalManager.Instance.Separatism.OnCountryCultureChanged();
 		}
 	}
-
 	/// <summary>
 	/// A province's culture is acceptable when it is one of the country's cultures.
 	/// </summary>
@@ -1039,12 +1037,6 @@ public class GlobalPlayer : MonoBehaviour, ITick
 			}
 		}
 	}
-			GlobalManager.Instance.Separatism.OnCountryCultureChanged();
-		}
-	}
-	public bool CheckIfCultureIsAcceptable(PlayerProvince province) { throw new NotImplementedException(); }
-	public Culture GetRandomAcceptableCulture() { throw new NotImplementedException(); }
-	public void ChangeProvinceCultureToAcceptable(string provinceId) { throw new NotImplementedException(); }
 
 	/// <summary>
 	/// The system the player had before its last change (null when none was set).

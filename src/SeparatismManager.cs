@@ -107,10 +107,15 @@ namespace Realpolitiks.Separatism
         }
 
         /// <summary>
-        /// A country's cultures changed: each province's separatism follows its culture.
+        /// A country's or a province's culture changed: each province's separatism follows its
+        /// culture.
         /// </summary>
         public void OnCountryCultureChanged()
         {
+            if (!initialized)
+            {
+                return;
+            }
             List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
             for (int i = 0; i < players.Count; i++)
             {
@@ -119,16 +124,6 @@ namespace Realpolitiks.Separatism
                     GetSeparatism(players[i].Provinces[j]).OnCultureChanged();
                 }
             }
-            OnSeparatismChanged();
-        }
-
-        public void OnProvinceCultureChanged(PlayerProvince province)
-        {
-            if (!initialized)
-            {
-                return;
-            }
-            GetSeparatism(province).OnCultureChanged();
             OnSeparatismChanged();
         }
 

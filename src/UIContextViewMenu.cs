@@ -5,6 +5,11 @@ using UnityEngine;
 /// </summary>
 public class UIContextViewMenu : MonoBehaviour
 {
+	private void Awake()
+	{
+		UnityUiRoot.Instance.ContextViewMenu = this;
+	}
+
 	public void SetMapContex(MapContextView.ContexView contex)
 	{
 		GlobalManager.Instance.WorldData.MapContextView.SetContext(contex);

@@ -623,8 +623,8 @@ public class GlobalPlayer : MonoBehaviour, ITick
 
 	/// <summary>
 	/// A country created from a province: the scenario's starting money and action points, the
-	/// liberator's tax rate, unemployment and system parameters, the scenario's default army, its
-	/// nuclear potential and an AI.
+	/// liberator's tax rate, unemployment and system parameters (and the political system they
+	/// give), the scenario's default army, its nuclear potential and an AI.
 	/// </summary>
 	public void SetupNewPlayer(GlobalPlayer liberator)
 	{
@@ -640,6 +640,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 			Control.SetStartValue(liberator.Control.ParameterValue);
 			Militarism.SetStartValue(liberator.Militarism.ParameterValue);
 		}
+		GetPoliticSystem();
 		// Country.Setup writes the same default army into Country.army after this call.
 		Army.AddStartingUnits(scenario.defaultArmy);
 		InitializeNuclearPotential();
@@ -648,7 +649,8 @@ public class GlobalPlayer : MonoBehaviour, ITick
 
 	/// <summary>
 	/// A country created from a province with given settings: its points, economy, system
-	/// parameters and army, as a scenario country starts, its nuclear potential and an AI.
+	/// parameters (and the political system they give) and army, as a scenario country starts, its
+	/// nuclear potential and an AI.
 	/// </summary>
 	public void SetupNewPlayer(Country defaultSettings)
 	{
@@ -662,6 +664,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		EconomyControl.SetStartValue(defaultSettings.economyControl);
 		Control.SetStartValue(defaultSettings.control);
 		Militarism.SetStartValue(defaultSettings.militarism);
+		GetPoliticSystem();
 		Army.AddStartingUnits(defaultSettings.army);
 		InitializeNuclearPotential();
 		GenerateNewAI(null);

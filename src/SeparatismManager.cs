@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -33,7 +32,11 @@ namespace Realpolitiks.Separatism
         [SerializeField]
         private float conversionAnxiety;
 
+        [SerializeField]
+        private UiMapSeparatismLevel mapLevelPrefab;
+
         private readonly SeparatismListManager listManager = new SeparatismListManager();
+        private readonly List<UiMapSeparatismLevel> mapLevels = new List<UiMapSeparatismLevel>();
         private bool initialized;
 
         public string StartConversionPopupKey { get { return startConversionPopupKey; } }
@@ -49,7 +52,8 @@ namespace Realpolitiks.Separatism
         public SeparatismListManager ListManager { get { return listManager; } }
 
         /// <summary>
-        /// Gives every owned province its separatism and starts the daily update.
+        /// Gives every owned province its separatism and its map marker, and starts the daily
+        /// update.
         /// </summary>
         public void InitManager(bool isLoad)
         {
@@ -62,7 +66,15 @@ namespace Realpolitiks.Separatism
             {
                 for (int j = 0; j < players[i].Provinces.Count; j++)
                 {
-                    GetSeparatism(players[i].Provinces[j]);
+                    PlayerProvince province = players[i].Provinces[j];
+                    ProvinceSeparatism separatism = GetSeparatism(province);
+                    if (mapLevelPrefab != null && province.InstanceOnMap != null)
+                    {
+                        UiMapSeparatismLevel mapLevel = Instantiate(mapLevelPrefab, transform);
+                        mapLevel.transform.position = province.InstanceOnMap.Pos;
+                        mapLevel.CurrentSeparatism = separatism;
+                        mapLevels.Add(mapLevel);
+                    }
                 }
             }
             GlobalManager.Instance.timer.AddObjectToUpdate(this, TimerLoop.Type.DailyUpdate);
@@ -76,6 +88,11 @@ namespace Realpolitiks.Separatism
                 return;
             }
             GlobalManager.Instance.timer.ReleaseObjectToUpdate(this, TimerLoop.Type.DailyUpdate);
+            for (int i = 0; i < mapLevels.Count; i++)
+            {
+                Destroy(mapLevels[i].gameObject);
+            }
+            mapLevels.Clear();
             initialized = false;
         }
 
@@ -128,11 +145,16 @@ namespace Realpolitiks.Separatism
         }
 
         /// <summary>
-        /// Lists the human's provinces at the high level; when the list fills, the side
-        /// notification is pushed.
+        /// Redraws the map markers and lists the human's provinces at the high level; when the
+        /// list fills, the side notification is pushed.
         /// </summary>
         public void OnSeparatismChanged()
         {
+            for (int i = 0; i < mapLevels.Count; i++)
+            {
+                // Setting the separatism again refreshes the marker.
+                mapLevels[i].CurrentSeparatism = mapLevels[i].CurrentSeparatism;
+            }
             GlobalManager manager = GlobalManager.Instance;
             if (listManager.Refresh(manager.Player, highSeparatismLevelIndex) && manager.notificationCenter != null)
             {

@@ -86,6 +86,28 @@ public class SeparatismTests : IDisposable
     }
 
     [Fact]
+    public void MapMarkerShowsRisenSeparatismAndItsClickCalmsItAfterAsking()
+    {
+        GlobalPlayer alpha = StartAlpha();
+        PlayerProvince hills = SouthernHills(alpha);
+        UiMapSeparatismLevel marker = UnityEngine.Object.FindObjectsOfType<UiMapSeparatismLevel>(true)
+            .Single(m => m.CurrentSeparatism.CurrentProvince == hills);
+        GameObject icon = marker.transform.Find("Icon").gameObject;
+        Assert.False(icon.activeSelf);
+
+        RunDays(12);
+        Assert.True(icon.activeSelf);
+        int money = alpha.Economy.Money.ParameterValue;
+        marker.OnClick();
+        Assert.Equal("Calm the province down for 20?", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
+        UnityUiRoot.Instance.PopupWindow.ClickYes();
+
+        Assert.Equal(money - 20, alpha.Economy.Money.ParameterValue);
+        Assert.False(icon.activeSelf);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void CalmingDownWithoutMoneyOrAtTheLowestLevelDoesNothing()
     {
         GlobalPlayer alpha = StartAlpha();

@@ -199,6 +199,12 @@ public class GameSaver : ITick
 			manager.events.LoadValues(manager.events.LoadObject(reader));
 			manager.tutorials.LoadManageSaveState(manager.tutorials.LoadObject(reader));
 			manager.notificationCenter.LoadValues(manager.notificationCenter.LoadObject(reader));
+			if (reader.ReadBoolean())
+			{
+				Realpolitiks.Separatism.SeparatismManagerSaveState separatismState = new Realpolitiks.Separatism.SeparatismManagerSaveState();
+				separatismState.LoadObject(reader);
+				manager.Separatism.LoadValues(separatismState);
+			}
 			bool withNgo = reader.ReadBoolean();
 			if (withNgo && DlcManager.IsDlcAvailable(DlcManager.EDlcType.NGO))
 			{
@@ -339,6 +345,12 @@ public class GameSaver : ITick
 			manager.events.SaveObject(writer);
 			manager.tutorials.SaveObject(writer);
 			manager.notificationCenter.SaveObject(writer);
+			// Separatism is optional per scenario.
+			writer.Write(manager.Separatism != null);
+			if (manager.Separatism != null)
+			{
+				manager.Separatism.GetManagerSaveState().SaveObject(writer);
+			}
 			bool withNgo = DlcManager.IsDlcAvailable(DlcManager.EDlcType.NGO);
 			writer.Write(withNgo);
 			if (withNgo)

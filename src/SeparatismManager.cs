@@ -124,6 +124,52 @@ namespace Realpolitiks.Separatism
         }
 
         /// <summary>
+        /// Each owned province's separatism and running conversion.
+        /// </summary>
+        public SeparatismManagerSaveState GetManagerSaveState()
+        {
+            SeparatismManagerSaveState state = new SeparatismManagerSaveState();
+            List<GlobalPlayer> players = GlobalManager.Instance.Countries.Gplayers;
+            for (int i = 0; i < players.Count; i++)
+            {
+                for (int j = 0; j < players[i].Provinces.Count; j++)
+                {
+                    ProvinceSeparatism separatism = GetSeparatism(players[i].Provinces[j]);
+                    SeparatismManagerSaveState.ProvinceState provinceState = new SeparatismManagerSaveState.ProvinceState();
+                    provinceState.provinceId = separatism.CurrentProvince.Prov.id;
+                    provinceState.value = separatism.Value;
+                    provinceState.converting = !separatism.ConversionProcess.IsReady;
+                    provinceState.conversionDaysDone = separatism.ConversionProcess.DaysDone;
+                    state.provinces.Add(provinceState);
+                }
+            }
+            return state;
+        }
+
+        /// <summary>
+        /// A loaded game: the manager starts and the provinces take their saved separatism.
+        /// </summary>
+        public void LoadValues(SeparatismManagerSaveState state)
+        {
+            InitManager(true);
+            CountriesProvider countries = GlobalManager.Instance.Countries;
+            for (int i = 0; i < state.provinces.Count; i++)
+            {
+                PlayerProvince province = countries.GetPlayerProvinceFromName(state.provinces[i].provinceId);
+                if (province == null)
+                {
+                    continue;
+                }
+                ProvinceSeparatism separatism = GetSeparatism(province);
+                separatism.Value = state.provinces[i].value;
+                separatism.ConversionProcess.ProcessStage = state.provinces[i].converting ? SeparatismConversion.ConversionStage.Implement : SeparatismConversion.ConversionStage.Ready;
+                separatism.ConversionProcess.DaysDone = state.provinces[i].conversionDaysDone;
+                separatism.UpdateLevel();
+            }
+            OnSeparatismChanged();
+        }
+
+        /// <summary>
         /// A country's or a province's culture changed: each province's separatism follows its
         /// culture.
         /// </summary>

@@ -173,6 +173,38 @@ public class SeparatismTests : IDisposable
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
+    [Fact]
+    public void SeparatismAndARunningConversionAreSavedAndLoaded()
+    {
+        GlobalPlayer alpha = StartAlpha();
+        GlobalManager gm = GlobalManager.Instance;
+        PlayerProvince hills = SouthernHills(alpha);
+        RunDays(12);
+        hills.Separatism.StartConversionProcess();
+        RunDays(2);
+        float value = hills.Separatism.Value;
+
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        UiSaveWindow saveWindow = UnityUiRoot.Instance.SaveWindow;
+        string name = saveWindow.GetComponentInChildren<UnityEngine.UI.InputField>(true).text;
+        saveWindow.CreateNewSave();
+        GamePlayer.RunUntil(() => !saveWindow.IsWindowVisible, "save written");
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        UnityUiRoot before = UnityUiRoot.Instance;
+        UnityUiRoot.Instance.SaveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
+            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+        gm.saver.DeleteSaveFile(name);
+
+        ProvinceSeparatism loaded = gm.Player.GetProvince("P_HILLS").Separatism;
+        Assert.Equal(value, loaded.Value);
+        Assert.Equal("Restless", loaded.CurrentSeparatismLevel.InternalName);
+        Assert.Equal(28, loaded.GetConversionTime());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
     [Fact(Skip = "needs GlobalPlayer.GiveProvinceToOtherPlayer (war issue)")]
     public void LiberatingAProvinceCreatesANewCountryThatIsNamed()
     {

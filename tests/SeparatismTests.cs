@@ -205,7 +205,7 @@ public class SeparatismTests : IDisposable
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
-    [Fact(Skip = "needs GlobalPlayer.GiveProvinceToOtherPlayer (war issue)")]
+    [Fact]
     public void LiberatingAProvinceCreatesANewCountryThatIsNamed()
     {
         GlobalPlayer alpha = StartAlpha();

@@ -622,8 +622,54 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	/// </summary>
 	public int ScorePointsGrow { get { return GetCalculatedScoreGrowth(null); } }
 
-	public void SetupNewPlayer(GlobalPlayer liberator) { throw new NotImplementedException(); }
-	public void SetupNewPlayer(Country defaultSettings) { throw new NotImplementedException(); }
+	/// <summary>
+	/// A country created from a province: the scenario's starting money and action points, the
+	/// liberator's tax rate, unemployment and system parameters (and the political system they
+	/// give), the scenario's default army, its nuclear potential and an AI.
+	/// </summary>
+	public void SetupNewPlayer(GlobalPlayer liberator)
+	{
+		Scenario scenario = GlobalManager.Instance.Scenario;
+		Economy.Money.SetStartValue(scenario.startingMoney);
+		ActionPoints.SetStartValue(scenario.startingActionPoints);
+		Economy.SetIndustryLevel(Country.startingIndustryProfile, true);
+		if(liberator != null)
+		{
+			Economy.TaxRate.SetStartValue(liberator.Economy.TaxRate.FloatValue);
+			Economy.Unemployment.SetStartValue(liberator.Economy.Unemployment.ParameterValue);
+			EconomyControl.SetStartValue(liberator.EconomyControl.ParameterValue);
+			Control.SetStartValue(liberator.Control.ParameterValue);
+			Militarism.SetStartValue(liberator.Militarism.ParameterValue);
+		}
+		GetPoliticSystem();
+		// Country.Setup writes the same default army into Country.army after this call.
+		Army.AddStartingUnits(scenario.defaultArmy);
+		InitializeNuclearPotential();
+		GenerateNewAI(liberator);
+	}
+
+	/// <summary>
+	/// A country created from a province with given settings: its points, economy, system
+	/// parameters (and the political system they give) and army, as a scenario country starts, its
+	/// nuclear potential and an AI.
+	/// </summary>
+	public void SetupNewPlayer(Country defaultSettings)
+	{
+		Scenario scenario = GlobalManager.Instance.Scenario;
+		Economy.Money.SetStartValue(defaultSettings.overwritePointsSettings ? defaultSettings.startingMoney : scenario.startingMoney);
+		ActionPoints.SetStartValue(defaultSettings.overwritePointsSettings ? defaultSettings.startingActionPoints : scenario.startingActionPoints);
+		Economy.SetIndustryLevel(defaultSettings.startingIndustryProfile, true);
+		Economy.TaxRate.SetStartValue(defaultSettings.taxingRate);
+		Economy.Debt.SetStartValue(defaultSettings.startingDebt);
+		Economy.Unemployment.SetStartValue(defaultSettings.unemployedRate);
+		EconomyControl.SetStartValue(defaultSettings.economyControl);
+		Control.SetStartValue(defaultSettings.control);
+		Militarism.SetStartValue(defaultSettings.militarism);
+		GetPoliticSystem();
+		Army.AddStartingUnits(defaultSettings.army);
+		InitializeNuclearPotential();
+		GenerateNewAI(null);
+	}
 	/// <summary>
 	/// The country leaves the game: its wars end without a peace treaty, its riot goes with it, its
 	/// war fire goes out and it no longer ticks.
@@ -648,7 +694,23 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		}
 		GlobalManager.Instance.timer.ReleaseObjectToUpdate(this, TimerLoop.Type.DaylyCountryUpdate);
 	}
-	public void GenerateNewAI(GlobalPlayer liberator) { throw new NotImplementedException(); }
+	/// <summary>
+	/// A created country is run by the scenario's default AI profile, when the scenario has an AI
+	/// manager and a default profile.
+	/// </summary>
+	public void GenerateNewAI(GlobalPlayer liberator)
+	{
+		AIManager ai = GlobalManager.Instance.AI;
+		if(ai == null)
+		{
+			return;
+		}
+		AIBehaviourObject behaviour = ai.GetDefaultBehaviour();
+		if(behaviour != null)
+		{
+			ai.SetAIBehaviour(Country.id, behaviour, true, this);
+		}
+	}
 	/// <summary>
 	/// Called once the AI manager has made its AIs: of the AIs made for this player (the human's
 	/// AI settings), the one the save names by its index becomes its AIController (the first in a
@@ -1075,9 +1137,42 @@ public class GlobalPlayer : MonoBehaviour, ITick
 			GlobalManager.Instance.Separatism.OnCountryCultureChanged();
 		}
 	}
-	public bool CheckIfCultureIsAcceptable(PlayerProvince province) { throw new NotImplementedException(); }
-	public Culture GetRandomAcceptableCulture() { throw new NotImplementedException(); }
-	public void ChangeProvinceCultureToAcceptable(string provinceId) { throw new NotImplementedException(); }
+	/// <summary>
+	/// A province's culture is acceptable when it is one of the country's cultures.
+	/// </summary>
+	public bool CheckIfCultureIsAcceptable(PlayerProvince province)
+	{
+		return Country.CultureInCountry(province.Prov.CurrentCulture);
+	}
+
+	/// <summary>
+	/// One of the country's cultures, or null when it has none.
+	/// </summary>
+	public Culture GetRandomAcceptableCulture()
+	{
+		List<Culture> cultures = Country.CurrentCultures;
+		if(cultures.Count == 0)
+		{
+			return null;
+		}
+		return cultures[UnityEngine.Random.Range(0, cultures.Count)];
+	}
+
+	/// <summary>
+	/// An own province of an unacceptable culture takes one of the country's cultures.
+	/// </summary>
+	public void ChangeProvinceCultureToAcceptable(string provinceId)
+	{
+		PlayerProvince province = GetProvince(provinceId);
+		if(province != null && !CheckIfCultureIsAcceptable(province))
+		{
+			Culture culture = GetRandomAcceptableCulture();
+			if(culture != null)
+			{
+				province.ChangeCulture(culture);
+			}
+		}
+	}
 
 	/// <summary>
 	/// The system the player had before its last change (null when none was set).

@@ -1123,17 +1123,10 @@ public class EventManager : MonoBehaviour, ITick, iSaver
             if (current == null || current.wEvent == null)
             {
 
-                // Removing at i and stepping back keeps the next entry from being skipped, except
-                // at i = 0, where the loop's i++ moves to index 1 and skips the entry that slid
-                // into index 0 until the next tick.
+                // Removing at i and stepping back keeps the next entry from being skipped.
                 eventToInplement.RemoveAt(i);
 
-                if (i > 0)
-                {
-
-                    i--;
-
-                }
+                i--;
 
             }
 
@@ -1191,12 +1184,7 @@ public class EventManager : MonoBehaviour, ITick, iSaver
 
                     eventToInplement.RemoveAt(i);
 
-                    if (i > 0)
-                    {
-
-                        i--;
-
-                    }
+                    i--;
 
                 }
 

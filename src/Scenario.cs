@@ -113,6 +113,12 @@ public class Scenario : MonoBehaviour
 
 	public List<AdditionalCountriesToChoose> additionalCountriesToChoose = new List<AdditionalCountriesToChoose>();
 
+	/// <summary>
+	/// The id of the additional list that the NGO add-on's button shows.
+	/// </summary>
+	[SerializeField]
+	private string addOnCountriesListId = string.Empty;
+
 	public List<FlagToChange> flagsToChange = new List<FlagToChange>();
 
 	/// <summary>
@@ -337,7 +343,13 @@ public class Scenario : MonoBehaviour
 	/// </summary>
 	public void SetKoreanCrisisScenario()
 	{
-		throw new NotImplementedException();
+		int index = additionalCountriesToChoose.FindIndex((AdditionalCountriesToChoose list) => list.id == addOnCountriesListId);
+		if (index < 0)
+		{
+			Debug.LogErrorFormat("No countries list {0} in scenario {1}", addOnCountriesListId, id);
+			return;
+		}
+		currCountriesListIndex = index;
 	}
 
 	/// <summary>

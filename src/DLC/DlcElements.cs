@@ -42,6 +42,15 @@ namespace DLC
 		[SerializeField]
 		private List<LoadingScreen> loadingScreens = new List<LoadingScreen>();
 
+		[SerializeField]
+		private List<DlcMusic> menuMusic = new List<DlcMusic>();
+
+		[SerializeField]
+		private List<DlcMusic> peaceMusic = new List<DlcMusic>();
+
+		[SerializeField]
+		private List<DlcMusic> warMusic = new List<DlcMusic>();
+
 		public GameObject Manager { get { return manager; } }
 
 		public Transform[] UiFirstStageElements { get { return uiFirstStageElements; } }
@@ -53,5 +62,11 @@ namespace DLC
 		public List<Credits.CreditsMemeber> CreditsMembers { get { return creditsMembers; } }
 
 		public List<LoadingScreen> LoadingScreens { get { return loadingScreens; } }
+
+		public List<DlcMusic> MenuMusic { get { return menuMusic; } }
+
+		public List<DlcMusic> PeaceMusic { get { return peaceMusic; } }
+
+		public List<DlcMusic> WarMusic { get { return warMusic; } }
 	}
 }

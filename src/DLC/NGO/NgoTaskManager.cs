@@ -30,6 +30,10 @@ namespace DLC.NGO
 		private Dictionary<Organization, OrganizationTask> activeNgoTasksDictionary = new Dictionary<Organization, OrganizationTask>();
 		private static NgoTaskManager instance;
 
+		public NgoTaskManager()
+		{
+		}
+
 		public NgoTaskManager(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext contex)
 		{
 		}
@@ -69,7 +73,7 @@ namespace DLC.NGO
 			// object, so only the newest instance ticks.
 			if ( Instance != null )
 			{
-				GlobalManager.Instance.timer.ReleaseObjectToUpdate(this, timerLoopType);
+				GlobalManager.Instance.timer.ReleaseObjectToUpdate(Instance, timerLoopType);
 				DestroyImmediate(Instance.gameObject);
 			}
 				

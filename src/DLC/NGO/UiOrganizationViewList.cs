@@ -48,8 +48,7 @@ namespace DLC.NGO
 				y += AvailableObjects[i].GetRect().sizeDelta.y;
 			}
 
-			// Multiplies the summed height by the index again.
-			return new Vector3(0, -index * y);
+			return new Vector3(0, -y);
 		}
 
 		protected override void RecalculateRectSize()

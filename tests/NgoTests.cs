@@ -1,0 +1,143 @@
+using System;
+using System.Linq;
+using DLC;
+using DLC.NGO;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+// The NGO add-on: off while the store answers not owned; owned (a test's own call), its country list,
+// an organization appearing through its event, its task completing and its relation changing.
+public class NgoTests : IDisposable
+{
+    public NgoTests()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    public void Dispose()
+    {
+        UnityPurchasing.TestPaidProductIds.Clear();
+        PlayerLoopRunner.Reset();
+    }
+
+    static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+    }
+
+    static GameObject NgoButton()
+    {
+        return UnityEngine.Object.FindObjectsOfType<UpperMenuMoney>().Single().transform.parent.Find("NgoButton").gameObject;
+    }
+
+    static string[] ShownCountries()
+    {
+        return UnityEngine.Object.FindObjectsOfType<UiCountryToChoose>().Select(c => c.CurrentCountry.id).ToArray();
+    }
+
+    static UiEventWindow WaitForEvent(string eventId)
+    {
+        UiEventWindow window = UnityUiRoot.Instance.EventWindow;
+        GamePlayer.RunUntil(() => window.IsWindowVisible && window.CurrEvent.id == eventId, "event window " + eventId);
+        return window;
+    }
+
+    static void ChooseOption(UiEventWindow window, int index)
+    {
+        UiEventOption option = window.GetComponentsInChildren<UiEventOption>()
+            .Single(o => o.gameObject.activeSelf && o.CurrentEventOption == window.CurrEvent.options[index]);
+        GamePlayer.RunUntil(() => option.MainButton.enabled, "option enabled");
+        option.SelectOption();
+    }
+
+    /// <summary>A game of ALPHA with the add-on owned, the first-day event answered and the
+    /// organization's appear event accepted: the organization is active.</summary>
+    static Organization StartWithActiveOrganization()
+    {
+        UnityPurchasing.TestPaidProductIds.Add("ngo_addon");
+        GamePlayer.OpenMainMenu();
+        GamePlayer.NewGame("ALPHA");
+        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        Organization organization = NgoManager.Instance.GetOrganization("ORG_WATER");
+        Assert.Equal(Organization.EOrganizationState.HIDDEN, organization.OrganizationState);
+        UiEventWindow window = WaitForEvent("NGO_EV_WATER_APPEARS");
+        Assert.Equal("Water for all", window.eventTitle.text);
+        ChooseOption(window, 0);
+        UiTimeControlView.Instance.FastTime();
+        GamePlayer.RunUntil(() => organization.OrganizationState == Organization.EOrganizationState.ACTIVE, "organization active");
+        return organization;
+    }
+
+    [Fact]
+    public void NotOwnedTheAddOnStaysHidden()
+    {
+        GamePlayer.OpenMainMenu();
+        UiChooseCountryMenu menu = GamePlayer.OpenChooseCountry();
+        Assert.False(DlcManager.IsDlcAvailable(DlcManager.EDlcType.NGO));
+        Assert.False(menu.ngoCountriesButton.activeSelf);
+        GamePlayer.SelectScenario();
+        GamePlayer.SelectCountry("ALPHA");
+        menu.StartGame();
+        GamePlayer.RunUntil(() => GlobalManager.Instance.gameStage == GlobalManager.GameStage.actualyGame, "game started");
+        PlayerLoopRunner.RunFrames(10);
+        Assert.True(NgoManager.Instance == null);
+        Assert.True(UnityUiRoot.Instance.NgoMainWindow == null);
+        Assert.False(NgoButton().activeSelf);
+        Assert.Empty(DlcManager.instance.GetAvailableDlcElements());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void OwnedAddOnShowsItsCountryList()
+    {
+        UnityPurchasing.TestPaidProductIds.Add("ngo_addon");
+        GamePlayer.OpenMainMenu();
+        UiChooseCountryMenu menu = GamePlayer.OpenChooseCountry();
+        Assert.True(DlcManager.IsDlcAvailable(DlcManager.EDlcType.NGO));
+        Assert.True(menu.ngoCountriesButton.activeSelf);
+        Assert.Equal("Korean crisis", menu.ngoCountriesButtonText.text);
+        menu.RightButtonChangeCountriesList();
+        PlayerLoopRunner.RunFrames(5);
+        Assert.Equal(new[] { "BETA", "GAMMA" }, ShownCountries().OrderBy(c => c));
+        Assert.Equal("The crisis countries", menu.additionalCountriesButtonText.text);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void OrganizationAppearsItsTaskCompletesAndItsRelationGrows()
+    {
+        Organization organization = StartWithActiveOrganization();
+        GlobalPlayer player = GlobalManager.Instance.Player;
+        GamePlayer.RunUntil(() => NgoTaskManager.Instance.ActiveNgoTasksDictionary.ContainsKey(organization), "task picked");
+        Assert.Contains(GlobalManager.Instance.notificationCenter.HintNotifications, n => n is HintNotification);
+
+        // The button blinks on the change; opening the window shows the organization and its task.
+        GameObject button = NgoButton();
+        Assert.True(button.activeSelf);
+        Assert.True(NgoManager.isAnyOrganizationChanged);
+        button.GetComponent<UiNgoMainWindowButton>().ShowNgoMainWindow();
+        PlayerLoopRunner.RunFrames(5);
+        Assert.True(UnityUiRoot.Instance.NgoMainWindow.IsWindowVisible);
+        Assert.False(NgoManager.isAnyOrganizationChanged);
+        UiOrganizationView view = UnityUiRoot.Instance.NgoMainWindow.GetComponentsInChildren<UiOrganizationView>().Single(v => v.CurrElement == organization);
+        Assert.Equal("Clean Water League", view.transform.Find("Title").GetComponent<Text>().text);
+        Assert.Equal("A fund for clean water", view.transform.Find("Task/Active/Title").GetComponent<Text>().text);
+        Assert.Equal("50", view.transform.Find("Main/Relation").GetComponent<Text>().text);
+        UnityUiRoot.Instance.NgoMainWindow.HideWindow();
+
+        // The organization's modifier: economy control, scaled by the relation.
+        Assert.Contains(player.EconomyControl.DynamicModificator, m => m.EffectName == "Clean Water League");
+        player.Economy.Money.ParameterValue = 2000;
+        UiPopupOrganizationTaskComplete popup = UnityUiRoot.Instance.NgoTaskCompletePopup;
+        GamePlayer.RunUntil(() => popup.IsWindowVisible, "task complete popup");
+        Assert.Equal("A fund for clean water", Field<Text>(popup, "title").text);
+        Assert.Equal("+20%", Field<Text>(popup, "relationText").text);
+        Assert.Equal(70f, organization.RelationWithPlayer);
+        Assert.False(NgoTaskManager.Instance.ActiveNgoTasksDictionary.ContainsKey(organization));
+        popup.ClickOK();
+        Assert.False(popup.IsWindowVisible);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+}

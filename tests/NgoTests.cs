@@ -20,6 +20,8 @@ public class NgoTests : IDisposable
     {
         UnityPurchasing.TestPaidProductIds.Clear();
         PlayerLoopRunner.Reset();
+        string saves = System.IO.Path.Combine(Scenes.DataPath, "Saves");
+        if (System.IO.Directory.Exists(saves)) System.IO.Directory.Delete(saves, true);
     }
 
     static T Field<T>(object owner, string name)
@@ -138,6 +140,93 @@ public class NgoTests : IDisposable
         Assert.False(NgoTaskManager.Instance.ActiveNgoTasksDictionary.ContainsKey(organization));
         popup.ClickOK();
         Assert.False(popup.IsWindowVisible);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    static UiOrganizationView OpenOrganizationView(Organization organization)
+    {
+        GameObject.FindObjectsOfType<UpperMenuMoney>().Single().transform.parent.Find("NgoButton").GetComponent<UiNgoMainWindowButton>().ShowNgoMainWindow();
+        PlayerLoopRunner.RunFrames(5);
+        return UnityUiRoot.Instance.NgoMainWindow.GetComponentsInChildren<UiOrganizationView>().Single(v => v.CurrElement == organization);
+    }
+
+    [Fact]
+    public void ResignCostsRelationIgnoreLosesMonthlyAndUnignoreCostsActionPoints()
+    {
+        Organization organization = StartWithActiveOrganization();
+        GlobalManager gm = GlobalManager.Instance;
+        GlobalPlayer player = gm.Player;
+        GamePlayer.RunUntil(() => NgoTaskManager.Instance.ActiveNgoTasksDictionary.ContainsKey(organization), "task picked");
+        UiTimeControlView.Instance.PauseTime();
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+
+        // Resigning asks, then costs the task's relation loss; the next task waits for the cooldown.
+        UiOrganizationView view = OpenOrganizationView(organization);
+        view.TaskResign();
+        popup.ClickYes();
+        Assert.Equal(40f, organization.RelationWithPlayer);
+        Assert.False(NgoTaskManager.Instance.ActiveNgoTasksDictionary.ContainsKey(organization));
+        Assert.Equal(gm.timer.CurrTime + 10, organization.DayWhenNextTaskPickIsAvailable);
+        Assert.Equal("Waiting for a new task", view.transform.Find("Task/Cooldown/Label").GetComponent<Text>().text);
+
+        // Ignoring asks too; the organization's modifier ends and its relation can no longer grow.
+        UiOrganizationStateButton stateButton = Field<UiOrganizationStateButton>(view, "organizationStateButton");
+        stateButton.ButtonAction();
+        popup.ClickYes();
+        Assert.Equal(Organization.EOrganizationState.IGNORED, organization.OrganizationState);
+        Assert.DoesNotContain(player.EconomyControl.DynamicModificator, m => m.EffectName == "Clean Water League");
+        organization.RelationWithPlayer += 10;
+        Assert.Equal(40f, organization.RelationWithPlayer);
+        Assert.Equal("30 days until ready", stateButton.transform.Find("Date").GetComponent<Text>().text);
+        UnityUiRoot.Instance.NgoMainWindow.HideWindow();
+
+        // An ignored organization loses relation on each month's last day; unignoring waits for the cooldown.
+        int unignoreDay = organization.DayWhenUnignoreIsPossible;
+        UiTimeControlView.Instance.FastTime();
+        GamePlayer.RunUntil(() => gm.timer.CurrTime >= unignoreDay, "unignore cooldown");
+        UiTimeControlView.Instance.PauseTime();
+        Assert.True(organization.RelationWithPlayer < 40f && (40f - organization.RelationWithPlayer) % 5 == 0);
+        player.ActionPoints.ParameterValue = 5;
+        view = OpenOrganizationView(organization);
+        stateButton.ButtonAction();
+        popup.ClickYes();
+        Assert.Equal(Organization.EOrganizationState.ACTIVE, organization.OrganizationState);
+        Assert.Equal(3, player.ActionPoints.ParameterValue);
+        Assert.Contains(player.EconomyControl.DynamicModificator, m => m.EffectName == "Clean Water League");
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void SavedGameKeepsTheOrganizationItsTaskAndItsRelation()
+    {
+        Organization organization = StartWithActiveOrganization();
+        GlobalManager gm = GlobalManager.Instance;
+        GamePlayer.RunUntil(() => NgoTaskManager.Instance.ActiveNgoTasksDictionary.ContainsKey(organization), "task picked");
+        UiTimeControlView.Instance.PauseTime();
+        organization.RelationWithPlayer = 65;
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        UiSaveWindow saveWindow = UnityUiRoot.Instance.SaveWindow;
+        string name = saveWindow.GetComponentInChildren<InputField>(true).text;
+        saveWindow.CreateNewSave();
+        GamePlayer.RunUntil(() => !saveWindow.IsWindowVisible, "save written");
+
+        NgoManager.Instance.IgnoreOrganization("ORG_WATER");
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        UiSaveEntry row = UnityUiRoot.Instance.SaveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single(r => r.CurrentSave.FileName == name);
+        Assert.True(row.CurrentSave.IsNgoEnabled);
+        UiDlcIcon icon = Field<UiDlcIcon>(row, "ngoIcon");
+        Assert.True(icon.gameObject.activeSelf);
+        Assert.False(icon.dlcUnavailableImage.activeSelf);
+        UnityUiRoot before = UnityUiRoot.Instance;
+        row.LoadSaveEntry();
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
+            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+
+        Assert.Equal(Organization.EOrganizationState.ACTIVE, organization.OrganizationState);
+        Assert.Equal(65f, organization.RelationWithPlayer);
+        Assert.Equal("NGO_TASK_WATER_FUND", NgoTaskManager.Instance.ActiveNgoTasksDictionary[organization].uniqueId);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

@@ -92,10 +92,15 @@ public class NgoTests : IDisposable
     }
 
     [Fact]
-    public void OwnedAddOnShowsItsCountryList()
+    public void OwnedAddOnShowsItsCreditsAndItsCountryList()
     {
         UnityPurchasing.TestPaidProductIds.Add("ngo_addon");
         GamePlayer.OpenMainMenu();
+        UiCreditsWindow credits = UnityEngine.Object.FindObjectOfType<UiCreditsWindow>();
+        credits.Show();
+        Assert.Equal(new[] { "Team", "The NGO add-on team" },
+            credits.GetComponentsInChildren<UiCreditsMember>().Select(m => Field<Text>(m, "header").text));
+        credits.HideWindow();
         UiChooseCountryMenu menu = GamePlayer.OpenChooseCountry();
         Assert.True(DlcManager.IsDlcAvailable(DlcManager.EDlcType.NGO));
         Assert.True(menu.ngoCountriesButton.activeSelf);

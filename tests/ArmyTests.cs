@@ -23,12 +23,7 @@ public class ArmyTests : IDisposable
 
     static GlobalPlayer StartAlpha()
     {
-        GamePlayer.Launch();
-        GamePlayer.WaitForMainMenu();
-        GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        PlayerLoopRunner.RunFrames(10);
-        UiTimeControlView.Instance.PauseTime();
-        return gm.Player;
+        return GamePlayer.StartPaused("ALPHA").Player;
     }
 
     static MilitaryUnit Unit(string id)

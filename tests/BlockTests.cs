@@ -19,7 +19,7 @@ public class BlockTests : IDisposable
 
     static GlobalPlayer P(string id)
     {
-        return GlobalManager.Instance.Countries.GetPlayerFromCountryId(id);
+        return GamePlayer.Country(id);
     }
 
     // Beta leads the scenario's starting bloc with Gamma.

@@ -19,17 +19,12 @@ public class BuildingsFundingTests : IDisposable
 
     static GlobalPlayer StartAlpha()
     {
-        GamePlayer.Launch();
-        GamePlayer.WaitForMainMenu();
-        GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        PlayerLoopRunner.RunFrames(10);
-        UiTimeControlView.Instance.PauseTime();
-        return gm.Player;
+        return GamePlayer.StartPaused("ALPHA").Player;
     }
 
     static GlobalPlayer P(string id)
     {
-        return GlobalManager.Instance.Countries.GetPlayerFromCountryId(id);
+        return GamePlayer.Country(id);
     }
 
     static void RunDays(int days)

@@ -94,6 +94,23 @@ public static class GamePlayer
         return gm;
     }
 
+    /// <summary>Launches, starts a new game as the country and pauses the calendar.</summary>
+    public static GlobalManager StartPaused(string countryId)
+    {
+        Launch();
+        WaitForMainMenu();
+        GlobalManager gm = NewGame(countryId);
+        PlayerLoopRunner.RunFrames(10);
+        UiTimeControlView.Instance.PauseTime();
+        return gm;
+    }
+
+    /// <summary>The player of a country, by the country's id.</summary>
+    public static GlobalPlayer Country(string countryId)
+    {
+        return GlobalManager.Instance.Countries.GetPlayerFromCountryId(countryId);
+    }
+
     static void PickAndPressStart(string countryId)
     {
         UiChooseCountryMenu menu = UnityUiRoot.Instance.ChooseCountryMenu;

@@ -17,7 +17,7 @@ public class RelationsTests : IDisposable
 
     static GlobalPlayer P(string id)
     {
-        return GlobalManager.Instance.Countries.GetPlayerFromCountryId(id);
+        return GamePlayer.Country(id);
     }
 
     static GlobalManager StartAlpha()

@@ -20,12 +20,7 @@ public class SeparatismTests : IDisposable
 
     static GlobalPlayer StartAlpha()
     {
-        GamePlayer.Launch();
-        GamePlayer.WaitForMainMenu();
-        GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        PlayerLoopRunner.RunFrames(10);
-        UiTimeControlView.Instance.PauseTime();
-        return gm.Player;
+        return GamePlayer.StartPaused("ALPHA").Player;
     }
 
     static void RunDays(int days)

@@ -19,12 +19,7 @@ public class WarTests : IDisposable
 
     internal static GlobalManager StartAlpha()
     {
-        GamePlayer.Launch();
-        GamePlayer.WaitForMainMenu();
-        GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        PlayerLoopRunner.RunFrames(10);
-        UiTimeControlView.Instance.PauseTime();
-        return gm;
+        return GamePlayer.StartPaused("ALPHA");
     }
 
     internal static GlobalPlayer Country(GlobalManager gm, string id)

@@ -32,7 +32,32 @@ public class EnvironmentManager : MonoBehaviour
     [SerializeField]
     private List<EnvironmentState> states = new List<EnvironmentState>();
 
-    public float CurrentEnvironmentDamage { get; set; }
+    private float currentEnvironmentDamage;
+
+    /// <summary>The effects of the current state each country holds, to end them when it changes.</summary>
+    private Dictionary<GlobalPlayer, List<EffectValue>> appliedEffects = new Dictionary<GlobalPlayer, List<EffectValue>>();
+
+    /// <summary>
+    /// The damage nuclear attacks did. Once the manager has started, damage that reaches another
+    /// state moves the environment to it, for every country.
+    /// </summary>
+    public float CurrentEnvironmentDamage
+    {
+        get { return currentEnvironmentDamage; }
+        set
+        {
+            currentEnvironmentDamage = value;
+            if (CurrentState != null)
+            {
+                EnvironmentState reached = GetStateForDamage();
+                if (reached != CurrentState)
+                {
+                    CurrentState = reached;
+                    ActivateCurrentStateAfterLoad();
+                }
+            }
+        }
+    }
 
     public EnvironmentState CurrentState { get; private set; }
 
@@ -45,11 +70,18 @@ public class EnvironmentManager : MonoBehaviour
             states[i].PreviousState = previous;
             previous = states[i];
         }
-        CurrentState = states[0];
+        CurrentState = GetStateForDamage();
+    }
+
+    /// <summary>The last state whose minimum damage the current damage has reached.</summary>
+    private EnvironmentState GetStateForDamage()
+    {
+        EnvironmentState reached = states[0];
         for (int i = 1; i < states.Count && states[i].minimumDamage <= CurrentEnvironmentDamage; i++)
         {
-            CurrentState = states[i];
+            reached = states[i];
         }
+        return reached;
     }
 
     public void OnNewPlayer(GlobalPlayer player)
@@ -70,6 +102,7 @@ public class EnvironmentManager : MonoBehaviour
     public void ReleaseManager()
     {
         CurrentState = null;
+        appliedEffects.Clear();
     }
 
     public EnvironmentManagerState GetManagerSaveState()
@@ -77,14 +110,27 @@ public class EnvironmentManager : MonoBehaviour
         return new EnvironmentManagerState() { EnvironmentDamage = CurrentEnvironmentDamage };
     }
 
+    /// <summary>Ends the effects the country holds from an earlier state and applies the current state's.</summary>
     private void ApplyCurrentState(GlobalPlayer player)
     {
+        List<EffectValue> applied;
+        if (appliedEffects.TryGetValue(player, out applied))
+        {
+            for (int i = 0; i < applied.Count; i++)
+            {
+                applied[i].ApplyEnd(player);
+            }
+        }
+        applied = new List<EffectValue>();
+        appliedEffects[player] = applied;
+
         List<EffectValue> effects = CurrentState.effects;
         for (int i = 0; i < effects.Count; i++)
         {
             EffectValue effect = effects[i].GetCopy();
             effect.AppyCreate(player, null, 0, alternativeName: CurrentState.name);
             effect.ApplyStart(player);
+            applied.Add(effect);
         }
     }
 }

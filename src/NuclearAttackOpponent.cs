@@ -18,15 +18,41 @@ public class NuclearAttackOpponent
         CurrentWar = war;
         Conditions = conditions;
         Attacks = attacks;
+        RecalculateConditions();
     }
 
+    /// <summary>Whether the owner met the conditions when they were last calculated.</summary>
+    public bool ConditionsMet { get; private set; }
+
+    /// <summary>The attacks, while the owner meets the conditions; none otherwise.</summary>
     public List<NuclearAttackBase> AvailableAttacks
     {
-        get { throw new NotImplementedException(); }
+        get { return ConditionsMet ? Attacks : new List<NuclearAttackBase>(); }
     }
 
+    /// <summary>
+    /// Checks the conditions on the owner, folded from left to right: an AND condition joins the
+    /// result so far, the first OR one replaces the starting true, a later one is OR-ed in.
+    /// </summary>
     public void RecalculateConditions()
     {
-        throw new NotImplementedException();
+        bool result = true;
+        for (int i = 0; i < Conditions.Count; i++)
+        {
+            bool conditionResult = Conditions[i].CheckCondition(Owner);
+            if (Conditions[i].ConditionConjunction == PropertyCondition.Conjunction.AND)
+            {
+                result = result && conditionResult;
+            }
+            else if (i == 0)
+            {
+                result = conditionResult;
+            }
+            else
+            {
+                result = result || conditionResult;
+            }
+        }
+        ConditionsMet = result;
     }
 }

@@ -24,6 +24,8 @@ public class NuclearWarheadsManager : MonoBehaviour, ITick
     private List<PropertyCondition> conditionsList = new List<PropertyCondition>();
     [SerializeField]
     private List<NuclearAttackBase> nuclearAttacks = new List<NuclearAttackBase>();
+    [SerializeField]
+    private string doYouWantToCancelKey = "CANCEL_WARHEADS_QUESTION";
 
     private List<GlobalPlayer> playersWithStateChange = new List<GlobalPlayer>();
 
@@ -44,7 +46,7 @@ public class NuclearWarheadsManager : MonoBehaviour, ITick
     /// <summary>Localized question of the cancel-warheads popup.</summary>
     public string DoYouWantToCancelText
     {
-        get { throw new NotImplementedException(); }
+        get { return LanguageManager.Instance.GetValue(doYouWantToCancelKey); }
     }
 
     public static TimerLoop.Type timerLoopType = TimerLoop.Type.DailyUpdate;
@@ -91,6 +93,13 @@ public class NuclearWarheadsManager : MonoBehaviour, ITick
     /// <summary>Fresh copies of the attack definitions for the owner.</summary>
     public List<NuclearAttackBase> GetNuclearAttacksCopy(GlobalPlayer owner)
     {
-        throw new NotImplementedException();
+        List<NuclearAttackBase> copies = new List<NuclearAttackBase>();
+        for (int i = 0; i < nuclearAttacks.Count; i++)
+        {
+            NuclearAttackBase copy = nuclearAttacks[i].GetCopy();
+            copy.AttackerPlayer = owner;
+            copies.Add(copy);
+        }
+        return copies;
     }
 }

@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Nuclear arms from a started game: unlocked by their project, warheads built and cancelled through
+// the nuclear window and its side icon; the environment damaged by attacks.
+public class NuclearTests : IDisposable
+{
+    public NuclearTests()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    public void Dispose()
+    {
+        PlayerLoopRunner.Reset();
+    }
+
+    static UiNuclearWindow Window { get { return UnityUiRoot.Instance.NuclearWindow; } }
+
+    static void RunDays(int days)
+    {
+        Timer timer = GlobalManager.Instance.timer;
+        UiTimeControlView.Instance.FastTime();
+        int end = timer.GetCurentTime() + days;
+        GamePlayer.RunUntil(() => timer.GetCurentTime() >= end, days + " days");
+        UiTimeControlView.Instance.PauseTime();
+    }
+
+    /// <summary>A started game where the player's nuclear weapons project runs.</summary>
+    static GlobalManager StartNuclear(string countryId = "ALPHA")
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame(countryId);
+        UiTimeControlView.Instance.PauseTime();
+        Assert.False(gm.Player.NuclearPotential.IsNuclearPotentialActive);
+        gm.Player.Programs.UnlockProjectOnStart("NUCLEAR_WEAPONS");
+        Assert.True(gm.Player.NuclearPotential.IsNuclearPotentialActive, GamePlayer.Errors());
+        PlayerLoopRunner.RunFrames(5);
+        return gm;
+    }
+
+    static UiSideNotificationIcon WarheadIcon()
+    {
+        return UnityEngine.Object.FindObjectsOfType<UiSideNotificationIcon>()
+            .FirstOrDefault(i => i.CurrentNotification.NotificationIconType == IconNotificationType.WARHEAD_BUILDING);
+    }
+
+    [Fact]
+    public void WarheadsOrderedInTheWindowAreBuiltOverTheirDays()
+    {
+        GlobalManager gm = StartNuclear();
+        NuclearWarheadsManager manager = gm.WarheadsManager;
+        Window.Show();
+        Window.AddAmount();
+        PlayerLoopRunner.RunFrames(2);
+        Assert.Equal((2 * manager.MoneyToBuildWarhead).ToString(), Window.costLabel.text);
+        int money = gm.Player.Economy.Money.ParameterValue;
+
+        Window.BuildWarheads();
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Equal(money - 2 * manager.MoneyToBuildWarhead, gm.Player.Economy.Money.ParameterValue);
+        Assert.Equal(2 * manager.ResourcesPerWarhead, gm.Player.NuclearPotential.WarheadsResourcesCost);
+        Assert.NotNull(WarheadIcon());
+        Assert.Equal("0", Window.warheadsLabel.text);
+
+        RunDays(manager.TimeToBuildWarhead + 1);
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Equal(2, gm.Player.NuclearPotential.WarheadsNumber);
+        Assert.Equal("2", Window.warheadsLabel.text);
+        Assert.Null(WarheadIcon());
+        Assert.Equal(2 * manager.MoneyMaintenancePerWarhead, gm.Player.NuclearPotential.WarheadsMaintenanceCost);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void WarheadIconCancelsTheTaskAfterConfirmation()
+    {
+        GlobalManager gm = StartNuclear();
+        Window.Show();
+        Window.BuildWarheads();
+        PlayerLoopRunner.RunFrames(3);
+        WarheadIcon().NotificationAction();
+        PlayerLoopRunner.RunFrames(2);
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        Assert.True(popup.IsWindowVisible);
+        popup.ClickYes();
+        RunDays(1);
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Empty(gm.Player.NuclearPotential.BuildingTasks);
+        Assert.Equal(0, gm.Player.NuclearPotential.WarheadsResourcesCost);
+        Assert.Equal(0, gm.Player.NuclearPotential.WarheadsNumber);
+        Assert.Null(WarheadIcon());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void WithoutTheProjectNoWarheadsAreBuilt()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        UiTimeControlView.Instance.PauseTime();
+        int money = gm.Player.Economy.Money.ParameterValue;
+        Window.Show();
+        PlayerLoopRunner.RunFrames(2);
+        Assert.False(Window.buildButton.interactable);
+        Window.BuildWarheads();
+        Assert.Empty(gm.Player.NuclearPotential.BuildingTasks);
+        Assert.Equal(money, gm.Player.Economy.Money.ParameterValue);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void EnvironmentDamageMovesItToTheDamagedStateForEveryCountryAndBack()
+    {
+        GlobalManager gm = StartNuclear();
+        EnvironmentManager environment = gm.CurrentEnvironment;
+        Assert.Equal("ENV_CLEAN", environment.CurrentState.name);
+        int hdiMod = gm.Player.Economy.HDI.HdiLevelMod;
+
+        gm.Player.NuclearPotential.AddEnvironmentDamage = 10;
+        Assert.Equal("ENV_DAMAGED", environment.CurrentState.name);
+        Assert.All(gm.Countries.Gplayers, p => Assert.Equal(hdiMod - 5, p.Economy.HDI.HdiLevelMod));
+
+        // Damage within the same state applies nothing twice; the saved state keeps the damage.
+        gm.Player.NuclearPotential.AddEnvironmentDamage = 1;
+        Assert.Equal(hdiMod - 5, gm.Player.Economy.HDI.HdiLevelMod);
+        Assert.Equal(11, environment.GetManagerSaveState().EnvironmentDamage);
+
+        environment.CurrentEnvironmentDamage = 0;
+        Assert.Equal("ENV_CLEAN", environment.CurrentState.name);
+        Assert.Equal(hdiMod, gm.Player.Economy.HDI.HdiLevelMod);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+}

@@ -133,4 +133,40 @@ public class NuclearTests : IDisposable
         Assert.Equal(hdiMod, gm.Player.Economy.HDI.HdiLevelMod);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
+
+    [Fact]
+    public void SavedGameKeepsWarheadsAndTheDamagedEnvironment()
+    {
+        GlobalManager gm = StartNuclear();
+        int hdiMod = gm.Player.Economy.HDI.HdiLevelMod;
+        Window.Show();
+        Window.BuildWarheads();
+        RunDays(gm.WarheadsManager.TimeToBuildWarhead + 1);
+        Window.BuildWarheads();
+        gm.Player.NuclearPotential.AddEnvironmentDamage = 10;
+        PlayerLoopRunner.RunFrames(3);
+
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        UiSaveWindow saveWindow = UnityUiRoot.Instance.SaveWindow;
+        string name = saveWindow.GetComponentInChildren<UnityEngine.UI.InputField>(true).text;
+        saveWindow.CreateNewSave();
+        GamePlayer.RunUntil(() => !saveWindow.IsWindowVisible, "save written");
+        gm.CurrentEnvironment.CurrentEnvironmentDamage = 0;
+
+        UnityUiRoot before = UnityUiRoot.Instance;
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        saveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
+            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+
+        Assert.Equal(10, gm.CurrentEnvironment.CurrentEnvironmentDamage);
+        Assert.Equal("ENV_DAMAGED", gm.CurrentEnvironment.CurrentState.name);
+        Assert.Equal(hdiMod - 5, gm.Player.Economy.HDI.HdiLevelMod);
+        Assert.True(gm.Player.NuclearPotential.IsNuclearPotentialActive);
+        Assert.Equal(1, gm.Player.NuclearPotential.WarheadsNumber);
+        Assert.Single(gm.Player.NuclearPotential.BuildingTasks);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
 }

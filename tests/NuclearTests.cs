@@ -137,6 +137,8 @@ public class NuclearTests : IDisposable
     [Fact]
     public void SavedGameKeepsWarheadsAndTheDamagedEnvironment()
     {
+        string saves = System.IO.Path.Combine(Scenes.DataPath, "Saves");
+        if (System.IO.Directory.Exists(saves)) System.IO.Directory.Delete(saves, true);
         GlobalManager gm = StartNuclear();
         int hdiMod = gm.Player.Economy.HDI.HdiLevelMod;
         Window.Show();
@@ -167,6 +169,71 @@ public class NuclearTests : IDisposable
         Assert.True(gm.Player.NuclearPotential.IsNuclearPotentialActive);
         Assert.Equal(1, gm.Player.NuclearPotential.WarheadsNumber);
         Assert.Single(gm.Player.NuclearPotential.BuildingTasks);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    /// <summary>A started game with the nuclear project, two warheads built, and a running theatre against BETA.</summary>
+    static War WarWithWarheads(GlobalManager gm, bool buildWarheads)
+    {
+        if (buildWarheads)
+        {
+            Window.Show();
+            Window.AddAmount();
+            Window.BuildWarheads();
+            RunDays(gm.WarheadsManager.TimeToBuildWarhead + 1);
+            Window.HideWindow();
+        }
+        War war = WarTests.StartTheatreAgainstBeta(gm);
+        Window.Show();
+        PlayerLoopRunner.RunFrames(2);
+        return war;
+    }
+
+    [Fact]
+    public void NuclearAttackInWarDamagesTheTargetAndTheEnvironmentAndRaisesWarmonger()
+    {
+        GlobalManager gm = StartNuclear();
+        WarWithWarheads(gm, true);
+        GlobalPlayer beta = WarTests.Country(gm, "BETA");
+        PlayerNuclearPotential potential = gm.Player.NuclearPotential;
+        NuclearAttackBase attack = Window.AttacksToShow.Single();
+        Assert.Equal(beta, attack.TargetPlayer);
+        int population = beta.Population.ParameterValue;
+        int warmonger = gm.Player.BadBoy.ParameterValue;
+
+        Window.PrepareAttack(0);
+        Assert.Same(attack, potential.CurrentNuclearAttackPreparation);
+        Assert.False(potential.IsNuclearAttackAvailableToUse());
+        WarTests.RunDaysUntil(() => potential.CurrentNuclearAttackPreparation == null, "attack fired");
+        PlayerLoopRunner.RunFrames(3);
+
+        Assert.Equal(0, potential.WarheadsNumber);
+        Assert.True(beta.Population.ParameterValue < population - 900000, GamePlayer.Errors());
+        Assert.Equal(warmonger + 20, gm.Player.BadBoy.ParameterValue);
+        Assert.Equal("ENV_DAMAGED", gm.CurrentEnvironment.CurrentState.name);
+        Assert.True(potential.CurrentAttackCooldown > 0);
+
+        // The side icon opens the result window.
+        UiSideNotificationIcon icon = UnityEngine.Object.FindObjectsOfType<UiSideNotificationIcon>()
+            .Single(i => i.CurrentNotification is PopupNotification p && p.NuclearPopup != null);
+        icon.NotificationAction();
+        PlayerLoopRunner.RunFrames(2);
+        UiNuclearAttackResultWindow result = UnityUiRoot.Instance.NuclearAttackResultWindow;
+        Assert.True(result.IsWindowVisible);
+        Assert.Equal("The warheads hit their target", result.resultLabel.text);
+        Assert.Single(result.GetComponentsInChildren<UiEffectIcon>());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void AttackWithoutEnoughWarheadsIsRefused()
+    {
+        GlobalManager gm = StartNuclear();
+        WarWithWarheads(gm, false);
+        Assert.Single(Window.AttacksToShow);
+        Window.PrepareAttack(0);
+        Assert.Null(gm.Player.NuclearPotential.CurrentNuclearAttackPreparation);
+        Assert.Equal(string.Empty, Window.preparationLabel.text);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

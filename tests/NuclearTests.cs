@@ -189,39 +189,60 @@ public class NuclearTests : IDisposable
         return war;
     }
 
+    /// <summary>Prepares the listed attack in the window, runs the calendar until it fires and opens
+    /// the result window from its side icon.</summary>
+    static UiNuclearAttackResultWindow FireAttack(PlayerNuclearPotential potential)
+    {
+        NuclearAttackBase attack = Window.AttacksToShow.Single();
+        Window.PrepareAttack(0);
+        Assert.Same(attack, potential.CurrentNuclearAttackPreparation);
+        Assert.False(potential.IsNuclearAttackAvailableToUse());
+        WarTests.RunDaysUntil(() => potential.CurrentNuclearAttackPreparation == null, "attack fired");
+        PlayerLoopRunner.RunFrames(3);
+        Assert.True(potential.CurrentAttackCooldown > 0);
+        UnityEngine.Object.FindObjectsOfType<UiSideNotificationIcon>()
+            .Single(i => i.CurrentNotification is PopupNotification p && p.NuclearPopup != null).NotificationAction();
+        PlayerLoopRunner.RunFrames(2);
+        UiNuclearAttackResultWindow result = UnityUiRoot.Instance.NuclearAttackResultWindow;
+        Assert.True(result.IsWindowVisible);
+        return result;
+    }
+
     [Fact]
     public void NuclearAttackInWarDamagesTheTargetAndTheEnvironmentAndRaisesWarmonger()
     {
         GlobalManager gm = StartNuclear();
         WarWithWarheads(gm, true);
         GlobalPlayer beta = WarTests.Country(gm, "BETA");
-        PlayerNuclearPotential potential = gm.Player.NuclearPotential;
-        NuclearAttackBase attack = Window.AttacksToShow.Single();
-        Assert.Equal(beta, attack.TargetPlayer);
+        Assert.Equal(beta, Window.AttacksToShow.Single().TargetPlayer);
         int population = beta.Population.ParameterValue;
         int warmonger = gm.Player.BadBoy.ParameterValue;
 
-        Window.PrepareAttack(0);
-        Assert.Same(attack, potential.CurrentNuclearAttackPreparation);
-        Assert.False(potential.IsNuclearAttackAvailableToUse());
-        WarTests.RunDaysUntil(() => potential.CurrentNuclearAttackPreparation == null, "attack fired");
-        PlayerLoopRunner.RunFrames(3);
-
-        Assert.Equal(0, potential.WarheadsNumber);
+        UiNuclearAttackResultWindow result = FireAttack(gm.Player.NuclearPotential);
+        Assert.Equal(0, gm.Player.NuclearPotential.WarheadsNumber);
         Assert.True(beta.Population.ParameterValue < population - 900000, GamePlayer.Errors());
         Assert.Equal(warmonger + 20, gm.Player.BadBoy.ParameterValue);
         Assert.Equal("ENV_DAMAGED", gm.CurrentEnvironment.CurrentState.name);
-        Assert.True(potential.CurrentAttackCooldown > 0);
-
-        // The side icon opens the result window.
-        UiSideNotificationIcon icon = UnityEngine.Object.FindObjectsOfType<UiSideNotificationIcon>()
-            .Single(i => i.CurrentNotification is PopupNotification p && p.NuclearPopup != null);
-        icon.NotificationAction();
-        PlayerLoopRunner.RunFrames(2);
-        UiNuclearAttackResultWindow result = UnityUiRoot.Instance.NuclearAttackResultWindow;
-        Assert.True(result.IsWindowVisible);
         Assert.Equal("The warheads hit their target", result.resultLabel.text);
         Assert.Single(result.GetComponentsInChildren<UiEffectIcon>());
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void AttackStoppedByTheDefenceSpendsTheWarheadsAndDamagesOnlyTheEnvironment()
+    {
+        GlobalManager gm = StartNuclear();
+        WarWithWarheads(gm, true);
+        GlobalPlayer beta = WarTests.Country(gm, "BETA");
+        beta.NuclearPotential.DefenceProbabilityModifier = 1;
+        int population = beta.Population.ParameterValue;
+
+        UiNuclearAttackResultWindow result = FireAttack(gm.Player.NuclearPotential);
+        Assert.Equal(0, gm.Player.NuclearPotential.WarheadsNumber);
+        Assert.True(beta.Population.ParameterValue > population - 900000);
+        Assert.Equal("ENV_DAMAGED", gm.CurrentEnvironment.CurrentState.name);
+        Assert.Equal("The warheads were stopped", result.resultLabel.text);
+        Assert.Empty(result.GetComponentsInChildren<UiEffectIcon>());
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

@@ -122,6 +122,9 @@ public class NuclearTests : IDisposable
         gm.Player.NuclearPotential.AddEnvironmentDamage = 10;
         Assert.Equal("ENV_DAMAGED", environment.CurrentState.name);
         Assert.All(gm.Countries.Gplayers, p => Assert.Equal(hdiMod - 5, p.Economy.HDI.HdiLevelMod));
+        RunDays(1);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<UiSideNotificationIcon>(),
+            i => i.CurrentNotification.NotificationIconType == IconNotificationType.ENVIROMENT_NUKE_DAMAGE);
 
         // Damage within the same state applies nothing twice; the saved state keeps the damage.
         gm.Player.NuclearPotential.AddEnvironmentDamage = 1;

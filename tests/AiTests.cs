@@ -59,7 +59,7 @@ public class AiTests : IDisposable
         beta.Programs.OnProgramChange += p => programs.Add("BETA " + p.Type);
         gamma.Programs.OnProgramChange += p => programs.Add("GAMMA " + p.Type);
 
-        RunDays(120);
+        RunDays(180);
 
         Assert.Empty(PlayerLoopRunner.Exceptions);
         // Debt paid, the profile's tax rate, units recruited, projects started.

@@ -117,6 +117,35 @@ public class ArmyTests : IDisposable
     }
 
     [Fact]
+    public void DismissingAQueuedUnitFromItsRowRefundsItAfterThePopup()
+    {
+        GlobalPlayer player = StartAlpha();
+        ShowArmyPanel();
+        int money = player.Economy.Money.ParameterValue;
+        int ap = player.ActionPoints.ParameterValue;
+        ClickUnitIcon("TANKS").ClickBuy();
+        PlayerLoopRunner.RunFrames(3);
+        UiUnitBuildTasksView tasksView = UnityEngine.Object.FindObjectOfType<UiUnitBuildTasksView>(true);
+
+        tasksView.GetComponentInChildren<UiUnitBuildTaskProgressView>().StopBuildingUnit();
+        UiProgramInplementWindow popup = UnityUiRoot.Instance.ProgramWindow;
+        Assert.True(popup.IsWindowVisible);
+        // The refund multiplier is unitBuildProgramDissmistRefundMultiply (1 unless set): the 30 paid back.
+        float ratio = GlobalManager.Instance.programs.unitBuildProgramDissmistRefundMultiply;
+        Assert.Equal(((int)(30 * ratio)).ToString(), popup.transform.Find("moneyLabel").GetComponent<Text>().text);
+        popup.Confirm();
+        PlayerLoopRunner.RunFrames(3);
+
+        Assert.False(popup.IsWindowVisible);
+        Assert.Empty(player.Army.BuildTasks);
+        Assert.Equal(money - 30 + (int)(30 * ratio), player.Economy.Money.ParameterValue);
+        Assert.Equal(ap - 2 + (int)(2 * ratio), player.ActionPoints.ParameterValue);
+        Assert.Equal(5, player.Army.GetUnitNumber(Unit("TANKS")));
+        Assert.False(tasksView.gameObject.activeSelf);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void OnMobileTheSideMenusArmyCategoryShowsTheArmy()
     {
         Application.platform = RuntimePlatform.Android;

@@ -60,9 +60,14 @@ public class SaveTests : IDisposable
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
         UiTimeControlView.Instance.FastTime();
         PlayerLoopRunner.RunFrames(60);
+        // A trade program on Beta started from its window, still implementing.
+        GlobalPlayer beta = gm.Countries.GetPlayerFromCountryId("BETA");
+        gm.programs.ShowProgramWindow(gm.Player, beta, Program.ProgramType.tradePromote);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
         gm.Player.Economy.Money.ParameterValue = 4321;
         UiTimeControlView.Instance.PauseTime();
         DateTime savedDate = gm.timer.CurrDate;
+        int daysToReady = gm.Player.Programs.GetRunningProgram(Program.ProgramType.tradePromote, beta).GetDaysToBeReady();
 
         string name = SaveFromPauseMenu();
         Assert.StartsWith("Alpha_", name);
@@ -71,7 +76,7 @@ public class SaveTests : IDisposable
         // The game goes on and changes.
         gm.Player.Economy.Money.ParameterValue = 10;
         UiTimeControlView.Instance.FastTime();
-        PlayerLoopRunner.RunFrames(60);
+        GamePlayer.RunUntil(() => gm.Player.Programs.GetRunningProgram(Program.ProgramType.tradePromote, beta).State == Program.ProgramState.Active, "program active");
         Assert.NotEqual(savedDate, gm.timer.CurrDate);
 
         UnityUiRoot.Instance.PauseMenu.Show();
@@ -84,6 +89,12 @@ public class SaveTests : IDisposable
         Assert.Equal("ALPHA", gm.Player.Country.id);
         Assert.Equal(4321, gm.Player.Economy.Money.ParameterValue);
         Assert.Equal(savedDate, gm.timer.CurrDate);
+        ProgramInProcess trade = gm.Player.Programs.GetRunningProgram(Program.ProgramType.tradePromote, gm.Countries.GetPlayerFromCountryId("BETA"));
+        Assert.Equal(Program.ProgramState.Inplementing, trade.State);
+        Assert.Equal(daysToReady, trade.GetDaysToBeReady());
+        UiTimeControlView.Instance.FastTime();
+        GamePlayer.RunUntil(() => trade.State == Program.ProgramState.Active, "loaded program active");
+        Assert.Equal(20, gm.Player.Economy.Money.IterativeAddedMoneyPerMonth);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

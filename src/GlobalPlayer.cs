@@ -220,6 +220,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 				provinceOnMap.PlayerProv = playerProvince;
 			}
 			playerProvince.InstanceOnMap = provinceOnMap;
+			playerProvince.Owner = this;
 			AddPlayerProvince(playerProvince);
 		}
 
@@ -231,12 +232,12 @@ public class GlobalPlayer : MonoBehaviour, ITick
 	}
 
 	/// <summary>
-	/// Makes this player the province's owner; the country's province list follows, as saves
-	/// rebuild the provinces from it.
+	/// Adds the province to this player's lists; the country's province list follows, as saves
+	/// rebuild the provinces from it. The owner is set by the callers that hand the province over
+	/// (a terror side holds its province while the country keeps owning it).
 	/// </summary>
 	public void AddPlayerProvince(PlayerProvince province)
 	{
-		province.Owner = this;
 		if(!Country.ProvinceInCountry(province.Prov.id))
 		{
 			Country.provinces.Add(new Country.NameIndex(province.Prov.id));
@@ -273,6 +274,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 			}
 			playerProvince.InstanceOnMap = provinceOnMap;
 		}
+		playerProvince.Owner = this;
 		AddPlayerProvince(playerProvince);
 		AfterChangeProvinceNumber();
 		if(notify)
@@ -898,6 +900,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 					live.Owner.Provinces.Remove(live);
 					live.Owner.ProvincesOnMap.Remove(live.InstanceOnMap);
 				}
+				live.Owner = this;
 				AddPlayerProvince(live);
 			}
 			live.LoadValues(saved);
@@ -1083,6 +1086,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		{
 			OnProvinceGive(province);
 		}
+		province.Owner = to;
 		to.AddPlayerProvince(province);
 		to.AfterChangeProvinceNumber();
 

@@ -1,7 +1,14 @@
-using System;
+using System.Collections.Generic;
+using UnityEngine;
 
+/// <summary>
+/// The plain peace negotiations: every handlerInterval days proposes a white peace in each war
+/// the country leads, whatever the war score, when the negotiation may propose.
+/// </summary>
 public class PeaceNegotiationsDumbHandler : ActionHandler
 {
+    public int handlerInterval = 30;
+
     public PeaceNegotiationsDumbHandler()
     {
         handlerName = "Peace Negotiations Dumb Handler";
@@ -10,11 +17,33 @@ public class PeaceNegotiationsDumbHandler : ActionHandler
 
     public override ActionHandler GetCopyFor(AIPlayer aiPlayer)
     {
-        throw new NotImplementedException();
+        GameObject handlerObject = new GameObject();
+        PeaceNegotiationsDumbHandler copy = handlerObject.AddComponent<PeaceNegotiationsDumbHandler>();
+        copy.handlerInterval = handlerInterval;
+        copy.Initialize(aiPlayer);
+        return copy;
     }
 
     public override void HandleAction()
     {
-        throw new NotImplementedException();
+        if (!GlobalManager.Instance.timer.IsIntervalueHit(handlerInterval))
+        {
+            return;
+        }
+        List<War> wars = new List<War>(CurrentPlayer.RunningWars);
+        for (int i = 0; i < wars.Count; i++)
+        {
+            War war = wars[i];
+            PeaceNegotiation negotiation = war.AttackersLider == CurrentPlayer ? war.PeaceNegotiationAttacker
+                : war.DefendersLider == CurrentPlayer ? war.PeaceNegotiationDefender : null;
+            if (war.IsInternalWar || war.IsTerrorWar || negotiation == null || !CurrentPlayer.RunningWars.Contains(war)
+                || negotiation.DecisionState != PeaceNegotiation.ProposeState.Idle || !negotiation.CanMakePropose())
+            {
+                continue;
+            }
+            negotiation.PeacePropose();
+            negotiation.SelectCategory(PeaceNegotiation.PeacePropoposeCategory.WhitePeace);
+            negotiation.CheckPeacePropose();
+        }
     }
 }

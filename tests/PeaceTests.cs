@@ -74,11 +74,8 @@ public class PeaceTests : IDisposable
         Assert.Equal(20f, negotiation.NeededWarScoreToPeace);
         menu.ClickDone();
         Assert.True(window.IsWindowVisible);
+        // BETA's AI refuses at once (no province given while its theatre is fought); the player is told.
         window.Propose();
-        Assert.Equal(PeaceNegotiation.ProposeState.WaitingForDecision, negotiation.DecisionState);
-
-        // BETA refuses, as its AI would; the player is told.
-        negotiation.RefusePeacePropose();
         PlayerLoopRunner.RunFrames(3);
         Assert.Equal("Your proposition was refused.", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
         UnityUiRoot.Instance.PopupWindow.ClickOk();

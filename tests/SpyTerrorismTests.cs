@@ -205,6 +205,16 @@ public class SpyTerrorismTests : IDisposable
         PlayerLoopRunner.RunFrames(5);
         Assert.False(notification.HasExpired);
         Assert.Same(notification.CurrentPreparation, gm.terrorism.Single().RunningTerrorismPreparation[province]);
-        Assert.Empty(PlayerLoopRunner.Exceptions);
+
+        // Asked again and confirmed: a war on the terrorists, who hold the province.
+        notification.ExecuteAction();
+        popup.ClickYes();
+        PlayerLoopRunner.RunFrames(5);
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+        Assert.True(notification.CurrentPreparation.Confirmed);
+        War war = Assert.Single(gm.Player.RunningWars);
+        Assert.True(war.IsTerrorWar);
+        Assert.True(war.DefendersLider.IsTemporaryPlayer);
+        Assert.Same(gm.Player, province.Owner);
     }
 }

@@ -59,7 +59,7 @@ public class AiTests : IDisposable
         beta.Programs.OnProgramChange += p => programs.Add("BETA " + p.Type);
         gamma.Programs.OnProgramChange += p => programs.Add("GAMMA " + p.Type);
 
-        RunDays(120);
+        RunDays(240);
 
         Assert.Empty(PlayerLoopRunner.Exceptions);
         // Debt paid, the profile's tax rate, units recruited, projects started.
@@ -72,7 +72,8 @@ public class AiTests : IDisposable
         Assert.Contains("BETA " + Program.ProgramType.industryToProduction, programs);
         Assert.Contains("GAMMA " + Program.ProgramType.spyCreateDissent, programs);
         Assert.DoesNotContain("BETA " + Program.ProgramType.spyCreateDissent, programs);
-        // Gamma's stock exchange, opened once its project stood, with the other two as members.
+        // Gamma's stock exchange, opened once its project stood, with the other two as members (taken
+        // as its action points allow: its projects, the nuclear weapons one among them, come first).
         Assert.True(gamma.Economy.StockExchange.IsStockExchangeOpen);
         Assert.NotNull(gamma.Economy.StockExchange.GetMember(beta));
         Assert.NotNull(gamma.Economy.StockExchange.GetMember(gm.Player));

@@ -138,14 +138,16 @@ public class AiTests : IDisposable
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
-    /// <summary>ALPHA declares war on BETA and accepts its theatre with no units of its own.</summary>
-    static War DeclareWarOnBetaWithoutUnits(GlobalManager gm)
+    /// <summary>ALPHA declares war on BETA and accepts its theatre, with its infantry or no units.</summary>
+    static War DeclareWarOnBetaWithoutUnits(GlobalManager gm, int infantry = 0)
     {
         WarTests.OpenCircleMenuOn(gm, Country("BETA"));
         UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>().ButtonAction();
         UnityUiRoot.Instance.DeclarateWarWindow.DeclareWar();
         PlayerLoopRunner.RunFrames(3);
-        UnityUiRoot.Instance.CreateTheatreWindow.AcceptTheatre();
+        UiCreateTheatreWindow create = UnityUiRoot.Instance.CreateTheatreWindow;
+        create.GetComponentsInChildren<UiTheatreUnitRow>(true).Single(r => r.Unit.id == "INFANTRY").SetUnitsNumber(infantry);
+        create.AcceptTheatre();
         return gm.war.CountriesIsInWar(gm.Player, Country("BETA"));
     }
 
@@ -207,5 +209,21 @@ public class AiTests : IDisposable
         Assert.Equal(PeaceNegotiation.ProposeState.Idle, war.PeaceNegotiationAttacker.DecisionState);
         Assert.Contains(war, gm.Player.RunningWars);
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
+    public void ComputerCountryWithNuclearArmsAtWarBuildsWarheadsAndPreparesAnAttack()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country("BETA");
+        beta.Programs.UnlockProjectOnStart("NUCLEAR_WEAPONS");
+        PlayerNuclearPotential potential = beta.NuclearPotential;
+        War war = DeclareWarOnBetaWithoutUnits(gm, 20);
+
+        WarTests.RunDaysUntil(() => potential.BuildingTasks.Count > 0, "warheads ordered");
+        WarTests.RunDaysUntil(() => potential.CurrentNuclearAttackPreparation != null || war.TheatreFinish, "attack prepared");
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+        Assert.False(war.TheatreFinish, "theatre " + war.Theatre.Progress + " day " + gm.timer.GetCurentTime());
+        Assert.Same(gm.Player, potential.CurrentNuclearAttackPreparation.TargetPlayer);
     }
 }

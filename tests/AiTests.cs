@@ -72,7 +72,8 @@ public class AiTests : IDisposable
         Assert.Contains("BETA " + Program.ProgramType.industryToProduction, programs);
         Assert.Contains("GAMMA " + Program.ProgramType.spyCreateDissent, programs);
         Assert.DoesNotContain("BETA " + Program.ProgramType.spyCreateDissent, programs);
-        // Gamma's stock exchange, opened once its project stood, with the other two as members.
+        // Gamma's stock exchange, opened once its project stood, with the other two as members (taken
+        // as its action points allow: its projects, the nuclear weapons one among them, come first).
         Assert.True(gamma.Economy.StockExchange.IsStockExchangeOpen);
         Assert.NotNull(gamma.Economy.StockExchange.GetMember(beta));
         Assert.NotNull(gamma.Economy.StockExchange.GetMember(gm.Player));
@@ -135,5 +136,94 @@ public class AiTests : IDisposable
         RunDays(30);
         Assert.True(beta.Economy.Debt.ParameterValue < debt, "debt");
         Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    /// <summary>ALPHA declares war on BETA and accepts its theatre, with its infantry or no units.</summary>
+    static War DeclareWarOnBetaWithoutUnits(GlobalManager gm, int infantry = 0)
+    {
+        WarTests.OpenCircleMenuOn(gm, Country("BETA"));
+        UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>().ButtonAction();
+        UnityUiRoot.Instance.DeclarateWarWindow.DeclareWar();
+        PlayerLoopRunner.RunFrames(3);
+        UiCreateTheatreWindow create = UnityUiRoot.Instance.CreateTheatreWindow;
+        create.GetComponentsInChildren<UiTheatreUnitRow>(true).Single(r => r.Unit.id == "INFANTRY").SetUnitsNumber(infantry);
+        create.AcceptTheatre();
+        return gm.war.CountriesIsInWar(gm.Player, Country("BETA"));
+    }
+
+    [Fact]
+    public void ComputerCountryAtWarCommitsUnitsRunsOperationsAndWinsItsPeace()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country("BETA");
+        War war = DeclareWarOnBetaWithoutUnits(gm);
+        TheatreParticipator betaSide = war.Theatre.GetParticipator(beta);
+
+        // BETA's war handlers: its units sent to the theatre, an operation started once it runs.
+        WarTests.RunDaysUntil(() => war.Theatre.TheatreState == TheatreOfWar.State.WasStarted, "theatre started");
+        Assert.True(betaSide.CurrentArmy.TotalUnitsInTheatreNr > 0, "BETA's units in the theatre");
+        WarTests.RunDaysUntil(() => betaSide.CurrentOperation != null, "BETA's operation");
+        PlayerLoopRunner.RunFrames(3);
+        UnityUiRoot.Instance.RunningTheatreWindow.HideWindow();
+
+        // Its won theatre is followed by its peace proposition, shown to the player.
+        UiPeaceNegotiationWindow window = UnityUiRoot.Instance.PeaceNegotiationWindow;
+        while (!window.IsWindowVisible)
+        {
+            UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+            if (popup.IsWindowVisible) popup.ClickOk();
+            WarTests.AnswerEvents();
+            WarTests.RunDaysUntil(() => window.IsWindowVisible || popup.IsWindowVisible || UnityUiRoot.Instance.EventWindow.IsWindowVisible, "BETA's proposition");
+        }
+        Assert.True(war.Theatre.WinByRightPlayer);
+        PeaceNegotiation negotiation = window.CurrentNegotiation;
+        Assert.Same(war.PeaceNegotiationDefender, negotiation);
+        // The province its war score pays for.
+        Assert.Equal(PeaceNegotiation.PeacePropoposeCategory.ProposePeace, negotiation.PeaceCategory);
+        PlayerProvince hills = Assert.Single(negotiation.ProvinceToTake);
+        window.AcceptProposition();
+        Assert.Same(beta, hills.Owner);
+        Assert.Empty(gm.Player.RunningWars);
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
+    public void ComputerCountryAheadInTheWarRefusesAWhitePeaceAtOnce()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country("BETA");
+        War war = DeclareWarOnBetaWithoutUnits(gm);
+        WarTests.RunDaysUntil(() => war.Theatre.Progress < 0, "BETA ahead");
+        PlayerLoopRunner.RunFrames(3);
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        if (popup.IsWindowVisible) popup.ClickOk();
+
+        WarTests.OpenCircleMenuOn(gm, beta);
+        UnityEngine.Object.FindObjectOfType<UiCirclePeaceNegotiation>().ButtonAction();
+        UiPeaceNegotiationWindow window = UnityUiRoot.Instance.PeaceNegotiationWindow;
+        window.SelectCategory((int)PeaceNegotiation.PeacePropoposeCategory.WhitePeace);
+        window.Propose();
+
+        // BETA's peace handler answered in the same call; the player is told.
+        Assert.Equal("Your proposition was refused.", popup.CurrentPopup.Description);
+        Assert.Equal(PeaceNegotiation.ProposeState.Idle, war.PeaceNegotiationAttacker.DecisionState);
+        Assert.Contains(war, gm.Player.RunningWars);
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
+    public void ComputerCountryWithNuclearArmsAtWarBuildsWarheadsAndPreparesAnAttack()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country("BETA");
+        beta.Programs.UnlockProjectOnStart("NUCLEAR_WEAPONS");
+        PlayerNuclearPotential potential = beta.NuclearPotential;
+        War war = DeclareWarOnBetaWithoutUnits(gm, 20);
+
+        WarTests.RunDaysUntil(() => potential.BuildingTasks.Count > 0, "warheads ordered");
+        WarTests.RunDaysUntil(() => potential.CurrentNuclearAttackPreparation != null || war.TheatreFinish, "attack prepared");
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+        Assert.False(war.TheatreFinish, "theatre " + war.Theatre.Progress + " day " + gm.timer.GetCurentTime());
+        Assert.Same(gm.Player, potential.CurrentNuclearAttackPreparation.TargetPlayer);
     }
 }

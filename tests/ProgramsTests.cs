@@ -166,7 +166,8 @@ public class ProgramsTests : IDisposable
         Assert.False(player.Programs.GetProject("ROADS").HaveResources(player, null));
         GamePlayer.RunUntil(() => !player.Programs.IsProgramRunning(null, Program.ProgramType.industryToProduction), "industry program done");
         Assert.Equal(IndustryLevel.Type.Agriculture, player.Economy.CurrentIndustryLevel.type);
-        Assert.Equal(1, player.Programs.AvailableSlots);
+        // Freed: the base slot and, once ranked, the top score rank's slot.
+        Assert.Equal(2, player.Programs.AvailableSlots);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
@@ -296,7 +297,8 @@ public class ProgramsTests : IDisposable
         UnityUiRoot.Instance.ProgramWindow.Confirm();
         GamePlayer.RunUntil(() => player.Economy.CurrentIndustryLevel.type == IndustryLevel.Type.Mining_Production, "industry reached");
         GamePlayer.RunUntil(() => UnityUiRoot.Instance.PopupWindow.IsWindowVisible && UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description == "Industry", "industry popup");
-        Assert.Equal(1, player.Programs.AvailableSlots);
+        // The base slot and the top score rank's slot.
+        Assert.Equal(2, player.Programs.AvailableSlots);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

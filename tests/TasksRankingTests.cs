@@ -150,6 +150,8 @@ public class TasksRankingTests : IDisposable
         GlobalPlayer top = gm.Countries.PlayersByScore[0];
         Assert.Equal(top, ranking.WinnersDictionary.Keys.Single());
         Assert.Equal(0, ranking.GetReward(top).Rank);
+        // The top score rank gets the projects' score-rank slot.
+        Assert.Equal(1, top.Programs.ProjectImplementationScoreSlots);
         Assert.Equal(before[top] + 20, top.Economy.Money.IterativeAddedMoneyPerMonth);
         UiScoreRankingWindow window = UnityUiRoot.Instance.RankingWindow;
         Assert.True(window.IsWindowVisible);
@@ -217,6 +219,29 @@ public class TasksRankingTests : IDisposable
         Assert.Contains("The railways were not built in time.", Texts(end));
 
         end.ClickMainMenu();
+        GamePlayer.WaitForMainMenu();
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void HumanCountryLosingAllItsProvincesEndsTheGameAndGoesBackToTheMenu()
+    {
+        GamePlayer.OpenMainMenu();
+        GlobalManager gm = GamePlayer.NewGame("ALPHA");
+        GlobalPlayer human = gm.Player;
+        human.GiveAllProvincesToPlayer(GamePlayer.Country("BETA"));
+        Assert.True(human.NoneExist);
+        Assert.DoesNotContain(human, gm.Countries.PlayersByScore);
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        Assert.True(popup.IsWindowVisible);
+        Assert.Equal("Game over", popup.CurrentPopup.Title);
+        // The world goes on behind the popup without the human country.
+        UiTimeControlView.Instance.FastTime();
+        int day = gm.timer.GetCurentTime();
+        RunUntil(() => gm.timer.GetCurentTime() > day + 30, "a month on");
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+
+        popup.ClickOk();
         GamePlayer.WaitForMainMenu();
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }

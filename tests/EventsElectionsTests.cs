@@ -18,29 +18,13 @@ public class EventsElectionsTests : IDisposable
         PlayerLoopRunner.Reset();
     }
 
-    static UiEventWindow WaitForEvent(string eventId)
-    {
-        UiEventWindow window = UnityUiRoot.Instance.EventWindow;
-        GamePlayer.RunUntil(() => window.IsWindowVisible && window.CurrEvent.id == eventId, "event window " + eventId);
-        return window;
-    }
-
-    /// <summary>Clicks the event's option once its button is enabled.</summary>
-    static void ChooseOption(UiEventWindow window, int index)
-    {
-        UiEventOption option = window.GetComponentsInChildren<UiEventOption>()
-            .Single(o => o.gameObject.activeSelf && o.CurrentEventOption == window.CurrEvent.options[index]);
-        GamePlayer.RunUntil(() => option.MainButton.enabled, "option enabled");
-        option.SelectOption();
-    }
-
     [Fact]
     public void FirstDayEventOptionStandsForItsDurationAndEnds()
     {
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
         GlobalPlayer player = gm.Player;
-        UiEventWindow window = WaitForEvent("EV_NEW_GOVERNMENT");
+        UiEventWindow window = GamePlayer.WaitForEvent("EV_NEW_GOVERNMENT");
         Assert.Equal("A new government", window.eventTitle.text);
         Assert.Equal(new[] { "Take the economy in hand", "Let the market decide" },
             window.GetComponentsInChildren<UiEventOption>().Where(o => o.gameObject.activeSelf).Select(o => o.optionText.text));
@@ -52,7 +36,7 @@ public class EventsElectionsTests : IDisposable
             relations[0].GetComponentsInChildren<Text>()[1].text);
 
         int control = player.EconomyControl.ParameterValue;
-        ChooseOption(window, 0);
+        GamePlayer.ChooseOption(window, 0);
         Assert.False(window.IsWindowVisible);
         UiTimeControlView.Instance.FastTime();
 
@@ -71,17 +55,17 @@ public class EventsElectionsTests : IDisposable
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
         GlobalPlayer player = gm.Player;
-        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_NEW_GOVERNMENT"), 1);
         Assert.Equal(PoliticSystem.Type.Autoritarism, player.CurrentPoliticalSystem);
         // The elections brought forward to the next month.
         player.MonthWhenWillBeVoting = gm.timer.GetCurentTimeInMonths() + 1;
         UiTimeControlView.Instance.FastTime();
 
         // A month before, the system's pre-election event, with the system parameters shown.
-        UiEventWindow campaign = WaitForEvent("EV_ELECTION_CAMPAIGN");
+        UiEventWindow campaign = GamePlayer.WaitForEvent("EV_ELECTION_CAMPAIGN");
         Assert.Equal(player.EconomyControl.ParameterValueClamped + " -> " + player.EconomyControl.TargetValueClamped,
             campaign.GetComponentsInChildren<UiEventWindowSystemParameter>()[0].GetComponentInChildren<Text>().text);
-        ChooseOption(campaign, 0);
+        GamePlayer.ChooseOption(campaign, 0);
         UiTimeControlView.Instance.FastTime();
 
         UiVotingWindow voting = UnityUiRoot.Instance.VotingWindow;
@@ -108,9 +92,9 @@ public class EventsElectionsTests : IDisposable
         Assert.Equal(militarism + militarismChange, player.Militarism.ParameterValue);
         Assert.Equal(gm.timer.GetCurentTimeInMonths() + player.PoliticSystem.votingFrequency, player.MonthWhenWillBeVoting);
 
-        UiEventWindow window = WaitForEvent("EV_IGNORE_PARAMETER_AUTORITARISM");
+        UiEventWindow window = GamePlayer.WaitForEvent("EV_IGNORE_PARAMETER_AUTORITARISM");
         int money = player.Economy.Money.ParameterValue;
-        ChooseOption(window, 0);
+        GamePlayer.ChooseOption(window, 0);
         GamePlayer.RunUntil(() => player.Economy.Money.ParameterValue == money - 20, "revoke event applied");
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
@@ -121,10 +105,10 @@ public class EventsElectionsTests : IDisposable
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
         GlobalPlayer player = gm.Player;
-        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_NEW_GOVERNMENT"), 1);
         player.MonthWhenWillBeVoting = gm.timer.GetCurentTimeInMonths() + 1;
         UiTimeControlView.Instance.FastTime();
-        ChooseOption(WaitForEvent("EV_ELECTION_CAMPAIGN"), 0);
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_ELECTION_CAMPAIGN"), 0);
         UiTimeControlView.Instance.FastTime();
         UiVotingWindow voting = UnityUiRoot.Instance.VotingWindow;
         GamePlayer.RunUntil(() => voting.IsWindowVisible, "voting window");
@@ -149,7 +133,7 @@ public class EventsElectionsTests : IDisposable
     {
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_NEW_GOVERNMENT"), 1);
         UiTimeControlView.Instance.FastTime();
         MapDealsManager deals = gm.events.MapDeals;
         GamePlayer.RunUntil(() => deals.Deals.Count == 2, "deals offered");
@@ -157,7 +141,7 @@ public class EventsElectionsTests : IDisposable
 
         // What clicking the deal's marker does.
         deals.Deals[1].Activate();
-        UiEventWindow window = WaitForEvent("EV_DEAL_TRADE");
+        UiEventWindow window = GamePlayer.WaitForEvent("EV_DEAL_TRADE");
         Assert.Equal("Gamma", window.GetComponentsInChildren<UiEventWindowCountryRelations>().Single().GetComponentsInChildren<Text>()[0].text);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
@@ -167,7 +151,7 @@ public class EventsElectionsTests : IDisposable
     {
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
-        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_NEW_GOVERNMENT"), 1);
         DebugEventStarterWindow starter = UnityUiRoot.Instance.DebugEventStarterWindow;
         starter.Show();
         Assert.Contains("EV_EMPTY_TREASURY", starter.eventsLabel.text.Split('\n'));
@@ -181,14 +165,14 @@ public class EventsElectionsTests : IDisposable
         gm.Player.Economy.Money.ParameterValue = 0;
         starter.TriggerEvent("EV_EMPTY_TREASURY");
         UiTimeControlView.Instance.FastTime();
-        ChooseOption(WaitForEvent("EV_EMPTY_TREASURY"), 0);
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_EMPTY_TREASURY"), 0);
         GamePlayer.RunUntil(() => gm.Player.Economy.Money.ParameterValue == 50, "loan taken");
 
         // Without the conditions checked it fires as the effects and tasks trigger it.
         starter.useConditions.isOn = false;
         starter.TriggerEvent("EV_EMPTY_TREASURY");
         UiTimeControlView.Instance.FastTime();
-        WaitForEvent("EV_EMPTY_TREASURY");
+        GamePlayer.WaitForEvent("EV_EMPTY_TREASURY");
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 }

@@ -111,6 +111,23 @@ public static class GamePlayer
         return GlobalManager.Instance.Countries.GetPlayerFromCountryId(countryId);
     }
 
+    /// <summary>Waits until the event window shows the event.</summary>
+    public static UiEventWindow WaitForEvent(string eventId)
+    {
+        UiEventWindow window = UnityUiRoot.Instance.EventWindow;
+        RunUntil(() => window.IsWindowVisible && window.CurrEvent.id == eventId, "event window " + eventId);
+        return window;
+    }
+
+    /// <summary>Clicks the event's option once its button is enabled.</summary>
+    public static void ChooseOption(UiEventWindow window, int index)
+    {
+        UiEventOption option = window.GetComponentsInChildren<UiEventOption>()
+            .Single(o => o.gameObject.activeSelf && o.CurrentEventOption == window.CurrEvent.options[index]);
+        RunUntil(() => option.MainButton.enabled, "option enabled");
+        option.SelectOption();
+    }
+
     static void PickAndPressStart(string countryId)
     {
         UiChooseCountryMenu menu = UnityUiRoot.Instance.ChooseCountryMenu;

@@ -39,21 +39,6 @@ public class NgoTests : IDisposable
         return UnityEngine.Object.FindObjectsOfType<UiCountryToChoose>().Select(c => c.CurrentCountry.id).ToArray();
     }
 
-    static UiEventWindow WaitForEvent(string eventId)
-    {
-        UiEventWindow window = UnityUiRoot.Instance.EventWindow;
-        GamePlayer.RunUntil(() => window.IsWindowVisible && window.CurrEvent.id == eventId, "event window " + eventId);
-        return window;
-    }
-
-    static void ChooseOption(UiEventWindow window, int index)
-    {
-        UiEventOption option = window.GetComponentsInChildren<UiEventOption>()
-            .Single(o => o.gameObject.activeSelf && o.CurrentEventOption == window.CurrEvent.options[index]);
-        GamePlayer.RunUntil(() => option.MainButton.enabled, "option enabled");
-        option.SelectOption();
-    }
-
     /// <summary>A game of ALPHA with the add-on owned, the first-day event answered and the
     /// organization's appear event accepted: the organization is active.</summary>
     static Organization StartWithActiveOrganization()
@@ -61,12 +46,12 @@ public class NgoTests : IDisposable
         UnityPurchasing.TestPaidProductIds.Add("ngo_addon");
         GamePlayer.OpenMainMenu();
         GamePlayer.NewGame("ALPHA");
-        ChooseOption(WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_NEW_GOVERNMENT"), 1);
         Organization organization = NgoManager.Instance.GetOrganization("ORG_WATER");
         Assert.Equal(Organization.EOrganizationState.HIDDEN, organization.OrganizationState);
-        UiEventWindow window = WaitForEvent("NGO_EV_WATER_APPEARS");
+        UiEventWindow window = GamePlayer.WaitForEvent("NGO_EV_WATER_APPEARS");
         Assert.Equal("Water for all", window.eventTitle.text);
-        ChooseOption(window, 0);
+        GamePlayer.ChooseOption(window, 0);
         UiTimeControlView.Instance.FastTime();
         GamePlayer.RunUntil(() => organization.OrganizationState == Organization.EOrganizationState.ACTIVE, "organization active");
         return organization;

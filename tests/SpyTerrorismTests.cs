@@ -140,26 +140,18 @@ public class SpyTerrorismTests : IDisposable
         return window;
     }
 
-    static void ChooseOption(UiEventWindow window, int index)
-    {
-        UiEventOption option = window.GetComponentsInChildren<UiEventOption>()
-            .Single(o => o.gameObject.activeSelf && o.CurrentEventOption == window.CurrEvent.options[index]);
-        GamePlayer.RunUntil(() => option.MainButton.enabled, "option enabled");
-        option.SelectOption();
-    }
-
     /// <summary>From a new game: the war on terror accepted, then the first terrorists found.</summary>
     static TerroristsFoundNotification TerroristsFound(GlobalManager gm)
     {
         UiTimeControlView.Instance.FastTime();
         // An event's option applies on the next day.
-        ChooseOption(WaitForTerrorEvent("War on terror"), 0);
+        GamePlayer.ChooseOption(WaitForTerrorEvent("War on terror"), 0);
         GamePlayer.RunUntil(() => gm.terrorism.Single().TerrorIsRunning, "war on terror");
         Assert.Contains(gm.notificationCenter.SideNotifications, n => n is TerrorTriggerNotification);
 
         UiEventWindow found = WaitForTerrorEvent("Terrorists found");
         Assert.StartsWith("Terrorists are preparing an attack in ", found.text.text);
-        ChooseOption(found, 0);
+        GamePlayer.ChooseOption(found, 0);
         GamePlayer.RunUntil(() => gm.notificationCenter.SideNotifications.OfType<TerroristsFoundNotification>().Any(), "preparation");
         return gm.notificationCenter.SideNotifications.OfType<TerroristsFoundNotification>().Single();
     }
@@ -178,7 +170,7 @@ public class SpyTerrorismTests : IDisposable
         Assert.Equal(player, preparation.Province.Owner);
 
         // Ten days later (10% a day) the unanswered preparation strikes.
-        ChooseOption(WaitForTerrorEvent("Terrorist attack"), 0);
+        GamePlayer.ChooseOption(WaitForTerrorEvent("Terrorist attack"), 0);
         Assert.False(gm.terrorism.Single().RunningTerrorismPreparation.ContainsKey(preparation.Province));
         Assert.True(notification.HasExpired);
         GamePlayer.RunUntil(() => player.Economy.Money.IterativeAddedMoneyPerMonth == income - 10, "attack's effect");

@@ -135,11 +135,12 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
     void Awake()
     {
         serializedDefinition = new RelationManagerDefinition();
-        criticalRelationManager = new RelationManagerCiritical(this);
     }
 
     void Start()
     {
+        // Made here, not in Awake: it registers with the day loop, which the timer builds in its own Awake.
+        criticalRelationManager = new RelationManagerCiritical(this);
         GlobalManager.Instance.timer.AddObjectToUpdate(this, timerLoopType);
 
         // The event is rebuilt each Start with two options, the configured one and a copy of it,

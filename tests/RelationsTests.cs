@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -138,5 +139,58 @@ public class RelationsTests : IDisposable
         Assert.Equal(decided + (process.WasFail ? pact.CooldownWhenFailed : pact.ColdownTime), rel.DayWhenPactWillBeAvailable);
         Assert.False(P("ALPHA").Programs.CanImplementProgram(P("GAMMA"), pact));
         Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void WarAndBlockRelationsAndTradeFollowTheRulesAfterDaysPass()
+    {
+        GlobalManager gm = GamePlayer.StartPaused("ALPHA");
+        RelationManager rel = gm.relations;
+        // Alpha declares war on Beta from the circle menu; Beta's bloc partner Gamma joins Beta's side.
+        WarTests.OpenCircleMenuOn(gm, P("BETA"));
+        UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>().ButtonAction();
+        UnityUiRoot.Instance.DeclarateWarWindow.DeclareWar();
+        PlayerLoopRunner.RunFrames(3);
+        Assert.NotNull(gm.war.CountriesIsInWar(P("ALPHA"), P("BETA")));
+        WarTests.RunDaysUntil(() => gm.timer.CurrDayIsLastInTheMonth, "month end");
+        WarTests.RunDaysUntil(() => !gm.timer.CurrDayIsLastInTheMonth, "next day");
+
+        float warmonger = rel.GetRelationClass(P("ALPHA").ID, P("BETA").ID).HightBadBoyMod;
+        Assert.Equal(50 + rel.sameCivilization + rel.inWarRelation + warmonger, rel.GetPlayerRelation(P("ALPHA"), P("BETA")));
+        Assert.Equal(50 + rel.sameCivilization + rel.sameCulture + rel.joinLeaveBlockRelationsLeader + rel.alianceInWarRelation,
+            rel.GetPlayerRelation(P("BETA"), P("GAMMA")));
+        PlayerTrade trade = P("ALPHA").Economy.ExportEffiency;
+        Assert.Equal(0f, trade.GetTradeReltion(P("BETA")).TradeShareTotal);
+        Assert.Equal(0f, trade.GetTradeReltion(P("GAMMA")).TradeShareTotal);
+        Assert.True(P("BETA").Economy.ExportEffiency.GetTradeReltion(P("GAMMA")).TradeShareBlock > 0);
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
+    public void CriticalRelationsOfTwoComputerCountriesShowTheEvent()
+    {
+        GlobalManager gm = GamePlayer.StartPaused("BETA");
+        RelationManager rel = gm.relations;
+        // Alpha and Gamma, historic enemies, are at or below the critical limit.
+        Assert.True(rel.GetPlayerRelation(P("ALPHA"), P("GAMMA")) <= 10);
+        // Days pass (other events are answered) until the event on the critical pair shows.
+        UiEventWindow window = UnityUiRoot.Instance.EventWindow;
+        UiTimeControlView.Instance.FastTime();
+        GamePlayer.RunUntil(() => window.IsWindowVisible, "an event");
+        while (window.CurrEvent.id != "Critical relations event")
+        {
+            UiEventOption other = window.GetComponentsInChildren<UiEventOption>().First(o => o.gameObject.activeSelf);
+            GamePlayer.RunUntil(() => other.MainButton.enabled, "event option enabled");
+            other.SelectOption();
+            GamePlayer.RunUntil(() => window.IsWindowVisible, "critical relations event");
+        }
+        var options = window.GetComponentsInChildren<UiEventOption>().Where(o => o.gameObject.activeSelf).ToList();
+        Assert.Equal(2, options.Count);
+        Assert.Equal("Support " + P("ALPHA").Country.interialName, options[0].optionText.text);
+        Assert.Equal("Support " + P("GAMMA").Country.interialName, options[1].optionText.text);
+        GamePlayer.RunUntil(() => options[1].MainButton.enabled, "option enabled");
+        options[1].SelectOption();
+        PlayerLoopRunner.RunFrames(3);
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 }

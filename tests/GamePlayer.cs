@@ -18,11 +18,14 @@ public static class GamePlayer
         Assert.True(PlayerLoopRunner.RunUntil(cond, 600), what + "\n" + Errors());
     }
 
-    /// <summary>Launches the game as on a first run: the first scene, no saved preferences.</summary>
+    /// <summary>Launches the game as on a first run: the first scene, no saved preferences, no saves left
+    /// by another test.</summary>
     public static void Launch()
     {
         Scenes.BuildFirstScene(false);
         PlayerPrefs.DeleteAll();
+        string saves = System.IO.Path.Combine(Scenes.DataPath, "Saves");
+        if (System.IO.Directory.Exists(saves)) System.IO.Directory.Delete(saves, true);
     }
 
     /// <summary>Launches and waits for the main menu; the scenario may still be changed before New game.</summary>

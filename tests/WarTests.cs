@@ -114,9 +114,14 @@ public class WarTests : IDisposable
         GlobalPlayer alpha = gm.Player;
         GlobalPlayer beta = Country(gm, "BETA");
         int warmonger = alpha.BadBoy.ParameterValue;
+        int money = alpha.Economy.Money.ParameterValue, ap = alpha.ActionPoints.ParameterValue;
 
         War war = DeclareWarOnBeta(gm);
         Assert.NotNull(war);
+        // The declaration charges what its window showed (the provinces lie 1 apart: 50 money, 3 AP).
+        UiDeclatrateWarWindow shown = UnityUiRoot.Instance.DeclarateWarWindow;
+        Assert.Equal(new[] { "50", "3" }, new[] { shown.moneyCost.text, shown.apCost.text });
+        Assert.Equal(new[] { money - 50, ap - 3 }, new[] { alpha.Economy.Money.ParameterValue, alpha.ActionPoints.ParameterValue });
         Assert.True(alpha.BadBoy.ParameterValue > warmonger);
         Assert.Contains(beta, alpha.InWarWith);
         // BETA's block partner GAMMA is in the war on BETA's side.

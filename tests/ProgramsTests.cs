@@ -19,7 +19,7 @@ public class ProgramsTests : IDisposable
 
     static GlobalPlayer Other(GlobalManager gm, string id)
     {
-        return gm.Countries.Gplayers.Single(p => p.Country.id == id);
+        return GamePlayer.Country(id);
     }
 
     /// <summary>Runs the calendar until the condition holds (at most 600 frames).</summary>

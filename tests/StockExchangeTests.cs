@@ -21,7 +21,7 @@ public class StockExchangeTests : IDisposable
 
     static GlobalPlayer Other(GlobalManager gm, string id)
     {
-        return gm.Countries.Gplayers.Single(p => p.Country.id == id);
+        return GamePlayer.Country(id);
     }
 
     static UiStockExchangeWindow Window { get { return UnityUiRoot.Instance.StockExchangeWindow; } }

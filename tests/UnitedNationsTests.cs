@@ -30,7 +30,7 @@ public class UnitedNationsTests : IDisposable
 
     static GlobalPlayer Player(string id)
     {
-        return GlobalManager.Instance.Countries.Gplayers.Single(p => p.Country.id == id);
+        return GamePlayer.Country(id);
     }
 
     /// <summary>Opens the UN window and proposes its selected available resolution, confirming the popup

@@ -24,7 +24,7 @@ public class WarTests : IDisposable
 
     internal static GlobalPlayer Country(GlobalManager gm, string id)
     {
-        return gm.Countries.Gplayers.Single(p => p.Country.id == id);
+        return GamePlayer.Country(id);
     }
 
     internal static MilitaryUnit Unit(string id)

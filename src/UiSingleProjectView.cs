@@ -84,7 +84,8 @@ public class UiSingleProjectView : UiBasicView
 	}
 
 	/// <summary>
-	/// The view's button: a ready project opens its start window, an active one its end window.
+	/// The view's button: a ready project that can be started opens its start window, an active
+	/// one that can be ended its end window.
 	/// </summary>
 	public virtual void OnButtonClickAction()
 	{
@@ -97,11 +98,11 @@ public class UiSingleProjectView : UiBasicView
 			return;
 		}
 		ProgramManager programs = GlobalManager.Instance.programs;
-		if (CurrentProject.IsProjectReadyToActivation)
+		if (CurrentProject.IsProjectReadyToActivation && CurrentProject.ProjectIsAvailableToStart(GlobalManager.Instance.Player))
 		{
 			programs.ShowProjektWindow(GlobalManager.Instance.Player, CurrentProject.Pid);
 		}
-		else if (CurrentProject.IsProjectActive)
+		else if (CurrentProject.IsProjectActive && CurrentProject.CanBeEnded && CurrentProject.ProjectCanBeDisabled(CurrentProject.Owner))
 		{
 			programs.ShowProjektEndWindow(GlobalManager.Instance.Player, CurrentProject.Pid);
 		}

@@ -131,6 +131,23 @@ public static class GamePlayer
         option.SelectOption();
     }
 
+    /// <summary>The project's view in its category: the projects window opened from the free-slot icon
+    /// unless open, and the category's toggle clicked.</summary>
+    public static UiSingleProjectView ProjectView(string categoryKey, string projectName)
+    {
+        UiProjectsWindow window = UnityUiRoot.Instance.ProjectsWindow;
+        if (!window.IsWindowVisible)
+        {
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<UiEmptyProjectSlot>() != null, "free slot icon");
+            UnityEngine.Object.FindObjectOfType<UiEmptyProjectSlot>().NotificationAction();
+        }
+        UiProjectCategoryToggle toggle = UnityEngine.Object.FindObjectsOfType<UiProjectCategoryToggle>()
+            .Single(t => t.Category != null && t.Category.descriptionTextKey == categoryKey);
+        toggle.CurrentToggle.isOn = true;
+        toggle.StateChanged(true);
+        return window.CurrentCategory.ViewsDictionary[projectName].ProjectView;
+    }
+
     static void PickAndPressStart(string countryId)
     {
         UiChooseCountryMenu menu = UnityUiRoot.Instance.ChooseCountryMenu;

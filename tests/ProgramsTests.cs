@@ -199,6 +199,29 @@ public class ProgramsTests : IDisposable
     }
 
     [Fact]
+    public void ProjectViewOpensNoWindowForAProjectThatCannotBeStartedOrEnded()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        GlobalPlayer beta = Other(gm, "BETA");
+        player.Programs.UnlockProjectOnStart("SCHOOLS");
+        beta.Programs.UnlockProjectOnStart("SCHOOLS");
+        Assert.True(beta.Programs.StartProject(beta.Programs.GetProject("UNIVERSITIES")));
+        GamePlayer.RunUntil(() => beta.Programs.IsProjectActive("UNIVERSITIES"), "beta's project active");
+
+        // The unique project beta runs: no start window.
+        GamePlayer.ProjectView("PROJECTS_SOCIETY", "UNIVERSITIES").OnButtonClickAction();
+        Assert.False(UnityUiRoot.Instance.ProgramWindow.IsWindowVisible);
+
+        // Roads while its child runs: no end window.
+        player.Programs.UnlockProjectOnStart("ROADS");
+        player.Programs.UnlockProjectOnStart("RAILWAYS");
+        GamePlayer.ProjectView("PROJECTS_INFRASTRUCTURE", "ROADS").OnButtonClickAction();
+        Assert.False(UnityUiRoot.Instance.ProgramWindow.IsWindowVisible);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void HiddenProgramStartedByTheCodeCostsNothingAndShowsNothing()
     {
         GlobalManager gm = StartAlpha();

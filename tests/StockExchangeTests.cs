@@ -26,13 +26,14 @@ public class StockExchangeTests : IDisposable
 
     static UiStockExchangeWindow Window { get { return UnityUiRoot.Instance.StockExchangeWindow; } }
 
-    /// <summary>A started game where the player's stock exchange project runs (started from its window).</summary>
+    /// <summary>A started game where the player's stock exchange project runs (started from its view in the
+    /// projects window).</summary>
     static GlobalManager StartWithProject()
     {
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
         Project project = gm.Player.Programs.GetProject("STOCK_EXCHANGE_PROJECT");
-        gm.programs.ShowProjektWindow(gm.Player, project.Pid);
+        GamePlayer.ProjectView("PROJECTS_INFRASTRUCTURE", "STOCK_EXCHANGE_PROJECT").OnButtonClickAction();
         UnityUiRoot.Instance.ProgramWindow.Confirm();
         GamePlayer.RunUntil(() => project.IsProjectActive, "stock exchange project active");
         UiTimeControlView.Instance.PauseTime();

@@ -188,12 +188,18 @@ public class StockExchangeManager : MonoBehaviour, ITick
 		}
 	}
 
+	/// <summary>
+	/// An opened exchange joins the list; every open exchange's income, as they share the world's
+	/// attraction, is estimated again.
+	/// </summary>
 	public void AddStockExchangeToList(PlayerStockExchange stockExchange)
 	{
 		if (!openStockExchanges.Contains(stockExchange))
 		{
 			openStockExchanges.Add(stockExchange);
 		}
+		RecalculateIncome();
+		OnMembersCalculationChanged();
 	}
 
 	/// <summary>

@@ -111,6 +111,25 @@ public class StockExchangeTests : IDisposable
     }
 
     [Fact]
+    public void ASecondExchangeHalvesTheSharesAtOnce()
+    {
+        GlobalManager gm = StartWithProject();
+        GlobalPlayer player = gm.Player;
+        GlobalPlayer beta = Other(gm, "BETA");
+        Window.Show();
+        Window.ToggleStockExchange();
+        Text income = GetField<Text>(Window, "moneyIncomeText");
+        Assert.Equal(Mathf.FloorToInt(player.Economy.GDP.ParameterValue * 0.05f).ToString(), income.text);
+
+        // Beta opens its exchange: every country's GDP is shared between the two from now on.
+        beta.Programs.UnlockProjectOnStart("STOCK_EXCHANGE_PROJECT");
+        beta.Economy.StockExchange.ToggleStockExchange(true);
+        Assert.Equal(Mathf.FloorToInt(player.Economy.GDP.ParameterValue * 0.5f * 0.05f).ToString(), income.text);
+        Assert.Equal(Mathf.FloorToInt(beta.Economy.GDP.ParameterValue * 0.5f * 0.05f), beta.Economy.StockExchange.EstimatedMoneyIncome);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void RemovingAMemberLeavesItsSlotOnCooldown()
     {
         GlobalManager gm = StartWithProject();

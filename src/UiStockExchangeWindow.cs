@@ -104,7 +104,8 @@ public class UiStockExchangeWindow : UiBaseWindow, PlayerStockExchange.IMembersL
 		scoreIncomeText.text = stockExchange.EstimatedScoreIncome.ToString();
 		globalValueText.text = string.Format("{0}%", Mathf.RoundToInt(stockExchange.GlobalStockExchangeValuePercentage * 100f));
 		costText.text = string.Format("{0} / {1}", manager.ImplementationMoneyCost, manager.ImplementationAPCost);
-		slotsText.text = string.Format("{0}/{1}", stockExchange.GetAvailableSlotNumber(), stockExchange.MemberSlotsAmount - 1);
+		// While closed, the owner's own slot is free but kept for the owner on opening.
+		slotsText.text = string.Format("{0}/{1}", stockExchange.GetAvailableSlotNumber() - (isOpen ? 0 : 1), stockExchange.MemberSlotsAmount - 1);
 
 		List<string> missingProjects = stockExchange.GetListOfMissingProjects();
 		List<string> projectNames = new List<string>();

@@ -209,6 +209,7 @@ public class StockExchangeTests : IDisposable
         Window.Show();
         PlayerLoopRunner.RunFrames(1);
         Assert.Equal("Stock exchange", GetField<Text>(Window, "missingProjectsText").text);
+        Assert.Equal("2/2", GetField<Text>(Window, "slotsText").text);
         Assert.False(GetField<Button>(Window, "toggleButton").interactable);
         Window.ToggleStockExchange();
         Assert.False(exchange.IsStockExchangeOpen);

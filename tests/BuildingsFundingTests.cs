@@ -153,6 +153,19 @@ public class BuildingsFundingTests : IDisposable
         return GlobalManager.Instance.FundingManager.FundingList.Single();
     }
 
+    /// <summary>Starts the shipped funding through the shipped event: the player's HDI reaches 60 and the
+    /// event's option starts the funding, showing its window.</summary>
+    static GlobalFunding StartFundingByEvent(GlobalPlayer player)
+    {
+        UiTimeControlView.Instance.FastTime();
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_NEW_GOVERNMENT"), 1);
+        player.Economy.HDI.HdiLevelMod += 20;
+        GamePlayer.ChooseOption(GamePlayer.WaitForEvent("EV_WORLD_HEALTH"), 0);
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance.FundingWindow.IsWindowVisible, "funding window");
+        UiTimeControlView.Instance.PauseTime();
+        return GlobalManager.Instance.FundingManager.FundingList.Single();
+    }
+
     static int ApBonus(GlobalPlayer player)
     {
         return player.ActionPoints.IterativeAddedActionPointsPerMonth;
@@ -164,7 +177,7 @@ public class BuildingsFundingTests : IDisposable
         GlobalPlayer alpha = StartAlpha();
         GlobalPlayer beta = P("BETA");
         int alphaBonus = ApBonus(alpha), betaBonus = ApBonus(beta);
-        GlobalFunding funding = StartFunding(alpha);
+        GlobalFunding funding = StartFundingByEvent(alpha);
         UiFundingWindow window = UnityUiRoot.Instance.FundingWindow;
         Assert.True(window.IsWindowVisible);
         // Its side notification opens the window again.

@@ -26,13 +26,14 @@ public class StockExchangeTests : IDisposable
 
     static UiStockExchangeWindow Window { get { return UnityUiRoot.Instance.StockExchangeWindow; } }
 
-    /// <summary>A started game where the player's stock exchange project runs (started from its window).</summary>
+    /// <summary>A started game where the player's stock exchange project runs (started from its view in the
+    /// projects window).</summary>
     static GlobalManager StartWithProject()
     {
         GamePlayer.OpenMainMenu();
         GlobalManager gm = GamePlayer.NewGame("ALPHA");
         Project project = gm.Player.Programs.GetProject("STOCK_EXCHANGE_PROJECT");
-        gm.programs.ShowProjektWindow(gm.Player, project.Pid);
+        GamePlayer.ProjectView("PROJECTS_INFRASTRUCTURE", "STOCK_EXCHANGE_PROJECT").OnButtonClickAction();
         UnityUiRoot.Instance.ProgramWindow.Confirm();
         GamePlayer.RunUntil(() => project.IsProjectActive, "stock exchange project active");
         UiTimeControlView.Instance.PauseTime();
@@ -106,6 +107,25 @@ public class StockExchangeTests : IDisposable
         Assert.Equal(exchange.EstimatedMoneyIncomeForMember, memberShare);
         Assert.Equal(ownerMoney + ownerBalance, player.Economy.Money.ParameterValue);
         Assert.Equal(memberMoney + memberBalance, beta.Economy.Money.ParameterValue);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void ASecondExchangeHalvesTheSharesAtOnce()
+    {
+        GlobalManager gm = StartWithProject();
+        GlobalPlayer player = gm.Player;
+        GlobalPlayer beta = Other(gm, "BETA");
+        Window.Show();
+        Window.ToggleStockExchange();
+        Text income = GetField<Text>(Window, "moneyIncomeText");
+        Assert.Equal(Mathf.FloorToInt(player.Economy.GDP.ParameterValue * 0.05f).ToString(), income.text);
+
+        // Beta opens its exchange: every country's GDP is shared between the two from now on.
+        beta.Programs.UnlockProjectOnStart("STOCK_EXCHANGE_PROJECT");
+        beta.Economy.StockExchange.ToggleStockExchange(true);
+        Assert.Equal(Mathf.FloorToInt(player.Economy.GDP.ParameterValue * 0.5f * 0.05f).ToString(), income.text);
+        Assert.Equal(Mathf.FloorToInt(beta.Economy.GDP.ParameterValue * 0.5f * 0.05f), beta.Economy.StockExchange.EstimatedMoneyIncome);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
@@ -189,6 +209,7 @@ public class StockExchangeTests : IDisposable
         Window.Show();
         PlayerLoopRunner.RunFrames(1);
         Assert.Equal("Stock exchange", GetField<Text>(Window, "missingProjectsText").text);
+        Assert.Equal("2/2", GetField<Text>(Window, "slotsText").text);
         Assert.False(GetField<Button>(Window, "toggleButton").interactable);
         Window.ToggleStockExchange();
         Assert.False(exchange.IsStockExchangeOpen);

@@ -59,10 +59,10 @@ public static class GamePlayer
         return UnityUiRoot.Instance.ChooseCountryMenu;
     }
 
-    /// <summary>Clicks the (only) scenario on the choose-country screen.</summary>
+    /// <summary>Clicks the (only) scenario that is not the tutorial on the choose-country screen.</summary>
     public static void SelectScenario()
     {
-        UnityEngine.Object.FindObjectsOfType<UiScenarioButton>().Single().SelectScenario();
+        UnityEngine.Object.FindObjectsOfType<UiScenarioButton>().Single(b => !b.CurrentScenario.isTutorial).SelectScenario();
     }
 
     /// <summary>Clicks a country on the choose-country screen.</summary>

@@ -94,6 +94,25 @@ public class MenusTests : IDisposable
     }
 
     [Fact]
+    public void YesToTheFirstRunQuestionStartsTheTutorial()
+    {
+        GamePlayer.OpenMainMenu();
+        UnityEngine.Object.FindObjectOfType<UiStartMenu>().NewGame();
+        GamePlayer.RunUntil(() => GlobalManager.Instance.gameStage == GlobalManager.GameStage.chooseCountry
+            && UnityUiRoot.Instance.PopupWindow != null && UnityUiRoot.Instance.PopupWindow.IsWindowVisible, "tutorial question");
+        Assert.Equal("Do you want to start the tutorial?", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Title);
+        UnityUiRoot.Instance.PopupWindow.ClickYes();
+        GamePlayer.RunUntil(() => GlobalManager.Instance.gameStage == GlobalManager.GameStage.actualyGame, "tutorial started");
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance.TutorialWindow.IsWindowVisible, "tutorial page");
+        Assert.True(GlobalManager.Instance.Scenario.isTutorial);
+        Assert.Equal("ALPHA", GlobalManager.Instance.Player.Country.id);
+        UiTutorialWindow window = UnityUiRoot.Instance.TutorialWindow;
+        Assert.Equal("The map", Field<Text>(window, "titleLabel").text);
+        Assert.Equal("The map shows every country.", Field<Text>(window, "pageTextLabel").text);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void PurchaseIsRefusedByTheStore()
     {
         GamePlayer.OpenMainMenu();

@@ -572,8 +572,8 @@ public class GlobalPlayer : MonoBehaviour, ITick
 
 	/// <summary>
 	/// The month's money balance (less the stock exchange incomes), score growth and action-point balance are booked; then the industry
-	/// requirement flags and GDP growth, the GDP compounding (with the development tier),
-	/// unemployment, the population growth rate, the natural resources and the political
+	/// requirement flags and GDP growth, the GDP compounding (with the development tier), the debt's
+	/// share of GDP, unemployment, the population growth rate, the natural resources and the political
 	/// targets are refreshed.
 	/// </summary>
 	private void MonthEconomyUpdate()
@@ -585,6 +585,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 
 		Economy.CalculateGrow();
 		Economy.GDP.CalculateValue();
+		Economy.DebtPercentage = (float)Economy.Debt.ParameterValue / Economy.GDP.ParameterValue;
 		Economy.ExportEffiency.CalculateValue();
 		Economy.Unemployment.UpdateUmployedLevel();
 		Population.CalculatePopulationGrow();

@@ -101,6 +101,34 @@ public class EconomyTests : IDisposable
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
+    static bool BankruptcyAlertShown()
+    {
+        return UnityEngine.Object.FindObjectsOfType<UiSideNotificationIcon>().Any(i => i.CurrentNotification.NotificationIconType == IconNotificationType.NEAR_BANKRUPTCY);
+    }
+
+    [Fact]
+    public void NearBankruptcyAlertFollowsTheDebtShareOfTheMonthEnd()
+    {
+        GlobalPlayer player = StartPaused();
+        OpenEconomyTab();
+        // A debt past the near-bankruptcy share of the allowed debt/GDP, booked at the month's end.
+        float share = GlobalManager.Instance.economy.debtMaxPercentOfGdp * player.PoliticSystem.possibleDeficitModifier
+            * GlobalManager.Instance.notificationCenter.Conditions.NearBankruptcy;
+        player.Economy.Debt.ParameterValue = Mathf.CeilToInt(share * 1.2f * player.Economy.GDP.ParameterValue);
+        player.Economy.Money.ParameterValue = 100000;
+        UiTimeControlView.Instance.FastTime();
+        GamePlayer.RunUntil(BankruptcyAlertShown, "bankruptcy alert");
+        Assert.Equal((float)player.Economy.Debt.ParameterValue / player.Economy.GDP.ParameterValue, player.Economy.DebtPercentage);
+
+        // Paid off through the debt window: the next month's end books 0 and the alert goes.
+        UnityEngine.Object.FindObjectOfType<UiDebtView>().PayDebt();
+        UnityUiRoot.Instance.PayDabtWindow.SetPayValue(1f);
+        UnityUiRoot.Instance.PayDabtWindow.ConfirmPay();
+        GamePlayer.RunUntil(() => !BankruptcyAlertShown(), "alert gone");
+        Assert.Equal(0f, player.Economy.DebtPercentage);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
     [Fact]
     public void MonthEndMovesDevelopmentLevelAndScore()
     {

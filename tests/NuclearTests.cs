@@ -223,7 +223,7 @@ public class NuclearTests : IDisposable
 
         UiNuclearAttackResultWindow result = FireAttack(gm.Player.NuclearPotential);
         Assert.Equal(0, gm.Player.NuclearPotential.WarheadsNumber);
-        Assert.True(beta.Population.ParameterValue < population - 900000, GamePlayer.Errors());
+        Assert.True(beta.Population.ParameterValue < population - 900, GamePlayer.Errors());
         Assert.Equal(warmonger + 20, gm.Player.BadBoy.ParameterValue);
         Assert.Equal("ENV_DAMAGED", gm.CurrentEnvironment.CurrentState.name);
         Assert.Equal("The warheads hit their target", result.resultLabel.text);
@@ -242,7 +242,7 @@ public class NuclearTests : IDisposable
 
         UiNuclearAttackResultWindow result = FireAttack(gm.Player.NuclearPotential);
         Assert.Equal(0, gm.Player.NuclearPotential.WarheadsNumber);
-        Assert.True(beta.Population.ParameterValue > population - 900000);
+        Assert.True(beta.Population.ParameterValue > population - 900);
         Assert.Equal("ENV_DAMAGED", gm.CurrentEnvironment.CurrentState.name);
         Assert.Equal("The warheads were stopped", result.resultLabel.text);
         Assert.Empty(result.GetComponentsInChildren<UiEffectIcon>());

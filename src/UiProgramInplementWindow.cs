@@ -37,8 +37,10 @@ public class UiProgramInplementWindow : UiBaseWindow
 
 	public void LoadProgram(GlobalPlayer owner, GlobalPlayer otherPlayer, Program program, PlayerProvince province)
 	{
+		int chance = program.Type == Program.ProgramType.nonAggressionPact
+			? Mathf.RoundToInt(GlobalManager.Instance.relations.GetNonAggressionPactSuccessProbability(owner, otherPlayer)) : program.GetProbability();
 		SetLabels(program.Name, program.Description, program.IconSprite, program.GetOperationCostMoney(owner, otherPlayer),
-			program.GetOperationCostAp(owner, otherPlayer), owner.Programs.GetProjectImplementationTime(program), program.GetProbability());
+			program.GetOperationCostAp(owner, otherPlayer), owner.Programs.GetProjectImplementationTime(program), chance);
 	}
 
 	public void LoadSpyOperation(GlobalPlayer owner, GlobalPlayer otherPlayer, SpyOperation spyOperation, PlayerProvince province)

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Relations, trade and the non-aggression pact in a started game.
@@ -139,6 +140,42 @@ public class RelationsTests : IDisposable
         Assert.Equal(decided + (process.WasFail ? pact.CooldownWhenFailed : pact.ColdownTime), rel.DayWhenPactWillBeAvailable);
         Assert.False(P("ALPHA").Programs.CanImplementProgram(P("GAMMA"), pact));
         Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void WonPactRollMakesThePactThatWarOnThatCountryBreaksAtAPrice()
+    {
+        GlobalManager gm = GamePlayer.StartPaused("ALPHA");
+        GlobalPlayer alpha = P("ALPHA"), beta = P("BETA");
+        UiDeclatrateWarWindow war = UnityUiRoot.Instance.DeclarateWarWindow;
+        WarTests.OpenCircleMenuOn(gm, beta);
+        UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>().ButtonAction();
+        int warmonger = int.Parse(war.warmonger.text);
+        war.HideWindow();
+
+        // The program window shows the pact's chance, as its circle button does.
+        WarTests.OpenCircleMenuOn(gm, beta);
+        UiCircleNonAggressionPact button = UnityEngine.Object.FindObjectOfType<UiCircleNonAggressionPact>();
+        string chance = button.transform.Find("probabilityLabel").GetComponent<Text>().text;
+        button.ButtonAction();
+        UiProgramInplementWindow window = UnityUiRoot.Instance.ProgramWindow;
+        Assert.Equal(chance, window.transform.Find("chanceLabel").GetComponent<Text>().text);
+        window.Confirm();
+        // This seed wins the roll (about half of them do).
+        UnityEngine.Random.InitState(3);
+        WarTests.RunDaysUntil(() => !gm.relations.CanPact(), "pact decided");
+
+        // The pact holds: the circle menu no longer offers it, and a war on Beta costs the pact's
+        // warmonger on top.
+        Assert.False(alpha.Programs.GetRunningProgram(Program.ProgramType.nonAggressionPact, beta).WasFail);
+        Assert.NotNull(gm.war.peaceHandler.GetPeaceBetween(alpha, beta, PeaceHandler.EPeaceType.NON_AGGRESSION_PACT));
+        UnityUiRoot.Instance.PopupWindow.ClickOk();
+        WarTests.OpenCircleMenuOn(gm, beta);
+        UiCircleDeclarateWar declare = UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>();
+        Assert.False(button.gameObject.activeSelf);
+        declare.ButtonAction();
+        Assert.Equal(warmonger + gm.war.badBoyForWarAfterNonAggressionPact, int.Parse(war.warmonger.text));
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 
     [Fact]

@@ -282,7 +282,7 @@ public class PlayerTrade : FloatParameter
                     // Every bloc member other than the owner must already have a relation, or this
                     // lookup throws.
                     TradeRelation gpe = internationlTrades[Owner.MemberOfBlock.PlayersInBlock[i]];
-                    gpe.TradeShareBlock = gpe.TradeShareMax * GlobalManager.Instance.economy.tradeInBlockBonus;
+                    gpe.TradeShareBlock = gpe.InEmbargo ? 0 : gpe.TradeShareMax * GlobalManager.Instance.economy.tradeInBlockBonus;
                 }
             }
         }

@@ -82,10 +82,13 @@ public class RelationsTests : IDisposable
         Assert.True(betaShare > 0 && before >= betaShare, before + " " + betaShare);
 
         trade.TradeEmbargoPlayer = To("BETA", 1);
+        // Bloc partners too: Gamma embargoes Beta.
+        P("GAMMA").Economy.ExportEffiency.TradeEmbargoPlayer = To("BETA", 1);
         Assert.True(P("ALPHA").RelationModificators.HaveEmbargoWithCountry("BETA", 0, true));
         GamePlayer.RunUntil(() => gm.timer.CurrDayIsLastInTheMonth, "month end");
         PlayerLoopRunner.RunFrames(30);
         Assert.Equal(0f, trade.GetTradeReltion(P("BETA")).TradeShareTotal);
+        Assert.Equal(0f, P("GAMMA").Economy.ExportEffiency.GetTradeReltion(P("BETA")).TradeShareTotal);
         Assert.True(trade.ParameterValue < before, trade.ParameterValue + " < " + before);
         Assert.StartsWith("0% / ", trade.GetEffiencyToPlayerStr(P("BETA")));
 

@@ -229,8 +229,11 @@ public class RelationsTests : IDisposable
         Assert.Equal("Support " + P("ALPHA").Country.interialName, options[0].optionText.text);
         Assert.Equal("Support " + P("GAMMA").Country.interialName, options[1].optionText.text);
         GamePlayer.RunUntil(() => options[1].MainButton.enabled, "option enabled");
+        float alphaBeta = rel.GetPlayerRelation(P("ALPHA"), P("BETA")), gammaBeta = rel.GetPlayerRelation(P("GAMMA"), P("BETA"));
         options[1].SelectOption();
-        PlayerLoopRunner.RunFrames(3);
+        // A day later the supported Gamma stands better with all and embargoes Alpha, which stands worse.
+        GamePlayer.RunUntil(() => P("GAMMA").Economy.ExportEffiency.HaveTradeEmbargo(P("ALPHA")), "option applied");
+        Assert.Equal(new[] { alphaBeta - 5, gammaBeta + 5 }, new[] { rel.GetPlayerRelation(P("ALPHA"), P("BETA")), rel.GetPlayerRelation(P("GAMMA"), P("BETA")) });
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 }

@@ -207,6 +207,7 @@ public class SpyTerrorismTests : IDisposable
         War war = Assert.Single(gm.Player.RunningWars);
         Assert.True(war.IsTerrorWar);
         Assert.True(war.DefendersLider.IsTemporaryPlayer);
+        Assert.Equal("Terrorists from " + province.Prov.interialName, war.DefendersLider.Country.interialName);
         Assert.Same(gm.Player, province.Owner);
     }
 }

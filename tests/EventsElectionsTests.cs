@@ -114,11 +114,11 @@ public class EventsElectionsTests : IDisposable
         GamePlayer.RunUntil(() => voting.IsWindowVisible, "voting window");
 
         PoliticSystem before = player.PoliticSystem;
-        int[] after = { player.EconomyControl.GetParameterValueAfterNextElection(), player.Control.GetParameterValueAfterNextElection(),
-            player.Militarism.ParameterValue + player.Militarism.GetParameterChangeInNextElection() };
         voting.GetComponentsInChildren<Button>()[0].onClick.Invoke();
 
-        Assert.Equal(after, new[] { player.EconomyControl.ParameterValue, player.Control.ParameterValue, player.Militarism.ParameterValue });
+        // 5, 5 and 4 move toward the shipped targets of a low-developed country at peace with low
+        // unemployment (economy and personal control 4, militarism 0), by at most 2 a vote.
+        Assert.Equal(new[] { 4, 4, 2 }, new[] { player.EconomyControl.ParameterValue, player.Control.ParameterValue, player.Militarism.ParameterValue });
         // The mean of the controls fell below the authoritarian level: a democracy, voting every 48 months.
         Assert.Equal(PoliticSystem.Type.Democracy, player.CurrentPoliticalSystem);
         Assert.Same(before, player.PreviousPoliticSystem);

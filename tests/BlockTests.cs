@@ -135,13 +135,15 @@ public class BlockTests : IDisposable
         int upkeep = Mathf.RoundToInt((alpha.Economy.GDP.ParameterValue + gamma.Economy.GDP.ParameterValue) * gm.blocks.maintenceMoneyPercentGPD);
         Assert.Equal(upkeep, gm.PlayerInfo.GetPlayerBlockMaintence(true));
 
-        // Alpha is detached: its membership ends and the bloc relation with the leader is gone.
+        // Alpha is detached: its membership ends and the bloc relation with the leader is gone
+        // (a critical-relations event answered meanwhile may have moved the rest).
+        float inBloc = rel.GetPlayerRelation(alpha, beta);
         window = BlockButtonOn("ALPHA");
         Assert.Equal(BlockManager.BlockOperation.DetachFrom, window.BlockData.operationType);
         Accept(window);
         Assert.Null(alpha.MemberOfBlock);
         Assert.Equal(2, block.PlayersInBlock.Count);
-        Assert.Equal(alphaBeta, rel.GetPlayerRelation(alpha, beta));
+        Assert.Equal(inBloc - rel.joinLeaveBlockRelationsLeader, rel.GetPlayerRelation(alpha, beta));
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Relations, trade and the non-aggression pact in a started game.
@@ -81,10 +82,13 @@ public class RelationsTests : IDisposable
         Assert.True(betaShare > 0 && before >= betaShare, before + " " + betaShare);
 
         trade.TradeEmbargoPlayer = To("BETA", 1);
+        // Bloc partners too: Gamma embargoes Beta.
+        P("GAMMA").Economy.ExportEffiency.TradeEmbargoPlayer = To("BETA", 1);
         Assert.True(P("ALPHA").RelationModificators.HaveEmbargoWithCountry("BETA", 0, true));
         GamePlayer.RunUntil(() => gm.timer.CurrDayIsLastInTheMonth, "month end");
         PlayerLoopRunner.RunFrames(30);
         Assert.Equal(0f, trade.GetTradeReltion(P("BETA")).TradeShareTotal);
+        Assert.Equal(0f, P("GAMMA").Economy.ExportEffiency.GetTradeReltion(P("BETA")).TradeShareTotal);
         Assert.True(trade.ParameterValue < before, trade.ParameterValue + " < " + before);
         Assert.StartsWith("0% / ", trade.GetEffiencyToPlayerStr(P("BETA")));
 
@@ -142,6 +146,42 @@ public class RelationsTests : IDisposable
     }
 
     [Fact]
+    public void WonPactRollMakesThePactThatWarOnThatCountryBreaksAtAPrice()
+    {
+        GlobalManager gm = GamePlayer.StartPaused("ALPHA");
+        GlobalPlayer alpha = P("ALPHA"), beta = P("BETA");
+        UiDeclatrateWarWindow war = UnityUiRoot.Instance.DeclarateWarWindow;
+        WarTests.OpenCircleMenuOn(gm, beta);
+        UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>().ButtonAction();
+        int warmonger = int.Parse(war.warmonger.text);
+        war.HideWindow();
+
+        // The program window shows the pact's chance, as its circle button does.
+        WarTests.OpenCircleMenuOn(gm, beta);
+        UiCircleNonAggressionPact button = UnityEngine.Object.FindObjectOfType<UiCircleNonAggressionPact>();
+        string chance = button.transform.Find("probabilityLabel").GetComponent<Text>().text;
+        button.ButtonAction();
+        UiProgramInplementWindow window = UnityUiRoot.Instance.ProgramWindow;
+        Assert.Equal(chance, window.transform.Find("chanceLabel").GetComponent<Text>().text);
+        window.Confirm();
+        // This seed wins the roll (about half of them do).
+        UnityEngine.Random.InitState(3);
+        WarTests.RunDaysUntil(() => !gm.relations.CanPact(), "pact decided");
+
+        // The pact holds: the circle menu no longer offers it, and a war on Beta costs the pact's
+        // warmonger on top.
+        Assert.False(alpha.Programs.GetRunningProgram(Program.ProgramType.nonAggressionPact, beta).WasFail);
+        Assert.NotNull(gm.war.peaceHandler.GetPeaceBetween(alpha, beta, PeaceHandler.EPeaceType.NON_AGGRESSION_PACT));
+        UnityUiRoot.Instance.PopupWindow.ClickOk();
+        WarTests.OpenCircleMenuOn(gm, beta);
+        UiCircleDeclarateWar declare = UnityEngine.Object.FindObjectOfType<UiCircleDeclarateWar>();
+        Assert.False(button.gameObject.activeSelf);
+        declare.ButtonAction();
+        Assert.Equal(warmonger + gm.war.badBoyForWarAfterNonAggressionPact, int.Parse(war.warmonger.text));
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
     public void WarAndBlockRelationsAndTradeFollowTheRulesAfterDaysPass()
     {
         GlobalManager gm = GamePlayer.StartPaused("ALPHA");
@@ -189,8 +229,11 @@ public class RelationsTests : IDisposable
         Assert.Equal("Support " + P("ALPHA").Country.interialName, options[0].optionText.text);
         Assert.Equal("Support " + P("GAMMA").Country.interialName, options[1].optionText.text);
         GamePlayer.RunUntil(() => options[1].MainButton.enabled, "option enabled");
+        float alphaBeta = rel.GetPlayerRelation(P("ALPHA"), P("BETA")), gammaBeta = rel.GetPlayerRelation(P("GAMMA"), P("BETA"));
         options[1].SelectOption();
-        PlayerLoopRunner.RunFrames(3);
+        // A day later the supported Gamma stands better with all and embargoes Alpha, which stands worse.
+        GamePlayer.RunUntil(() => P("GAMMA").Economy.ExportEffiency.HaveTradeEmbargo(P("ALPHA")), "option applied");
+        Assert.Equal(new[] { alphaBeta - 5, gammaBeta + 5 }, new[] { rel.GetPlayerRelation(P("ALPHA"), P("BETA")), rel.GetPlayerRelation(P("GAMMA"), P("BETA")) });
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 }

@@ -38,9 +38,14 @@ public class AiTests : IDisposable
     {
         Timer timer = GlobalManager.Instance.timer;
         UiTimeControlView.Instance.FastTime();
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
         int end = timer.GetCurentTime() + days;
         while (timer.GetCurentTime() < end && PlayerLoopRunner.Exceptions.Count == 0)
+        {
+            // A computer country's war on the player: its popup paused the calendar.
+            if (popup.IsWindowVisible) { popup.ClickOk(); UiTimeControlView.Instance.FastTime(); }
             PlayerLoopRunner.RunFrames(60);
+        }
         UiTimeControlView.Instance.PauseTime();
     }
 
@@ -48,6 +53,8 @@ public class AiTests : IDisposable
     public void ComputerCountriesActOverMonths()
     {
         GlobalManager gm = StartAlpha();
+        // The player joins Beta's pact: Beta, who declares war on the others, keeps the peace with a member.
+        BlockTests.Accept(BlockTests.BlockButtonOn("BETA"));
         GlobalPlayer beta = Country("BETA"), gamma = Country("GAMMA");
         // The human gets no AI (the scenario ships no player AI); each computer country its own.
         Assert.Null(gm.Player.AIController);
@@ -80,9 +87,22 @@ public class AiTests : IDisposable
     }
 
     [Fact]
+    public void ComputerCountryAtPeaceDeclaresWar()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer beta = Country("BETA");
+        Assert.False(beta.InWar);
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        WarTests.RunDaysUntil(() => popup.IsWindowVisible && popup.CurrentPopup.Title == "War", "war popup");
+        Assert.Equal("Beta has declared war on you", popup.CurrentPopup.Description);
+        Assert.Same(beta, Assert.Single(gm.Player.RunningWars).AttackersLider);
+    }
+
+    [Fact]
     public void ProjectsEndedByASpyOperationAreBuiltAgain()
     {
         StartAlpha();
+        BlockTests.Accept(BlockTests.BlockButtonOn("BETA")); // in Beta's pact, at peace
         GlobalPlayer gamma = Country("GAMMA");
         Project project = gamma.Programs.GetProject("STOCK_EXCHANGE_PROJECT");
         RunDays(120);

@@ -61,7 +61,7 @@ public class BlockTests : IDisposable
     }
 
     // The bloc button on a country: the bloc window for the operation offered.
-    static UiBlockJoinWindow BlockButtonOn(string countryId)
+    internal static UiBlockJoinWindow BlockButtonOn(string countryId)
     {
         ClickBlockButton(countryId, false);
         return UnityUiRoot.Instance.BlockJoiWindow;
@@ -74,7 +74,7 @@ public class BlockTests : IDisposable
         GamePlayer.RunUntil(() => timer.GetCurentTime() >= end, days + " days");
     }
 
-    static void Accept(UiBlockJoinWindow window)
+    internal static void Accept(UiBlockJoinWindow window)
     {
         window.BlockOperationAccept();
         PlayerLoopRunner.RunFrames(2);

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Every handlerInterval days starts the industry program that turns the country to the profile's
-/// industry, while the country has another one and can start that program (as the program
-/// window's confirm does).
+/// industry, while the country has another one, meets that level's requirements and can start
+/// that program (as the program window's confirm does).
 /// </summary>
 public class IndustryProfileHandler : ActionHandler
 {
@@ -38,7 +38,8 @@ public class IndustryProfileHandler : ActionHandler
 
         Program program = GlobalManager.Instance.programs.GetProgram(GetProgramType());
         PlayerPrograms programs = CurrentPlayer.Programs;
-        if (program != null && programs.CanImplementProgram(null, program))
+        IndustryLevel level = GlobalManager.Instance.economy.industryLeveles.Find(industryLevel => industryLevel.type == industryProfile);
+        if (program != null && CurrentPlayer.Economy.CheckIfMeetsRequirements(level) && programs.CanImplementProgram(null, program))
         {
             programs.ImplementProgram(program, null);
         }

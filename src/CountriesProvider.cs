@@ -598,6 +598,14 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 		newPlayer.StartNew();
 		newPlayer.OnStart(false);
 		newPlayer.OnStartLate();
+		// The other players get their trade entry with it, as every player gets its entries at the start.
+		for(int i = 0; i < gplayers.Count; i++)
+		{
+			if(gplayers[i] != newPlayer)
+			{
+				gplayers[i].Economy.ExportEffiency.AddNewPlayerToRelations(newPlayer);
+			}
+		}
 		UpdateNeighbours();
 		GlobalManager.Instance.WorldData.MapContextView.DrawContext();
 

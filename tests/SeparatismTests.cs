@@ -240,6 +240,28 @@ public class SeparatismTests : IDisposable
     }
 
     [Fact]
+    public void AMonthEndAfterALiberationThrowsNothing()
+    {
+        GlobalPlayer alpha = StartAlpha();
+        GlobalManager gm = GlobalManager.Instance;
+        PlayerProvince hills = alpha.GetProvince("P_HILLS");
+        UnityUiRoot.Instance.SeparatismWindow.Show();
+        UnityUiRoot.Instance.SeparatismWindow.ShowLiberationWindow();
+        gm.camSelector.SelectProvince(hills.InstanceOnMap);
+        UnityUiRoot.Instance.ProvinceLiberation.ConfirmSelection();
+        UnityUiRoot.Instance.CreateLiberatedCountryWindow.ConfirmCountryNameFlag();
+
+        // Its AI declares war on day 30: the popup is answered; the new country is selected on the map
+        // while the month ends.
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        WarTests.RunDaysUntil(() => popup.IsWindowVisible, "war popup");
+        popup.ClickOk();
+        gm.camSelector.SelectProvince(hills.InstanceOnMap);
+        WarTests.RunDaysUntil(() => gm.timer.GetCurentTimeInMonths() == 1, "month end");
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
+
+    [Fact]
     public void RenamingTheCountryInGameChangesItsNameAndFlag()
     {
         GlobalPlayer alpha = StartAlpha();

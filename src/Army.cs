@@ -243,12 +243,10 @@ public class Army : ISerializable
         return number;
     }
 
-    public void DismistUnitBuildTask(MilitaryUnit unitDefinition)
+    public void DismistUnitBuildTask(BuildUnitTask task)
     {
-        BuildUnitTask task = buildTasks.Find(t => t.unitDeff == unitDefinition);
-        if (task != null)
+        if (buildTasks.Remove(task))
         {
-            buildTasks.Remove(task);
             task.IsFinished = true;
         }
     }
@@ -358,7 +356,7 @@ public class Army : ISerializable
     }
 
     /// <summary>
-    /// Pays for one unit and queues it; a unit type already in recruitment takes it into its task.
+    /// Pays for one unit and queues it in a task of its own, for the full recruitment time.
     /// </summary>
     public void BuyUnit(MilitaryUnit unitDefinition)
     {
@@ -371,14 +369,8 @@ public class Army : ISerializable
         owner.Economy.Money.ParameterValue -= unitDefinition.GetRecruitmentCost(owner);
         owner.ActionPoints.ParameterValue -= unitDefinition.recruitmentAPPrice;
 
-        BuildUnitTask task = buildTasks.Find(t => t.unitDeff == unitDefinition);
-        if (task == null)
-        {
-            int time = GetUnitRecruitmentTime(unitDefinition);
-            task = AddBuildTask(unitDefinition, 0, time, time);
-        }
-        task.number++;
-        SetupBuildProgram(task);
+        int time = GetUnitRecruitmentTime(unitDefinition);
+        AddBuildTask(unitDefinition, 1, time, time);
     }
 
     /// <summary>

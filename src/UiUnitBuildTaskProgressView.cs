@@ -102,7 +102,7 @@ public class UiUnitBuildTaskProgressView : UiBasicView
             humanPlayer.ActionPoints.ParameterValue += (int)(unitDeff.recruitmentAPPrice * unitBuildProgramDissmistRefundMultiply) * this.CurrentTask.number;
 
             // Dismist task
-            humanPlayer.Army.DismistUnitBuildTask(unitDeff);
+            humanPlayer.Army.DismistUnitBuildTask(this.CurrentTask);
         }
 
         // Mark that this view is to remove

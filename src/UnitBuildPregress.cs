@@ -65,7 +65,7 @@ public class UnitBuildPregress : BaseGuiSpawnElement
 				humanPlayer.Economy.Money.ParameterValue += mUnit.GetRecruitmentCost(humanPlayer);
 				humanPlayer.ActionPoints.ParameterValue += mUnit.recruitmentAPPrice;
 
-				humanPlayer.Army.DismistUnitBuildTask(mUnit);
+				humanPlayer.Army.DismistUnitBuildTask(unitTask);
 				taskFinished = true;
 			},null);
 		}

@@ -117,6 +117,33 @@ public class ArmyTests : IDisposable
     }
 
     [Fact]
+    public void AUnitBoughtWhileAnotherOfItsTypeIsQueuedArrivesAfterItsFullTime()
+    {
+        GlobalPlayer player = StartAlpha();
+        ShowArmyPanel();
+        ClickUnitIcon("TANKS").ClickBuy();
+        RunDays(15);
+        ClickUnitIcon("TANKS").ClickBuy();
+        PlayerLoopRunner.RunFrames(3);
+        UiUnitBuildTasksView tasksView = UnityEngine.Object.FindObjectOfType<UiUnitBuildTasksView>(true);
+        // Each recruit has its own row.
+        Assert.Equal(new[] { "5 days left", "20 days left" }, tasksView.GetComponentsInChildren<UiUnitBuildTaskProgressView>().Select(DaysLeft));
+
+        RunDays(5);
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Equal(6, player.Army.GetUnitNumber(Unit("TANKS")));
+        Assert.Equal("15 days left", DaysLeft(tasksView.GetComponentInChildren<UiUnitBuildTaskProgressView>()));
+        RunDays(15);
+        Assert.Equal(7, player.Army.GetUnitNumber(Unit("TANKS")));
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    static string DaysLeft(UiUnitBuildTaskProgressView row)
+    {
+        return ((Text)typeof(UiUnitBuildTaskProgressView).GetField("dayLeft", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(row)).text;
+    }
+
+    [Fact]
     public void DismissingAQueuedUnitFromItsRowRefundsItAfterThePopup()
     {
         GlobalPlayer player = StartAlpha();

@@ -203,7 +203,7 @@ public class UiSeparatismProvinceView : UiBasicView
             text += CurrSeparatism.CurrentProvince.Prov.interialName;
         }
 
-        UnityUiRoot.Instance.PopupWindow.ShowYesNoPopup(action, null, headerKey, text, UiPopupSetupManager.PopupType.empty);
+        UnityUiRoot.Instance.PopupWindow.ShowYesNoPopup(action, null, LanguageManager.Instance.GetValue(headerKey), text, UiPopupSetupManager.PopupType.empty);
     }
 
     private void ConvertProvince()

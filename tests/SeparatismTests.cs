@@ -132,6 +132,9 @@ public class SeparatismTests : IDisposable
 
         // The button asks first; yes starts the conversion.
         row.ConvertCultureClick();
+        UiWindowsManager.PopupDescription asked = UnityUiRoot.Instance.PopupWindow.CurrentPopup;
+        Assert.Equal("Convert the province to our culture?", asked.Title);
+        Assert.Equal("Money : 60 \nAction points : 5", asked.Description);
         UnityUiRoot.Instance.PopupWindow.ClickYes();
         Assert.False(hills.Separatism.ConversionProcess.IsReady);
         Assert.Equal(money - 60, alpha.Economy.Money.ParameterValue);

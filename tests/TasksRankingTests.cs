@@ -174,6 +174,10 @@ public class TasksRankingTests : IDisposable
         PlayerLoopRunner.RunFrames(5);
         UiScoreRankView rank = projects.GetComponentInChildren<UiScoreRankView>();
         Assert.Equal(gm.Player.CurrentScoreRank.ToString(), rank.GetComponentInChildren<Text>().text);
+        // Hovering it tells the project slots the rank gives.
+        rank.OnPointerEnter(null);
+        Assert.Contains("Project slots for your score rank: " + gm.Player.Programs.ScoreSlotsModifier.StringValue,
+            UiTooltip.Instance.GetComponentsInChildren<UiTooltipLine>().Where(l => l.gameObject.activeInHierarchy).Select(l => l.Label.text));
 
         rank.OnScoreRankClick();
         Assert.False(projects.IsWindowVisible);

@@ -83,8 +83,11 @@ public class StartTests : IDisposable
         int balance = player.Economy.Money.GetMoneyBillanse();
         DateTime start = gm.timer.CurrDate;
         int frames = 0;
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
         while (player.Economy.Money.ParameterValue == money && frames < 600)
         {
+            // The computer countries act: Beta's war popup on day 30 pauses the calendar until answered.
+            if (popup.IsWindowVisible) { popup.ClickOk(); UiTimeControlView.Instance.FastTime(); }
             balance = player.Economy.Money.GetMoneyBillanse();
             PlayerLoopRunner.Step();
             frames++;

@@ -132,6 +132,9 @@ public class SeparatismTests : IDisposable
 
         // The button asks first; yes starts the conversion.
         row.ConvertCultureClick();
+        UiWindowsManager.PopupDescription asked = UnityUiRoot.Instance.PopupWindow.CurrentPopup;
+        Assert.Equal("Convert the province to our culture?", asked.Title);
+        Assert.Equal("Money : 60 \nAction points : 5", asked.Description);
         UnityUiRoot.Instance.PopupWindow.ClickYes();
         Assert.False(hills.Separatism.ConversionProcess.IsReady);
         Assert.Equal(money - 60, alpha.Economy.Money.ParameterValue);
@@ -237,6 +240,28 @@ public class SeparatismTests : IDisposable
         Assert.False(naming.IsWindowVisible);
         Assert.Equal(MapContextView.ContexView.POLITIC, gm.WorldData.MapContextView.CurrentContex);
         Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
+    public void AMonthEndAfterALiberationThrowsNothing()
+    {
+        GlobalPlayer alpha = StartAlpha();
+        GlobalManager gm = GlobalManager.Instance;
+        PlayerProvince hills = alpha.GetProvince("P_HILLS");
+        UnityUiRoot.Instance.SeparatismWindow.Show();
+        UnityUiRoot.Instance.SeparatismWindow.ShowLiberationWindow();
+        gm.camSelector.SelectProvince(hills.InstanceOnMap);
+        UnityUiRoot.Instance.ProvinceLiberation.ConfirmSelection();
+        UnityUiRoot.Instance.CreateLiberatedCountryWindow.ConfirmCountryNameFlag();
+
+        // Its AI declares war on day 30: the popup is answered; the new country is selected on the map
+        // while the month ends.
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        WarTests.RunDaysUntil(() => popup.IsWindowVisible, "war popup");
+        popup.ClickOk();
+        gm.camSelector.SelectProvince(hills.InstanceOnMap);
+        WarTests.RunDaysUntil(() => gm.timer.GetCurentTimeInMonths() == 1, "month end");
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
 
     [Fact]

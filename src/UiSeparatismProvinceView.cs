@@ -189,8 +189,7 @@ public class UiSeparatismProvinceView : UiBasicView
 
 			if (CurrSeparatism.HaveDifferentCivilization)
 			{
-				// The key is placed into the text as it is, without a lookup.
-				text += string.Format("{0}\n\n", GlobalManager.Instance.Separatism.StartConversionDifferentCulturePopupKey);
+				text += string.Format("{0}\n\n", language.GetValue(GlobalManager.Instance.Separatism.StartConversionDifferentCulturePopupKey));
 			}
 
 			text += string.Format("{0} : {1} \n", language.GetValue("MONEY"), CurrSeparatism.GetConversionMoneyCost());

@@ -195,25 +195,16 @@ public class ProgramsTests : IDisposable
         Assert.Equal(money - 60 + 30, player.Economy.Money.ParameterValue);
         Assert.Equal("Unique project", UnityUiRoot.Instance.PopupWindow.CurrentPopup.Title);
         Assert.False(universities.HaveResources(player, null) && universities.IsUniqueProjectAvailable());
+        // Its view in the projects window opens no start window for it.
+        GamePlayer.ProjectView("PROJECTS_SOCIETY", "UNIVERSITIES").OnButtonClickAction();
+        Assert.False(UnityUiRoot.Instance.ProgramWindow.IsWindowVisible);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }
 
     [Fact]
-    public void ProjectViewOpensNoWindowForAProjectThatCannotBeStartedOrEnded()
+    public void ProjectViewOpensNoEndWindowForAProjectWhoseChildRuns()
     {
-        GlobalManager gm = StartAlpha();
-        GlobalPlayer player = gm.Player;
-        GlobalPlayer beta = Other(gm, "BETA");
-        player.Programs.UnlockProjectOnStart("SCHOOLS");
-        beta.Programs.UnlockProjectOnStart("SCHOOLS");
-        Assert.True(beta.Programs.StartProject(beta.Programs.GetProject("UNIVERSITIES")));
-        GamePlayer.RunUntil(() => beta.Programs.IsProjectActive("UNIVERSITIES"), "beta's project active");
-
-        // The unique project beta runs: no start window.
-        GamePlayer.ProjectView("PROJECTS_SOCIETY", "UNIVERSITIES").OnButtonClickAction();
-        Assert.False(UnityUiRoot.Instance.ProgramWindow.IsWindowVisible);
-
-        // Roads while its child runs: no end window.
+        GlobalPlayer player = StartAlpha().Player;
         player.Programs.UnlockProjectOnStart("ROADS");
         player.Programs.UnlockProjectOnStart("RAILWAYS");
         GamePlayer.ProjectView("PROJECTS_INFRASTRUCTURE", "ROADS").OnButtonClickAction();

@@ -183,9 +183,14 @@ public class ArmyUnit : iSaver, ICustomSerializable {
 		
 		string unitId = reader.ReadString();
 		unitDeff = wdp.GetUnit(unitId);
-		// Goes through the Number setter, so resource usage is charged for the loaded count if
-		// Army is already set.
-		Number = reader.ReadInt32();
+		// Goes through the Number setter when the unit is known, so resource usage is charged for
+		// the loaded count if Army is already set.
+		int loadedNumber = reader.ReadInt32();
+		if (unitDeff != null) {
+			Number = loadedNumber;
+		} else {
+			number = Mathf.Max(0, loadedNumber);
+		}
 		AviableNumber = reader.ReadInt32();
 		AttackMod = reader.ReadInt32();
 		int count = reader.ReadInt32();

@@ -346,9 +346,9 @@ public class BaseParameter : ISerializable
                     // Integer properties are combined as floats and rounded back with
                     // Mathf.RoundToInt, so Multiply on an int rounds half to even: 3 * 0.5 = 1.5
                     // becomes 2, and 5 * 0.5 = 2.5 becomes 2.
-                    float calcResult = GetCalculationResult((int)currentValue, value, effect.CalculationType);
+                    float calcResult = GetCalculationResult(Convert.ToSingle(currentValue), value, effect.CalculationType);
                     int resultAsInt = Mathf.RoundToInt(calcResult);
-                    info.SetValue(this, resultAsInt, null);
+                    info.SetValue(this, Convert.ChangeType(resultAsInt, info.PropertyType), null);
 
                     break;
 

@@ -222,6 +222,9 @@ public class Block : ISerializable {
 	
 		JoinLeader(leaderPlayer);
 		leaderPlayer.MemberOfBlock = this;
+		if(blockName == null) {
+			GenerateName();
+		}
 		// Country id is added after the player so CountriesInBlock matches PlayersInBlock by
 		// index.
 		CountriesInBlock.Add(leaderPlayer.Country.id);

@@ -303,7 +303,7 @@ public class BlockBehavior : ActionHandler {
                     rating.Distance = shortestDistance;
                     rating.AdditionalRandomValue = Random.Range(0, additionalRandomRange);
                     // Countries without a civilization never count as the same civilization.
-                    rating.SameCivilization = country != null && country.id == playerCivilization.id;
+                    rating.SameCivilization = country != null && playerCivilization != null && country.id == playerCivilization.id;
 
                     CalculateRatingPoints(rating);
                     if (rating.Player != null) {

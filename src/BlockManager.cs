@@ -503,9 +503,6 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
         {
             AddMemberToBlock(blockLeader, newMember);
         }
-        // This runs right after the popup is shown, before the human has answered, so the war
-        // manager is told of the join even if it is later refused.
-        GlobalManager.Instance.war.CountryJointToBlock(newMember);
     }
 
     private void NotifyBlockChange(GlobalPlayer player, Block block)
@@ -1333,6 +1330,10 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
                         // finishes it on its saved DayWhenInplemneted.
                         ActiveIntegrators.Add(currentIntegrator);
                         CurrentBlockIntegrator = currentIntegrator;
+                    }
+                    else if (integratorsList[i].CurrState == BlockIntergrator.State.cooldown)
+                    {
+                        ActiveIntegrators.Add(currentIntegrator);
                     }
                 }
             }

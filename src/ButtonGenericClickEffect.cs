@@ -17,10 +17,10 @@ public class ButtonGenericClickEffect : MonoBehaviour
 	/// </summary>
 	private IEnumerator StartMe()
 	{
-		if (GlobalManager.Instance == null || GlobalManager.Instance.SoundManager == null
+		while (GlobalManager.Instance == null || GlobalManager.Instance.SoundManager == null
 			|| !GlobalManager.Instance.SoundManager.IsReady)
 		{
-			// This waits for only one fixed step and does not check again afterwards.
+			// This waits one fixed step at a time and checks again after each step.
 			yield return new WaitForFixedUpdate();
 		}
 

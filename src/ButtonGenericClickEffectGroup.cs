@@ -15,7 +15,7 @@ public class ButtonGenericClickEffectGroup : MonoBehaviour
 	/// </summary>
 	private IEnumerator StartMe()
 	{
-		if (GlobalManager.Instance == null || GlobalManager.Instance.SoundManager == null
+		while (GlobalManager.Instance == null || GlobalManager.Instance.SoundManager == null
 			|| !GlobalManager.Instance.SoundManager.IsReady)
 		{
 			yield return new WaitForFixedUpdate();

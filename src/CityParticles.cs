@@ -208,9 +208,9 @@ public class CityParticles : UnityEngine.MonoBehaviour
         }
         else
         {
-            // The stored default is 1 even on mobile, where this first call returns 0; later calls
-            // return the stored 1.
-            UnityEngine.PlayerPrefs.SetInt(SHADOWS_DETAILS_LEVEL, 1);
+            // The stored default is 0 on mobile and 1 elsewhere, so later calls return the same
+            // value as this first call.
+            UnityEngine.PlayerPrefs.SetInt(SHADOWS_DETAILS_LEVEL, GlobalManager.Instance.IsRunningOnMobile() == true ? 0 : 1);
 
             if (GlobalManager.Instance.IsRunningOnMobile() == true)
             {

@@ -298,9 +298,14 @@ public class CountryTaskManager : MonoBehaviour, ITick
 
 	protected virtual void Start()
 	{
+		bool loadedBeforeStart = TasksDictionary.Count > 0;
 		for (int i = 0; i < taskList.Count; i++)
 		{
 			taskList[i].DisableResign = true;
+			if (loadedBeforeStart)
+			{
+				continue;
+			}
 			TasksToChoose.Add(taskList[i]);
 			// A duplicate uniqueId stays in TasksToChoose but is left out of the dictionary, so
 			// lookups by id only ever find the first task with that id.
@@ -313,7 +318,10 @@ public class CountryTaskManager : MonoBehaviour, ITick
 				TasksDictionary.Add(taskList[i].uniqueId, taskList[i]);
 			}
 		}
-		GlobalManager.Instance.timer.AddObjectToUpdate(this, timerLoopType);
+		if (!loadedBeforeStart)
+		{
+			GlobalManager.Instance.timer.AddObjectToUpdate(this, timerLoopType);
+		}
 		InitTimeAndLocalization();
 	}
 
@@ -611,7 +619,7 @@ public class CountryTaskManager : MonoBehaviour, ITick
 		{
 			task.IsRestrictedByTime = true;
 			string[] array = condition.StringValue.Split('-');
-			// Only a value of the form "<-year-month-day" (four parts after splitting on '-')
+			// Only a value of the form "<-day-month-year" (four parts after splitting on '-')
 			// makes a deadline; any other form clears the time restriction. A non-numeric part
 			// makes int.Parse throw.
 			if (array.Length == 4 && array[0] == "<")

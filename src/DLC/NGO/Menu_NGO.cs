@@ -111,14 +111,14 @@ namespace DLC.NGO
                 }
             }
 
-            // Task bytes are present only when a task was active at save time. If the id no longer
-            // matches a task in TaskList, those bytes are not consumed and the reads below go out
-            // of step.
-            if (ActiveTask != null)
+            // Task bytes are present only when a task was active at save time. They are read even
+            // if the id no longer matches a task in TaskList, so the reads below stay in step.
+            if (string.IsNullOrEmpty(ActiveTaskID) == false)
             {
                 OrganizationTask taskFromSave = new OrganizationTask();
                 taskFromSave.LoadObject(reader);  //Load saved data into a temporary task
-                ActiveTask.LoadValues(taskFromSave);        //Copy saved data to task assigned at organization
+                if (ActiveTask != null)
+                    ActiveTask.LoadValues(taskFromSave);        //Copy saved data to task assigned at organization
             }
 
 

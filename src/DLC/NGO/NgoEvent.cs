@@ -33,6 +33,7 @@ namespace DLC.NGO
             NgoEvent newEvent = new NgoEvent();
             this.CopyValuesTo(newEvent);
             newEvent.onlyForIgnoredOrganization = onlyForIgnoredOrganization;
+            newEvent.organizationId = organizationId;
             newEvent.UseOnlyOrganizationTargets = this.UseOnlyOrganizationTargets;
             return newEvent;
         }

@@ -235,9 +235,9 @@ namespace DLC.NGO
 			}
 
 			DayWhenActivated = savedState.DayWhenActivated;
-			// Goes through the property, so in a non-active state a saved value at or above the
-			// current one is discarded.
-			RelationWithPlayer = savedState.RelationWithPlayer;
+			// Written straight to the relation, so the saved value is kept in every state and
+			// modifiers are applied only later in EvaluateOrganizationStateAfterLoad.
+			organizationRelations.ParameterValue = Mathf.Clamp(savedState.RelationWithPlayer, MIN_RELATION, MAX_RELATION);
 			DayWhenNextTaskPickIsAvailable = savedState.DayWhenNextTaskPickIsAvailable;
 			DayWhenUnignoreIsPossible = savedState.DayWhenUnignoreIsPossible;
 			finishedUniqueTasksIds = new List<string>(savedState.FinishedUniqueTasks);

@@ -101,9 +101,9 @@ namespace DLC.NGO
 			Organization organization = NgoManager.Instance.GetOrganization(organizationId);
 			int currentTime = GlobalManager.Instance.timer.CurrTime;
 
-			// True when the cooldown is over, that is when a pick is available, and it is compared
+			// True while the cooldown lasts, that is before a pick is available, and it is compared
 			// with the flag as is. Throws if the id is unknown.
-			hasTaskCooldown = currentTime >= organization.DayWhenNextTaskPickIsAvailable;
+			hasTaskCooldown = currentTime < organization.DayWhenNextTaskPickIsAvailable;
 			return hasTaskCooldown == hasCooldown;
 		}
 
@@ -242,19 +242,25 @@ namespace DLC.NGO
 		}
 
 		/// <summary>
-		///  Called from action on map - adds relation to selected organization
+		///  Called from action on map - adds relation to a random active organization
 		/// </summary>
-		/// <remarks>TargetId: organizationId, FloatValue: fraction of the relation range</remarks>
+		/// <remarks>TargetId: organizationId picked by the event's targets, if any; FloatValue: fraction of the relation range</remarks>
 		public FloatPropertyWithTarget AddRelationToRandomActiveOrganization
 		{
 			get { return FloatPropertyWithTarget.EmptyInstance; }
 			set
 			{
-				// The organization comes from TargetId; nothing here picks one at random.
+				// The organization comes from TargetId when the event picked one; otherwise it is
+				// picked at random among the active ones.
 				Organization organization = GetOrganizationByID(value.TargetId);
 				if (organization == null)
 				{
-					return;
+					List<Organization> activeOrganizations = NgoManager.Instance.Organizations.FindAll((org) => org.OrganizationState == Organization.EOrganizationState.ACTIVE);
+					if (activeOrganizations.Count == 0)
+					{
+						return;
+					}
+					organization = activeOrganizations[UnityEngine.Random.Range(0, activeOrganizations.Count)];
 				}
 
 				// The value is a fraction of the 0..100 range: 0.2 adds 20 points.

@@ -29,8 +29,8 @@ namespace DLC.NGO
 
 				if (i == uiIconBarModifiers.Count)
 				{
-					// New views are instantiated without a parent.
-					modifierView = GameObject.Instantiate<UiIconBarModificator>(uiIconBarModifierPrefab);
+					// New views are instantiated under this view's transform.
+					modifierView = GameObject.Instantiate<UiIconBarModificator>(uiIconBarModifierPrefab, transform, false);
 					uiIconBarModifiers.Add(modifierView);
 				}
 				else

@@ -675,7 +675,7 @@ public class EffectValue
             BaseParameter otherPlayerParameter = null;
             if (RunningEffectValueOposite != null)
             {
-                otherPlayerParameter = ParameterProvider.GetPlayerParameter(other, ParameterMapping);
+                otherPlayerParameter = ParameterProvider.GetPlayerParameter(targetPlayer == other ? gp : other, ParameterMapping);
                 if (otherPlayerParameter != null)
                 {
                     otherPlayerParameter.RemoveDynamicModificator(RunningEffectValueOposite);

@@ -189,8 +189,8 @@ public class EventManagerSaveState : ISerializable
 	}
 
 	/// <summary>
-	/// When an id is not found, its tick and trigger values are never read, so the stream falls out
-	/// of step with everything after it.
+	/// When an id is not found, its tick and trigger values are still read and dropped, so the
+	/// stream stays in step with everything after it.
 	/// </summary>
 	void LoadEventList(BinaryReader reader, List<WorldEvent> list)
 	{
@@ -201,10 +201,12 @@ public class EventManagerSaveState : ISerializable
 		for(int i = 0; i < eventsNumber; ++i)
 		{
 			WorldEvent outside_event = events.GetEventById(reader.ReadString());
+			int ticksToNext = reader.ReadInt32();
+			bool triggered = reader.ReadBoolean();
 			if(outside_event != null)
 			{
-				outside_event.TicksToNextCheck = reader.ReadInt32();
-				outside_event.EventTriggered = reader.ReadBoolean();
+				outside_event.TicksToNextCheck = ticksToNext;
+				outside_event.EventTriggered = triggered;
 				list.Add (outside_event);
 			}
 		}
@@ -220,13 +222,15 @@ public class EventManagerSaveState : ISerializable
 		for(int i = 0; i < count; ++i)
 		{
 			string ngoId = reader.ReadString();
-			// Unlike the keyed loader, a missing id here also leaves its int and bool unread,
-			// shifting every later read.
+			// The int and bool are read before resolving the id, so a missing id keeps later
+			// reads in step.
+			int ticksToNext = reader.ReadInt32();
+			bool triggered = reader.ReadBoolean();
 			ngoEvent = (NgoEvent)events.GetEventById(ngoId);
 			if(ngoEvent != null)
 			{
-				ngoEvent.TicksToNextCheck = reader.ReadInt32();
-				ngoEvent.EventTriggered = reader.ReadBoolean();
+				ngoEvent.TicksToNextCheck = ticksToNext;
+				ngoEvent.EventTriggered = triggered;
 				list.Add (ngoEvent);
 			}
 			else

@@ -79,7 +79,7 @@ public class EventToShow
 		
 		WorldEvent currentEvent             = events.GetEventById(eventId);
 		// An unknown event id leaves CurrentEvent unchanged, which is null on a new object, and
-		// SerializeMe then dereferences it.
+		// SerializeMe then stores an empty event id.
 		if (currentEvent != null)
 		{
 			this.CurrentEvent               = currentEvent;
@@ -139,7 +139,7 @@ public class EventToShow
 	/// </summary>
 	public void SerializeMe(int type, int index, SerializationInfo info)
 	{
-		info.AddValue(string.Format(EventToShow.EVENT_ID, type, index), this.CurrentEvent.id);
+		info.AddValue(string.Format(EventToShow.EVENT_ID, type, index), this.CurrentEvent != null ? this.CurrentEvent.id : string.Empty);
 		// A missing sender is stored as -1; loading keeps EventPlayer unset only if -1 resolves to
 		// no player.
 		info.AddValue(string.Format(EventToShow.PLAYER_ID, type, index), this.EventPlayer != null ? this.EventPlayer.ID : -1);
@@ -181,7 +181,7 @@ public class EventToShow
 	/// </summary>
 	public void SaveObject(BinaryWriter writer)
 	{
-		writer.Write(this.CurrentEvent.id);
+		writer.Write(this.CurrentEvent != null ? this.CurrentEvent.id : string.Empty);
 		writer.Write(this.EventPlayer != null ? this.EventPlayer.ID : -1);
 		writer.Write(this.EventDelay);
 		

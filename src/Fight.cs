@@ -158,12 +158,14 @@ public class Fight : ISerializable
 	{
 		OperationUnits sideUnit	= null;
 
+		// On the first pass, hit counts left over from the previous side's simulation are
+		// cleared.
+		if ( simulationPass == 0 )
+			for ( int i = 0; i < side.Count; i++ )
+				side[i].WasBeenAttackedTimes = 0;
+
 		for ( int side_Unit = 0; side_Unit < side.Count; side_Unit++ )
 		{
-			// On the first pass, hit counts left over from the previous side's simulation are
-			// cleared.
-			if ( simulationPass == 0 )
-				side[side_Unit].WasBeenAttackedTimes = 0;
 
 			MilitaryUnit.AttackPriorities attackOrder	= null;
 			for( int i = 0; i < attackPriorities.Count; i++ )

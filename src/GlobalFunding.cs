@@ -1068,15 +1068,15 @@ public class GlobalFunding : IElementWithEffects, ISerializable
 
         GlobalPlayer player = funder.Player;
         GlobalPlayer next = nextFunder.Player;
-        // Tie-break order: a human player comes first, then the higher GDP. If both are human the
-        // first argument wins, so the result depends on argument order.
+        // Tie-break order: a human player comes first, then the higher GDP. If both are human,
+        // or neither is, the higher GDP decides.
         if (result == 0)
         {
-            if (player.IsHumanPlayer)
+            if (player.IsHumanPlayer && !next.IsHumanPlayer)
             {
                 return -1;
             }
-            if (next.IsHumanPlayer)
+            if (next.IsHumanPlayer && !player.IsHumanPlayer)
             {
                 return 1;
             }

@@ -195,8 +195,11 @@ public class GlobalFundingManager : MonoBehaviour, ITick
 			{
 				funding.OnDestroy();
 				FundingList.RemoveAt(i);
-				UnityUiRoot.Instance.FundingWindow.LoadFunding( funding );
-				UnityUiRoot.Instance.FundingWindow.Show();
+				if ( UnityUiRoot.Instance != null && UnityUiRoot.Instance.FundingWindow != null )
+				{
+					UnityUiRoot.Instance.FundingWindow.LoadFunding( funding );
+					UnityUiRoot.Instance.FundingWindow.Show();
+				}
 
 				// Only campaigns with days still to run reach the finished list. Those with
 				// DaysToFinish of zero or less are dropped here without FinishRewards being

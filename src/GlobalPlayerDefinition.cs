@@ -929,8 +929,8 @@ using UnityEngine;
 
         /// <summary>
         /// Writes the positional binary layout that LoadObject reads back. Order and types must
-        /// mirror LoadObject line for line. Every sub-object must be non-null. ChangedFlagId must
-        /// also be non-null, because BinaryWriter.Write(string) rejects null.
+        /// mirror LoadObject line for line. Every sub-object must be non-null. A null ChangedFlagId
+        /// is written as an empty string, because BinaryWriter.Write(string) rejects null.
         /// </summary>
         internal void SaveObject(BinaryWriter writer)
         {
@@ -992,7 +992,7 @@ using UnityEngine;
             writer.Write(PlayerOldOwnerId);
             // BinaryWriter stores the string with a length prefix, and ReadString relies on that
             // prefix to read it back.
-            writer.Write(ChangedFlagId);
+            writer.Write(ChangedFlagId ?? string.Empty);
             // The count must be written before the provinces so LoadObject knows how many to read.
             // An empty list writes just 0.
             writer.Write(Provinces.Count);

@@ -104,6 +104,7 @@ public class PlayerUnhappy : FloatParameter
         }
         set
         {
+            ngoAdditionalUnhappy = value;
             UpdateAdditionalUnhappy();
         }
     }

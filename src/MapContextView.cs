@@ -481,9 +481,9 @@ public class MapContextView : ITick
         // is the lowest income, the last index the highest and Count / 2 the median, which is the
         // pivot between the red-to-yellow and yellow-to-green halves. The list must hold at least
         // one province, otherwise the indexing throws.
-        int startIncProv = provincesSortByStockExchangeIncome[0].PlayerProv.StockExchangeIncome;
-        int highestIncomeProv = provincesSortByStockExchangeIncome[provincesSortByStockExchangeIncome.Count - 1].PlayerProv.StockExchangeIncome;
-        int pivorProvIncome = provincesSortByStockExchangeIncome[provincesSortByStockExchangeIncome.Count / 2].PlayerProv.StockExchangeIncome;
+        int startIncProv = provincesSortByStockExchangeIncome[0].PlayerProv != null ? provincesSortByStockExchangeIncome[0].PlayerProv.StockExchangeIncome : 0;
+        int highestIncomeProv = provincesSortByStockExchangeIncome[provincesSortByStockExchangeIncome.Count - 1].PlayerProv != null ? provincesSortByStockExchangeIncome[provincesSortByStockExchangeIncome.Count - 1].PlayerProv.StockExchangeIncome : 0;
+        int pivorProvIncome = provincesSortByStockExchangeIncome[provincesSortByStockExchangeIncome.Count / 2].PlayerProv != null ? provincesSortByStockExchangeIncome[provincesSortByStockExchangeIncome.Count / 2].PlayerProv.StockExchangeIncome : 0;
 
         int bottomRange = pivorProvIncome - startIncProv;
         int upperRange = highestIncomeProv - pivorProvIncome;
@@ -494,7 +494,7 @@ public class MapContextView : ITick
         // instead of 100. If every income is equal the loop finds nothing and the maximum stays.
         for (int i = provincesSortByStockExchangeIncome.Count - 1; i >= 0 ; i--)
         {
-            int income = provincesSortByStockExchangeIncome[i].PlayerProv.StockExchangeIncome;
+            int income = provincesSortByStockExchangeIncome[i].PlayerProv != null ? provincesSortByStockExchangeIncome[i].PlayerProv.StockExchangeIncome : highestIncomeProv;
             if (income < highestIncomeProv)
             {
                 highestIncomeProv = income;
@@ -808,10 +808,10 @@ public class MapContextView : ITick
         // range2 median to highest, each kept at least 1 so the divisions below never divide by
         // zero. Example: scores 0, 50, 100 give range1 = 50 and range2 = 50, so a score of 25 gets
         // weight 0.5 between red and yellow.
-        int maxGdp = provincesSortByScore[0].PlayerProv.Prov.scorePoints;
-        int minGdp = provincesSortByScore[provincesSortByScore.Count -1].PlayerProv.Prov.scorePoints;
+        int maxGdp = provincesSortByScore[0].PlayerProv != null ? provincesSortByScore[0].PlayerProv.Prov.scorePoints : 0;
+        int minGdp = provincesSortByScore[provincesSortByScore.Count -1].PlayerProv != null ? provincesSortByScore[provincesSortByScore.Count -1].PlayerProv.Prov.scorePoints : 0;
         ProvinceOnMap pivo = provincesSortByScore[provincesSortByScore.Count / 2];
-        int averageGdp = pivo.PlayerProv.Prov.scorePoints;
+        int averageGdp = pivo.PlayerProv != null ? pivo.PlayerProv.Prov.scorePoints : 0;
 
         int range1 = Mathf.Max(1,averageGdp - maxGdp);
         int range2 = Mathf.Max(1,minGdp - averageGdp);

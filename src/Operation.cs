@@ -446,10 +446,10 @@ public class Operation
                 }
             }
 
-            // This loop always walks the attack list, so for the attacker (who passes
-            // neededAttackForces as own list) the versus-bonuses are taken against its own unit
-            // types as well.
-            for (int j = 0; j < neededAttackForces.Count; j++)
+            // This loop walks the attack list unless it is already the opponent list, so for the
+            // attacker (who passes neededAttackForces as own list) the versus-bonuses are taken
+            // against its own unit types as well.
+            for (int j = 0; neededOpponentForces != neededAttackForces && j < neededAttackForces.Count; j++)
             {
                 MilitaryUnit.UnitVersusBattleModifier specialBattleModifier = null;
 
@@ -518,8 +518,9 @@ public class Operation
         for (int i = 0; i < this.neededDefenceForces.Count; i++)
         {
             TheatreUnits theatreUnit = defender.CurrentArmy.GetUnits(this.neededDefenceForces[i].unitID);
-            // Assumes GetUnits never returns null for a needed ID; unlike the attacker path there
-            // is no null check here.
+            // Unit types the defender does not field are skipped, as in the attacker path.
+            if (theatreUnit == null)
+                continue;
             int unitNumber = Mathf.Clamp(theatreUnit.AvailableUnits, 0, this.neededDefenceForces[i].number);
 
             if (unitNumber == 0)
@@ -538,7 +539,7 @@ public class Operation
                 {
                     if (staticBonuses[j].unitID == this.neededDefenceForces[i].unitID)
                     {
-                        staticBonusNeededForce = this.neededDefenceForces[i];
+                        staticBonusNeededForce = staticBonuses[j];
                         break;
                     }
                 }
@@ -571,7 +572,9 @@ public class Operation
                     unitBaseDamage = unitsBaseDamage;
                 }
 
-                TheatreUnits opponentTheatreUnit = opponent.CurrentArmy.GetUnits(this.neededDefenceForces[i].unitID);
+                TheatreUnits opponentTheatreUnit = opponent.CurrentArmy.GetUnits(this.neededAttackForces[j].unitID);
+                if (opponentTheatreUnit == null)
+                    continue;
                 int oponentsNumer = Mathf.Clamp(opponentTheatreUnit.AvailableUnits, 0, this.neededAttackForces[j].number);
 
                 // These additions are made after unitBaseDamage is reset to the default or the
@@ -629,7 +632,7 @@ public class Operation
 
                 for (int x = 0; x < theatreUnit.UnitDefinition.battleModyfier.Count; x++)
                 {
-                    if (theatreUnit.UnitDefinition.battleModyfier[x].unitID == this.neededAttackForces[i].unitID)
+                    if (theatreUnit.UnitDefinition.battleModyfier[x].unitID == this.neededDefenceForces[j].unitID)
                     {
                         specialBattleModifier = theatreUnit.UnitDefinition.battleModyfier[x];
                         break;
@@ -645,7 +648,9 @@ public class Operation
                     unitBaseDamage = unitsBaseDamage;
                 }
 
-                TheatreUnits opponentTheatreUnit = opponent.CurrentArmy.GetUnits(this.neededAttackForces[i].unitID);
+                TheatreUnits opponentTheatreUnit = opponent.CurrentArmy.GetUnits(this.neededDefenceForces[j].unitID);
+                if (opponentTheatreUnit == null)
+                    continue;
                 int oponentsNumer = Mathf.Clamp(opponentTheatreUnit.AvailableUnits, 0, this.neededDefenceForces[j].number);
 
                 unitBaseDamage += neededAttackForces[i].modifier;

@@ -145,8 +145,8 @@ public class ParamterIconBar : MenuItemView
 	/// </summary>
 	public void Refresh(ProvinceOnMap province, bool contex)
 	{
-		GlobalPlayer selectedPlayer = GlobalManager.Instance.camSelector.SelectedPlayer;
-		PlayerProvince selectedPlayerProvince = GlobalManager.Instance.camSelector.SelectedPlayerProvince;
+		GlobalPlayer selectedPlayer = (GlobalManager.Instance.camSelector != null) ? GlobalManager.Instance.camSelector.SelectedPlayer : null;
+		PlayerProvince selectedPlayerProvince = (GlobalManager.Instance.camSelector != null) ? GlobalManager.Instance.camSelector.SelectedPlayerProvince : default(PlayerProvince);
 		GlobalPlayer player = ((CustomPlayer == null) ? PlayerInfo.GetPlayer(checkForHumanPlayer) : CustomPlayer);
 		iconIndex = 0;
 		// Keeps the previous count so a change in the number of visible icons can be detected
@@ -197,7 +197,7 @@ public class ParamterIconBar : MenuItemView
 	/// </summary>
 	private void CheckParamter(BaseParameter parameter)
 	{
-		GlobalPlayer selectedPlayer = GlobalManager.Instance.camSelector.SelectedPlayer;
+		GlobalPlayer selectedPlayer = (GlobalManager.Instance.camSelector != null) ? GlobalManager.Instance.camSelector.SelectedPlayer : null;
 		IconBarModificator iconBarModificator = null;
 		if (showBehaviuor != ShowingBehaviour.ShowDynamicModificators)
 		{

@@ -99,7 +99,7 @@ public class PlayerBuildings : BaseParameter
 
 	public void StopBuilding(ProvinceBuildingProcess process)
 	{
-        if (process == null)
+        if (process == null || !process.TargetProvince.BuildingProcessList.Contains(process))
         {
             return;
         }

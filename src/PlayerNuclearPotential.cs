@@ -400,9 +400,9 @@ public class PlayerNuclearPotential : BaseParameter
         base.LoadValues(playerSource);
 
         PlayerNuclearPotential source = playerSource.NuclearPotential;
-        // Keeps this instance's own state rather than the source's; the assignment only reruns the
-        // setter's manager update and notification.
-        IsNuclearPotentialActive = IsNuclearPotentialActive;
+        // Takes the source's project-based state, unmasked by any deactivation; the setter reruns
+        // the manager update and notification.
+        IsNuclearPotentialActive = source.isNuclearPotentialActive;
         WarheadsNumber = source.WarheadsNumber;
         // Replaces the total the WarheadsNumber setter just adjusted, as in deserialization.
         BaseWarheadsMaintenanceCost = source.BaseWarheadsMaintenanceCost;

@@ -518,9 +518,10 @@ public partial class PlayerPrograms : BaseParameter
         {
             if (!targetProgram.StayForever)
             {
-                // A program that is not StayForever is queued for removal but is also removed
-                // directly below. The queued entry is processed in the next Update.
-                programsToRemove.Enqueue(running);
+                // A non-industry program that is not StayForever is queued for removal but is also
+                // removed directly below. The queued entry is processed in the next Update.
+                if (!isIndustry)
+                    programsToRemove.Enqueue(running);
 
                 if (isIndustry == true)
                 {

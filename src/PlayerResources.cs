@@ -29,6 +29,7 @@ public class PlayerResources : IntParameter
 	public PlayerResources(SerializationInfo info, StreamingContext context) : base(info,context)
 	{
 		NaturalResourcesMod = info.GetSingle (NATURAL_RESOURCES_MOD);
+		AdditionalResources = info.GetInt32 (ADDITIONAL_RESOURCES_STRING);
 		ResourcesInUseByUnits = (int)info.GetValue (RESOURCES_IN_USE_BY_UNITS, typeof(int));
 		ResourcesInUseByProjects = (int)info.GetValue (RESOURCES_IN_USE_BY_PROJECTS, typeof(int));
 		ResourcesInUseByWarheads = (int)info.GetValue (RESOURCES_IN_USE_BY_WARHEADS, typeof(int));

@@ -92,9 +92,8 @@ public class PlayerScorePoints : IntParameter
     {
         base.GetObjectData(info, context);
         info.AddValue(SCORE_FROM_BLOCK_INTEGRATION, ScoreFromBlockIntegrationModifier);
-        // This stores the multiplied bonus, not the raw field, so a load restores the multiplied
-        // value into the raw field.
-        info.AddValue(SCORE_BLOCK_INTEGRATION_BONUS, ScoreBlockIntegrationBonus);
+        // This stores the raw bonus field, so a load restores the same raw value.
+        info.AddValue(SCORE_BLOCK_INTEGRATION_BONUS, scoreBlockIntegrationBonus);
     }
 
     internal override void SaveObject(BinaryWriter writer)
@@ -102,7 +101,7 @@ public class PlayerScorePoints : IntParameter
         base.SaveObject(writer);
 
         writer.Write(ScoreFromBlockIntegrationModifier);
-        writer.Write(ScoreBlockIntegrationBonus);
+        writer.Write(scoreBlockIntegrationBonus);
     }
 
     internal override void LoadObject(BinaryReader reader)

@@ -166,12 +166,13 @@ public class PlayerTaxes : BaseParameter
     {
         base.LoadObject(reader);
         // Read order must match SaveObject exactly: rate, income mod, min mod, max mod. The rate
-        // is read before its limits, so with an owner it is clamped against the bounds as they
-        // stood before this load.
-        FloatValue = reader.ReadSingle();
+        // is read before its limits but assigned after them, so with an owner it is clamped
+        // against the loaded bounds.
+        float rate = reader.ReadSingle();
         TaxIncomeMod = reader.ReadSingle();
         MinTaxesMod = reader.ReadSingle();
         MaxTaxesMod = reader.ReadSingle();
+        FloatValue = rate;
     }
 
     internal override void SaveObject(BinaryWriter writer)
@@ -189,12 +190,11 @@ public class PlayerTaxes : BaseParameter
     {
         base.LoadValues(playerSource);
         PlayerTaxes tax = playerSource.TaxRate;
-        // The rate is assigned before Min/MaxTaxesMod, so any clamp on this line uses the bounds
-        // that were set previously.
-        FloatValue = tax.FloatValue;
         TaxIncomeMod = tax.TaxIncomeMod;
         MinTaxesMod = tax.MinTaxesMod;
         MaxTaxesMod = tax.MaxTaxesMod;
+        // The rate is assigned after Min/MaxTaxesMod, so its clamp uses the loaded bounds.
+        FloatValue = tax.FloatValue;
     }
 
     /// <summary>

@@ -303,9 +303,9 @@ public class PlayerTrade : FloatParameter
                     {
                         if (distance > GlobalManager.Instance.economy.tradeDistanceMax)
                         {
-                            // Beyond tradeDistanceMax the modifier is used as is, not scaled by
-                            // TradeShareMax as it is in the linear range below.
-                            tr.Value.TradeShareDistance = GlobalManager.Instance.economy.tradeDistanceModyfier;
+                            // Beyond tradeDistanceMax the modifier is scaled by TradeShareMax, as
+                            // it is at the top of the linear range below.
+                            tr.Value.TradeShareDistance = tr.Value.TradeShareMax * GlobalManager.Instance.economy.tradeDistanceModyfier;
                         }
                         else
                         {

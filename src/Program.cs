@@ -466,7 +466,7 @@ public class Program : IElementWithEffects
 			return false;
 		}
 		var success = true;
-		bool isIndustryProgram = false;
+		bool isIndustryProgram = process.CurrentProgram.IsIndustryProgram;
 		if (ignoreProbability == false)
 			success = CheckOperationSuccess();
 

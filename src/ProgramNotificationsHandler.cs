@@ -33,7 +33,8 @@ public class ProgramNotificationsHandler : NotificationHandlerBase {
             }
         }
         // Pruning runs after the scan, so a program that is still running but whose notification
-        // expired is dropped here and can be announced again on a later update.
+        // expired is dropped here once it has left the implementing state, and can be announced
+        // again if it enters that state later.
         RemovePrograms(runningList);
     }
 
@@ -68,7 +69,7 @@ public class ProgramNotificationsHandler : NotificationHandlerBase {
         // Keys are collected first and removed afterwards because a dictionary cannot be changed
         // while its keys are being enumerated.
         foreach (ProgramInProcess pr in programNotificationsDictionary.Keys) {
-            if (!sourceList.Contains(pr) || programNotificationsDictionary[pr].HasExpired) removeList.Add(pr);
+            if (!sourceList.Contains(pr) || (programNotificationsDictionary[pr].HasExpired && pr.State != Program.ProgramState.Inplementing)) removeList.Add(pr);
         }
         for (int i = 0; i < removeList.Count; i++) {
             programNotificationsDictionary.Remove(removeList[i]);

@@ -549,7 +549,7 @@ public class PropertyCondition
 			case TypeCode.Int32:
 			case TypeCode.UInt32:
 			case TypeCode.Int64:
-				result = CompareValues((int)obj, num);
+				result = CompareValues(Convert.ToSingle(obj), num);
 				break;
 			case TypeCode.Boolean:
 				// A bool result is used directly and ignores CompareType and BoolValue.

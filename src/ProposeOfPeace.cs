@@ -221,6 +221,8 @@ public class ProposeOfPeace
 
 		for (int i = 0; i < provincesToAcquire.Count; i++)
 		{
+			if (provincesToAcquire[i] == null)
+				continue;
 			GlobalPlayer prevOwner = FindPlayerWithProvince(loser.PlayersInBlock, provincesToAcquire[i]);
 			if (prevOwner != null)
 			{

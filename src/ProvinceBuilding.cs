@@ -241,9 +241,8 @@ public class ProvinceBuilding {
         // добавим инфу о новом объекте в провинцию
         province.BuildingsList.Add(this);
 
-        // Province.Owner is dereferenced here without a check, so an ownerless province fails
-        // before the null check below.
-        province.Owner.AfterChangeProvinceNumber();
+        // The owner recalculates only when the province has one.
+        if (player != null) player.AfterChangeProvinceNumber();
         //нотификация о готовности объекта
         if (player != null) {
             if (player.IsHumanPlayer && UnityUiRoot.Instance != null && UnityUiRoot.Instance.PopupWindow != null) {

@@ -287,7 +287,7 @@ public class ResolutionProposition : ResolutionDefinition, iSaver
                 RemoveNotifications(customTargetsCopy);
             }
 
-            for (int i = 0; i < customTargetsCopy.Count; i++)
+            for (int i = 0; onlyForTargets && i < customTargetsCopy.Count; i++)
             {
                 TargetPlayers.Remove(customTargetsCopy[i]);
             }
@@ -556,7 +556,7 @@ public class ResolutionProposition : ResolutionDefinition, iSaver
     {
         if (Effects != null)
         {
-            bool isHumanPlayer = Proposer.IsHumanPlayer;
+            bool isHumanPlayer = Proposer != null && Proposer.IsHumanPlayer;
             bool haveAttack = false;
 
             for (int i = 0; i < Effects.Count; i++)

@@ -544,13 +544,14 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
     }
 
     /// <summary>
-    /// The proposition is removed under its Proposer key. The cooldown is applied to the player who
+    /// The proposition is removed under its proposer key, which is the CancelProposer for a cancel
+    /// vote and the Proposer otherwise. The cooldown is applied to the player who
     /// cancels, not to the proposer. Nothing happens if the initiator is not a member or the key is
     /// missing.
     /// </summary>
     public void CancelVoting(GlobalPlayer cancelInitiator, ResolutionProposition proposition)
     {
-        GlobalPlayer proposer = proposition.Proposer;
+        GlobalPlayer proposer = proposition.VoteForCancel ? proposition.CancelProposer : proposition.Proposer;
         if (IsMember(cancelInitiator) && CurrentPropositions.Remove(proposer))
         {
             proposition.VoteForCancel = false;
@@ -844,7 +845,10 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
         for (int i = 0; i < propositionAmount; i++)
         {
             ResolutionProposition loadedResolution = LoadResolution(br);
-            propositionsDictionary.Add(loadedResolution.Proposer, loadedResolution);
+            if (loadedResolution != null)
+            {
+                propositionsDictionary.Add(loadedResolution.Proposer, loadedResolution);
+            }
         }
     }
 
@@ -854,7 +858,10 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
         for (int i = 0; i < propositionAmount; i++)
         {
             ResolutionProposition loadedResolution = LoadResolution(br);
-            propositionList.Add(loadedResolution);
+            if (loadedResolution != null)
+            {
+                propositionList.Add(loadedResolution);
+            }
         }
     }
 
@@ -873,7 +880,7 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
 
     /// <summary>
     /// The resolution ID must match a definition from GetAvailableResolutions. Otherwise null is
-    /// returned and the rest of the record is not read.
+    /// returned and the rest of the record is read and discarded.
     /// </summary>
     private ResolutionProposition LoadResolution(BinaryReader br)
     {
@@ -892,6 +899,17 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
             LoadPlayerList(br, proposition.SupportersList);
             LoadPlayerList(br, proposition.DefinedTargetPlayers);
             LoadPlayerList(br, proposition.TargetPlayers);
+        }
+        else
+        {
+            LoadPlayer(br);
+            br.ReadBoolean();
+            br.ReadInt32();
+            br.ReadInt32();
+            List<GlobalPlayer> skippedPlayers = new List<GlobalPlayer>();
+            LoadPlayerList(br, skippedPlayers);
+            LoadPlayerList(br, skippedPlayers);
+            LoadPlayerList(br, skippedPlayers);
         }
 
         return proposition;
@@ -1807,9 +1825,10 @@ public class ResolutionsManager : MonoBehaviour, ITick, iSaver
                 LoadPlayersListById(sourceList[i].DefinedTargetPlayersIdList, currentProposition.DefinedTargetPlayers); // Id to player
                 LoadPlayersListById(sourceList[i].TargetPlayersIdList, currentProposition.TargetPlayers); // Id to player
                 LoadLobbyById(sourceList[i].LobbyIdsAndValues, currentProposition.Rating.LobbyPoints);
-                if (destinationDictionary != null && currentProposition.Proposer != null)
+                GlobalPlayer dictionaryKey = currentProposition.VoteForCancel ? currentProposition.CancelProposer : currentProposition.Proposer;
+                if (destinationDictionary != null && dictionaryKey != null)
                 {
-                    destinationDictionary.Add(currentProposition.Proposer, currentProposition);
+                    destinationDictionary.Add(dictionaryKey, currentProposition);
                 }
                 if (destinationList != null)
                 {

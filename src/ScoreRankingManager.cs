@@ -146,7 +146,8 @@ public class ScoreRankingManager : MonoBehaviour, ITick
                 // Loads text and sorts reward effects for every ranking before any can be drawn or
                 // shown.
                 r.Load();
-                AvailableRankingsList.Add(r);
+                if (!CooldownRankingsList.Contains(r))
+                    AvailableRankingsList.Add(r);
             }
         }
 
@@ -322,9 +323,10 @@ public class ScoreRankingManager : MonoBehaviour, ITick
         sourceScoreRanking = source.PreviousRanking;
         if (sourceScoreRanking != null)
         {
-            // Duration is not copied from the saved placeholder, so the configured instance keeps
-            // whatever Duration it already has.
+            // Duration is copied from the saved placeholder onto the configured instance.
             PreviousRanking = GetScoreRanking(sourceScoreRanking.UniqueId);
+            if (PreviousRanking != null)
+                PreviousRanking.Duration = sourceScoreRanking.Duration;
         }
 
         //Get available and then move to cooldown

@@ -18,8 +18,8 @@ public class StringPropertyWithTarget : PropertyWithTarget
 	{
 		get
 		{
-			// Trim throws when the value is null.
-			return currentValue.Trim();
+			// A null value is returned as null without trimming.
+			return currentValue == null ? null : currentValue.Trim();
 		}
 		set
 		{

@@ -747,7 +747,7 @@ public class Task {
     }
 
     /// <summary>
-    /// Returns null when the list holds one player or fewer, or when 500 draws all hit the
+    /// Returns null when the list is empty, or when 500 draws all hit the
     /// receiver.
     /// </summary>
     private GlobalPlayer GetRandomPlayer(List<GlobalPlayer> playersList, GlobalPlayer taskReceiver) {
@@ -757,7 +757,7 @@ public class Task {
 
         int i = 0;
         int zSafetyLimit = 500;
-        while (i < zSafetyLimit && (zTargetPlayer == null && zCountryCount > 1)) {
+        while (i < zSafetyLimit && (zTargetPlayer == null && zCountryCount > 0)) {
             int zChosenIndex = UnityEngine.Random.Range(0, zCountryCount);
             zTargetPlayer = playersList[zChosenIndex];
             // The receiver is rejected, so a task never targets the player who receives it.

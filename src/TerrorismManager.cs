@@ -447,6 +447,7 @@ public class TerrorismManager : MonoBehaviour, ITick, iSaver
             //handle after load
             preparation.Confirmed = br.ReadBoolean();
             preparation.PreparationProgress = br.ReadSingle();
+            runningTerrorismPreparation.Add(province, preparation);
         }
     }
 

@@ -589,6 +589,7 @@ public class TheatreArmy : ISerializable
     public int AnnihilateUnits(float percentage)
     {
         int result = 0;
+        GetTheatreUnits();
         for (int i = 0; i < armyUnitsList.Count; i++)
         {
             // Rounding up means any positive percentage kills at least one unit from a non-empty

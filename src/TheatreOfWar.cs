@@ -648,9 +648,9 @@ public class TheatreOfWar : ITick, ISerializable
                 this.TheatreStop();
             }
             // A terror preparation that reaches 100 ends the theatre whatever the score; the win
-            // goes to the temporary player's side. If a score win was just handled above, this can
-            // run a second time on the same tick.
-            if (this.War != null && this.War.CurrentTerrorism != null && this.War.CurrentTerrorism.PreparationProgress >= 100f)
+            // goes to the temporary player's side. If a score win was just handled above, this
+            // check is skipped on that tick.
+            else if (this.War != null && this.War.CurrentTerrorism != null && this.War.CurrentTerrorism.PreparationProgress >= 100f)
             {
                 // The temporary player is looked for on the left side only; if it is not there,
                 // the right side is taken as the winner.

@@ -625,10 +625,11 @@ public class TheatreRiotSupport : TheatreRiotSupportSettings {
 	/// <summary>
 	/// Example: army size 50 and percentage 0.3 give 15 estimated units, so 150 AP and 1500 money
 	/// with the default per-unit prices. When either value is zero or less, both costs become zero
-	/// but EstimatedUnitsAmount keeps its last value.
+	/// and EstimatedUnitsAmount becomes zero as well.
 	/// </summary>
 	public void CalculateCurrentCost(int currentArmySize) {
 		if (currentArmySize <= 0 || this.MaxArmyLimitToUnitsPercentage <= 0) {
+			this.EstimatedUnitsAmount	= 0;
 			this.CurrentAPCost		= 0;
 			this.CurrentMoneyCost	= 0;
 			return;

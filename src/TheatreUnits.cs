@@ -459,21 +459,23 @@ public class TheatreUnits
         if (Player == null)
             return;
         
+        int unitsReturned = 0;
         if (Player.MemberOfBlock != null)
         {
             int unitToRecallLeft = numberToRecall;
-            // The returned value is negative and is not used afterwards; unitsAmount below still
-            // drops by the full numberToRecall.
+            // The returned value is negative; only the units actually returned are taken from
+            // unitsAmount below.
             unitToRecallLeft += HandleRecalUnits(unitToRecallLeft);
+            unitsReturned = numberToRecall - unitToRecallLeft;
         }
         else if (PlayerArmy != null)
         {
-            HandleRecalUnits(numberToRecall);
+            unitsReturned = -HandleRecalUnits(numberToRecall);
         }
 
-        unitsAmount -= numberToRecall;
-        ChangeTansportUnitNr(-numberToRecall);
-        this.Army.TotalUnitsInTheatreNr -= numberToRecall;
+        unitsAmount -= unitsReturned;
+        ChangeTansportUnitNr(-unitsReturned);
+        this.Army.TotalUnitsInTheatreNr -= unitsReturned;
     }
     
     //----------------------------------------------------------------

@@ -138,6 +138,7 @@ public class TimerLoop : MonoBehaviour
     public void Clear()
     {
         StopAllCoroutines();
+        isRunning = false;
         thingsToUpdate.Clear();
     }
 
@@ -172,8 +173,8 @@ public class TimerLoop : MonoBehaviour
     {
         if (timerOwner != null && !this.RunOnceByDay)
         {
-            // isRunning is never reset, so a loop's coroutine is started only once even after
-            // Clear stops it.
+            // isRunning prevents a second coroutine while one runs; Clear resets it when it stops
+            // the loop.
             if (!isRunning)
                 StartCoroutine(TimerTimeLoop());
         }
@@ -215,9 +216,9 @@ public class TimerLoop : MonoBehaviour
 
     IEnumerator DayLoop()
     {
-        // Daily ticks happen only when pauseWhenGameIsPaused is set; a loop with it off never
-        // ticks its objects here.
-        if (pauseWhenGameIsPaused && !timerOwner.IsPaused)
+        // Daily ticks are skipped while the game is paused only when pauseWhenGameIsPaused is set;
+        // a loop with it off always ticks its objects here.
+        if (!pauseWhenGameIsPaused || !timerOwner.IsPaused)
         {
             UpdateElements();             
         }

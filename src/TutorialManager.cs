@@ -228,7 +228,7 @@ public class TutorialManager : MonoBehaviour, iSaver
             bw.Write(tutorial.TutorialId);
             bw.Write(tutorial.DontShow);
         }
-        bw.Write(this.EnableTutorials);
+        bw.Write(this.enableTutorials);
     }
 
     public void LoadState(BinaryReader br)
@@ -344,7 +344,7 @@ public class TutorialManager : MonoBehaviour, iSaver
         // object.
         return new TutorialManagerSaveState() 
         {
-            EnableTutorials = this.EnableTutorials,
+            EnableTutorials = this.enableTutorials,
             TutorialsList = this.TutorialsList
         };
     }
@@ -353,7 +353,7 @@ public class TutorialManager : MonoBehaviour, iSaver
     internal void SaveObject(BinaryWriter writer)
     {
         TutorialManagerSaveState state = new TutorialManagerSaveState();
-        state.EnableTutorials = this.EnableTutorials;
+        state.EnableTutorials = this.enableTutorials;
         state.TutorialsList = this.TutorialsList;
         state.SaveObject(writer);
     }

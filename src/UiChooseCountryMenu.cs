@@ -406,6 +406,7 @@ public class UiChooseCountryMenu : UiBaseWindow
 			// player on this screen.
 			if(loadTutorial == true)
 			{
+				loadTutorial = false;
 				StartGame();
 			}
 		}

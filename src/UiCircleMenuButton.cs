@@ -219,6 +219,7 @@ public class UiCircleMenuButton : UiBasicView {
 			// Clearing hideMe first stops a pending reverse tween from deactivating the button
 			// once it finishes.
 			hideMe = false;
+			gameObject.SetActive(true);
 			// The tint is applied before the scale-up so the button never appears with a stale
 			// colour.
 			ToggleEnabled();

@@ -88,6 +88,7 @@ public class UiCreditsWindow : UiBaseWindow
     private Texture[] backgroundTexturesToShow;
 
     private List<UiCreditsMember> members = new List<UiCreditsMember>();
+    private int builtMembersCount = 0;
     
     /// <summary>
     /// Scrollbar position from 1 (top) to 0 (bottom).
@@ -242,11 +243,11 @@ public class UiCreditsWindow : UiBaseWindow
         }
         
         // The UI is built once; later openings skip it unless the member count grows, and growth
-        // rebuilds all entries rather than just the missing ones.
-        if (this.members.Count < members.Count)
+        // adds entries only for the members not yet processed.
+        if (builtMembersCount < members.Count)
         {
             //add missing objects
-            for (int i = 0; i < members.Count; i++)
+            for (int i = builtMembersCount; i < members.Count; i++)
             {
                 UiCreditsMember newMember = null;
                 members[i].Localize();
@@ -263,6 +264,7 @@ public class UiCreditsWindow : UiBaseWindow
                 if (newMember != null)
                     newMember.UpdateMember(members[i]);
             }
+            builtMembersCount = members.Count;
         }
 
         backgroundTexturesToShow = GetBackgroundImages();

@@ -203,8 +203,8 @@ public class UiEffectIcon : UiBasicView
             return;
         }
 
-        // parameterDefinition is not null-checked here, unlike above.
-        BaseParameter.ElementsVisualisation elementData = parameterDefinition.GetElementVisualisation(effect.ParameterToModify);
+        // Without a parameter definition there is no visualisation data.
+        BaseParameter.ElementsVisualisation elementData = parameterDefinition != null ? parameterDefinition.GetElementVisualisation(effect.ParameterToModify) : null;
         if (elementData != null)
         {
             // The shared effect object itself is changed: its behaviour is forced from the

@@ -115,6 +115,15 @@ public class UiSimplifiedProjectView : UiScrollingElement<UiProjectDefinitionCon
 		Reload();
 	}
 
+	public override void OnDestroy()
+	{
+		base.OnDestroy();
+		if (CurrentProject != null)
+		{
+			CurrentProject.OnStateChange -= SetState;
+		}
+	}
+
 	private bool IsEffectAvailable(ParameterProvider.ParameterMappingType propertyType)
 	{
 		if (CurrentProject == null)

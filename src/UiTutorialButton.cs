@@ -97,6 +97,14 @@ public class UiTutorialButton : MonoBehaviour
         this.LoadReferences();
     }
 
+    private void OnDestroy()
+    {
+        if (this.Tutorials != null)
+        {
+            this.Tutorials.OnTutorialHintChange -= new System.Action<TutorialContainer>(this.OnTutorialHintChange);
+        }
+    }
+
     private void OnTutorialHintChange(TutorialContainer newTutorial)
     {
         if (this.CurrentType == ElementType.NONE)

@@ -401,6 +401,10 @@ public class War : iSaver, ISerializable
 				{
 					CurrentTerrorism = value;
 				}
+				else
+				{
+					CurrentTerrorism.CurrentTerrorismManager = null;
+				}
 			}
 		}
 		// Negotiations are always recreated rather than loaded, and only their cooldown day
@@ -1250,7 +1254,7 @@ public class War : iSaver, ISerializable
 		}
 		GlobalPlayer player = GlobalManager.Instance.Player;
 		// Unlike UpdatePlayerReferences, this can also clear isPlayerWar.
-		isPlayerWar = AttackersLider == player || DefendersLider == player;
+		isPlayerWar = AttackersLider == player || DefendersLider == player || (player != gp && CountryParticipateInThisWar(player));
 		CalculateTravelPossibilities();
 	}
 

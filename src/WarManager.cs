@@ -581,7 +581,7 @@ public class WarManager : MonoBehaviour, iSaver
         {
             for (int i = 0; i < runningWars.Count; i++)
             {
-                if (runningWars[i].Theatre.OperatingProvince == province)
+                if (runningWars[i].Theatre != null && runningWars[i].Theatre.OperatingProvince == province)
                 {
                     return true;
                 }
@@ -957,11 +957,11 @@ public class WarManager : MonoBehaviour, iSaver
 
         for (int i = 0; i < runningWars.Count; i++)
         {
-            // A null war or a war without a theatre stops the whole loop, so wars after it are not
+            // A null war or a war without a theatre is skipped, and the wars after it are still
             // announced.
             if (runningWars[i] == null || runningWars[i].Theatre == null)
             {
-                return;
+                continue;
             }
 
             TheatreOfWar theatre = runningWars[i].Theatre;

@@ -129,7 +129,7 @@ public class UiEventOption : UiBasicView
                 var eventTargets = worldEvent.SelectedTargets;
                 // A single player target is named in the effect; several player targets are not
                 // named here.
-                if (eventTargets != null && eventTargets.Count == 1 && eventTargets[0].TargetPlayer != null)
+                if (eventTargets != null && eventTargets.Count == 1 && eventTargets[0] != null && eventTargets[0].TargetPlayer != null)
                 {
                     if (eventTargets[0].TargetPlayer.NoneExist == false)
                     {
@@ -173,7 +173,8 @@ public class UiEventOption : UiBasicView
 
             // if we dont know target and we are selecting player to act on, we can modify anyone
             icon.extraIcon.SetActive(effects[i].TargetByConditions && CurrentEventOption.IsDoubleTargetOption == false &&
-                (worldEvent.SelectedTargets.Count == 0 || worldEvent.SelectedTargets[0].TargetType == EffectTarget.ETargetType.PLAYER));
+                (worldEvent.SelectedTargets == null || worldEvent.SelectedTargets.Count == 0 ||
+                (worldEvent.SelectedTargets[0] != null && worldEvent.SelectedTargets[0].TargetType == EffectTarget.ETargetType.PLAYER)));
         }
     }
 

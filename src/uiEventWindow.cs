@@ -147,7 +147,7 @@ public class UiEventWindow : UiBaseWindow
 
         // The player's own country is not shown as the main country; currPlayer is cleared so the
         // flag click does nothing.
-        if (currEvent.eventPlayer == GlobalManager.Instance.Player)
+        if (currEvent.eventPlayer == null || currEvent.eventPlayer == GlobalManager.Instance.Player)
         {
             mainCountry.transform.parent.gameObject.SetActive(false);
             currPlayer = null;

@@ -113,6 +113,40 @@ public class MenusTests : IDisposable
     }
 
     [Fact]
+    public void SavedTutorialLoadsBackAndLaterGamesKeepTheirHints()
+    {
+        GamePlayer.OpenMainMenu();
+        UnityEngine.Object.FindObjectOfType<UiStartMenu>().NewGame();
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance.PopupWindow != null && UnityUiRoot.Instance.PopupWindow.IsWindowVisible, "tutorial question");
+        UnityUiRoot.Instance.PopupWindow.ClickYes();
+        GlobalManager gm = GlobalManager.Instance;
+        GamePlayer.RunUntil(() => gm.gameStage == GlobalManager.GameStage.actualyGame, "tutorial started");
+        UiTimeControlView.Instance.PauseTime();
+
+        // Saved and loaded back from the pause menu.
+        UiSaveWindow saveWindow = UnityUiRoot.Instance.SaveWindow;
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        string name = saveWindow.GetComponentInChildren<InputField>(true).text;
+        saveWindow.CreateNewSave();
+        GamePlayer.RunUntil(() => !saveWindow.IsWindowVisible, "save written");
+        UnityUiRoot before = UnityUiRoot.Instance;
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        saveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
+            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+        Assert.True(gm.Scenario.isTutorial);
+
+        // A normal game afterwards still shows its hints.
+        UnityUiRoot.Instance.PauseMenu.QuitToMenu();
+        GamePlayer.WaitForMainMenu();
+        gm = GamePlayer.NewGame("ALPHA");
+        Assert.True(gm.tutorials.EnableTutorials);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void PurchaseIsRefusedByTheStore()
     {
         GamePlayer.OpenMainMenu();

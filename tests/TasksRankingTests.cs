@@ -260,11 +260,16 @@ public class TasksRankingTests : IDisposable
         RunUntil(() => gm.RankingManager.PreviousRanking != null && gm.tasks.ActiveTasks.Count == 1, "ranking ended, task offered");
         string top = gm.RankingManager.PreviousRanking.WinnersDictionary.Keys.Single().Country.id;
         UiTimeControlView.Instance.PauseTime();
+        int daysOfReward = gm.RankingManager.PreviousRanking.Duration;
         UnityUiRoot.Instance.PauseMenu.Show();
         UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
         string name = UnityUiRoot.Instance.SaveWindow.GetComponentInChildren<InputField>(true).text;
         UnityUiRoot.Instance.SaveWindow.CreateNewSave();
         PlayerLoopRunner.RunFrames(5);
+        // The game goes on and the reward's days run down.
+        UiTimeControlView.Instance.FastTime();
+        RunUntil(() => gm.RankingManager.PreviousRanking.Duration < daysOfReward - 5, "days on");
+        UiTimeControlView.Instance.PauseTime();
 
         UnityUiRoot.Instance.PauseMenu.Show();
         UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
@@ -275,6 +280,8 @@ public class TasksRankingTests : IDisposable
         GlobalPlayer winner = gm.RankingManager.PreviousRanking.WinnersDictionary.Keys.Single();
         Assert.Equal(top, winner.Country.id);
         Assert.Equal(before[top] + 20, winner.Economy.Money.IterativeAddedMoneyPerMonth);
+        // The reward keeps the days it had left.
+        Assert.Equal(daysOfReward, gm.RankingManager.PreviousRanking.Duration);
         Assert.Equal("TASK_ROADS", gm.tasks.ActiveTasks.Single().uniqueId);
         Assert.Empty(PlayerLoopRunner.Exceptions);
     }

@@ -72,6 +72,15 @@ public class UiTutorialArrow : MonoBehaviour
         ConnectActions();
     }
 
+    private void OnDestroy()
+    {
+        if (this.Tutorials != null)
+        {
+            this.Tutorials.OnTutorialHintChange -= new System.Action<TutorialContainer>(this.OnTutorialHintChange);
+            this.Tutorials.OnTutorialPageChange -= new System.Action<TutorialPage>(this.OnTutorialPageChange);
+        }
+    }
+
     /// <summary>
     /// timeState cycles through 0 to 2 seconds. pulsingState forms a triangle wave from 0 up to 1
     /// and back to 0, so the scale swings between 1.0 and 1.4; for example, at 1.5 s the scale is

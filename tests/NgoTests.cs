@@ -217,6 +217,44 @@ public class NgoTests : IDisposable
         Assert.Equal(Organization.EOrganizationState.ACTIVE, organization.OrganizationState);
         Assert.Equal(65f, organization.RelationWithPlayer);
         Assert.Equal("NGO_TASK_WATER_FUND", NgoTaskManager.Instance.ActiveNgoTasksDictionary[organization].uniqueId);
+
+        // Saved and loaded while active: the organization's modifier is applied once.
+        SaveAs("Active");
+        LoadSave("Active");
+        Assert.Single(gm.Player.EconomyControl.DynamicModificator, m => m.EffectName == "Clean Water League");
+
+        // Saved while ignored: the saved relation comes back, though it is above the current one.
+        NgoManager.Instance.IgnoreOrganization("ORG_WATER");
+        float ignoredRelation = organization.RelationWithPlayer;
+        SaveAs("Ignored");
+        organization.RelationWithPlayer -= 15;
+        LoadSave("Ignored");
+        Assert.Equal(Organization.EOrganizationState.IGNORED, organization.OrganizationState);
+        Assert.Equal(ignoredRelation, organization.RelationWithPlayer);
         Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    /// <summary>Pauses the calendar and saves the running game under the name typed in the save window.</summary>
+    static void SaveAs(string name)
+    {
+        UiTimeControlView.Instance.PauseTime();
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        UiSaveWindow saveWindow = UnityUiRoot.Instance.SaveWindow;
+        saveWindow.GetComponentInChildren<InputField>(true).text = name;
+        saveWindow.CreateNewSave();
+        GamePlayer.RunUntil(() => !saveWindow.IsWindowVisible, "save written " + name);
+    }
+
+    /// <summary>Loads the save from the load window and waits for the game to run again.</summary>
+    static void LoadSave(string name)
+    {
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        UiSaveEntry row = UnityUiRoot.Instance.SaveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single(r => r.CurrentSave.FileName == name);
+        UnityUiRoot before = UnityUiRoot.Instance;
+        row.LoadSaveEntry();
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
+            && GlobalManager.Instance.gameStage == GlobalManager.GameStage.actualyGame, "loaded " + name);
     }
 }

@@ -199,6 +199,15 @@ public class BlockTests : IDisposable
         Assert.Equal(BlockIntergrator.State.cooldown, integrator.CurrState);
         Assert.Equal(needed, block.MinimumNeededRelation);
         Assert.Equal(0f, beta.Economy.GDP.GdpFromBlockIntegrationModifier);
+        // A game saved in the cooldown and loaded back ends it as well.
+        string save = SaveTests.SaveFromPauseMenu();
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        SaveTests.Rows().Single(r => r.CurrentSave.FileName == save).LoadSaveEntry();
+        SaveTests.WaitForLoadedGame(gm);
+        integrator = gm.blocks.Integrators.Single();
+        Assert.Equal(BlockIntergrator.State.cooldown, integrator.CurrState);
+        UiTimeControlView.Instance.FastTime();
         RunDays(gm.blocks.cooldownAfterIntegratorEnd + 1);
         Assert.Equal(BlockIntergrator.State.ready, integrator.CurrState);
         Assert.Empty(PlayerLoopRunner.Exceptions);

@@ -29,7 +29,7 @@ public class SaveTests : IDisposable
     static UiSaveWindow SaveWindow { get { return UnityUiRoot.Instance.SaveWindow; } }
 
     /// <summary>The pause menu's Save, the default name kept, Save pressed; returns the file name.</summary>
-    static string SaveFromPauseMenu()
+    internal static string SaveFromPauseMenu()
     {
         UnityUiRoot.Instance.PauseMenu.Show();
         UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
@@ -40,13 +40,13 @@ public class SaveTests : IDisposable
     }
 
     /// <summary>The rows the save window shows now.</summary>
-    static UiSaveEntry[] Rows()
+    internal static UiSaveEntry[] Rows()
     {
         return SaveWindow.GetComponentsInChildren<UiSaveEntry>(false);
     }
 
     /// <summary>Runs until the game scene is loaded again (through the empty scene) and the game runs.</summary>
-    static void WaitForLoadedGame(GlobalManager gm)
+    internal static void WaitForLoadedGame(GlobalManager gm)
     {
         UnityUiRoot before = UnityUiRoot.Instance;
         GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before

@@ -80,11 +80,21 @@ public class BuildingsFundingTests : IDisposable
         Assert.Equal(ap - 1, player.ActionPoints.ParameterValue);
         Assert.Equal(available - 4, player.Economy.NaturalResources.AvailableResources);
         Assert.NotNull(BuildingNotification());
+        // The refund view is opened from the notification and left open while the mine is built.
+        BuildingNotification().ExecuteAction();
+        UiProvinceBuildingWindow window = UnityUiRoot.Instance.ProvinceBuildingWindow;
+        Assert.True(window.IsWindowVisible);
 
         RunDays(6);
         Assert.True(province.IsBuildingActive("MINE"));
         Assert.Empty(province.BuildingProcessList);
         Assert.Equal(provinceResources + 10, province.Resources);
+        // A refund confirmed after the mine was built gives nothing back.
+        int moneyBuilt = player.Economy.Money.ParameterValue;
+        int availableBuilt = player.Economy.NaturalResources.AvailableResources;
+        window.ConfirmRefundButton();
+        Assert.Equal(moneyBuilt, player.Economy.Money.ParameterValue);
+        Assert.Equal(availableBuilt, player.Economy.NaturalResources.AvailableResources);
         Assert.Equal("Mine built in " + province.Prov.interialName, UnityUiRoot.Instance.PopupWindow.CurrentPopup.Description);
         // A built mine is no longer offered in that province.
         UnityUiRoot.Instance.PopupWindow.ClickOk();

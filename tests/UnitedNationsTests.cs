@@ -179,6 +179,59 @@ public class UnitedNationsTests : IDisposable
     }
 
     [Fact]
+    public void CancelVoteOnAnAiResolutionStaysThePlayersAfterLoadingAndCanBeWithdrawn()
+    {
+        GlobalManager gm = StartGame();
+        ResolutionsManager un = gm.resolutionsManager;
+        GlobalPlayer alpha = gm.Player, beta = Player("BETA");
+        alpha.BadBoy.ParameterValue = 10;
+        un.AvailableResolutions[1].ProposeProbability.ProposeProbability.ForEach(r => r.Value = 1f);
+        un.AvailableResolutions[1].ProposeProbability.CancelProbability.ForEach(r => r.Value = 0f);
+        un.AiProposeProbabilityBySupport = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+        RunDaysUntil(() => un.ApprovedResolutions.Count > 0, "AI resolution approved");
+        ResolutionProposition resolution = un.ApprovedResolutions.Single();
+        Assert.Equal(beta, resolution.Proposer);
+        UiPopup popup = UnityUiRoot.Instance.PopupWindow;
+        if (popup.IsWindowVisible) popup.ClickOk();
+
+        // Alpha asks to cancel Beta's resolution: the cancel vote is Alpha's.
+        UiUnitedNationWindow window = UnityUiRoot.Instance.UnityNationsWindow;
+        window.Show();
+        PlayerLoopRunner.RunFrames(3);
+        window.ActiveList.ResolutionsSlots[0].SelectMe();
+        UnityEngine.Object.FindObjectOfType<UiUNCurrentActiveResolution>().CloseResolution();
+        popup.ClickYes();
+        Assert.Same(resolution, un.GetPropositionFromPlayer(alpha));
+
+        // Saved and loaded, the cancel vote is still Alpha's, not Beta's.
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
+        UnityUiRoot.Instance.SaveWindow.CreateNewSave();
+        GamePlayer.RunUntil(() => !UnityUiRoot.Instance.SaveWindow.IsWindowVisible, "save written");
+        UnityUiRoot before = UnityUiRoot.Instance;
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        UnityUiRoot.Instance.SaveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single().LoadSaveEntry();
+        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
+            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+        un = gm.resolutionsManager;
+        ResolutionProposition cancelVote = un.GetPropositionFromPlayer(gm.Player);
+        Assert.NotNull(cancelVote);
+        Assert.True(cancelVote.VoteForCancel);
+        Assert.Null(un.GetPropositionFromPlayer(Player("BETA")));
+
+        // Alpha withdraws it from the voting panel: the vote is gone.
+        window = UnityUiRoot.Instance.UnityNationsWindow;
+        window.Show();
+        PlayerLoopRunner.RunFrames(3);
+        window.VotingList.ResolutionsSlots[0].SelectMe();
+        UnityEngine.Object.FindObjectOfType<UiUNCurrentVotingResolution>().CancelProposition();
+        UnityUiRoot.Instance.PopupWindow.ClickYes();
+        Assert.Empty(un.CurrentPropositions);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void AiMemberProposesAgainstTheWarmongerAndTheNewCouncilIsAnnounced()
     {
         GlobalManager gm = StartGame();

@@ -172,6 +172,20 @@ public class ProgramsTests : IDisposable
     }
 
     [Fact]
+    public void FailedIndustryProgramEndsWithoutAnError()
+    {
+        GlobalManager gm = StartAlpha();
+        GlobalPlayer player = gm.Player;
+        gm.programs.GetProgram(Program.ProgramType.industryToProduction).ChanceToFail = 100;
+
+        gm.programs.ShowProgramWindow(player, null, Program.ProgramType.industryToProduction);
+        UnityUiRoot.Instance.ProgramWindow.Confirm();
+        GamePlayer.RunUntil(() => !player.Programs.IsProgramRunning(null, Program.ProgramType.industryToProduction), "industry program done");
+        Assert.Equal(IndustryLevel.Type.Agriculture, player.Economy.CurrentIndustryLevel.type);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void UniqueProjectClaimedByAnotherNationIsRefunded()
     {
         GlobalManager gm = StartAlpha();

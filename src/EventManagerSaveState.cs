@@ -167,7 +167,8 @@ public class EventManagerSaveState : ISerializable
 		{
 			EventToShow eventToShow = new EventToShow();
 			eventToShow.DeserializeMe(type, i, info);
-			list.Add(eventToShow);
+			if(eventToShow.CurrentEvent != null)
+				list.Add(eventToShow);
 		}
 	}
 
@@ -184,7 +185,8 @@ public class EventManagerSaveState : ISerializable
 		{
 			EventToShow eventToShow = new EventToShow();
 			eventToShow.LoadObject(reader);
-			list.Add(eventToShow);
+			if(eventToShow.CurrentEvent != null)
+				list.Add(eventToShow);
 		}
 	}
 

@@ -1,3 +1,4 @@
+using deVoid.UIFramework;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -604,7 +604,7 @@ public class RelationMod: iSaver, ISerializable
         get
         {
             // Полное значение всех отношений
-            float relation = 50f;
+            float relation = RelationManager.BASE_RELATION;
 
             for(int i = 0; i < this.mods.Count; i++)
             {
@@ -619,7 +619,7 @@ public class RelationMod: iSaver, ISerializable
 
             // Clamping means several large negative modifiers all give 0, so pairs at the floor
             // cannot be ranked against each other.
-            return Mathf.Clamp (relation, 0.0f, 100.0f);
+            return Mathf.Clamp (relation, RelationManager.MIN_RELATION, RelationManager.MAX_RELATION);
         }
         set
         {

@@ -30,9 +30,9 @@ public class UiCircleStartSpyOperation : UiCircleMenuButton {
 
 	public int ProgramToStartId {
 		get {
-			// Spy operation ids are offset by 1500 from the program type value, e.g. type 3 gives
-			// id 1503.
-			return 1500 + (int)programToStart;
+			// Spy operation ids are offset by ProgramManager.SpyOpertionOffset (1500) from the program
+			// type value, e.g. type 3 gives id 1503.
+			return ProgramManager.SpyOpertionOffset + (int)programToStart;
 		}
 	}
 

@@ -60,7 +60,7 @@ public class ProgramManager : MonoBehaviour, iSaver
 
     public event Action<ProjectDefinition, GlobalPlayer> OnUniqueProjectImplemented;
 
-    [Header("SpyDisableStock HACK [mantis request 0005988]")]
+    [Header("SpyDisableStock HACK")]
     [SerializeField]
     private string spyDisableStockSuccessKey = string.Empty;
 

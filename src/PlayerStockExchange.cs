@@ -198,9 +198,9 @@ public class PlayerStockExchange : BaseParameter
 			// value is lost. StockSlots is null in the parameterless constructor and the
 			// deserialization constructor until the slot list is rebuilt, so no resizing runs
 			// there.
-			bool flag = value != additionalMemberSlots && StockSlots != null;
+			bool slotsChanged = value != additionalMemberSlots && StockSlots != null;
 			additionalMemberSlots = value;
-			if (flag)
+			if (slotsChanged)
 			{
 				// Members are trimmed or slots added to match the new amount first; only then can
 				// surplus empty slots be dropped without touching occupied ones.
@@ -286,10 +286,10 @@ public class PlayerStockExchange : BaseParameter
 			{
 				return 0;
 			}
-			int num = RawScoreIncome + GetScoreFromWorldEconomySituation();
+			int scoreIncome = RawScoreIncome + GetScoreFromWorldEconomySituation();
 			// Example: raw 40 plus world-economy bonus 10, with multiplier 1.25, gives ceil(62.5)
 			// = 63.
-			return Mathf.CeilToInt((float)num * GlobalManager.Instance.Countries.ScoreTimelineMultiplier);
+			return Mathf.CeilToInt((float)scoreIncome * GlobalManager.Instance.Countries.ScoreTimelineMultiplier);
 		}
 	}
 
@@ -302,8 +302,8 @@ public class PlayerStockExchange : BaseParameter
 				return 0;
 			}
 			// The sum can go negative through the modifiers; it is shown as zero in that case.
-			int num = RawMoneyIncome + GetMoneyFromModifiers() + GetMoneyFromEconomyFreedom() + GetMoneyFromPersonalFreedom() + GetMoneyFromWorldEconomySituation();
-			return (num > 0) ? num : 0;
+			int moneyIncome = RawMoneyIncome + GetMoneyFromModifiers() + GetMoneyFromEconomyFreedom() + GetMoneyFromPersonalFreedom() + GetMoneyFromWorldEconomySituation();
+			return (moneyIncome > 0) ? moneyIncome : 0;
 		}
 	}
 
@@ -512,8 +512,8 @@ public class PlayerStockExchange : BaseParameter
 		MoneyIncomeModifier = info.GetSingle("MONEY_INCOME_MODIFIER");
 		MoneyIncomeSpyModifier = info.GetSingle("MONEY_INCOME_SPY_MODIFIER");
 		StockSlots = new List<StockExchangeMemberSlot>();
-		int num = (int)info.GetValue("SLOTS_COUNT", typeof(int));
-		for (int i = 0; i < num; i++)
+		int slotCount = (int)info.GetValue("SLOTS_COUNT", typeof(int));
+		for (int i = 0; i < slotCount; i++)
 		{
 			StockExchangeMemberSlot stockExchangeMemberSlot = (StockExchangeMemberSlot)info.GetValue(string.Format(STOCK_SLOT, i.ToString()), typeof(StockExchangeMemberSlot));
 			if (stockExchangeMemberSlot != null)
@@ -521,9 +521,9 @@ public class PlayerStockExchange : BaseParameter
 				StockSlots.Add(stockExchangeMemberSlot);
 			}
 		}
-		int num2 = (int)info.GetValue("MEMBERS_COUNT", typeof(int));
+		int memberCount = (int)info.GetValue("MEMBERS_COUNT", typeof(int));
 		Members = new List<StockExchangeMember>();
-		for (int j = 0; j < num2; j++)
+		for (int j = 0; j < memberCount; j++)
 		{
 			StockExchangeMember stockExchangeMember = new StockExchangeMember();
 			stockExchangeMember.DeserializeMe(j, info);
@@ -546,9 +546,9 @@ public class PlayerStockExchange : BaseParameter
 
 	public void RemoveFromAllStockExchange()
 	{
-		for (int num = StockExchangeParticipation.Count - 1; num >= 0; num--)
+		for (int i = StockExchangeParticipation.Count - 1; i >= 0; i--)
 		{
-			StockExchangeMember stockExchangeMember = StockExchangeParticipation[num];
+			StockExchangeMember stockExchangeMember = StockExchangeParticipation[i];
 			stockExchangeMember.CurrentStockExchange.RemoveMember(Owner, ignoreCooldown: true);
 		}
 	}
@@ -561,22 +561,22 @@ public class PlayerStockExchange : BaseParameter
 		info.AddValue("ATTRACTION_FACTOR_MODIFIER_MEMBERS", AttractionFactorModifierForMembers);
 		info.AddValue("MONEY_INCOME_MODIFIER", MoneyIncomeModifier);
 		info.AddValue("MONEY_INCOME_SPY_MODIFIER", MoneyIncomeSpyModifier);
-		int count = StockSlots.Count;
-		info.AddValue("SLOTS_COUNT", count);
-		for (int i = 0; i < count; i++)
+		int slotCount = StockSlots.Count;
+		info.AddValue("SLOTS_COUNT", slotCount);
+		for (int i = 0; i < slotCount; i++)
 		{
 			info.AddValue(string.Format(STOCK_SLOT, i.ToString()), StockSlots[i]);
 		}
-		int count2 = Members.Count;
-		info.AddValue("MEMBERS_COUNT", count2);
-		for (int j = 0; j < count2; j++)
+		int memberCount = Members.Count;
+		info.AddValue("MEMBERS_COUNT", memberCount);
+		for (int j = 0; j < memberCount; j++)
 		{
 			StockExchangeMember stockExchangeMember = Members[j];
 			stockExchangeMember.SerializeMe(j, info);
 		}
-		int count3 = embargoList.Count;
-		info.AddValue("EMBARGO_COUNT", count3);
-		for (int k = 0; k < count3; k++)
+		int embargoCount = embargoList.Count;
+		info.AddValue("EMBARGO_COUNT", embargoCount);
+		for (int k = 0; k < embargoCount; k++)
 		{
 			PlayerStockExchange playerStockExchange = embargoList[k];
 			info.AddValue(string.Format(EMBARGO_PLAYER, k.ToString()), playerStockExchange.Owner.ID);
@@ -596,8 +596,8 @@ public class PlayerStockExchange : BaseParameter
 		MoneyIncomeModifier = reader.ReadSingle();
 		MoneyIncomeSpyModifier = reader.ReadSingle();
 		StockSlots = new List<StockExchangeMemberSlot>();
-		int num = reader.ReadInt32();
-		for (int i = 0; i < num; i++)
+		int slotCount = reader.ReadInt32();
+		for (int i = 0; i < slotCount; i++)
 		{
 			StockExchangeMemberSlot stockExchangeMemberSlot = new StockExchangeMemberSlot();
 			stockExchangeMemberSlot.LoadObject(reader);
@@ -606,18 +606,18 @@ public class PlayerStockExchange : BaseParameter
 				StockSlots.Add(stockExchangeMemberSlot);
 			}
 		}
-		int num2 = reader.ReadInt32();
+		int memberCount = reader.ReadInt32();
 		Members = new List<StockExchangeMember>();
-		for (int j = 0; j < num2; j++)
+		for (int j = 0; j < memberCount; j++)
 		{
 			StockExchangeMember stockExchangeMember = new StockExchangeMember();
 			stockExchangeMember.LoadObject(reader);
 			Members.Add(stockExchangeMember);
 		}
-		int num3 = reader.ReadInt32();
+		int embargoCount = reader.ReadInt32();
 		CountriesProvider countries = GlobalManager.Instance.Countries;
 		embargoList.Clear();
-		for (int k = 0; k < num3; k++)
+		for (int k = 0; k < embargoCount; k++)
 		{
 			int playerId = reader.ReadInt32();
 			GlobalPlayer playerFromId = countries.GetPlayerFromId(playerId);
@@ -636,22 +636,22 @@ public class PlayerStockExchange : BaseParameter
 		writer.Write(AttractionFactorModifierForMembers);
 		writer.Write(MoneyIncomeModifier);
 		writer.Write(MoneyIncomeSpyModifier);
-		int count = StockSlots.Count;
-		writer.Write(count);
-		for (int i = 0; i < count; i++)
+		int slotCount = StockSlots.Count;
+		writer.Write(slotCount);
+		for (int i = 0; i < slotCount; i++)
 		{
 			StockSlots[i].SaveObject(writer);
 		}
-		int count2 = Members.Count;
-		writer.Write(count2);
-		for (int j = 0; j < count2; j++)
+		int memberCount = Members.Count;
+		writer.Write(memberCount);
+		for (int j = 0; j < memberCount; j++)
 		{
 			StockExchangeMember stockExchangeMember = Members[j];
 			stockExchangeMember.SaveObject(writer);
 		}
-		int count3 = embargoList.Count;
-		writer.Write(count3);
-		for (int k = 0; k < count3; k++)
+		int embargoCount = embargoList.Count;
+		writer.Write(embargoCount);
+		for (int k = 0; k < embargoCount; k++)
 		{
 			PlayerStockExchange playerStockExchange = embargoList[k];
 			writer.Write(playerStockExchange.Owner.ID);
@@ -733,28 +733,28 @@ public class PlayerStockExchange : BaseParameter
 		{
 			return;
 		}
-		bool flag = false;
-		bool flag2 = Owner == GlobalManager.Instance.Player;
+		bool anyDegraded = false;
+		bool isLocalPlayerExchange = Owner == GlobalManager.Instance.Player;
 		NotificationCenter notificationCenter = GlobalManager.Instance.notificationCenter;
-		LanguageManager instance = LanguageManager.Instance;
-		string value = instance.GetValue(StockManager.TextOnMemberDegrade);
-		for (int num = Members.Count - 1; num >= 0; num--)
+		LanguageManager languageManager = LanguageManager.Instance;
+		string degradeText = languageManager.GetValue(StockManager.TextOnMemberDegrade);
+		for (int i = Members.Count - 1; i >= 0; i--)
 		{
-			StockExchangeMember stockExchangeMember = Members[num];
+			StockExchangeMember stockExchangeMember = Members[i];
 			if (stockExchangeMember != null)
 			{
 				// The owner's own membership never degrades.
 				if (!(stockExchangeMember.PlayerMember == Owner))
 				{
 					bool degraded = stockExchangeMember.HandleDegrade();
-					if (!flag && degraded)
+					if (!anyDegraded && degraded)
 					{
-						flag = true;
+						anyDegraded = true;
 					}
-					if (flag2 && degraded)
+					if (isLocalPlayerExchange && degraded)
 					{
 						string interialName = stockExchangeMember.PlayerMember.Country.interialName;
-						HintNotification notification = new HintNotification(value, interialName, string.Empty);
+						HintNotification notification = new HintNotification(degradeText, interialName, string.Empty);
 						notification.DontNeedLocalization = true;
 						notificationCenter.PushNotification(notification);
 					}
@@ -763,7 +763,7 @@ public class PlayerStockExchange : BaseParameter
 		}
 		// Only the local player's exchange is recalculated here; other exchanges keep their
 		// estimate until their next update.
-		if (flag2)
+		if (isLocalPlayerExchange)
 		{
 			RecalculateIncome(addIncomeToMembers: false);
 		}
@@ -805,11 +805,11 @@ public class PlayerStockExchange : BaseParameter
 		int addMemberApCost = StockManager.AddMemberApCost;
 		// The owner joins its own exchange at no action-point cost; anyone else costs
 		// AddMemberApCost, charged only after every check below has passed.
-		bool flag = newMember == Owner || Owner.ActionPoints.ParameterValue >= addMemberApCost;
+		bool canPayApCost = newMember == Owner || Owner.ActionPoints.ParameterValue >= addMemberApCost;
 		StockExchangeMemberSlot availableSlot = GetAvailableSlot();
 		// No change is made if the player is null, no slot is free, action points are short, the
 		// member cap is reached, or the player is already a member.
-		if (!(newMember != null) || availableSlot == null || !flag || Members.Count >= MemberSlotsAmount || GetMember(newMember) != null)
+		if (!(newMember != null) || availableSlot == null || !canPayApCost || Members.Count >= MemberSlotsAmount || GetMember(newMember) != null)
 		{
 			return;
 		}
@@ -829,10 +829,10 @@ public class PlayerStockExchange : BaseParameter
 			if (newMember.IsHumanPlayer)
 			{
 				NotificationCenter notificationCenter = GlobalManager.Instance.notificationCenter;
-				LanguageManager instance = LanguageManager.Instance;
+				LanguageManager languageManager = LanguageManager.Instance;
 				string interialName = Owner.Country.interialName;
-				string value = instance.GetValue(notificationCenter.HintsLocalizationKeys.PlayerInvitedUsToStockExchange);
-				HintNotification notification = new HintNotification(value, interialName, string.Empty);
+				string invitedText = languageManager.GetValue(notificationCenter.HintsLocalizationKeys.PlayerInvitedUsToStockExchange);
+				HintNotification notification = new HintNotification(invitedText, interialName, string.Empty);
 				notification.DontNeedLocalization = true;
 				notificationCenter.PushNotification(notification);
 			}
@@ -919,13 +919,13 @@ public class PlayerStockExchange : BaseParameter
 
 	public bool HaveResourcesToOpenStockExchange()
 	{
-		StockExchangeManager instance = StockExchangeManager.Instance;
-		return Owner.ActionPoints.ParameterValue >= instance.ImplementationAPCost;
+		StockExchangeManager stockExchangeManager = StockExchangeManager.Instance;
+		return Owner.ActionPoints.ParameterValue >= stockExchangeManager.ImplementationAPCost;
 	}
 
 	public void OpenStockExchange(bool openOnStart, bool showNotification = true)
 	{
-		StockExchangeManager instance = StockExchangeManager.Instance;
+		StockExchangeManager stockExchangeManager = StockExchangeManager.Instance;
 		// Opening needs the required projects and the upgrade action points, as
 		// CanOpenStockExchange checks. Unless it opens at game start, it also needs the
 		// implementation action points and charges them together with the money cost. Money is not
@@ -934,8 +934,8 @@ public class PlayerStockExchange : BaseParameter
 		{
 			if (!openOnStart)
 			{
-				Owner.Economy.Money.ParameterValue -= instance.ImplementationMoneyCost;
-				Owner.ActionPoints.ParameterValue -= instance.ImplementationAPCost;
+				Owner.Economy.Money.ParameterValue -= stockExchangeManager.ImplementationMoneyCost;
+				Owner.ActionPoints.ParameterValue -= stockExchangeManager.ImplementationAPCost;
 			}
 			IsStockExchangeOpen = true;
 			// The owner is added as its own member, taking the extra slot counted in
@@ -944,25 +944,25 @@ public class PlayerStockExchange : BaseParameter
 			StockManager.AddStockExchangeToList(this);
 			CalculateEstimatedIncome();
 			GlobalManager.Instance.relations.UpdateRelationsAfterChangeStockExchange(Owner);
-			LanguageManager instance2 = LanguageManager.Instance;
+			LanguageManager languageManager = LanguageManager.Instance;
 			string interialName = Owner.Country.interialName;
-			string text = string.Format(instance2.GetValue(StockManager.HintStockExchangeOpenByPlayer), interialName);
+			string text = string.Format(languageManager.GetValue(StockManager.HintStockExchangeOpenByPlayer), interialName);
 			if (showNotification)
 			{
 				HintNotification notification = new HintNotification(text, interialName, string.Empty);
 				notification.DontNeedLocalization = true;
 				GlobalManager.Instance.notificationCenter.PushNotification(notification);
-				string value = instance2.GetValue("STOCK_EXCHANGE");
-				string popupDescription = string.Format(instance2.GetValue(StockManager.PopupStockExchangeOpenByPlayer), interialName);
-				string value2 = instance2.GetValue("FOCUS");
+				string stockExchangeTitle = languageManager.GetValue("STOCK_EXCHANGE");
+				string popupDescription = string.Format(languageManager.GetValue(StockManager.PopupStockExchangeOpenByPlayer), interialName);
+				string focusText = languageManager.GetValue("FOCUS");
 				// A popup that can move the camera to the opened exchange is shown only when an AI
 				// nation opens one; a human opening gets a sound instead.
 				if (!Owner.IsHumanPlayer)
 				{
-					UiWindowsManager.PopupDescription popup = new UiWindowsManager.PopupDescription(value, popupDescription, null, delegate
+					UiWindowsManager.PopupDescription popup = new UiWindowsManager.PopupDescription(stockExchangeTitle, popupDescription, null, delegate
 					{
 						ScrollToMember(Owner);
-					}, displayAsNotification: false, fromNotification: true, null, UiPopupSetupManager.PopupType.stockOpen, null, value2);
+					}, displayAsNotification: false, fromNotification: true, null, UiPopupSetupManager.PopupType.stockOpen, null, focusText);
 					GlobalManager.Instance.notificationCenter.PushNotification(new PopupNotification(popup, GameNotificationCategory.POPUPS));
 				}
 				else
@@ -995,16 +995,16 @@ public class PlayerStockExchange : BaseParameter
 		{
 			// Members are walked from the end because RemoveMember removes from this list; null
 			// entries are dropped directly.
-			for (int num = Members.Count - 1; num >= 0; num--)
+			for (int i = Members.Count - 1; i >= 0; i--)
 			{
-				StockExchangeMember stockExchangeMember = Members[num];
+				StockExchangeMember stockExchangeMember = Members[i];
 				if (stockExchangeMember != null)
 				{
 					RemoveMember(stockExchangeMember.PlayerMember, ignoreCooldown: true);
 				}
 				else
 				{
-					Members.RemoveAt(num);
+					Members.RemoveAt(i);
 				}
 			}
 			IsStockExchangeOpen = false;
@@ -1058,8 +1058,8 @@ public class PlayerStockExchange : BaseParameter
 	public int GetAvailableSpaceForSelection()
 	{
 		int availableSlotNumber = GetAvailableSlotNumber();
-		int num = Owner.ActionPoints.ParameterValue / StockManager.AddMemberApCost;
-		availableSlotNumber = Mathf.Clamp(availableSlotNumber, 0, num);
+		int affordableSlots = Owner.ActionPoints.ParameterValue / StockManager.AddMemberApCost;
+		availableSlotNumber = Mathf.Clamp(availableSlotNumber, 0, affordableSlots);
 		return availableSlotNumber;
 	}
 
@@ -1153,8 +1153,7 @@ public class PlayerStockExchange : BaseParameter
 			// lower bound.
 			bool canUpgrade = member.UpgradeLevel < StockManager.NumberOfMemberUpgrades;
 			bool hasActionPoints = Owner.ActionPoints.ParameterValue >= StockManager.ActionPointsToUpgradeMember;
-			bool flag = canUpgrade && hasActionPoints;
-			if (flag)
+			if (canUpgrade && hasActionPoints)
 			{
 				member.UpgradeLevel++;
 				Owner.ActionPoints.ParameterValue -= StockManager.ActionPointsToUpgradeMember;
@@ -1196,21 +1195,21 @@ public class PlayerStockExchange : BaseParameter
 			RawScoreIncome = 0;
 			RawMoneyIncome = 0;
 			float gdpPercentageToScore = StockManager.GdpPercentageToScore;
-			float num = 0f;
-			for (int num2 = Members.Count - 1; num2 >= 0; num2--)
+			float totalMoneyIncome = 0f;
+			for (int i = Members.Count - 1; i >= 0; i--)
 			{
-				StockExchangeMember stockExchangeMember = Members[num2];
+				StockExchangeMember stockExchangeMember = Members[i];
 				float globalParticipationPercentage = stockExchangeMember.GlobalParticipationPercentage;
 				int moneyIncome = Mathf.Clamp(stockExchangeMember.IncomeFromMember, 0, int.MaxValue);
 				int scoreIncome = Mathf.Clamp(Mathf.CeilToInt(globalParticipationPercentage * gdpPercentageToScore), 0, int.MaxValue);
 				RawScoreIncome += scoreIncome;
 				RawMoneyIncome += moneyIncome;
-				num += (float)moneyIncome;
+				totalMoneyIncome += (float)moneyIncome;
 			}
 			int worldGDP = StockManager.WorldGDP;
 			if (worldGDP != 0)
 			{
-				WorldGdpCoverage = num / (float)worldGDP;
+				WorldGdpCoverage = totalMoneyIncome / (float)worldGDP;
 			}
 			else
 			{
@@ -1221,8 +1220,8 @@ public class PlayerStockExchange : BaseParameter
 
 	public int GetMoneyFromWorldEconomySituation()
 	{
-		float num = GlobalEconomy.WorldGrow * StockManager.WorldEconomySituationToIncome;
-		return Mathf.FloorToInt((float)RawMoneyIncome * num);
+		float multiplier = GlobalEconomy.WorldGrow * StockManager.WorldEconomySituationToIncome;
+		return Mathf.FloorToInt((float)RawMoneyIncome * multiplier);
 	}
 
 	public int GetMoneyFromOrganizations(float modifierValue)
@@ -1237,29 +1236,29 @@ public class PlayerStockExchange : BaseParameter
 	/// </summary>
 	public int GetMoneyFromModifiers()
 	{
-		int num = Mathf.FloorToInt((MoneyIncomeModifier + NgoMoneyIncomeModifier) * (float)RawMoneyIncome);
-		return num + Mathf.FloorToInt(MoneyIncomeSpyModifier * (float)RawMoneyIncome);
+		int modifierIncome = Mathf.FloorToInt((MoneyIncomeModifier + NgoMoneyIncomeModifier) * (float)RawMoneyIncome);
+		return modifierIncome + Mathf.FloorToInt(MoneyIncomeSpyModifier * (float)RawMoneyIncome);
 	}
 
 	public int GetMoneyFromEconomyFreedom()
 	{
-		float num = StockManager.EconomicFreedomIncomeModifier.Evaluate(Owner.EconomyControl.ParameterValueClamped);
-		return Mathf.FloorToInt(num * (float)RawMoneyIncome);
+		float freedomModifier = StockManager.EconomicFreedomIncomeModifier.Evaluate(Owner.EconomyControl.ParameterValueClamped);
+		return Mathf.FloorToInt(freedomModifier * (float)RawMoneyIncome);
 	}
 
 	public int GetMoneyFromPersonalFreedom()
 	{
 		// Personal freedom is read through the same curve as economic freedom, with the control
 		// value as input.
-		float num = StockManager.EconomicFreedomIncomeModifier.Evaluate(Owner.Control.ParameterValueClamped);
-		return Mathf.FloorToInt(num * (float)RawMoneyIncome);
+		float freedomModifier = StockManager.EconomicFreedomIncomeModifier.Evaluate(Owner.Control.ParameterValueClamped);
+		return Mathf.FloorToInt(freedomModifier * (float)RawMoneyIncome);
 	}
 
 	public int GetScoreFromWorldEconomySituation()
 	{
 		int rawScoreIncome = RawScoreIncome;
-		float num = GlobalEconomy.WorldGrow * StockManager.WorldEconomySituationToScoreIncome;
-		return Mathf.FloorToInt((float)rawScoreIncome * num);
+		float multiplier = GlobalEconomy.WorldGrow * StockManager.WorldEconomySituationToScoreIncome;
+		return Mathf.FloorToInt((float)rawScoreIncome * multiplier);
 	}
 
 	public void ManageStockExchangeListeners(IMembersListChanged listener, bool addNew = true)
@@ -1304,15 +1303,15 @@ public class PlayerStockExchange : BaseParameter
 
 	public int GetAvailableSlotNumber()
 	{
-		int num = 0;
+		int availableSlots = 0;
 		for (int i = 0; i < StockSlots.Count; i++)
 		{
 			if (StockSlots[i].CurrentMember == null && StockSlots[i].Cooldown <= 0)
 			{
-				num++;
+				availableSlots++;
 			}
 		}
-		return num;
+		return availableSlots;
 	}
 
 	/// <summary>
@@ -1381,13 +1380,13 @@ public class PlayerStockExchange : BaseParameter
 	protected void ClearUnwantedStockSlots()
 	{
 		int count = StockSlots.Count;
-		int num = count - MemberSlotsAmount;
-		for (int i = 0; i < num; i++)
+		int surplusSlots = count - MemberSlotsAmount;
+		for (int i = 0; i < surplusSlots; i++)
 		{
-			int num2 = StockSlots.FindIndex((StockExchangeMemberSlot slot) => slot.CurrentMember == null);
-			if (num2 > -1 && StockSlots.Count > num2)
+			int emptySlotIndex = StockSlots.FindIndex((StockExchangeMemberSlot slot) => slot.CurrentMember == null);
+			if (emptySlotIndex > -1 && StockSlots.Count > emptySlotIndex)
 			{
-				StockSlots.RemoveAt(num2);
+				StockSlots.RemoveAt(emptySlotIndex);
 			}
 		}
 	}
@@ -1400,41 +1399,42 @@ public class PlayerStockExchange : BaseParameter
 	protected void CalculateMembersList(bool notifyListeners = true)
 	{
 		Members.Sort(ComparePlayersGDP);
-		// Positive num is how many members exceed the slot limit; positive num2 is how many slots
-		// are missing. Example: 7 members, 5 allowed, 6 slots gives num 2 and num2 -1.
-		int num = Members.Count - MemberSlotsAmount;
-		int num2 = MemberSlotsAmount - StockSlots.Count;
-		if (num > 0)
+		// Positive excessMembers is how many members exceed the slot limit; positive missingSlots is
+		// how many slots are missing. Example: 7 members, 5 allowed, 6 slots gives excessMembers 2
+		// and missingSlots -1.
+		int excessMembers = Members.Count - MemberSlotsAmount;
+		int missingSlots = MemberSlotsAmount - StockSlots.Count;
+		if (excessMembers > 0)
 		{
-			int num3 = 0;
-			for (int num4 = Members.Count - 1; num4 >= 0; num4--)
+			int removedCount = 0;
+			for (int i = Members.Count - 1; i >= 0; i--)
 			{
-				if (num3 >= num)
+				if (removedCount >= excessMembers)
 				{
 					break;
 				}
-				StockExchangeMember stockExchangeMember = Members[num4];
+				StockExchangeMember stockExchangeMember = Members[i];
 				if (stockExchangeMember == null)
 				{
-					Members.RemoveAt(num4);
-					num3++;
+					Members.RemoveAt(i);
+					removedCount++;
 				}
 				else if (stockExchangeMember.PlayerMember != Owner)
 				{
-					Members.RemoveAt(num4);
+					Members.RemoveAt(i);
 					// A cut member's slot is removed along with it, not emptied, so the slot list
 					// shrinks together with the member list.
 					StockSlots.Remove(stockExchangeMember.MemberSlot);
 					// The member also has to leave the other nation's participation list, or that
 					// nation would still count itself a member here.
 					stockExchangeMember.PlayerMember.Economy.StockExchange.StockExchangeParticipation.Remove(stockExchangeMember);
-					num3++;
+					removedCount++;
 				}
 			}
 		}
-		else if (num2 > 0)
+		else if (missingSlots > 0)
 		{
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < missingSlots; i++)
 			{
 				StockSlots.Add(new StockExchangeMemberSlot());
 			}
@@ -1447,9 +1447,9 @@ public class PlayerStockExchange : BaseParameter
 
 	protected void HandleMembersIncome()
 	{
-		for (int num = Members.Count - 1; num >= 0; num--)
+		for (int i = Members.Count - 1; i >= 0; i--)
 		{
-			StockExchangeMember stockExchangeMember = Members[num];
+			StockExchangeMember stockExchangeMember = Members[i];
 			GlobalPlayer playerMember = stockExchangeMember.PlayerMember;
 			if (playerMember != null && playerMember != Owner)
 			{
@@ -1463,24 +1463,24 @@ public class PlayerStockExchange : BaseParameter
 	/// </summary>
 	private int ComparePlayersGDP(StockExchangeMember currentPlayer, StockExchangeMember nextPlayer)
 	{
-		int parameterValue = currentPlayer.PlayerMember.Economy.GDP.ParameterValue;
-		int parameterValue2 = nextPlayer.PlayerMember.Economy.GDP.ParameterValue;
-		return parameterValue2.CompareTo(parameterValue);
+		int currentGdp = currentPlayer.PlayerMember.Economy.GDP.ParameterValue;
+		int nextGdp = nextPlayer.PlayerMember.Economy.GDP.ParameterValue;
+		return nextGdp.CompareTo(currentGdp);
 	}
 
 	protected void NotifyListenersListChanged()
 	{
 		// Listeners are walked from the end so null entries can be removed during the loop.
-		for (int num = listenersList.Count - 1; num >= 0; num--)
+		for (int i = listenersList.Count - 1; i >= 0; i--)
 		{
-			IMembersListChanged membersListChanged = listenersList[num];
+			IMembersListChanged membersListChanged = listenersList[i];
 			if (membersListChanged != null)
 			{
 				membersListChanged.OnMembersListChanged(this);
 			}
 			else
 			{
-				listenersList.RemoveAt(num);
+				listenersList.RemoveAt(i);
 			}
 		}
 	}

@@ -202,8 +202,8 @@ public class AIManager : MonoBehaviour
 
     public AIPlayer SetAIBehaviour(string countryName, List<ActionHandler> normalBehaviour, List<ActionHandler> warBehaviour, bool activateAi, GlobalPlayer givenPlayer = null)
     {
-        GameObject obj = Instantiate<GameObject>(EmptyPrefab);
-        AIPlayer newAiPlayer = obj.gameObject.AddComponent(typeof(AIPlayer)) as AIPlayer;
+        GameObject aiObject = Instantiate<GameObject>(EmptyPrefab);
+        AIPlayer newAiPlayer = aiObject.gameObject.AddComponent(typeof(AIPlayer)) as AIPlayer;
         newAiPlayer.name = countryName;
         newAiPlayer.CountryName = countryName;
 

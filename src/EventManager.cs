@@ -487,11 +487,11 @@ public class EventManager : MonoBehaviour, ITick, iSaver
 
 
 
-            int count2 = NeutralizeModifiers.Count;
+            int neutralizeCount = NeutralizeModifiers.Count;
 
-            info.AddValue(string.Format(IMPL_NEUTRAL_NR, IND), count2);
+            info.AddValue(string.Format(IMPL_NEUTRAL_NR, IND), neutralizeCount);
 
-            for (int i = 0; i < count2; i++)
+            for (int i = 0; i < neutralizeCount; i++)
             {
 
                 string text = i.ToString();
@@ -658,11 +658,11 @@ public class EventManager : MonoBehaviour, ITick, iSaver
             if (wEvent.id == "Critical relations event")
             {
 
-                int count1 = wEvent.options.Count;
+                int optionCount = wEvent.options.Count;
 
-                writer.Write(count1);
+                writer.Write(optionCount);
 
-                for (int j = 0; j < count1; j++)
+                for (int j = 0; j < optionCount; j++)
                 {
 
                     wEvent.options[j].SaveObject(writer);
@@ -822,9 +822,9 @@ public class EventManager : MonoBehaviour, ITick, iSaver
             if (eventId == "Critical relations event")
             {
 
-                int count1 = reader.ReadInt32();
+                int optionCount = reader.ReadInt32();
 
-                for (int i = 0; i < count1; i++)
+                for (int i = 0; i < optionCount; i++)
                 {
 
                     WorldEventOption option = new WorldEventOption();

@@ -506,11 +506,10 @@ public class GlobalManager : MonoBehaviour
 
 	public bool IsRunningOnMobile()
 	{
-		bool flag = true;
 		// The platform check is true on Android and iOS; in the editor or on desktop,
 		// isSimulateRunningOnMobile forces the mobile path. IsRunningOnMobileStatic ignores that
 		// flag.
-		return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer || isSimulateRunningOnMobile == flag;
+		return Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer || isSimulateRunningOnMobile;
 	}
 
 	public static bool IsRunningOnMobileStatic()
@@ -628,10 +627,10 @@ public class GlobalManager : MonoBehaviour
 			}
 		}
 		terrorism.Clear();
-		List<GameObject> terrorismManager2 = Scenario.TerrorismManager;
-		for (int j = 0; j < terrorismManager2.Count; j++)
+		List<GameObject> terrorismPrefabs = Scenario.TerrorismManager;
+		for (int j = 0; j < terrorismPrefabs.Count; j++)
 		{
-			gameObject = UnityEngine.Object.Instantiate(terrorismManager2[j]);
+			gameObject = UnityEngine.Object.Instantiate(terrorismPrefabs[j]);
 			TerrorismManager component = gameObject.GetComponent<TerrorismManager>();
 			terrorism.Add(component);
 			SetAsChild(gameObject.transform);
@@ -724,10 +723,10 @@ public class GlobalManager : MonoBehaviour
 		}
 		for (int j = 0; j < list.Count; j++)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(list[j]);
-			TerrorismManager component = gameObject2.GetComponent<TerrorismManager>();
+			GameObject terrorismObject = UnityEngine.Object.Instantiate(list[j]);
+			TerrorismManager component = terrorismObject.GetComponent<TerrorismManager>();
 			terrorism.Add(component);
-			SetAsChild(gameObject2.transform);
+			SetAsChild(terrorismObject.transform);
 		}
 	}
 

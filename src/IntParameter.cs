@@ -78,19 +78,19 @@ public class IntParameter : BaseParameter
 	{
 		// The effect value is truncated toward zero before use, so Multiply by 1.5 acts as
 		// multiplying by 1 and 0.9 acts as 0.
-		int num = (int)value;
+		int intValue = (int)value;
 		switch (effect.CalculationType)
 		{
 		case EffectValue.CalculationMethod.Add:
-			ParameterValue += num;
+			ParameterValue += intValue;
 			break;
 		case EffectValue.CalculationMethod.Multiply:
 			// Multiplying large values can overflow int before the clamp, for example 600000000 *
 			// 4 wraps to a negative number, which is then clamped to 0.
-			ParameterValue *= num;
+			ParameterValue *= intValue;
 			break;
 		case EffectValue.CalculationMethod.Set:
-			ParameterValue = num;
+			ParameterValue = intValue;
 			break;
 		}
 	}

@@ -17,10 +17,10 @@ public class ParameterModifierProvinceAnexion : ParameterModifier
 	public ParameterModifierProvinceAnexion(int parmaterModificatorType, BaseParameter parameterOwner)
 		: base(parmaterModificatorType, parameterOwner)
 	{
-		LanguageManager instance = LanguageManager.Instance;
+		LanguageManager languageManager = LanguageManager.Instance;
 		VotingRules.SystemEffectsLocalizationKeys systemEffectsKeys = GlobalManager.Instance.voting.systemEffectsKeys;
-		coreRequireToAnnexationText = instance.GetValue(systemEffectsKeys.coreRequireToAnnexationText);
-		noRequiresText = instance.GetValue(systemEffectsKeys.noRequiresTextKey);
+		coreRequireToAnnexationText = languageManager.GetValue(systemEffectsKeys.coreRequireToAnnexationText);
+		noRequiresText = languageManager.GetValue(systemEffectsKeys.noRequiresTextKey);
 	}
 
 	public void CopyFormatData(ParameterModifier source)

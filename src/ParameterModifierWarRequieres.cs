@@ -22,13 +22,13 @@ public class ParameterModifierWarRequieres : ParameterModifier
 	public ParameterModifierWarRequieres(int parmaterModificatorType, BaseParameter parameterOwner)
 		: base(parmaterModificatorType, parameterOwner)
 	{
-		LanguageManager instance = LanguageManager.Instance;
+		LanguageManager languageManager = LanguageManager.Instance;
 		VotingRules.SystemEffectsLocalizationKeys systemEffectsKeys = GlobalManager.Instance.voting.systemEffectsKeys;
-		warRequireNegativeRelationsText = instance.GetValue(systemEffectsKeys.warRequireNegativeRelationsTextKey);
-		warRequireCasusBelliText = instance.GetValue(systemEffectsKeys.warRequireCasusBelliTextKey);
-		warRequireUeResolutionText = instance.GetValue(systemEffectsKeys.warRequireUeResolutionTextKey);
-		noRequiresText = instance.GetValue(systemEffectsKeys.noRequiresTextKey);
-		orText = instance.GetValue(systemEffectsKeys.orTextKey);
+		warRequireNegativeRelationsText = languageManager.GetValue(systemEffectsKeys.warRequireNegativeRelationsTextKey);
+		warRequireCasusBelliText = languageManager.GetValue(systemEffectsKeys.warRequireCasusBelliTextKey);
+		warRequireUeResolutionText = languageManager.GetValue(systemEffectsKeys.warRequireUeResolutionTextKey);
+		noRequiresText = languageManager.GetValue(systemEffectsKeys.noRequiresTextKey);
+		orText = languageManager.GetValue(systemEffectsKeys.orTextKey);
 	}
 
 	public void CopyFormatData(ParameterModifier source)
@@ -44,7 +44,7 @@ public class ParameterModifierWarRequieres : ParameterModifier
 		{
 			// Records whether any requirement line was written, so the "no requirements" line
 			// appears only when none apply.
-			bool flag = false;
+			bool anyRequirementShown = false;
 			iconMod.icon.sprite = base.IconSprite;
 			iconMod.Clear();
 			iconMod.AddTitle(base.InterialName);
@@ -53,7 +53,7 @@ public class ParameterModifierWarRequieres : ParameterModifier
 				// The threshold value follows the localized text, for example "-<text> -50" when
 				// the threshold is -50.
 				iconMod.AddLine(string.Format("-{0} {1}", warRequireNegativeRelationsText, currPoliticSystem.warRqNegativeRelationVal));
-				flag = true;
+				anyRequirementShown = true;
 			}
 			if (currPoliticSystem.warRequireCasusBelli || currPoliticSystem.warRequireUeResolution)
 			{
@@ -71,9 +71,9 @@ public class ParameterModifierWarRequieres : ParameterModifier
 				{
 					iconMod.AddLine(string.Format("-{0}", warRequireUeResolutionText));
 				}
-				flag = true;
+				anyRequirementShown = true;
 			}
-			if (!flag)
+			if (!anyRequirementShown)
 			{
 				iconMod.AddLine(string.Format("-{0}", noRequiresText));
 			}

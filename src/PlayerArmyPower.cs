@@ -307,13 +307,13 @@ public class PlayerArmyPower : IntParameter
     /// </summary>
     public void LoadValues(GlobalPlayerDefinition playerSource, Army army)
     {
-        PlayerArmyPower obj = playerSource.ArmyPower;
-        ParameterValue = obj.ParameterValue;
-        IgnoreLimits = obj.IgnoreLimits;
-        PowerLimit = obj.PowerLimit;
-        ArmyDemilitarisationLose = obj.ArmyDemilitarisationLose;
-        ArmyDemilitarisationLoseTemporary = obj.ArmyDemilitarisationLoseTemporary;
-        DemilitarisationEndDay = obj.DemilitarisationEndDay;
+        PlayerArmyPower source = playerSource.ArmyPower;
+        ParameterValue = source.ParameterValue;
+        IgnoreLimits = source.IgnoreLimits;
+        PowerLimit = source.PowerLimit;
+        ArmyDemilitarisationLose = source.ArmyDemilitarisationLose;
+        ArmyDemilitarisationLoseTemporary = source.ArmyDemilitarisationLoseTemporary;
+        DemilitarisationEndDay = source.DemilitarisationEndDay;
         CalculateValue();
         army.ArmyPower = this;
     }

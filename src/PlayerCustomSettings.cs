@@ -579,10 +579,10 @@ public class PlayerCustomSettings : BaseParameter {
             string[] separators = { ":" };
             // The expected format is "r:g:b", with floats in Unity's 0–1 range; alpha is forced to
             // 1. Fewer than three parts are ignored, and float.Parse follows the current culture.
-            string[] array = value.Split(separators, 3, StringSplitOptions.None);
+            string[] parts = value.Split(separators, 3, StringSplitOptions.None);
 
-            if (array.Length >= 3) {
-                Color color = new Color(float.Parse(array[0]), float.Parse(array[1]), float.Parse(array[2]), 1);
+            if (parts.Length >= 3) {
+                Color color = new Color(float.Parse(parts[0]), float.Parse(parts[1]), float.Parse(parts[2]), 1);
                 this.Owner.Country.colorOnMap = color;
             }
         }
@@ -883,17 +883,17 @@ public class PlayerCustomSettings : BaseParameter {
 
     public static bool CheckIfDateFormatCorrect(string dateCompareString) {
         bool dateIsValid = false;
-        string[] array = dateCompareString.Split('-');
-        if (array.Length == 4) {
+        string[] parts = dateCompareString.Split('-');
+        if (parts.Length == 4) {
             Timer timer = GlobalManager.Instance.timer;
-            string separator = array[0];
+            string separator = parts[0];
 
             int day;
             int month;
             int year;
             // This only checks the format: four parts, three integers and a known sign. Day and
             // month ranges are not checked, so "=-31-2-2000" passes here.
-            if (!int.TryParse(array[1], out day) || !int.TryParse(array[2], out month) || !int.TryParse(array[3], out year)) {
+            if (!int.TryParse(parts[1], out day) || !int.TryParse(parts[2], out month) || !int.TryParse(parts[3], out year)) {
                 return false;
             }
 
@@ -1204,17 +1204,17 @@ public class PlayerCustomSettings : BaseParameter {
     public bool CurrentDate(string dateString, float doNotUse, bool dateIsEqual) {
         bool result = false;
 
-        string[] array = dateString.Split('-');
+        string[] parts = dateString.Split('-');
         // The format is sign-day-month-year, for example ">=-1-6-1990". Because a '-' splits the
         // string, a minus sign cannot be used as the comparison sign. Any other part count yields
         // false. int.Parse and the DateTime constructor throw on bad numbers; validate strings
         // with CheckIfDateFormatCorrect first.
-        if (array.Length == 4) {
+        if (parts.Length == 4) {
             Timer timer = GlobalManager.Instance.timer;
-            string compareSign = array[0];
-            int day = int.Parse(array[1]);
-            int month = int.Parse(array[2]);
-            int year = int.Parse(array[3]);
+            string compareSign = parts[0];
+            int day = int.Parse(parts[1]);
+            int month = int.Parse(parts[2]);
+            int year = int.Parse(parts[3]);
 
             DateTime dateToCompare = new DateTime(year, month, day);
             DateTime currentDate = new DateTime(timer.GetCurentYear(), timer.GetCurentMonth(), timer.GetCurentDay());

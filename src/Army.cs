@@ -35,7 +35,7 @@ public class Army : ISerializable
             {
                 return 1f;
             }
-            return Mathf.Clamp01((float)(recruitmentTime - daysLeft) / (float)recruitmentTime);
+            return Mathf.Clamp01((float)(recruitmentTime - daysLeft) / recruitmentTime);
         }
 
         public int GetDayLeft()

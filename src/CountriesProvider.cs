@@ -353,7 +353,7 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 
 			// Each scenario country gets its own player instance, and the country and player are
 			// linked both ways.
-			GlobalPlayer player = (GlobalPlayer)GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
+			GlobalPlayer player = GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
 			if(country.id == humanCountryId)
 			{
 				manager.SetMainPlayer(player);
@@ -481,7 +481,7 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 		int listCount = br.ReadInt32();
 		for(int i = 0; i < listCount; i++)
 		{
-			GlobalPlayer player = (GlobalPlayer)GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
+			GlobalPlayer player = GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
 			player.ID = br.ReadInt32();
 
 			if(player.ID == humanPlayerId)
@@ -676,7 +676,7 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 		country.CountryType = Country.CountrySourceType.NewCreated;
 		country.NewCountryPrefixIndex = prefixId;
 		country.SourceProvinceId = sourceProvinceId;
-		GlobalPlayer newPlayer = (GlobalPlayer)GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
+		GlobalPlayer newPlayer = GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
 		newPlayer.name = string.Format("Player_{0}", country.id);
 		newPlayer.Country = country;
 		newPlayer.ID = countryIdMagicNr;
@@ -697,7 +697,7 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 	{
 		Country country = new Country();
 		country.id = countryName;
-		GlobalPlayer newPlayer = (GlobalPlayer)GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
+		GlobalPlayer newPlayer = GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
 		newPlayer.name = string.Format("{0}(temp)", country.id);
 		newPlayer.Country = country;
 		newPlayer.ID = temporaryCountryIdMagicNr;
@@ -714,7 +714,7 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 	/// </summary>
 	public GlobalPlayer AddNewGlobalPlayerWithId(int newPlayerId, Country country)
 	{
-		GlobalPlayer newPlayer = (GlobalPlayer)GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
+		GlobalPlayer newPlayer = GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
 		newPlayer.name = string.Format("{0}", country.id);
 		Country newPlayerCountry = new Country();
 		newPlayerCountry.LoadValues(country, newPlayer);
@@ -731,7 +731,7 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 	{
 		Country country = new Country();
 		country.id = countryId;
-		GlobalPlayer newPlayer = (GlobalPlayer)GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
+		GlobalPlayer newPlayer = GameObject.Instantiate(GlobalManager.Instance.gPlayerPrefab);
 		newPlayer.name = string.Format("{0}(temp)", country.id);
 		newPlayer.Country = country;
 		newPlayer.ID = newTempPlayerId;
@@ -970,8 +970,8 @@ public class CountriesProvider : iSaver, ITick, ISerializable
 	{
 		// Scores are compared as whole numbers, so scores differing only in their fractional part
 		// fall through to the GDP tie-break.
-		int scoreOne = (int)(IntParameter)currentPlayer.ScorePoints;
-		int scoreTwo = (int)(IntParameter)nextPlayer.ScorePoints;
+		int scoreOne = (int)currentPlayer.ScorePoints;
+		int scoreTwo = (int)nextPlayer.ScorePoints;
 		int result = scoreTwo.CompareTo(scoreOne);
 		if(result == 0)
 		{

@@ -1233,7 +1233,7 @@ public class Country : ElementForEditor, ISerializable
     /// </summary>
     private void SaveList(BinaryWriter writer, List<NameIndex> list, string nr_id, string elm_id)
     {
-        writer.Write((Int32)list.Count);
+        writer.Write(list.Count);
         for (int i = 0; i < list.Count; i++)
         {
             list[i].SaveObject(writer);

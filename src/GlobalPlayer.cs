@@ -305,7 +305,7 @@ public class GlobalPlayer : MonoBehaviour, ITick
 		}
 		Population.ParameterValue = (int)population;
 		Economy.GDP.ParameterValue = gdp;
-		Economy.GDP.SetGDPPerCapita((float)Economy.GDP.ParameterValue / (float)Population.ParameterValue);
+		Economy.GDP.SetGDPPerCapita((float)Economy.GDP.ParameterValue / Population.ParameterValue);
 		Economy.NaturalResources.ParameterValue = resources;
 		CalculateStaticUnhappy();
 	}

@@ -341,7 +341,7 @@ public class OperationOfWar : ISerializable
 		if (!wasStarted)
 		{
 			int currTime = GlobalManager.Instance.timer.GetCurentTime();
-			float tmpPercent = (float)(dayWhenBeReady - currTime) / (float)OperationDefinition.timeToRun;
+			float tmpPercent = (float)(dayWhenBeReady - currTime) / OperationDefinition.timeToRun;
 			return 1f - tmpPercent;
 		}
 		return 1f;

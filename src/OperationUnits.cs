@@ -146,7 +146,7 @@ public class OperationUnits : ISerializable
 		GlobalPlayer player = theatreUnits.Player;
 		// Converts losses into a share of the army's power limit. For example, 5 killed out of 200
 		// with a mod of 1 gives 2.5, which rounds to 2.
-		float tmpNumber = ((float)killedUnitsAmout / (float)player.Army.ArmyPower.TotalPowerLimit) * 100f * GlobalManager.Instance.war.warEuxhautionUnitLoseMod;
+		float tmpNumber = ((float)killedUnitsAmout / player.Army.ArmyPower.TotalPowerLimit) * 100f * GlobalManager.Instance.war.warEuxhautionUnitLoseMod;
 		player.WarExhaustion.ParameterValue += Mathf.RoundToInt(tmpNumber);
 
 	}

@@ -88,9 +88,8 @@ public class PeaceHandler : ITick, ISerializable
             {
                 return false;
             }
-            // Compares references through object, so only the same block instance counts as a
-            // match.
-            return (object)Key.MemberOfBlock == (object)block || (object)Value.MemberOfBlock == (object)block;
+            // Compares references, so only the same block instance counts as a match.
+            return Key.MemberOfBlock == block || Value.MemberOfBlock == block;
         }
 
         public bool DecreaseDay()

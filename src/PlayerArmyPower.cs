@@ -166,7 +166,7 @@ public class PlayerArmyPower : IntParameter
         {
             // Fraction of the limit in use. With 30 units and a limit of 40 this gives 0.75. A
             // limit of 0 gives infinity or NaN rather than throwing.
-            return ((float)ParameterValue / (float)TotalPowerLimit);
+            return ((float)ParameterValue / TotalPowerLimit);
         }
         private set
         {

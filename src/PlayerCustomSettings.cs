@@ -493,7 +493,7 @@ public class PlayerCustomSettings : BaseParameter {
     }
 
     public int MoveNorthLimitToLevel {
-        private get { return (int) (0); }
+        private get { return 0; }
         set { WorldBorders.Instance.SetNorthBorderLevel(value); }
     }
 
@@ -522,7 +522,7 @@ public class PlayerCustomSettings : BaseParameter {
             }
 
             if (!string.IsNullOrEmpty(eventId)) {
-                this.TriggerWorldEvent(eventId, this.Owner.Country.id, (int)value.Value);
+                this.TriggerWorldEvent(eventId, this.Owner.Country.id, value.Value);
             }
         }
     }
@@ -542,7 +542,7 @@ public class PlayerCustomSettings : BaseParameter {
             if (!value.IsEnding) {
                 GlobalManager.Instance.events.TriggerEventWithConditions(
                     value.TargetId,
-                    (int)value.Value
+                    value.Value
 , false);
             }
         }
@@ -552,7 +552,7 @@ public class PlayerCustomSettings : BaseParameter {
         private get { return IntPropertyWithDoubleTarget.EmptyInstance; }
         set {
             if (!value.IsEnding) {
-                this.TriggerWorldEvent(value.SecondaryId, value.TargetId, (int)value.Value);
+                this.TriggerWorldEvent(value.SecondaryId, value.TargetId, value.Value);
             }
         }
     }
@@ -735,7 +735,7 @@ public class PlayerCustomSettings : BaseParameter {
 
     public IntPropertyWithTarget ChanceToSpyOperationFail {
         private get { return IntPropertyWithTarget.EmptyInstance; }
-        set { Owner.ChangeSpyOperationModifier(value.TargetId, (int)value.Value); }
+        set { Owner.ChangeSpyOperationModifier(value.TargetId, value.Value); }
     }
 
     public FloatPropertyWithTarget MultiplyProvinceGDP {

@@ -169,7 +169,7 @@ public class PlayerGDP : IntParameter
         {
             // Monthly debt cost as a fraction of GDP: a cost of 50 against a GDP of 1000 gives
             // 0.05.
-            var result = (float)PlayerEconomy.Debt.GetMonthlyCosts() / (float)PlayerEconomy.GDP.ParameterValue;
+            var result = (float)PlayerEconomy.Debt.GetMonthlyCosts() / PlayerEconomy.GDP.ParameterValue;
             return result;
         }
     }
@@ -494,13 +494,13 @@ public class PlayerGDP : IntParameter
         float f = 0f;
         if (value <= mid)
         {
-            f = Mathf.Clamp01((float)(value - min) / (float)dMin);
+            f = Mathf.Clamp01((float)(value - min) / dMin);
             c = Color.Lerp(Color.red, Color.yellow, f);
             res = f * 0.5f;
         }
         else
         {
-            f = Mathf.Clamp01((float)(value - mid) / (float)dMax);
+            f = Mathf.Clamp01((float)(value - mid) / dMax);
             c = Color.Lerp(Color.yellow, Color.green, f);
             res = 0.5f + f * 0.5f;
         }
@@ -546,7 +546,7 @@ public class PlayerGDP : IntParameter
                 Owner.Provinces[i].GDP = (Owner.Provinces[i].GDP * (1f + TotalGdpGrow));
                 ParameterValue += (int)Owner.Provinces[i].GDP;
             }
-            PerCapita = (float)ParameterValue / (float)Owner.Population.ParameterValue;
+            PerCapita = (float)ParameterValue / Owner.Population.ParameterValue;
             PlayerEconomy.EconomicDevelopment.CheckEdLevel();
         }
     }

@@ -470,8 +470,8 @@ public class PlayerProvince : iSaver, ISerializable
 
         prov = province;
 
-        Population = (float)province.population * others.provincePopulationMultiplayer;
-        GDP = (float)province.baseGDP * others.provinceGdpMultiplayer;
+        Population = province.population * others.provincePopulationMultiplayer;
+        GDP = province.baseGDP * others.provinceGdpMultiplayer;
 
         // The multiplier is truncated to int before multiplying, so a value of 1.5 acts as 1.
         Resources = province.resources * (int)GlobalManager.Instance.economy.resourcesInProvinceMultiplayer;

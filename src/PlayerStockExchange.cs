@@ -289,7 +289,7 @@ public class PlayerStockExchange : BaseParameter
 			int scoreIncome = RawScoreIncome + GetScoreFromWorldEconomySituation();
 			// Example: raw 40 plus world-economy bonus 10, with multiplier 1.25, gives ceil(62.5)
 			// = 63.
-			return Mathf.CeilToInt((float)scoreIncome * GlobalManager.Instance.Countries.ScoreTimelineMultiplier);
+			return Mathf.CeilToInt(scoreIncome * GlobalManager.Instance.Countries.ScoreTimelineMultiplier);
 		}
 	}
 
@@ -330,7 +330,7 @@ public class PlayerStockExchange : BaseParameter
 			// Each invited member receives a share of the owner's estimated income, rounded down.
 			// Example: 1000 at 0.1 gives 100 to each member. That share is not subtracted from the
 			// owner.
-			return Mathf.FloorToInt((float)EstimatedMoneyIncome * StockManager.IncomePercentageForMember);
+			return Mathf.FloorToInt(EstimatedMoneyIncome * StockManager.IncomePercentageForMember);
 		}
 	}
 
@@ -359,7 +359,7 @@ public class PlayerStockExchange : BaseParameter
 			}
 			// This is the owner's share of the value of all exchanges, capped at 1. A zero total
 			// returns 0 instead of dividing by zero.
-			return Mathf.Clamp01((float)EstimatedMoneyIncome / globalStockExchangeValue);
+			return Mathf.Clamp01(EstimatedMoneyIncome / globalStockExchangeValue);
 		}
 	}
 
@@ -1204,12 +1204,12 @@ public class PlayerStockExchange : BaseParameter
 				int scoreIncome = Mathf.Clamp(Mathf.CeilToInt(globalParticipationPercentage * gdpPercentageToScore), 0, int.MaxValue);
 				RawScoreIncome += scoreIncome;
 				RawMoneyIncome += moneyIncome;
-				totalMoneyIncome += (float)moneyIncome;
+				totalMoneyIncome += moneyIncome;
 			}
 			int worldGDP = StockManager.WorldGDP;
 			if (worldGDP != 0)
 			{
-				WorldGdpCoverage = totalMoneyIncome / (float)worldGDP;
+				WorldGdpCoverage = totalMoneyIncome / worldGDP;
 			}
 			else
 			{
@@ -1221,12 +1221,12 @@ public class PlayerStockExchange : BaseParameter
 	public int GetMoneyFromWorldEconomySituation()
 	{
 		float multiplier = GlobalEconomy.WorldGrow * StockManager.WorldEconomySituationToIncome;
-		return Mathf.FloorToInt((float)RawMoneyIncome * multiplier);
+		return Mathf.FloorToInt(RawMoneyIncome * multiplier);
 	}
 
 	public int GetMoneyFromOrganizations(float modifierValue)
 	{
-		return Mathf.FloorToInt(modifierValue * (float)RawMoneyIncome);
+		return Mathf.FloorToInt(modifierValue * RawMoneyIncome);
 	}
 
 	/// <summary>
@@ -1236,14 +1236,14 @@ public class PlayerStockExchange : BaseParameter
 	/// </summary>
 	public int GetMoneyFromModifiers()
 	{
-		int modifierIncome = Mathf.FloorToInt((MoneyIncomeModifier + NgoMoneyIncomeModifier) * (float)RawMoneyIncome);
-		return modifierIncome + Mathf.FloorToInt(MoneyIncomeSpyModifier * (float)RawMoneyIncome);
+		int modifierIncome = Mathf.FloorToInt((MoneyIncomeModifier + NgoMoneyIncomeModifier) * RawMoneyIncome);
+		return modifierIncome + Mathf.FloorToInt(MoneyIncomeSpyModifier * RawMoneyIncome);
 	}
 
 	public int GetMoneyFromEconomyFreedom()
 	{
 		float freedomModifier = StockManager.EconomicFreedomIncomeModifier.Evaluate(Owner.EconomyControl.ParameterValueClamped);
-		return Mathf.FloorToInt(freedomModifier * (float)RawMoneyIncome);
+		return Mathf.FloorToInt(freedomModifier * RawMoneyIncome);
 	}
 
 	public int GetMoneyFromPersonalFreedom()
@@ -1251,14 +1251,14 @@ public class PlayerStockExchange : BaseParameter
 		// Personal freedom is read through the same curve as economic freedom, with the control
 		// value as input.
 		float freedomModifier = StockManager.EconomicFreedomIncomeModifier.Evaluate(Owner.Control.ParameterValueClamped);
-		return Mathf.FloorToInt(freedomModifier * (float)RawMoneyIncome);
+		return Mathf.FloorToInt(freedomModifier * RawMoneyIncome);
 	}
 
 	public int GetScoreFromWorldEconomySituation()
 	{
 		int rawScoreIncome = RawScoreIncome;
 		float multiplier = GlobalEconomy.WorldGrow * StockManager.WorldEconomySituationToScoreIncome;
-		return Mathf.FloorToInt((float)rawScoreIncome * multiplier);
+		return Mathf.FloorToInt(rawScoreIncome * multiplier);
 	}
 
 	public void ManageStockExchangeListeners(IMembersListChanged listener, bool addNew = true)

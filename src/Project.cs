@@ -845,12 +845,12 @@ public class Project : Program
         }
         if (ScaleImplementationToPopulation)
         {
-            mod += (float)gp.Population.ParameterValue * (float)ImplementationScalePerPopulation;
+            mod += gp.Population.ParameterValue * (float)ImplementationScalePerPopulation;
             isScaleChange = true;
         }
         if (ScaleImplementationToGdp)
         {
-            mod += (float)gp.Economy.GDP.ParameterValue * (float)ImplementationScalePerGdp;
+            mod += gp.Economy.GDP.ParameterValue * (float)ImplementationScalePerGdp;
             isScaleChange = true;
         }
         if (!isScaleChange)
@@ -880,7 +880,7 @@ public class Project : Program
         {
             int value = gp.Economy.GDP.ParameterValue;
             float scale = isResources ? ScaleResourceCostToGDP : GdpCostScale;
-            return (float)value * (float)scale;
+            return value * (float)scale;
         }
         return 0;
     }
@@ -890,7 +890,7 @@ public class Project : Program
         {
             int value = gp.Population.ParameterValue;
             float scale = isResources ? ScaleResourceCostToPopulation : ScaleCostToPopulation;
-            return (float)value * (float)scale;
+            return value * (float)scale;
         }
         return 0;
     }

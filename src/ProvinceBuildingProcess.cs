@@ -89,7 +89,7 @@ public class ProvinceBuildingProcess {
         if (BuildingDefinition != null) {
             // Example: BuildingTime 4 with 1 day left gives 0.75. A BuildingTime of 0 divides by
             // zero and yields a non-finite value.
-            Percentage = 1 - ((float)TimeToEnd / (float)BuildingDefinition.BuildingTime);
+            Percentage = 1 - ((float)TimeToEnd / BuildingDefinition.BuildingTime);
         }
         else {
             Percentage = 0f;

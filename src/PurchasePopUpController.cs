@@ -79,7 +79,7 @@ public class PurchasePopUpController : MonoBehaviour {
 		}
 		for (int i = 0; i < Products.Count; i++)
 		{
-            GameObject o = Instantiate(ProductIAP.gameObject) as GameObject;
+            GameObject o = Instantiate(ProductIAP.gameObject);
             o.transform.SetParent(Content);
 			o.transform.localScale = Vector3.one;
 			o.SetActive(true);

@@ -262,7 +262,7 @@ public class UiBlockIntegrationWindow : UiBaseWindow
             {
                 this.currentIntegratorTime.text = timeLeft.ToString();
                 // Bar grows as time passes: duration 30 with 12 left gives 1 - 12/30 = 0.6.
-                this.currentIntegratorProgress.fillAmount = 1 - (float)timeLeft / (float)blocksMgr.itegratorInplementationDuration;
+                this.currentIntegratorProgress.fillAmount = 1 - (float)timeLeft / blocksMgr.itegratorInplementationDuration;
                 this.currentIntegratorProgress.gameObject.SetActive(true);
 
                 this.activateButtonText.text = this.refuseProgramString;
@@ -281,7 +281,7 @@ public class UiBlockIntegrationWindow : UiBaseWindow
             {
                 this.currentIntegratorTime.text = timeLeft.ToString();
                 // The cooldown bar shrinks: 5 left of a 20-day cooldown gives 0.25.
-                this.currentIntegratorProgress.fillAmount = (float) timeLeft / (float) blocksMgr.cooldownAfterIntegratorEnd;
+                this.currentIntegratorProgress.fillAmount = (float) timeLeft / blocksMgr.cooldownAfterIntegratorEnd;
                 this.currentIntegratorProgress.gameObject.SetActive(true);
                 this.activateButtonText.text = this.deactivateProgramString;
                 this.SetButtonActive(false);

@@ -248,7 +248,7 @@ public class UiScrollingView<T> : MonoBehaviour
     bool forceCalculation = forceMode;
     do
     {
-      GameObject newObject = Instantiate(rowObjectPrefab) as GameObject;
+      GameObject newObject = Instantiate(rowObjectPrefab);
       newObject.transform.SetParent(CurrentRect.transform);
       newObject.transform.localScale = Vector3.one;
 

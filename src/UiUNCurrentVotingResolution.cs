@@ -315,7 +315,7 @@ public class UiUNCurrentVotingResolution : MonoBehaviour
 			for (int i = 0; i < flagDiff; i++)
 			{
 				// Both lists are created from the same prefab.
-				UiUNVotingFlag newFlag = (UiUNVotingFlag)Object.Instantiate(disapprovalFlagPrefab);
+				UiUNVotingFlag newFlag = Object.Instantiate(disapprovalFlagPrefab);
 				newFlag.transform.SetParent(root.transform);
 				newFlag.transform.localScale = Vector3.one;
 				// New flags start hidden; the loop below turns on the ones that are needed.

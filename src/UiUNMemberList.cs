@@ -44,7 +44,7 @@ public class UiUNMemberList : UiBasicView
 		{
 			for (int i = 0; i < membersDiff; i++)
 			{
-				UiUNMemberView newFlag = (UiUNMemberView)Object.Instantiate(memberPrefab);
+				UiUNMemberView newFlag = Object.Instantiate(memberPrefab);
 				newFlag.transform.SetParent(membersRoot.transform);
 				newFlag.transform.localScale = Vector3.one;
 				membersSlots.Add(newFlag);
@@ -53,7 +53,7 @@ public class UiUNMemberList : UiBasicView
 		
 		for (int i = 0; i < membersSlots.Count; i++)
 		{
-			UiUNMemberView memberSlot = (UiUNMemberView)membersSlots[i];
+			UiUNMemberView memberSlot = membersSlots[i];
 			if (i < players.Count)
 			{
 				memberSlot.UpdateMember(players[i]);

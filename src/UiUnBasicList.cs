@@ -50,7 +50,7 @@ public class UiUnBasicList : UiBasicView
 		{
 			for (int i = 0; i < nrToAdd; i++)
 			{
-				UiUNBasicView newView = (UiUNBasicView)Object.Instantiate(resolutionPrefab);
+				UiUNBasicView newView = Object.Instantiate(resolutionPrefab);
 				newView.transform.SetParent(resolutionRoot.transform);
 				newView.transform.localScale = Vector3.one;
 				newView.ParentList = this;

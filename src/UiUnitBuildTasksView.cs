@@ -42,7 +42,7 @@ public class UiUnitBuildTasksView : UiBasicView
             // A task already in the list gets no second row, so each task is shown once.
             if(!this.runningTasksList.Contains(runningTasks[i]))
             {
-                var taskObject = GameObject.Instantiate(this.taskProgressPrefab) as GameObject;
+                var taskObject = GameObject.Instantiate(this.taskProgressPrefab);
                 taskObject.transform.SetParent(this.transform);
                 taskObject.transform.localScale = Vector3.one;
 

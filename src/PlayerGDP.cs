@@ -169,8 +169,7 @@ public class PlayerGDP : IntParameter
         {
             // Monthly debt cost as a fraction of GDP: a cost of 50 against a GDP of 1000 gives
             // 0.05.
-            var result = (float)PlayerEconomy.Debt.GetMonthlyCosts() / PlayerEconomy.GDP.ParameterValue;
-            return result;
+            return (float)PlayerEconomy.Debt.GetMonthlyCosts() / PlayerEconomy.GDP.ParameterValue;
         }
     }
 

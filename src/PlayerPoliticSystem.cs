@@ -124,8 +124,7 @@ public class PlayerPoliticSystem : IntParameter
             return false;
 
         int Value = player.PoliticSystemValue.ParameterValue;
-        bool result = greaterOrEqual ? Value >= systemParameterGreater : Value > systemParameterGreater;
-        return result;
+        return greaterOrEqual ? Value >= systemParameterGreater : Value > systemParameterGreater;
     }
 
     public enum ModifierTypesEnum

@@ -222,8 +222,7 @@ public class PlayerStockExchange : BaseParameter
 			// Example: base 3 and extra -5 clamp to 0, giving 1 slot; base 3 and extra 2 give 6.
 			// The reserved extra slot lets the owner, added as its own member on opening, sit in a
 			// slot alongside the invited members.
-			int result = Mathf.Clamp(StockManager.BaseMemberSlots + AdditionalMemberSlots, 0, int.MaxValue) + 1;
-			return result;
+			return Mathf.Clamp(StockManager.BaseMemberSlots + AdditionalMemberSlots, 0, int.MaxValue) + 1;
 		}
 		private set
 		{
@@ -1297,8 +1296,7 @@ public class PlayerStockExchange : BaseParameter
 	{
 		// A slot is free only when empty and its cooldown has run out; slots emptied by a removal
 		// stay locked until HandleMembersDegrade counts them down.
-		StockExchangeMemberSlot result = StockSlots.Find((StockExchangeMemberSlot slot) => slot.CurrentMember == null && slot.Cooldown <= 0);
-		return result;
+		return StockSlots.Find((StockExchangeMemberSlot slot) => slot.CurrentMember == null && slot.Cooldown <= 0);
 	}
 
 	public int GetAvailableSlotNumber()

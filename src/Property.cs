@@ -105,8 +105,7 @@ public class Property
 
 	private static int GetIntValue(float value)
 	{
-		int tempVal = Mathf.RoundToInt(value);
-		return tempVal;
+		return Mathf.RoundToInt(value);
 	}
 
 	/// <summary>

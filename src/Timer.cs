@@ -417,8 +417,7 @@ public class Timer
         DateTime end = new DateTime(year, month, day);
         TimeSpan timeSpan = end - CurrDate;
         // Whole days only; a target date before the current one gives a negative result.
-        int days = timeSpan.Days;
-        return days;
+        return timeSpan.Days;
     }
 
     public string GetInSpecificMonth(int timeInMonths)

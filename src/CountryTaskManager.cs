@@ -618,18 +618,18 @@ public class CountryTaskManager : MonoBehaviour, ITick
 		if (condition != null)
 		{
 			task.IsRestrictedByTime = true;
-			string[] array = condition.StringValue.Split('-');
+			string[] parts = condition.StringValue.Split('-');
 			// Only a value of the form "<-day-month-year" (four parts after splitting on '-')
 			// makes a deadline; any other form clears the time restriction. A non-numeric part
 			// makes int.Parse throw.
-			if (array.Length == 4 && array[0] == "<")
+			if (parts.Length == 4 && parts[0] == "<")
 			{
-				int year = int.Parse(array[1]);
-				int month = int.Parse(array[2]);
-				int day = int.Parse(array[3]);
+				int day = int.Parse(parts[1]);
+				int month = int.Parse(parts[2]);
+				int year = int.Parse(parts[3]);
 				// The deadline, like TimeWhenEnd, is stored as the current day plus the days left
 				// until the parsed date.
-				task.WhenTimeRestrictionFails = currentDay + GameTimer.GetDaysToDate(day, month, year);
+				task.WhenTimeRestrictionFails = currentDay + GameTimer.GetDaysToDate(year, month, day);
 			}
 			else
 			{

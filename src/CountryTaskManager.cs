@@ -354,19 +354,19 @@ public class CountryTaskManager : MonoBehaviour, ITick
 				return;
 			}
 		}
-		bool flag = CheckIfAllTasksDone();
-		bool flag2 = currentTime >= TimeWhenEnd;
+		bool allTasksDone = CheckIfAllTasksDone();
+		bool timeIsUp = currentTime >= TimeWhenEnd;
 		if (!player.IsGameFinished)
 		{
 			UiScoreRankingEndGame scoreRankEndgameWindow = UnityUiRoot.Instance.ScoreRankEndgameWindow;
 			// Reaching the end date loses only while some task is still open; if every task is
 			// done on the same tick, the win branch takes precedence.
-			if (flag2 && !flag)
+			if (timeIsUp && !allTasksDone)
 			{
 				player.IsGameFinished = true;
 				scoreRankEndgameWindow.ShowEndgameWindow(EndgameSettings, false, false);
 			}
-			else if (flag)
+			else if (allTasksDone)
 			{
 				player.IsGameFinished = true;
 				// Tutorial scenarios do not open the endgame window on a win; they only check
@@ -377,10 +377,10 @@ public class CountryTaskManager : MonoBehaviour, ITick
 				}
 				else
 				{
-					AchievementsManager instance = AchievementsManager.Instance;
-					if (instance != null)
+					AchievementsManager achievements = AchievementsManager.Instance;
+					if (achievements != null)
 					{
-						instance.CheckAchievementsList<AchievementMiniScenarioSet>(instance.WinMiniScenarioSetAchievements);
+						achievements.CheckAchievementsList<AchievementMiniScenarioSet>(achievements.WinMiniScenarioSetAchievements);
 					}
 					AnalyticsFields.NotifyTutorialEnd(GlobalManager.Instance);
 				}
@@ -449,10 +449,10 @@ public class CountryTaskManager : MonoBehaviour, ITick
 		string countryTasksToForceComplete = taskComplet.countryTasksToForceComplete;
 		if (!string.IsNullOrEmpty(countryTasksToForceComplete))
 		{
-			string[] array = countryTasksToForceComplete.Split(';');
-			for (int i = 0; i < array.Length; i++)
+			string[] taskIds = countryTasksToForceComplete.Split(';');
+			for (int i = 0; i < taskIds.Length; i++)
 			{
-				ForceTaskComplete(array[i].Trim());
+				ForceTaskComplete(taskIds[i].Trim());
 			}
 		}
 		UnityUiRoot.Instance.TaskCompletPopup.ShowTaskCompleteWindow(taskComplet, GlobalManager.Instance.Player);
@@ -556,7 +556,7 @@ public class CountryTaskManager : MonoBehaviour, ITick
 	{
 		// This is true only on the first call, so the gold and AP overrides below are applied once
 		// for a fresh game and never on load or on a second call.
-		bool flag = GameTimer == null;
+		bool firstSetup = GameTimer == null;
 		PopupWindow = UnityUiRoot.Instance.PopupWindow;
 		GameTimer = GlobalManager.Instance.timer;
 		int daysToEnd = GameTimer.GetDaysToDate(YearWhenEnd, MonthWhenEnd, DayWhenEnd);
@@ -564,12 +564,12 @@ public class CountryTaskManager : MonoBehaviour, ITick
 		// TimeWhenEnd is an absolute day count: with current time 100 and 30 days to the end date
 		// it is 130.
 		TimeWhenEnd = curentTime + daysToEnd;
-		LanguageManager instance = LanguageManager.Instance;
-		TitleWin = instance.GetValue(titleWinKey);
-		TextWin = instance.GetValue(textWinKey);
-		TitleFail = instance.GetValue(titleFailKey);
-		TextFail = instance.GetValue(textFailKey);
-		ManagerName = instance.GetValue(ManagerTitleKey);
+		LanguageManager languageManager = LanguageManager.Instance;
+		TitleWin = languageManager.GetValue(titleWinKey);
+		TextWin = languageManager.GetValue(textWinKey);
+		TitleFail = languageManager.GetValue(titleFailKey);
+		TextFail = languageManager.GetValue(textFailKey);
+		ManagerName = languageManager.GetValue(ManagerTitleKey);
 		// Endgame text keys left empty fall back to this manager's own win/fail keys before the
 		// localization is loaded.
 		if (EndgameSettings.SuccessTextKey == string.Empty)
@@ -598,7 +598,7 @@ public class CountryTaskManager : MonoBehaviour, ITick
 			Task task = TaskList[j];
 			InitTimeRestriction(task, curentTime);
 		}
-		if (!isLoadGame && flag && GlobalManager.Instance != null && GlobalManager.Instance.Player != null)
+		if (!isLoadGame && firstSetup && GlobalManager.Instance != null && GlobalManager.Instance.Player != null)
 		{
 			GlobalPlayer player = GlobalManager.Instance.Player;
 			if (overrideGold)

@@ -1009,7 +1009,7 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
 
         // The three curve values are summed and capped to 0..100, because the result is compared
         // with a random number in the same range.
-        result = Mathf.Clamp(result, 0.0f, RelationManager.MAX_RELATION);
+        result = Mathf.Clamp(result, RelationManager.MIN_RELATION, RelationManager.MAX_RELATION);
         return result;
     }
 

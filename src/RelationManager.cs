@@ -474,7 +474,7 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
         // stopped.
         var playersNrF = playersNr;
         // Detect how many countries must be checked between together
-        int playerUpdateStep = Mathf.CeilToInt((float)relationsUpdatePerTick / (float)playersNr);
+        int playerUpdateStep = Mathf.CeilToInt((float)relationsUpdatePerTick / playersNr);
 
         int firstStart, firstEnd, secondStart, secondEnd;
         if (updateAll)
@@ -992,8 +992,8 @@ public class RelationManager : MonoBehaviour, iSaver, ITick
     {
         float result = 0.0f;
 
-        float humanPlayerArmyPowerInt = (int)(IntParameter)humanPlayer.Army.ArmyPower;
-        float otherPlayerArmyPowerInt = (int)(IntParameter)otherPlayer.Army.ArmyPower;
+        float humanPlayerArmyPowerInt = (int)humanPlayer.Army.ArmyPower;
+        float otherPlayerArmyPowerInt = (int)otherPlayer.Army.ArmyPower;
         // When the other army power is 1 or less, the human army power is used directly as the
         // ratio, which also avoids dividing by zero.
         float armyProportion = otherPlayerArmyPowerInt > 1 ? humanPlayerArmyPowerInt / otherPlayerArmyPowerInt : humanPlayerArmyPowerInt;

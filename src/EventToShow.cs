@@ -75,7 +75,7 @@ public class EventToShow
 		EventManager events                 = GlobalManager.Instance.events;
 		CountriesProvider providers         = GlobalManager.Instance.Countries;
 		
-		string eventId 						= info.GetString(string.Format(EventToShow.EVENT_ID, (int)type, (int)index));
+		string eventId 						= info.GetString(string.Format(EventToShow.EVENT_ID, type, index));
 		
 		WorldEvent currentEvent             = events.GetEventById(eventId);
 		// An unknown event id leaves CurrentEvent unchanged, which is null on a new object, and
@@ -85,7 +85,7 @@ public class EventToShow
 			this.CurrentEvent               = currentEvent;
 		}
 		
-		int playerId                        = info.GetInt32(string.Format(EventToShow.PLAYER_ID, (int)type, (int)index));
+		int playerId                        = info.GetInt32(string.Format(EventToShow.PLAYER_ID, type, index));
 		
 		GlobalPlayer player                 = providers.GetPlayerFromId(playerId);
 		if (player != null)
@@ -93,9 +93,9 @@ public class EventToShow
 			this.EventPlayer                = player;
 		}
 		
-		this.EventDelay                     = info.GetInt32(string.Format(EventToShow.DELAY, (int)type, (int)index));
+		this.EventDelay                     = info.GetInt32(string.Format(EventToShow.DELAY, type, index));
 		
-		int targetCount                     = info.GetInt32(string.Format(EventToShow.TARGET_NR, (int)type, (int)index));
+		int targetCount                     = info.GetInt32(string.Format(EventToShow.TARGET_NR, type, index));
 		
 		bool isTargetPlayer;
 		for (int i = 0; i < targetCount; i++)
@@ -103,14 +103,14 @@ public class EventToShow
 			try
 			{
 				// With no IS_PLAYER_TARGETED key for a target, it is read as a player target.
-				isTargetPlayer          = info.GetBoolean(string.Format(EventToShow.IS_PLAYER_TARGETED, (int)type, (int)index, i.ToString()));
+				isTargetPlayer          = info.GetBoolean(string.Format(EventToShow.IS_PLAYER_TARGETED, type, index, i.ToString()));
 			} catch (SerializationException)
 			{
 				isTargetPlayer = true;
 			}
 			if (isTargetPlayer)
 			{
-				int selectedTargetid    = info.GetInt32(string.Format(EventToShow.TARGET_PLAYER_ID, (int)type, (int)index, i.ToString()));
+				int selectedTargetid    = info.GetInt32(string.Format(EventToShow.TARGET_PLAYER_ID, type, index, i.ToString()));
 				
 				GlobalPlayer target     = providers.GetPlayerFromId(selectedTargetid);
 				// Targets whose player or organization no longer resolves are dropped, so the
@@ -122,7 +122,7 @@ public class EventToShow
 			}
 			else
 			{
-				string organizationId	= info.GetString(string.Format(EventToShow.TARGET_ORGANIZATION_ID, (int)type, (int)index, i.ToString()));
+				string organizationId	= info.GetString(string.Format(EventToShow.TARGET_ORGANIZATION_ID, type, index, i.ToString()));
 				
 				Organization organization = NgoManager.Instance.GetOrganization(organizationId);
 				if (organization != null)
@@ -143,14 +143,14 @@ public class EventToShow
 		// A missing sender is stored as -1; loading keeps EventPlayer unset only if -1 resolves to
 		// no player.
 		info.AddValue(string.Format(EventToShow.PLAYER_ID, type, index), this.EventPlayer != null ? this.EventPlayer.ID : -1);
-		info.AddValue(string.Format(EventToShow.DELAY, (int)type, (int)index), this.EventDelay);
+		info.AddValue(string.Format(EventToShow.DELAY, type, index), this.EventDelay);
 		
-		info.AddValue(string.Format(EventToShow.TARGET_NR, (int)type, (int)index), this.SelectedTargets.Count);
+		info.AddValue(string.Format(EventToShow.TARGET_NR, type, index), this.SelectedTargets.Count);
 		
 		for (int i = 0; i < this.SelectedTargets.Count; i++)
 		{
 			bool isCurrentTargetPlayer = (this.SelectedTargets[i].TargetType == EffectTarget.ETargetType.PLAYER);
-			info.AddValue(string.Format(EventToShow.IS_PLAYER_TARGETED, (int)type, (int)index, i.ToString()), isCurrentTargetPlayer);
+			info.AddValue(string.Format(EventToShow.IS_PLAYER_TARGETED, type, index, i.ToString()), isCurrentTargetPlayer);
 			if (isCurrentTargetPlayer)
 			{
 				int selectedTargetid = 0;
@@ -163,14 +163,14 @@ public class EventToShow
 					// A player target with no player is stored as -1 instead of a real id.
 					selectedTargetid = -1;
 				}
-				info.AddValue(string.Format(EventToShow.TARGET_PLAYER_ID, (int)type, (int)index, i.ToString()), selectedTargetid);
+				info.AddValue(string.Format(EventToShow.TARGET_PLAYER_ID, type, index, i.ToString()), selectedTargetid);
 			}
 			else
 			{
 				// An organization target with no organization is stored as an empty id.
 				string organizationId  = this.SelectedTargets[i].TargetOrganization != null ? this.SelectedTargets[i].TargetOrganization.organizationId : string.Empty;
 			
-				info.AddValue(string.Format(EventToShow.TARGET_ORGANIZATION_ID, (int)type, (int)index, i.ToString()), organizationId);	
+				info.AddValue(string.Format(EventToShow.TARGET_ORGANIZATION_ID, type, index, i.ToString()), organizationId);	
 			}
 		}	
 	}

@@ -148,17 +148,17 @@ public class TheatreOfWar : ITick, ISerializable
         progress = info.GetInt32(PROGRESS);
         extraProgress = info.GetInt32(EXTRA_PROGRESS);
         state = (State)info.GetValue(STATE, typeof(State));
-        WasStartBySideWhoBeginOfWar = (bool)info.GetBoolean(START_BY_WAR_ATTACKER);
+        WasStartBySideWhoBeginOfWar = info.GetBoolean(START_BY_WAR_ATTACKER);
         string operatingProvinceId = (string)info.GetValue(PROVINCE_ID, typeof(string));
         operatingProvince = GlobalManager.Instance.Countries.GetPlayerProvinceById(operatingProvinceId);
         leftSidePlayer = (TheatreParticipator)info.GetValue(LEFT_SIDE_PLAYER, typeof(TheatreParticipator));
         rightSidePlayer = (TheatreParticipator)info.GetValue(RIGHT_SIDE_PLAYER, typeof(TheatreParticipator));
-        DayToExecute = (int)info.GetInt32(DAY_TO_EXECUTE);
-        DelayedTime = (int)info.GetInt32(DELAYED_TIME);
-        dayWhenBeReady = (int)info.GetInt32(DAY_WHEN_READY);
-        dayWhenAccept = (int)info.GetInt32(DAY_WHEN_ACCEPTED);
-        daysToChangeProvince = (int)info.GetInt32(DAYS_TO_CHANGE_PROVINCE);
-        daysInProvince = (int)info.GetInt32(DAYS_IN_PROVINCE);
+        DayToExecute = info.GetInt32(DAY_TO_EXECUTE);
+        DelayedTime = info.GetInt32(DELAYED_TIME);
+        dayWhenBeReady = info.GetInt32(DAY_WHEN_READY);
+        dayWhenAccept = info.GetInt32(DAY_WHEN_ACCEPTED);
+        daysToChangeProvince = info.GetInt32(DAYS_TO_CHANGE_PROVINCE);
+        daysInProvince = info.GetInt32(DAYS_IN_PROVINCE);
         startingMoneyCost = info.GetInt32(STARTING_MONEY_COST);
         startingAPCost = info.GetInt32(STARTING_AP_COST);
         CurrentDay = info.GetInt32(CURRENT_DAY);
@@ -183,7 +183,7 @@ public class TheatreOfWar : ITick, ISerializable
             // neither), so the popup interval is reset to -1 and the new leader's first interval
             // shows a popup again. Mathf.Sign gives 1 for zero, so going from 0 to a negative
             // value also resets.
-            if (UnityEngine.Mathf.Sign((float)progress) != UnityEngine.Mathf.Sign((float)value))
+            if (UnityEngine.Mathf.Sign(progress) != UnityEngine.Mathf.Sign(value))
             {
                 PreviousPopupIndex = -1;
             }
@@ -230,7 +230,7 @@ public class TheatreOfWar : ITick, ISerializable
             // Maps the score range -100..100 onto 0..1 for a progress bar: 0 gives 0.5, 50 gives
             // 0.75, -100 gives 0. The value is not clamped, so a score beyond the win limit gives
             // a result outside 0..1.
-            return (float)(ScoreToWinTheatre + Progress) / (float)(2 * ScoreToWinTheatre);
+            return (float)(ScoreToWinTheatre + Progress) / (2 * ScoreToWinTheatre);
         }
     }
 

@@ -612,7 +612,7 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
     /// </summary>
     public float GetMilitaryCompension(GlobalPlayer askingPlayer, GlobalPlayer blockLider)
     {
-        return (float)askingPlayer.Army.ArmyPower.ParameterValue / (float)blockLider.Army.ArmyPower.ParameterValue;
+        return (float)askingPlayer.Army.ArmyPower.ParameterValue / blockLider.Army.ArmyPower.ParameterValue;
     }
 
     /// <summary>
@@ -634,11 +634,11 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
             {
                 if (blockLeader.PlayersInBlock[i] != blockLeader)
                 {
-                    neededSize += Mathf.RoundToInt((float)blockLeader.PlayersInBlock[i].Army.ArmyPower.TotalPowerLimit * militaryRequirementModifier);
+                    neededSize += Mathf.RoundToInt(blockLeader.PlayersInBlock[i].Army.ArmyPower.TotalPowerLimit * militaryRequirementModifier);
                 }
             }
         }
-        neededSize += Mathf.RoundToInt((float)futureMember.Army.ArmyPower.TotalPowerLimit * leaderMilitaryComparsion);
+        neededSize += Mathf.RoundToInt(futureMember.Army.ArmyPower.TotalPowerLimit * leaderMilitaryComparsion);
         return neededSize;
     }
 

@@ -1186,8 +1186,7 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
     {
         float probability = GetSuccessProbability(initiator, newMember);
         float rand = UnityEngine.Random.Range(0f, 100f);
-        bool result = rand <= probability;
-        return result;
+        return rand <= probability;
     }
 
     /// <summary>

@@ -124,7 +124,7 @@ public class Funder : ICustomSerializable
             // returns 0 before anyone has funded.
             if (Funding.GlobalFunds != 0)
             {
-                return (float)TimesFunded / (float)Funding.GlobalFunds;
+                return (float)TimesFunded / Funding.GlobalFunds;
             }
             return 0.0f;
         }

@@ -180,8 +180,7 @@ public class Funder : ICustomSerializable
     /// </summary>
     public bool CanPlayerAfford()
     {
-        bool result = Player.ActionPoints.ParameterValue >= ActionPointsCost;
-        return result ;
+        return Player.ActionPoints.ParameterValue >= ActionPointsCost;
     }
     #endregion
 

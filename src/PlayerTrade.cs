@@ -265,7 +265,7 @@ public class PlayerTrade : FloatParameter
         {
             // Each partner's maximum share is its fraction of all other players' GDP. Example:
             // GDPs of 300 and 700 give 0.3 and 0.7, so the maximum shares sum to 1.
-            tr.Value.TradeShareMax = (float)tr.Value.Partner.Economy.GDP.ParameterValue / (float)avaibleGDP;
+            tr.Value.TradeShareMax = (float)tr.Value.Partner.Economy.GDP.ParameterValue / avaibleGDP;
             // The computed shares are reset on every update. TradeShareAdd and InEmbargo are not
             // touched.
             tr.Value.TradeShare = 0;

@@ -77,7 +77,7 @@ public class ScoreRankingManager : MonoBehaviour, ITick
         {
             if(RankingInterval == 0)
                 return 0f;
-            return (1f - (float)DaysLeft / (float)rankingInterval);
+            return (1f - (float)DaysLeft / rankingInterval);
         }
     }
 

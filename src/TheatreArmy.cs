@@ -595,7 +595,7 @@ public class TheatreArmy : ISerializable
             // Rounding up means any positive percentage kills at least one unit from a non-empty
             // stack. For example, 10 units × 0.25 = 2.5, so 3 die. The result is the total
             // requested, summed over the cached list.
-            int number = Mathf.CeilToInt((float)armyUnitsList[i].UnitsAmount * percentage);
+            int number = Mathf.CeilToInt(armyUnitsList[i].UnitsAmount * percentage);
             armyUnitsList[i].KillUnits(number, false);
             result += number;
         }

@@ -1098,8 +1098,7 @@ public class TheatreArmy : ISerializable
         {
             // In the accepted state, only the left-side player uses transport. After that, only
             // the attacker does.
-            bool result = (ArmyOwner == ArmyOwner.CurrentTheatre.LeftSidePlayer);
-            return result;
+            return (ArmyOwner == ArmyOwner.CurrentTheatre.LeftSidePlayer);
         }
         else
         {

@@ -935,15 +935,15 @@ public class TheatreArmy : ISerializable
         }
 
         //create unit definition if from last saved mod is missing
-        List<MilitaryUnit> units2 = GlobalManager.Instance.Data.units;
+        List<MilitaryUnit> allUnits = GlobalManager.Instance.Data.units;
         // Definitions present in the current data but absent from the save are added with empty
         // unit entries.
-        for (int i = 0; i < units2.Count; i++)
+        for (int i = 0; i < allUnits.Count; i++)
         {
-            if (!ArmyUnits.ContainsKey(units2[i]))
+            if (!ArmyUnits.ContainsKey(allUnits[i]))
             {
-                TheatreUnits u = new TheatreUnits(units2[i], this);
-                ArmyUnits.Add(units2[i], u);
+                TheatreUnits u = new TheatreUnits(allUnits[i], this);
+                ArmyUnits.Add(allUnits[i], u);
                 armyUnitsList.Add(u);
             }
         }
@@ -988,14 +988,14 @@ public class TheatreArmy : ISerializable
         }
 
         //create unit definition if from last saved mod is missing
-        List<MilitaryUnit> units2 = GlobalManager.Instance.Data.units;
+        List<MilitaryUnit> allUnits = GlobalManager.Instance.Data.units;
         // Missing definitions are filled in the same way as in the binary loader.
-        for (int i = 0; i < units2.Count; i++)
+        for (int i = 0; i < allUnits.Count; i++)
         {
-            if (!ArmyUnits.ContainsKey(units2[i]))
+            if (!ArmyUnits.ContainsKey(allUnits[i]))
             {
-                TheatreUnits u = new TheatreUnits(units2[i], this);
-                ArmyUnits.Add(units2[i], u);
+                TheatreUnits u = new TheatreUnits(allUnits[i], this);
+                ArmyUnits.Add(allUnits[i], u);
                 armyUnitsList.Add(u);
             }
         }

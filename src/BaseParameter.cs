@@ -450,7 +450,7 @@ public class BaseParameter : ISerializable
     public void CopyFromDefinition(BaseParameter sourceParameter)
     {
         // The source is dereferenced without a null check, so a null source throws.
-        BaseParameter sourcePar = sourceParameter as BaseParameter;
+        BaseParameter sourcePar = sourceParameter;
         this.InternalName = sourcePar.InternalName;
         this.Icon = sourcePar.Icon;
         this.IconSprite = sourcePar.IconSprite;

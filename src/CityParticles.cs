@@ -54,7 +54,7 @@ public class CityParticles : UnityEngine.MonoBehaviour
         // This can deactivate this object, so the coroutine below is started only if the object is
         // still active.
         SetCitiesDetailLevel(GetCitiesDetailLevel(), true);
-        globalLight = Object.FindObjectOfType<Light>() as Light;
+        globalLight = Object.FindObjectOfType<Light>();
         SetShadowsDetail(GetShadowsDetailLevel());
         
 

@@ -190,7 +190,7 @@ public class UiChooseCountryMenu : UiBaseWindow
 	private void AddCountryToChoose(string countryName, Scenario currentScenario)
 	{
 		Country country = GlobalManager.Instance.Countries.GetCountry(countryName);
-        UiCountryToChoose uiObj = GameObject.Instantiate(chooseCountryPrefab) as UiCountryToChoose;
+        UiCountryToChoose uiObj = GameObject.Instantiate(chooseCountryPrefab);
         uiObj.transform.SetParent(chooseCountryRoot);
         uiObj.transform.localScale = Vector3.one;
         uiObj.SetupCountry(country, currentScenario);
@@ -212,7 +212,7 @@ public class UiChooseCountryMenu : UiBaseWindow
 
 	private void AddScenario(Scenario scenario)
 	{
-		UiScenarioButton uiObj = GameObject.Instantiate(scenarioButtonPrefab) as UiScenarioButton;
+		UiScenarioButton uiObj = GameObject.Instantiate(scenarioButtonPrefab);
 		uiObj.transform.SetParent(scenarioRoot);
 		uiObj.transform.localScale = Vector3.one;
 		uiObj.ParentMenu = this;

@@ -799,14 +799,12 @@ public class BaseParameter : ISerializable
     //zawsze w parametrze
     public ElementsVisualisation GetElementVisualisation(string elementName)
     {
-        ElementsVisualisation retVal = Visualisations.Find(vis => vis.ElementType == elementName);
-        return retVal;
+        return Visualisations.Find(vis => vis.ElementType == elementName);
     }
 
     public ElementCondition GetElementCondition(string elementName)
     {
-        ElementCondition retVal = Conditions.Find(vis => vis.ElementType == elementName);
-        return retVal;
+        return Conditions.Find(vis => vis.ElementType == elementName);
     }
 
     //widoczne dla gracza

@@ -465,8 +465,7 @@ public class Block : ISerializable {
 			}
 		}
 		
-		int result = Mathf.RoundToInt(bonusResources);
-		return result;
+		return Mathf.RoundToInt(bonusResources);
 	}
 	
 	public int GetUnitAmountInBlock(MilitaryUnit militaryUnit) {

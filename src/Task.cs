@@ -507,9 +507,7 @@ public class Task {
 
         // This rebuilds ConditionValuesList2, so whichever of trigger or completion is checked
         // last determines what is displayed.
-        bool zConditionsResult = CheckCondition(player, triggerConditions);
-
-        return zConditionsResult;
+        return CheckCondition(player, triggerConditions);
     }
 
     /// <summary>
@@ -567,9 +565,7 @@ public class Task {
     /// <returns> True if Task is complete, False otherwise. </returns>
     public bool CheckConditions(GlobalPlayer player) {
         // Like the trigger check, this overwrites ConditionValuesList2.
-        bool zConditionsResult = CheckCondition(player, conditions);
-
-        return zConditionsResult;
+        return CheckCondition(player, conditions);
     }
 
     /// <summary>
@@ -741,9 +737,7 @@ public class Task {
     private List<GlobalPlayer> GetNeighboursList(GlobalPlayer taskReceiver) {
 
         // Returns the receiver's own list, not a copy.
-        List<GlobalPlayer> zPotentialTargetPlayers = taskReceiver.NeighboursList;
-
-        return zPotentialTargetPlayers;
+        return taskReceiver.NeighboursList;
     }
 
     /// <summary>

@@ -385,8 +385,7 @@ public class WarManager : MonoBehaviour, iSaver
         ResolutionsManager resolutionsManager = GlobalManager.Instance.resolutionsManager;
         PoliticSystem politicSystem = player.PoliticSystem;
 
-        bool output = resolutionsManager.IsPlayerAffectByCasusBelliResolution(other);
-        return output;
+        return resolutionsManager.IsPlayerAffectByCasusBelliResolution(other);
     }
 
     public bool CountryHaveCoreProvince(GlobalPlayer player, GlobalPlayer other)
@@ -414,8 +413,7 @@ public class WarManager : MonoBehaviour, iSaver
             bool haveCoreProvince = CountryHaveCoreProvince(player, other);
             // Since warRequireCasusBelli is always true here, this only returns whether the
             // attacker claims a core province held by the target.
-            bool output = (haveCoreProvince == warRequireCasusBelli);
-            return output;
+            return (haveCoreProvince == warRequireCasusBelli);
         }
 
         return true;
@@ -536,8 +534,7 @@ public class WarManager : MonoBehaviour, iSaver
 
         public ProposeOfPeace GetPropositionOfPeace(ProposeOfPeace.ProposeType givenType)
         {
-            ProposeOfPeace output = proposesOfPeace.Find(currentPropose => currentPropose.type == givenType);
-            return output;
+            return proposesOfPeace.Find(currentPropose => currentPropose.type == givenType);
         }
 
         public void ShowDeclarateWarWindow(GlobalPlayer attackPlayer, GlobalPlayer defendPlayer)

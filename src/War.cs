@@ -322,8 +322,8 @@ public class War : iSaver, ISerializable
 		IsInternalWar = reader.ReadBoolean();
 		IsTerrorWar = reader.ReadBoolean();
 		DayWhenStarted = reader.ReadInt32();
-		bool flag = reader.ReadBoolean();
-		if (flag)
+		bool hasTerrorism = reader.ReadBoolean();
+		if (hasTerrorism)
 		{
 			CurrentTerrorism = new TerrorismManager.TerrorismPreparation();
 			TerrorismManagerID = reader.ReadString();
@@ -744,9 +744,9 @@ public class War : iSaver, ISerializable
 		{
 			return;
 		}
-		Block memberOfBlock = firstSideLeader.MemberOfBlock;
-		Block memberOfBlock2 = secondSideLeader.MemberOfBlock;
-		GlobalManager instance = GlobalManager.Instance;
+		Block firstBlock = firstSideLeader.MemberOfBlock;
+		Block secondBlock = secondSideLeader.MemberOfBlock;
+		GlobalManager globalManager = GlobalManager.Instance;
 		for (int i = 0; i < firstSideLeader.PlayersInBlock.Count; i++)
 		{
 			for (int j = 0; j < secondSideLeader.PlayersInBlock.Count; j++)
@@ -758,7 +758,7 @@ public class War : iSaver, ISerializable
 				}
 				if (onBeginOfWar)
 				{
-					relationClass.InWarMod = instance.relations.inWarRelation;
+					relationClass.InWarMod = globalManager.relations.inWarRelation;
 					HandleEmbargo(firstSideLeader.PlayersInBlock[i], secondSideLeader.PlayersInBlock[j], onBeginOfWar);
 					HandleEmbargo(secondSideLeader.PlayersInBlock[j], firstSideLeader.PlayersInBlock[i], onBeginOfWar);
 					continue;
@@ -766,10 +766,10 @@ public class War : iSaver, ISerializable
 				relationClass.InWarMod = 0f;
 				// The peace is flagged as between leaders only when each player leads its block,
 				// or has no block.
-				bool leaders = (memberOfBlock == null || memberOfBlock.Leader == firstSideLeader.PlayersInBlock[i]) && (memberOfBlock2 == null || memberOfBlock2.Leader == secondSideLeader.PlayersInBlock[j]);
+				bool leaders = (firstBlock == null || firstBlock.Leader == firstSideLeader.PlayersInBlock[i]) && (secondBlock == null || secondBlock.Leader == secondSideLeader.PlayersInBlock[j]);
 				if (!secondPlayerWillBeDestroyed && !secondSideLeader.NoneExist)
 				{
-					instance.war.peaceHandler.SetPeaceBetween(firstSideLeader.PlayersInBlock[i], secondSideLeader.PlayersInBlock[j], leaders, PeaceHandler.EPeaceType.AFTER_WAR);
+					globalManager.war.peaceHandler.SetPeaceBetween(firstSideLeader.PlayersInBlock[i], secondSideLeader.PlayersInBlock[j], leaders, PeaceHandler.EPeaceType.AFTER_WAR);
 					HandleEmbargo(firstSideLeader.PlayersInBlock[i], secondSideLeader.PlayersInBlock[j], onBeginOfWar);
 					HandleEmbargo(secondSideLeader.PlayersInBlock[j], firstSideLeader.PlayersInBlock[i], onBeginOfWar);
 				}
@@ -779,7 +779,7 @@ public class War : iSaver, ISerializable
 				}
 				if (!secondPlayerWillBeDestroyed)
 				{
-					instance.programs.ImplememntHiddenProgram(firstSideLeader.PlayersInBlock[i], secondSideLeader.PlayersInBlock[j], Program.ProgramType.afterWarRelations);
+					globalManager.programs.ImplememntHiddenProgram(firstSideLeader.PlayersInBlock[i], secondSideLeader.PlayersInBlock[j], Program.ProgramType.afterWarRelations);
 				}
 			}
 		}
@@ -795,12 +795,12 @@ public class War : iSaver, ISerializable
 		{
 			return;
 		}
-		Block memberOfBlock = firstPlayer.MemberOfBlock;
-		Block memberOfBlock2 = secondPlayer.MemberOfBlock;
-		string parameter = ((memberOfBlock != null) ? memberOfBlock.BlockName : firstPlayer.Country.interialName);
-		string parameter2 = ((memberOfBlock2 != null) ? memberOfBlock2.BlockName : secondPlayer.Country.interialName);
+		Block firstBlock = firstPlayer.MemberOfBlock;
+		Block secondBlock = secondPlayer.MemberOfBlock;
+		string firstName = ((firstBlock != null) ? firstBlock.BlockName : firstPlayer.Country.interialName);
+		string secondName = ((secondBlock != null) ? secondBlock.BlockName : secondPlayer.Country.interialName);
 		NotificationCenter notificationCenter = GlobalManager.Instance.notificationCenter;
-		HintNotification notification = new HintNotification(notificationCenter.HintsLocalizationKeys.NewPeace, parameter, parameter2);
+		HintNotification notification = new HintNotification(notificationCenter.HintsLocalizationKeys.NewPeace, firstName, secondName);
 		notificationCenter.PushNotification(notification);
 	}
 
@@ -815,19 +815,19 @@ public class War : iSaver, ISerializable
 		{
 			return;
 		}
-		PlayerStockExchange stockExchange = firstPlayer.Economy.StockExchange;
-		PlayerStockExchange stockExchange2 = secondPlayer.Economy.StockExchange;
-		bool flag = stockExchange.IsEmbargoActive(stockExchange2);
+		PlayerStockExchange firstStockExchange = firstPlayer.Economy.StockExchange;
+		PlayerStockExchange secondStockExchange = secondPlayer.Economy.StockExchange;
+		bool embargoActive = firstStockExchange.IsEmbargoActive(secondStockExchange);
 		if (warStarting)
 		{
-			if (!flag)
+			if (!embargoActive)
 			{
-				stockExchange.IssueEmbargo(stockExchange2, false);
+				firstStockExchange.IssueEmbargo(secondStockExchange, false);
 			}
 		}
-		else if (flag)
+		else if (embargoActive)
 		{
-			stockExchange.RemoveEmbargo(stockExchange2, false);
+			firstStockExchange.RemoveEmbargo(secondStockExchange, false);
 		}
 	}
 
@@ -868,21 +868,21 @@ public class War : iSaver, ISerializable
 	/// </summary>
 	public void CalculateTravelPossibilities()
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool attackerHasSeaAccess = false;
+		bool defenderHasSeaAccess = false;
 		isLandBorderBetween = false;
-		float num = float.MaxValue;
-		List<ProvinceOnMap> list = null;
+		float minDistance = float.MaxValue;
+		List<ProvinceOnMap> defenderProvinces = null;
 		// A non-riot temporary defender is treated as its first province only, so distance and
 		// adjacency are measured to that single point.
 		if (DefendersLider.IsTemporaryPlayer && !DefendersLider.IsRiotPlayer && DefendersLider.Provinces.Count > 0)
 		{
-			list = new List<ProvinceOnMap>();
-			list.Add(DefendersLider.Provinces[0].InstanceOnMap);
+			defenderProvinces = new List<ProvinceOnMap>();
+			defenderProvinces.Add(DefendersLider.Provinces[0].InstanceOnMap);
 		}
 		else
 		{
-			list = DefendersLider.ProvincesOnMap;
+			defenderProvinces = DefendersLider.ProvincesOnMap;
 		}
 		for (int i = 0; i < AttackersLider.ProvincesOnMap.Count; i++)
 		{
@@ -890,36 +890,36 @@ public class War : iSaver, ISerializable
 			{
 				continue;
 			}
-			for (int j = 0; j < list.Count; j++)
+			for (int j = 0; j < defenderProvinces.Count; j++)
 			{
-				if (AttackersLider.ProvincesOnMap[i] == null || AttackersLider.ProvincesOnMap[i] == list[j] || list[j] == null)
+				if (AttackersLider.ProvincesOnMap[i] == null || AttackersLider.ProvincesOnMap[i] == defenderProvinces[j] || defenderProvinces[j] == null)
 				{
 					continue;
 				}
 				for (int k = 0; k < AttackersLider.ProvincesOnMap[i].LandNeigbors.Count; k++)
 				{
-					if (AttackersLider.ProvincesOnMap[i].LandNeigbors[k] != null && AttackersLider.ProvincesOnMap[i].LandNeigbors[k].Id == list[j].Id)
+					if (AttackersLider.ProvincesOnMap[i].LandNeigbors[k] != null && AttackersLider.ProvincesOnMap[i].LandNeigbors[k].Id == defenderProvinces[j].Id)
 					{
 						isLandBorderBetween = true;
 					}
 				}
 				// Sea access is counted for any non-null defender province, even when it is the
 				// same province as the attacker's.
-				if (list[j].HaveAccessSea)
+				if (defenderProvinces[j].HaveAccessSea)
 				{
-					flag2 = true;
+					defenderHasSeaAccess = true;
 				}
-				float num2 = Vector3.Distance(AttackersLider.ProvincesOnMap[i].Pos, list[j].Pos);
+				float distance = Vector3.Distance(AttackersLider.ProvincesOnMap[i].Pos, defenderProvinces[j].Pos);
 				// Only defender provinces with a land link to their capital count toward the
 				// distance. If none qualify, the distance stays at float.MaxValue.
-				if (list[j].HaveLandConnectionToCapital && num2 < num)
+				if (defenderProvinces[j].HaveLandConnectionToCapital && distance < minDistance)
 				{
-					num = num2;
+					minDistance = distance;
 				}
 			}
 			if (AttackersLider.ProvincesOnMap[i].HaveAccessSea)
 			{
-				flag = true;
+				attackerHasSeaAccess = true;
 			}
 		}
 		// A direct neighbour check between the leaders' provinces comes first. The wider check
@@ -932,8 +932,8 @@ public class War : iSaver, ISerializable
 		// isLandBorderBetween is final.
 		UpdateBorderInfoForArmy(AttackersLider);
 		UpdateBorderInfoForArmy(DefendersLider);
-		isSeaPathBetween = flag && flag2;
-		minimalDistanceBetween = num;
+		isSeaPathBetween = attackerHasSeaAccess && defenderHasSeaAccess;
+		minimalDistanceBetween = minDistance;
 	}
 
 	public void RecalculateLandInfo()
@@ -947,24 +947,24 @@ public class War : iSaver, ISerializable
 	/// </summary>
 	private void UpdateLandBorderInfo()
 	{
-		List<GlobalPlayer> playersInBlock = attackersLider.PlayersInBlock;
-		List<GlobalPlayer> playersInBlock2 = defendersLider.PlayersInBlock;
-		bool flag = false;
+		List<GlobalPlayer> attackerBlockPlayers = attackersLider.PlayersInBlock;
+		List<GlobalPlayer> defenderBlockPlayers = defendersLider.PlayersInBlock;
+		bool bordersFound = false;
 		// Once a border is found, the outer loop keeps running but skips every remaining member.
-		for (int num = playersInBlock.Count - 1; num >= 0; num--)
+		for (int i = attackerBlockPlayers.Count - 1; i >= 0; i--)
 		{
-			GlobalPlayer globalPlayer = playersInBlock[num];
-			if (globalPlayer == null || flag)
+			GlobalPlayer attacker = attackerBlockPlayers[i];
+			if (attacker == null || bordersFound)
 			{
 				continue;
 			}
-			for (int num2 = playersInBlock2.Count - 1; num2 >= 0; num2--)
+			for (int j = defenderBlockPlayers.Count - 1; j >= 0; j--)
 			{
-				GlobalPlayer globalPlayer2 = playersInBlock2[num2];
-				if (globalPlayer2 != null)
+				GlobalPlayer defender = defenderBlockPlayers[j];
+				if (defender != null)
 				{
-					flag = globalPlayer.HasAdjacentProvinces(globalPlayer2);
-					if (flag)
+					bordersFound = attacker.HasAdjacentProvinces(defender);
+					if (bordersFound)
 					{
 						break;
 					}
@@ -974,12 +974,12 @@ public class War : iSaver, ISerializable
 		GlobalPlayer normalPlayer;
 		GlobalPlayer terrorismPlayer;
 		GetTerrorismPlayer(out normalPlayer, out terrorismPlayer);
-		if (normalPlayer != null && terrorismPlayer != null && !flag)
+		if (normalPlayer != null && terrorismPlayer != null && !bordersFound)
 		{
 			// Assumes the terror player owns at least one province.
-			flag = terrorismPlayer.Provinces[0].Owner == normalPlayer;
+			bordersFound = terrorismPlayer.Provinces[0].Owner == normalPlayer;
 		}
-		isLandBorderBetween = flag;
+		isLandBorderBetween = bordersFound;
 	}
 
 	private void GetTerrorismPlayer(out GlobalPlayer normalPlayer, out GlobalPlayer terrorismPlayer)
@@ -1036,22 +1036,21 @@ public class War : iSaver, ISerializable
 	/// </summary>
 	public void StartRiotTheatre(List<Operation> advantageForPlayer)
 	{
-		bool flag = true;
 		isLandBorderBetween = true;
 		TheatreOfWar.ConflictSide side = TheatreOfWar.ConflictSide.Attacker;
 		warTheatre = new TheatreOfWar(this, side);
-		bool flag2 = warTheatre.LeftSidePlayer.Player.IsRiotPlayer == flag;
-		TheatreParticipator theatreParticipator = (flag2 ? warTheatre.RightSidePlayer : warTheatre.LeftSidePlayer);
-		TheatreParticipator theatreParticipator2 = (flag2 ? warTheatre.LeftSidePlayer : warTheatre.RightSidePlayer);
-		Dictionary<MilitaryUnit, ArmyUnit> units = theatreParticipator2.Player.Army.Units;
+		bool leftSideIsRiot = warTheatre.LeftSidePlayer.Player.IsRiotPlayer == true;
+		TheatreParticipator nonRiotSide = (leftSideIsRiot ? warTheatre.RightSidePlayer : warTheatre.LeftSidePlayer);
+		TheatreParticipator riotSide = (leftSideIsRiot ? warTheatre.LeftSidePlayer : warTheatre.RightSidePlayer);
+		Dictionary<MilitaryUnit, ArmyUnit> units = riotSide.Player.Army.Units;
 		isLandBorderBetween = true;
 		for (int i = 0; i < advantageForPlayer.Count; i++)
 		{
-			theatreParticipator.OperationsWon.Add(advantageForPlayer[i]);
+			nonRiotSide.OperationsWon.Add(advantageForPlayer[i]);
 		}
 		foreach (ArmyUnit value in units.Values)
 		{
-			theatreParticipator2.CurrentArmy.AddUnits(value.UnitDeff, value.AviableNumber, false);
+			riotSide.CurrentArmy.AddUnits(value.UnitDeff, value.AviableNumber, false);
 		}
 	}
 
@@ -1372,8 +1371,8 @@ public class War : iSaver, ISerializable
 
 	private NuclearAttackInfo LoadNuclearAttackInfo(GlobalPlayer player, BinaryReader reader)
 	{
-		bool flag = reader.ReadBoolean();
-		if (flag)
+		bool hasAttack = reader.ReadBoolean();
+		if (hasAttack)
 		{
 			return new NuclearAttackInfo
 			{
@@ -1392,9 +1391,9 @@ public class War : iSaver, ISerializable
 	private void SaveNuclearAttack(GlobalPlayer player, BinaryWriter writer)
 	{
 		NuclearAttackBase currentNuclearAttackPreparation = player.NuclearPotential.CurrentNuclearAttackPreparation;
-		bool flag = currentNuclearAttackPreparation != null && currentNuclearAttackPreparation.CurrentWar == this;
-		writer.Write(flag);
-		if (flag)
+		bool isPreparationForThisWar = currentNuclearAttackPreparation != null && currentNuclearAttackPreparation.CurrentWar == this;
+		writer.Write(isPreparationForThisWar);
+		if (isPreparationForThisWar)
 		{
 			string uniqueID = currentNuclearAttackPreparation.UniqueID;
 			int daysToActivation = currentNuclearAttackPreparation.DaysToActivation;
@@ -1408,9 +1407,9 @@ public class War : iSaver, ISerializable
 	private void SaveNuclearAttack(string playerId, GlobalPlayer player, SerializationInfo info)
 	{
 		NuclearAttackBase nuclearAttackBase = ((player != null) ? player.NuclearPotential.CurrentNuclearAttackPreparation : null);
-		bool flag = nuclearAttackBase != null && nuclearAttackBase.CurrentWar == this;
-		info.AddValue(string.Format("{0}_IS_PREPARATION_SET", playerId), flag);
-		if (flag)
+		bool isPreparationForThisWar = nuclearAttackBase != null && nuclearAttackBase.CurrentWar == this;
+		info.AddValue(string.Format("{0}_IS_PREPARATION_SET", playerId), isPreparationForThisWar);
+		if (isPreparationForThisWar)
 		{
 			string uniqueID = nuclearAttackBase.UniqueID;
 			int daysToActivation = nuclearAttackBase.DaysToActivation;

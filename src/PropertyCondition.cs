@@ -241,9 +241,9 @@ public class PropertyCondition
 
 	public T GetCopy<T>() where T : PropertyCondition, new()
 	{
-		T val = new T();
-		val.CopyValues(this);
-		return val;
+		T copy = new T();
+		copy.CopyValues(this);
+		return copy;
 	}
 
 	/// <summary>
@@ -301,7 +301,7 @@ public class PropertyCondition
 			// The invoked method must take exactly (string, float, bool), or Invoke throws.
 			object[] parameters = new object[3] { StringValue, FloatValue, BoolValue };
 			TypeCode typeCode = Type.GetTypeCode(method.ReturnType);
-			object obj = method.Invoke(playerParameter, parameters);
+			object methodResult = method.Invoke(playerParameter, parameters);
 			switch (typeCode)
 			{
 			case TypeCode.Int32:
@@ -309,10 +309,10 @@ public class PropertyCondition
 			case TypeCode.Int64:
 				// An unboxing cast to int throws for UInt32 and Int64 results, so only Int32
 				// returns work here.
-				RelativeCompareValue = (int)obj;
+				RelativeCompareValue = (int)methodResult;
 				break;
 			case TypeCode.Single:
-				RelativeCompareValue = (float)obj;
+				RelativeCompareValue = (float)methodResult;
 				break;
 			default:
 				// Unsupported return types yield -1 before scaling, so the target becomes
@@ -353,8 +353,8 @@ public class PropertyCondition
 		{
 			// Fields containing "IsAny" are checked against the shared description shell, not one
 			// organization, so no target id is needed.
-			bool flag = fieldToCheck.Contains("IsAny");
-			if (!flag)
+			bool isAnyField = fieldToCheck.Contains("IsAny");
+			if (!isAnyField)
 			{
 				if (string.IsNullOrEmpty(TargetOrganizationId))
 				{
@@ -382,7 +382,7 @@ public class PropertyCondition
 		{
 			baseParameter = player.GetParameter(parameterMapping);
 		}
-		bool flag2 = false;
+		bool result = false;
 		if (baseParameter != null)
 		{
 			// The same field-then-method lookup as in SetRelativeValue, so both must agree on
@@ -390,14 +390,14 @@ public class PropertyCondition
 			object value = baseParameter.GetValue(FieldToCheck);
 			if (value != null)
 			{
-				flag2 = CheckProperty(baseParameter, out resultId);
+				result = CheckProperty(baseParameter, out resultId);
 			}
 			else
 			{
-				flag2 = CheckMethod(baseParameter, out resultId);
+				result = CheckMethod(baseParameter, out resultId);
 			}
 		}
-		return flag2;
+		return result;
 	}
 
 	/// <summary>
@@ -412,14 +412,14 @@ public class PropertyCondition
 		}
 		TargetOrganizationId = organization.organizationId;
 		string resultId;
-		bool flag = false;
+		bool result = false;
 		BaseParameter organizationRelations = organization.organizationRelations;
 		if (organizationRelations != null)
 		{
 			object value = organizationRelations.GetValue(FieldToCheck);
-			flag = ((value == null) ? CheckMethod(organizationRelations, out resultId) : CheckProperty(organizationRelations, out resultId));
+			result = ((value == null) ? CheckMethod(organizationRelations, out resultId) : CheckProperty(organizationRelations, out resultId));
 		}
-		return flag;
+		return result;
 	}
 
 	/// <summary>
@@ -462,7 +462,7 @@ public class PropertyCondition
 	{
 		object value = playerParameter.GetValue(FieldToCheck);
 		float target = FloatValue;
-		bool flag = false;
+		bool result = false;
 		resultId = string.Empty;
 		if (TakeRelativeValue)
 		{
@@ -473,8 +473,8 @@ public class PropertyCondition
 		if (value is string)
 		{
 			string text = (string)value;
-			flag = CompareValues(text, StringValue);
-			if (flag)
+			result = CompareValues(text, StringValue);
+			if (result)
 			{
 				resultId = text;
 			}
@@ -482,21 +482,21 @@ public class PropertyCondition
 		}
 		else if (value is float)
 		{
-			flag = CompareValues((float)value, target);
+			result = CompareValues((float)value, target);
 			ValueTypeCode = TypeCode.Single;
 		}
 		else if (value is int || value.GetType().IsEnum)
 		{
 			// An unboxing cast to int throws for enums whose underlying type is not int.
-			flag = CompareValues((int)value, target);
+			result = CompareValues((int)value, target);
 			ValueTypeCode = TypeCode.Single;
 		}
 		else if (value is bool)
 		{
-			flag = CompareValues((bool)value, BoolValue);
+			result = CompareValues((bool)value, BoolValue);
 			ValueTypeCode = TypeCode.Boolean;
 		}
-		return flag;
+		return result;
 	}
 
 	/// <summary>
@@ -524,10 +524,10 @@ public class PropertyCondition
 		MethodInfo method = playerParameter.GetType().GetMethod(FieldToCheck);
 		if (method != null)
 		{
-			float num = FloatValue;
+			float target = FloatValue;
 			if (TakeRelativeValue)
 			{
-				num = RelativeCompareValue;
+				target = RelativeCompareValue;
 			}
 			// The argument shape depends on attributes: the default is (string, float, bool),
 			// UseOrganizationId adds the organization id, and BoolWithDoubleTarget takes (string,
@@ -542,27 +542,27 @@ public class PropertyCondition
 				parameters = new object[2] { StringValue, SecondStringValue };
 			}
 			TypeCode typeCode = Type.GetTypeCode(method.ReturnType);
-			object obj = method.Invoke(playerParameter, parameters);
+			object methodResult = method.Invoke(playerParameter, parameters);
 			ValueTypeCode = typeCode;
 			switch (typeCode)
 			{
 			case TypeCode.Int32:
 			case TypeCode.UInt32:
 			case TypeCode.Int64:
-				result = CompareValues(Convert.ToSingle(obj), num);
+				result = CompareValues(Convert.ToSingle(methodResult), target);
 				break;
 			case TypeCode.Boolean:
 				// A bool result is used directly and ignores CompareType and BoolValue.
-				result = (bool)obj;
+				result = (bool)methodResult;
 				break;
 			case TypeCode.Single:
-				result = CompareValues((float)obj, num);
+				result = CompareValues((float)methodResult, target);
 				break;
 			case TypeCode.String:
-				result = CompareValues((string)obj, StringValue);
+				result = CompareValues((string)methodResult, StringValue);
 				if (result)
 				{
-					targetId = (string)obj;
+					targetId = (string)methodResult;
 				}
 				break;
 			}
@@ -580,29 +580,29 @@ public class PropertyCondition
 	/// </summary>
 	private bool CompareValues(float firstValue, float secondValue)
 	{
-		bool flag = false;
+		bool result = false;
 		switch (CompareType)
 		{
 		case ComparisonType.EQUAL:
-			flag = firstValue == secondValue;
+			result = firstValue == secondValue;
 			break;
 		case ComparisonType.NOT_EQUAL:
-			flag = firstValue != secondValue;
+			result = firstValue != secondValue;
 			break;
 		case ComparisonType.GREATER:
-			flag = firstValue > secondValue;
+			result = firstValue > secondValue;
 			break;
 		case ComparisonType.GREATER_OR_EQUAL:
-			flag = firstValue >= secondValue;
+			result = firstValue >= secondValue;
 			break;
 		case ComparisonType.LESS:
-			flag = firstValue < secondValue;
+			result = firstValue < secondValue;
 			break;
 		case ComparisonType.LESS_OR_EQUAL:
-			flag = firstValue <= secondValue;
+			result = firstValue <= secondValue;
 			break;
 		}
-		return flag;
+		return result;
 	}
 
 	/// <summary>
@@ -610,17 +610,17 @@ public class PropertyCondition
 	/// </summary>
 	private bool CompareValues(bool firstValue, bool secondValue)
 	{
-		bool flag = false;
+		bool result = false;
 		switch (CompareType)
 		{
 		case ComparisonType.EQUAL:
-			flag = firstValue == secondValue;
+			result = firstValue == secondValue;
 			break;
 		case ComparisonType.NOT_EQUAL:
-			flag = firstValue != secondValue;
+			result = firstValue != secondValue;
 			break;
 		}
-		return flag;
+		return result;
 	}
 
 	/// <summary>
@@ -628,16 +628,16 @@ public class PropertyCondition
 	/// </summary>
 	private bool CompareValues(string firstValue, string secondValue)
 	{
-		bool flag = false;
+		bool result = false;
 		switch (CompareType)
 		{
 		case ComparisonType.EQUAL:
-			flag = string.Compare(firstValue, secondValue) == 0;
+			result = string.Compare(firstValue, secondValue) == 0;
 			break;
 		case ComparisonType.NOT_EQUAL:
-			flag = !(string.Compare(firstValue, secondValue) == 0);
+			result = !(string.Compare(firstValue, secondValue) == 0);
 			break;
 		}
-		return flag;
+		return result;
 	}
 }

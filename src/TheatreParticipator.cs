@@ -222,9 +222,9 @@ public class TheatreParticipator : ISerializable
 		}
 		info.AddValue(TheatreParticipator.CONFLICT_SIDE, this.ConflictSide);
 		info.AddValue(TheatreParticipator.ARMY, this.CurrentArmy);
-		bool flag = this.CurrentOperation != null;
-		info.AddValue(TheatreParticipator.IS_OPERATION_SET, flag);
-		if (flag) {
+		bool hasOperation = this.CurrentOperation != null;
+		info.AddValue(TheatreParticipator.IS_OPERATION_SET, hasOperation);
+		if (hasOperation) {
 			info.AddValue(TheatreParticipator.CURRENT_OPERATION, this.CurrentOperation);
 		}
 		int count = this.OperationsWon.Count;
@@ -260,8 +260,8 @@ public class TheatreParticipator : ISerializable
 		this.theatreArmy = new TheatreArmy();
 		this.theatreArmy.LoadObject(reader);
 		this.theatreArmy.ArmyOwner = this;
-		bool flag = reader.ReadBoolean();
-		if (flag)
+		bool hasOperation = reader.ReadBoolean();
+		if (hasOperation)
 		{
 			this.CurrentOperation = new OperationOfWar();
 			this.CurrentOperation.LoadObject(reader);
@@ -270,9 +270,9 @@ public class TheatreParticipator : ISerializable
 		else
 			this.CurrentOperation = null;
 		this.OperationsWon.Clear();
-		int num = reader.ReadInt32();
+		int operationsWonCount = reader.ReadInt32();
 		WarManager war = GlobalManager.Instance.war;
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < operationsWonCount; i++) {
 			string id = reader.ReadString();
 			Operation operation = war.GetOperation(id);
 			if (operation != null)
@@ -290,9 +290,9 @@ public class TheatreParticipator : ISerializable
 		}
 		writer.Write((int)this.ConflictSide);
 		this.CurrentArmy.SaveObject(writer);
-		bool flag = this.CurrentOperation != null;
-		writer.Write(flag);
-		if (flag) {
+		bool hasOperation = this.CurrentOperation != null;
+		writer.Write(hasOperation);
+		if (hasOperation) {
 			this.CurrentOperation.SaveObject(writer);
 		}
 		int count = this.OperationsWon.Count;

@@ -293,12 +293,11 @@ public class ParamterIconBar : MenuItemView
 		if (useParentWidgetDepth && parentWidget != null)
 		{
 			UIWidget[] componentsInChildren = gameObject.GetComponentsInChildren<UIWidget>();
-			int num = parentWidget.depth + iconDepthOffset;
-			UIWidget[] array = componentsInChildren;
-			foreach (UIWidget uIWidget in array)
+			int depth = parentWidget.depth + iconDepthOffset;
+			foreach (UIWidget widget in componentsInChildren)
 			{
-				uIWidget.depth = num;
-				num++;
+				widget.depth = depth;
+				depth++;
 			}
 		}
 		icons.Add(component);

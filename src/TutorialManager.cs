@@ -233,8 +233,8 @@ public class TutorialManager : MonoBehaviour, iSaver
 
     public void LoadState(BinaryReader br)
     {
-        int num = br.ReadInt32();
-        for (int i = 0; i < num; i++)
+        int count = br.ReadInt32();
+        for (int i = 0; i < count; i++)
         {
             string text = br.ReadString();
             bool dontShow = br.ReadBoolean();

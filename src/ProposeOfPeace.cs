@@ -103,8 +103,8 @@ public class ProposeOfPeace
 	public int GetScorePointsReward(GlobalPlayer opponent, bool forLoser = false)
 	{
 		AnimationCurve ac = forLoser ? scorePointsForLoser : scorePointsForWinner;
-		int val = opponent.Economy.GDP.ParameterValue;
-		float rawPointsFloat = ac.Evaluate(val);
+		int opponentGdp = opponent.Economy.GDP.ParameterValue;
+		float rawPointsFloat = ac.Evaluate(opponentGdp);
 		int rawPoints = Mathf.CeilToInt(rawPointsFloat);
 
 		return rawPoints;

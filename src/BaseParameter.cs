@@ -346,9 +346,9 @@ public class BaseParameter : ISerializable
                     // Integer properties are combined as floats and rounded back with
                     // Mathf.RoundToInt, so Multiply on an int rounds half to even: 3 * 0.5 = 1.5
                     // becomes 2, and 5 * 0.5 = 2.5 becomes 2.
-                    float calcResult = GetCalculationResult((int)currentValue, value, effect.CalculationType);
+                    float calcResult = GetCalculationResult(Convert.ToSingle(currentValue), value, effect.CalculationType);
                     int resultAsInt = Mathf.RoundToInt(calcResult);
-                    info.SetValue(this, resultAsInt, null);
+                    info.SetValue(this, Convert.ChangeType(resultAsInt, info.PropertyType), null);
 
                     break;
 
@@ -450,7 +450,7 @@ public class BaseParameter : ISerializable
     public void CopyFromDefinition(BaseParameter sourceParameter)
     {
         // The source is dereferenced without a null check, so a null source throws.
-        BaseParameter sourcePar = sourceParameter as BaseParameter;
+        BaseParameter sourcePar = sourceParameter;
         this.InternalName = sourcePar.InternalName;
         this.Icon = sourcePar.Icon;
         this.IconSprite = sourcePar.IconSprite;
@@ -799,14 +799,12 @@ public class BaseParameter : ISerializable
     //zawsze w parametrze
     public ElementsVisualisation GetElementVisualisation(string elementName)
     {
-        ElementsVisualisation retVal = Visualisations.Find(vis => vis.ElementType == elementName);
-        return retVal;
+        return Visualisations.Find(vis => vis.ElementType == elementName);
     }
 
     public ElementCondition GetElementCondition(string elementName)
     {
-        ElementCondition retVal = Conditions.Find(vis => vis.ElementType == elementName);
-        return retVal;
+        return Conditions.Find(vis => vis.ElementType == elementName);
     }
 
     //widoczne dla gracza

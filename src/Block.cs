@@ -222,6 +222,9 @@ public class Block : ISerializable {
 	
 		JoinLeader(leaderPlayer);
 		leaderPlayer.MemberOfBlock = this;
+		if(blockName == null) {
+			GenerateName();
+		}
 		// Country id is added after the player so CountriesInBlock matches PlayersInBlock by
 		// index.
 		CountriesInBlock.Add(leaderPlayer.Country.id);
@@ -462,8 +465,7 @@ public class Block : ISerializable {
 			}
 		}
 		
-		int result = Mathf.RoundToInt(bonusResources);
-		return result;
+		return Mathf.RoundToInt(bonusResources);
 	}
 	
 	public int GetUnitAmountInBlock(MilitaryUnit militaryUnit) {

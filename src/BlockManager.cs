@@ -503,9 +503,6 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
         {
             AddMemberToBlock(blockLeader, newMember);
         }
-        // This runs right after the popup is shown, before the human has answered, so the war
-        // manager is told of the join even if it is later refused.
-        GlobalManager.Instance.war.CountryJointToBlock(newMember);
     }
 
     private void NotifyBlockChange(GlobalPlayer player, Block block)
@@ -615,7 +612,7 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
     /// </summary>
     public float GetMilitaryCompension(GlobalPlayer askingPlayer, GlobalPlayer blockLider)
     {
-        return (float)askingPlayer.Army.ArmyPower.ParameterValue / (float)blockLider.Army.ArmyPower.ParameterValue;
+        return (float)askingPlayer.Army.ArmyPower.ParameterValue / blockLider.Army.ArmyPower.ParameterValue;
     }
 
     /// <summary>
@@ -637,11 +634,11 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
             {
                 if (blockLeader.PlayersInBlock[i] != blockLeader)
                 {
-                    neededSize += Mathf.RoundToInt((float)blockLeader.PlayersInBlock[i].Army.ArmyPower.TotalPowerLimit * militaryRequirementModifier);
+                    neededSize += Mathf.RoundToInt(blockLeader.PlayersInBlock[i].Army.ArmyPower.TotalPowerLimit * militaryRequirementModifier);
                 }
             }
         }
-        neededSize += Mathf.RoundToInt((float)futureMember.Army.ArmyPower.TotalPowerLimit * leaderMilitaryComparsion);
+        neededSize += Mathf.RoundToInt(futureMember.Army.ArmyPower.TotalPowerLimit * leaderMilitaryComparsion);
         return neededSize;
     }
 
@@ -1189,8 +1186,7 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
     {
         float probability = GetSuccessProbability(initiator, newMember);
         float rand = UnityEngine.Random.Range(0f, 100f);
-        bool result = rand <= probability;
-        return result;
+        return rand <= probability;
     }
 
     /// <summary>
@@ -1333,6 +1329,10 @@ public class BlockManager : MonoBehaviour, iSaver, ITick
                         // finishes it on its saved DayWhenInplemneted.
                         ActiveIntegrators.Add(currentIntegrator);
                         CurrentBlockIntegrator = currentIntegrator;
+                    }
+                    else if (integratorsList[i].CurrState == BlockIntergrator.State.cooldown)
+                    {
+                        ActiveIntegrators.Add(currentIntegrator);
                     }
                 }
             }

@@ -298,9 +298,14 @@ public class CountryTaskManager : MonoBehaviour, ITick
 
 	protected virtual void Start()
 	{
+		bool loadedBeforeStart = TasksDictionary.Count > 0;
 		for (int i = 0; i < taskList.Count; i++)
 		{
 			taskList[i].DisableResign = true;
+			if (loadedBeforeStart)
+			{
+				continue;
+			}
 			TasksToChoose.Add(taskList[i]);
 			// A duplicate uniqueId stays in TasksToChoose but is left out of the dictionary, so
 			// lookups by id only ever find the first task with that id.
@@ -313,7 +318,10 @@ public class CountryTaskManager : MonoBehaviour, ITick
 				TasksDictionary.Add(taskList[i].uniqueId, taskList[i]);
 			}
 		}
-		GlobalManager.Instance.timer.AddObjectToUpdate(this, timerLoopType);
+		if (!loadedBeforeStart)
+		{
+			GlobalManager.Instance.timer.AddObjectToUpdate(this, timerLoopType);
+		}
 		InitTimeAndLocalization();
 	}
 
@@ -346,19 +354,19 @@ public class CountryTaskManager : MonoBehaviour, ITick
 				return;
 			}
 		}
-		bool flag = CheckIfAllTasksDone();
-		bool flag2 = currentTime >= TimeWhenEnd;
+		bool allTasksDone = CheckIfAllTasksDone();
+		bool timeIsUp = currentTime >= TimeWhenEnd;
 		if (!player.IsGameFinished)
 		{
 			UiScoreRankingEndGame scoreRankEndgameWindow = UnityUiRoot.Instance.ScoreRankEndgameWindow;
 			// Reaching the end date loses only while some task is still open; if every task is
 			// done on the same tick, the win branch takes precedence.
-			if (flag2 && !flag)
+			if (timeIsUp && !allTasksDone)
 			{
 				player.IsGameFinished = true;
 				scoreRankEndgameWindow.ShowEndgameWindow(EndgameSettings, false, false);
 			}
-			else if (flag)
+			else if (allTasksDone)
 			{
 				player.IsGameFinished = true;
 				// Tutorial scenarios do not open the endgame window on a win; they only check
@@ -369,10 +377,10 @@ public class CountryTaskManager : MonoBehaviour, ITick
 				}
 				else
 				{
-					AchievementsManager instance = AchievementsManager.Instance;
-					if (instance != null)
+					AchievementsManager achievements = AchievementsManager.Instance;
+					if (achievements != null)
 					{
-						instance.CheckAchievementsList<AchievementMiniScenarioSet>(instance.WinMiniScenarioSetAchievements);
+						achievements.CheckAchievementsList<AchievementMiniScenarioSet>(achievements.WinMiniScenarioSetAchievements);
 					}
 					AnalyticsFields.NotifyTutorialEnd(GlobalManager.Instance);
 				}
@@ -441,10 +449,10 @@ public class CountryTaskManager : MonoBehaviour, ITick
 		string countryTasksToForceComplete = taskComplet.countryTasksToForceComplete;
 		if (!string.IsNullOrEmpty(countryTasksToForceComplete))
 		{
-			string[] array = countryTasksToForceComplete.Split(';');
-			for (int i = 0; i < array.Length; i++)
+			string[] taskIds = countryTasksToForceComplete.Split(';');
+			for (int i = 0; i < taskIds.Length; i++)
 			{
-				ForceTaskComplete(array[i].Trim());
+				ForceTaskComplete(taskIds[i].Trim());
 			}
 		}
 		UnityUiRoot.Instance.TaskCompletPopup.ShowTaskCompleteWindow(taskComplet, GlobalManager.Instance.Player);
@@ -548,7 +556,7 @@ public class CountryTaskManager : MonoBehaviour, ITick
 	{
 		// This is true only on the first call, so the gold and AP overrides below are applied once
 		// for a fresh game and never on load or on a second call.
-		bool flag = GameTimer == null;
+		bool firstSetup = GameTimer == null;
 		PopupWindow = UnityUiRoot.Instance.PopupWindow;
 		GameTimer = GlobalManager.Instance.timer;
 		int daysToEnd = GameTimer.GetDaysToDate(YearWhenEnd, MonthWhenEnd, DayWhenEnd);
@@ -556,12 +564,12 @@ public class CountryTaskManager : MonoBehaviour, ITick
 		// TimeWhenEnd is an absolute day count: with current time 100 and 30 days to the end date
 		// it is 130.
 		TimeWhenEnd = curentTime + daysToEnd;
-		LanguageManager instance = LanguageManager.Instance;
-		TitleWin = instance.GetValue(titleWinKey);
-		TextWin = instance.GetValue(textWinKey);
-		TitleFail = instance.GetValue(titleFailKey);
-		TextFail = instance.GetValue(textFailKey);
-		ManagerName = instance.GetValue(ManagerTitleKey);
+		LanguageManager languageManager = LanguageManager.Instance;
+		TitleWin = languageManager.GetValue(titleWinKey);
+		TextWin = languageManager.GetValue(textWinKey);
+		TitleFail = languageManager.GetValue(titleFailKey);
+		TextFail = languageManager.GetValue(textFailKey);
+		ManagerName = languageManager.GetValue(ManagerTitleKey);
 		// Endgame text keys left empty fall back to this manager's own win/fail keys before the
 		// localization is loaded.
 		if (EndgameSettings.SuccessTextKey == string.Empty)
@@ -590,7 +598,7 @@ public class CountryTaskManager : MonoBehaviour, ITick
 			Task task = TaskList[j];
 			InitTimeRestriction(task, curentTime);
 		}
-		if (!isLoadGame && flag && GlobalManager.Instance != null && GlobalManager.Instance.Player != null)
+		if (!isLoadGame && firstSetup && GlobalManager.Instance != null && GlobalManager.Instance.Player != null)
 		{
 			GlobalPlayer player = GlobalManager.Instance.Player;
 			if (overrideGold)
@@ -610,18 +618,18 @@ public class CountryTaskManager : MonoBehaviour, ITick
 		if (condition != null)
 		{
 			task.IsRestrictedByTime = true;
-			string[] array = condition.StringValue.Split('-');
-			// Only a value of the form "<-year-month-day" (four parts after splitting on '-')
+			string[] parts = condition.StringValue.Split('-');
+			// Only a value of the form "<-day-month-year" (four parts after splitting on '-')
 			// makes a deadline; any other form clears the time restriction. A non-numeric part
 			// makes int.Parse throw.
-			if (array.Length == 4 && array[0] == "<")
+			if (parts.Length == 4 && parts[0] == "<")
 			{
-				int year = int.Parse(array[1]);
-				int month = int.Parse(array[2]);
-				int day = int.Parse(array[3]);
+				int day = int.Parse(parts[1]);
+				int month = int.Parse(parts[2]);
+				int year = int.Parse(parts[3]);
 				// The deadline, like TimeWhenEnd, is stored as the current day plus the days left
 				// until the parsed date.
-				task.WhenTimeRestrictionFails = currentDay + GameTimer.GetDaysToDate(day, month, year);
+				task.WhenTimeRestrictionFails = currentDay + GameTimer.GetDaysToDate(year, month, day);
 			}
 			else
 			{

@@ -265,7 +265,7 @@ public class PlayerTrade : FloatParameter
         {
             // Each partner's maximum share is its fraction of all other players' GDP. Example:
             // GDPs of 300 and 700 give 0.3 and 0.7, so the maximum shares sum to 1.
-            tr.Value.TradeShareMax = (float)tr.Value.Partner.Economy.GDP.ParameterValue / (float)avaibleGDP;
+            tr.Value.TradeShareMax = (float)tr.Value.Partner.Economy.GDP.ParameterValue / avaibleGDP;
             // The computed shares are reset on every update. TradeShareAdd and InEmbargo are not
             // touched.
             tr.Value.TradeShare = 0;
@@ -303,9 +303,9 @@ public class PlayerTrade : FloatParameter
                     {
                         if (distance > GlobalManager.Instance.economy.tradeDistanceMax)
                         {
-                            // Beyond tradeDistanceMax the modifier is used as is, not scaled by
-                            // TradeShareMax as it is in the linear range below.
-                            tr.Value.TradeShareDistance = GlobalManager.Instance.economy.tradeDistanceModyfier;
+                            // Beyond tradeDistanceMax the modifier is scaled by TradeShareMax, as
+                            // it is at the top of the linear range below.
+                            tr.Value.TradeShareDistance = tr.Value.TradeShareMax * GlobalManager.Instance.economy.tradeDistanceModyfier;
                         }
                         else
                         {

@@ -103,8 +103,8 @@ public class ProposeOfPeace
 	public int GetScorePointsReward(GlobalPlayer opponent, bool forLoser = false)
 	{
 		AnimationCurve ac = forLoser ? scorePointsForLoser : scorePointsForWinner;
-		int val = opponent.Economy.GDP.ParameterValue;
-		float rawPointsFloat = ac.Evaluate(val);
+		int opponentGdp = opponent.Economy.GDP.ParameterValue;
+		float rawPointsFloat = ac.Evaluate(opponentGdp);
 		int rawPoints = Mathf.CeilToInt(rawPointsFloat);
 
 		return rawPoints;
@@ -221,6 +221,8 @@ public class ProposeOfPeace
 
 		for (int i = 0; i < provincesToAcquire.Count; i++)
 		{
+			if (provincesToAcquire[i] == null)
+				continue;
 			GlobalPlayer prevOwner = FindPlayerWithProvince(loser.PlayersInBlock, provincesToAcquire[i]);
 			if (prevOwner != null)
 			{

@@ -507,9 +507,7 @@ public class Task {
 
         // This rebuilds ConditionValuesList2, so whichever of trigger or completion is checked
         // last determines what is displayed.
-        bool zConditionsResult = CheckCondition(player, triggerConditions);
-
-        return zConditionsResult;
+        return CheckCondition(player, triggerConditions);
     }
 
     /// <summary>
@@ -567,9 +565,7 @@ public class Task {
     /// <returns> True if Task is complete, False otherwise. </returns>
     public bool CheckConditions(GlobalPlayer player) {
         // Like the trigger check, this overwrites ConditionValuesList2.
-        bool zConditionsResult = CheckCondition(player, conditions);
-
-        return zConditionsResult;
+        return CheckCondition(player, conditions);
     }
 
     /// <summary>
@@ -741,13 +737,11 @@ public class Task {
     private List<GlobalPlayer> GetNeighboursList(GlobalPlayer taskReceiver) {
 
         // Returns the receiver's own list, not a copy.
-        List<GlobalPlayer> zPotentialTargetPlayers = taskReceiver.NeighboursList;
-
-        return zPotentialTargetPlayers;
+        return taskReceiver.NeighboursList;
     }
 
     /// <summary>
-    /// Returns null when the list holds one player or fewer, or when 500 draws all hit the
+    /// Returns null when the list is empty, or when 500 draws all hit the
     /// receiver.
     /// </summary>
     private GlobalPlayer GetRandomPlayer(List<GlobalPlayer> playersList, GlobalPlayer taskReceiver) {
@@ -757,7 +751,7 @@ public class Task {
 
         int i = 0;
         int zSafetyLimit = 500;
-        while (i < zSafetyLimit && (zTargetPlayer == null && zCountryCount > 1)) {
+        while (i < zSafetyLimit && (zTargetPlayer == null && zCountryCount > 0)) {
             int zChosenIndex = UnityEngine.Random.Range(0, zCountryCount);
             zTargetPlayer = playersList[zChosenIndex];
             // The receiver is rejected, so a task never targets the player who receives it.

@@ -589,12 +589,13 @@ public class TheatreArmy : ISerializable
     public int AnnihilateUnits(float percentage)
     {
         int result = 0;
+        GetTheatreUnits();
         for (int i = 0; i < armyUnitsList.Count; i++)
         {
             // Rounding up means any positive percentage kills at least one unit from a non-empty
             // stack. For example, 10 units × 0.25 = 2.5, so 3 die. The result is the total
             // requested, summed over the cached list.
-            int number = Mathf.CeilToInt((float)armyUnitsList[i].UnitsAmount * percentage);
+            int number = Mathf.CeilToInt(armyUnitsList[i].UnitsAmount * percentage);
             armyUnitsList[i].KillUnits(number, false);
             result += number;
         }
@@ -934,15 +935,15 @@ public class TheatreArmy : ISerializable
         }
 
         //create unit definition if from last saved mod is missing
-        List<MilitaryUnit> units2 = GlobalManager.Instance.Data.units;
+        List<MilitaryUnit> allUnits = GlobalManager.Instance.Data.units;
         // Definitions present in the current data but absent from the save are added with empty
         // unit entries.
-        for (int i = 0; i < units2.Count; i++)
+        for (int i = 0; i < allUnits.Count; i++)
         {
-            if (!ArmyUnits.ContainsKey(units2[i]))
+            if (!ArmyUnits.ContainsKey(allUnits[i]))
             {
-                TheatreUnits u = new TheatreUnits(units2[i], this);
-                ArmyUnits.Add(units2[i], u);
+                TheatreUnits u = new TheatreUnits(allUnits[i], this);
+                ArmyUnits.Add(allUnits[i], u);
                 armyUnitsList.Add(u);
             }
         }
@@ -987,14 +988,14 @@ public class TheatreArmy : ISerializable
         }
 
         //create unit definition if from last saved mod is missing
-        List<MilitaryUnit> units2 = GlobalManager.Instance.Data.units;
+        List<MilitaryUnit> allUnits = GlobalManager.Instance.Data.units;
         // Missing definitions are filled in the same way as in the binary loader.
-        for (int i = 0; i < units2.Count; i++)
+        for (int i = 0; i < allUnits.Count; i++)
         {
-            if (!ArmyUnits.ContainsKey(units2[i]))
+            if (!ArmyUnits.ContainsKey(allUnits[i]))
             {
-                TheatreUnits u = new TheatreUnits(units2[i], this);
-                ArmyUnits.Add(units2[i], u);
+                TheatreUnits u = new TheatreUnits(allUnits[i], this);
+                ArmyUnits.Add(allUnits[i], u);
                 armyUnitsList.Add(u);
             }
         }
@@ -1097,8 +1098,7 @@ public class TheatreArmy : ISerializable
         {
             // In the accepted state, only the left-side player uses transport. After that, only
             // the attacker does.
-            bool result = (ArmyOwner == ArmyOwner.CurrentTheatre.LeftSidePlayer);
-            return result;
+            return (ArmyOwner == ArmyOwner.CurrentTheatre.LeftSidePlayer);
         }
         else
         {

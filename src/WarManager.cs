@@ -385,8 +385,7 @@ public class WarManager : MonoBehaviour, iSaver
         ResolutionsManager resolutionsManager = GlobalManager.Instance.resolutionsManager;
         PoliticSystem politicSystem = player.PoliticSystem;
 
-        bool output = resolutionsManager.IsPlayerAffectByCasusBelliResolution(other);
-        return output;
+        return resolutionsManager.IsPlayerAffectByCasusBelliResolution(other);
     }
 
     public bool CountryHaveCoreProvince(GlobalPlayer player, GlobalPlayer other)
@@ -414,8 +413,7 @@ public class WarManager : MonoBehaviour, iSaver
             bool haveCoreProvince = CountryHaveCoreProvince(player, other);
             // Since warRequireCasusBelli is always true here, this only returns whether the
             // attacker claims a core province held by the target.
-            bool output = (haveCoreProvince == warRequireCasusBelli);
-            return output;
+            return (haveCoreProvince == warRequireCasusBelli);
         }
 
         return true;
@@ -536,8 +534,7 @@ public class WarManager : MonoBehaviour, iSaver
 
         public ProposeOfPeace GetPropositionOfPeace(ProposeOfPeace.ProposeType givenType)
         {
-            ProposeOfPeace output = proposesOfPeace.Find(currentPropose => currentPropose.type == givenType);
-            return output;
+            return proposesOfPeace.Find(currentPropose => currentPropose.type == givenType);
         }
 
         public void ShowDeclarateWarWindow(GlobalPlayer attackPlayer, GlobalPlayer defendPlayer)
@@ -581,7 +578,7 @@ public class WarManager : MonoBehaviour, iSaver
         {
             for (int i = 0; i < runningWars.Count; i++)
             {
-                if (runningWars[i].Theatre.OperatingProvince == province)
+                if (runningWars[i].Theatre != null && runningWars[i].Theatre.OperatingProvince == province)
                 {
                     return true;
                 }
@@ -957,11 +954,11 @@ public class WarManager : MonoBehaviour, iSaver
 
         for (int i = 0; i < runningWars.Count; i++)
         {
-            // A null war or a war without a theatre stops the whole loop, so wars after it are not
+            // A null war or a war without a theatre is skipped, and the wars after it are still
             // announced.
             if (runningWars[i] == null || runningWars[i].Theatre == null)
             {
-                return;
+                continue;
             }
 
             TheatreOfWar theatre = runningWars[i].Theatre;

@@ -124,18 +124,11 @@ public class MenusTests : IDisposable
         UiTimeControlView.Instance.PauseTime();
 
         // Saved and loaded back from the pause menu.
-        UiSaveWindow saveWindow = UnityUiRoot.Instance.SaveWindow;
-        UnityUiRoot.Instance.PauseMenu.Show();
-        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
-        string name = saveWindow.GetComponentInChildren<InputField>(true).text;
-        saveWindow.CreateNewSave();
-        GamePlayer.RunUntil(() => !saveWindow.IsWindowVisible, "save written");
-        UnityUiRoot before = UnityUiRoot.Instance;
+        string name = SaveTests.SaveFromPauseMenu();
         UnityUiRoot.Instance.PauseMenu.Show();
         UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
-        saveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
-        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
-            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+        SaveTests.Rows().Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
+        SaveTests.WaitForLoadedGame(gm);
         Assert.True(gm.Scenario.isTutorial);
 
         // A normal game afterwards still shows its hints.

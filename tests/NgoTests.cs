@@ -251,10 +251,7 @@ public class NgoTests : IDisposable
     {
         UnityUiRoot.Instance.PauseMenu.Show();
         UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
-        UiSaveEntry row = UnityUiRoot.Instance.SaveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single(r => r.CurrentSave.FileName == name);
-        UnityUiRoot before = UnityUiRoot.Instance;
-        row.LoadSaveEntry();
-        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
-            && GlobalManager.Instance.gameStage == GlobalManager.GameStage.actualyGame, "loaded " + name);
+        SaveTests.Rows().Single(r => r.CurrentSave.FileName == name).LoadSaveEntry();
+        SaveTests.WaitForLoadedGame(GlobalManager.Instance);
     }
 }

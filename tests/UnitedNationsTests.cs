@@ -204,16 +204,11 @@ public class UnitedNationsTests : IDisposable
         Assert.Same(resolution, un.GetPropositionFromPlayer(alpha));
 
         // Saved and loaded, the cancel vote is still Alpha's, not Beta's.
-        UnityUiRoot.Instance.PauseMenu.Show();
-        UnityUiRoot.Instance.PauseMenu.ShowSaveWindow();
-        UnityUiRoot.Instance.SaveWindow.CreateNewSave();
-        GamePlayer.RunUntil(() => !UnityUiRoot.Instance.SaveWindow.IsWindowVisible, "save written");
-        UnityUiRoot before = UnityUiRoot.Instance;
+        SaveTests.SaveFromPauseMenu();
         UnityUiRoot.Instance.PauseMenu.Show();
         UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
-        UnityUiRoot.Instance.SaveWindow.GetComponentsInChildren<UiSaveEntry>(false).Single().LoadSaveEntry();
-        GamePlayer.RunUntil(() => UnityUiRoot.Instance != null && UnityUiRoot.Instance != before
-            && gm.gameStage == GlobalManager.GameStage.actualyGame, "loaded game");
+        SaveTests.Rows().Single().LoadSaveEntry();
+        SaveTests.WaitForLoadedGame(gm);
         un = gm.resolutionsManager;
         ResolutionProposition cancelVote = un.GetPropositionFromPlayer(gm.Player);
         Assert.NotNull(cancelVote);

@@ -166,7 +166,6 @@ public class Fight : ISerializable
 
 		for ( int side_Unit = 0; side_Unit < side.Count; side_Unit++ )
 		{
-
 			MilitaryUnit.AttackPriorities attackOrder	= null;
 			for( int i = 0; i < attackPriorities.Count; i++ )
 			{

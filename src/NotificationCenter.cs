@@ -173,7 +173,15 @@ public class NotificationCenter : MonoBehaviour, ITick
 	/// <returns>Notifications from given category.</returns>
 	public LinkedList<GameNotification> GetNotifications(GameNotificationType notificationType, GameNotificationCategory notificationCategory)
 	{
-		return GetNotifications(notificationType);
+		LinkedList<GameNotification> result = new LinkedList<GameNotification>();
+		foreach (GameNotification notification in GetNotifications(notificationType))
+		{
+			if (notification.NotificationCategory == notificationCategory)
+			{
+				result.AddLast(notification);
+			}
+		}
+		return result;
 	}
 
 	/// <summary>

@@ -372,6 +372,7 @@ public class TerrorismManager : MonoBehaviour, ITick, iSaver
         bw.Write(criticalDatePassed);
         bw.Write(terrorTriggerTimeCounter);
         bw.Write(lastAttackCheckTimeCounter);
+        bw.Write(AlreadyTriggered);
         SaveTerrorismPreparation(bw);
     }
 
@@ -381,6 +382,7 @@ public class TerrorismManager : MonoBehaviour, ITick, iSaver
         criticalDatePassed = br.ReadBoolean();
         terrorTriggerTimeCounter = br.ReadInt32();
         lastAttackCheckTimeCounter = br.ReadInt32();
+        AlreadyTriggered = br.ReadBoolean();
         LoadTerrorismPreparation(br);
     }
 

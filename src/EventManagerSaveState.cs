@@ -475,14 +475,18 @@ public class EventManagerSaveState : ISerializable
 		LoadEventList(reader, randomEventList);
 		LoadEventList(reader, scenarioEventList);
 
-		// Any exception is swallowed, but the reader has already advanced, so the following reads
-		// can start mid-field.
+		// A save without NGO data fails here; the reader goes back to where the NGO lists would
+		// start, so the following reads stay in step.
+		long ngoListsStart = reader.BaseStream.Position;
 		try
 		{
 			LoadEventList(reader, ngoTriggerEvents);
 			LoadEventList(reader, ngoRandomEvents);
 		}
-		catch (Exception) {}
+		catch (Exception)
+		{
+			reader.BaseStream.Position = ngoListsStart;
+		}
 
 		LoadEventToShowList(reader, eventsToShow);
 		LoadEventToShowList(reader, delayedEvents);

@@ -90,8 +90,7 @@ namespace DLC.NGO
 
 		public static void TransferTaskDataToTaskList(List<NgoTaskData> dataList, List<OrganizationTask> taskList)
 		{
-			// This assigns the local parameter only, so the caller's list is not changed.
-			taskList = new List<OrganizationTask>();
+			taskList.Clear();
 			for (int i = 0; i < dataList.Count; i++)
 			{
 				taskList.AddRange(dataList[i].organizationTasks);

@@ -246,7 +246,11 @@ namespace DLC.NGO
 			pickedTask.IsActive = true;
 			// Add throws if the organization already has a task; callers remove the old one first.
 			ActiveNgoTasksDictionary.Add(organization, pickedTask);
-			ShowNotification(pickedTask.title);
+			// A restored task takes its saved targets and is not announced again.
+			if (isLoadGame)
+				pickedTask.SetTargets(GlobalManager.Instance.Countries.GetPlayerFromId(TargetPlayerId), GlobalManager.Instance.Countries.GetPlayerProvinceById(TargetProvinceId));
+			else
+				ShowNotification(pickedTask.title);
 			NgoManager.isAnyOrganizationChanged = true;
 			OrganizationsAwaitingForNewTask.Remove(organization);
 			organization.ReloadView();

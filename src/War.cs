@@ -309,8 +309,8 @@ public class War : iSaver, ISerializable
 
 	/// <summary>
 	/// Binary counterpart of the serialization constructor. The read order must match SaveObject
-	/// exactly: flags, start day, terrorism block, attacker, defender, theatre, cooldowns, then
-	/// attacker and defender nuclear info.
+	/// exactly: flags, start day, terrorism block, attacker, defender, theatre marker and theatre,
+	/// cooldowns, then attacker and defender nuclear info.
 	/// </summary>
 	internal void LoadObject(BinaryReader reader)
 	{
@@ -333,10 +333,12 @@ public class War : iSaver, ISerializable
 		attackerID = reader.ReadInt32();
 		defenderTemporary = reader.ReadBoolean();
 		defenderID = reader.ReadInt32();
-		// The theatre is always rebuilt from the stream here, because SaveObject always writes one
-		// and never writes a null marker.
-		warTheatre = new TheatreOfWar();
-		warTheatre.LoadObject(reader);
+		// SaveObject writes a marker before the theatre; a war saved without one keeps a null theatre.
+		if (reader.ReadBoolean())
+		{
+			warTheatre = new TheatreOfWar();
+			warTheatre.LoadObject(reader);
+		}
 		negotiationCooldownAttacker = reader.ReadInt32();
 		negotiationCooldownDefender = reader.ReadInt32();
 		// Leaders are still null at this point; the player argument is only a pass-through and the
@@ -502,7 +504,11 @@ public class War : iSaver, ISerializable
 		writer.Write(AttackersLider.ID);
 		writer.Write(DefendersLider.IsTemporaryPlayer);
 		writer.Write(DefendersLider.ID);
-		warTheatre.SaveObject(writer);
+		writer.Write(warTheatre != null);
+		if (warTheatre != null)
+		{
+			warTheatre.SaveObject(writer);
+		}
 		if (peaceNegotiationAttacker != null)
 		{
 			writer.Write(peaceNegotiationAttacker.DayWhenBeReadyToProposed);

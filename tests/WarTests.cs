@@ -268,4 +268,23 @@ public class WarTests : IDisposable
         Assert.True(UnityUiRoot.Instance.CreateTheatreWindow.IsWindowVisible);
         Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
     }
+
+    [Fact]
+    public void AWarWithNoTheatreYetIsSavedAndLoadedBack()
+    {
+        GlobalManager gm = StartAlpha();
+        War war = gm.war.CreateWar(Country(gm, "BETA"), gm.Player, true);
+        PlayerLoopRunner.RunFrames(3);
+        Assert.Null(war.Theatre);
+
+        string save = SaveTests.SaveFromPauseMenu();
+        UnityUiRoot.Instance.PauseMenu.Show();
+        UnityUiRoot.Instance.PauseMenu.ShowLoadWindow();
+        SaveTests.Rows().Single(r => r.CurrentSave.FileName == save).LoadSaveEntry();
+        SaveTests.WaitForLoadedGame(gm);
+        War loaded = Assert.Single(gm.Player.RunningWars);
+        Assert.Same(Country(gm, "BETA"), loaded.AttackersLider);
+        Assert.Null(loaded.Theatre);
+        Assert.True(PlayerLoopRunner.Exceptions.Count == 0, GamePlayer.Errors());
+    }
 }

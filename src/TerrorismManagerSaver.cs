@@ -58,17 +58,17 @@ public class TerrorismManagerSaver : ISerializable
 			return;
 		}
 		TerrorismList = GlobalManager.Instance.terrorism;
-		// The count is read before the early return, so the list check comes after reading it; any
-		// state records that follow are left in the stream unread.
+		// The saved states are always read, so the readers after this one stay aligned; with no
+		// managers at load time only applying them is skipped.
 		int managersCount = reader.ReadInt32 ();
-		if (TerrorismList == null || TerrorismList.Count == 0) {
-			return;
-		}
 		terrorismStates = new List<TerrorismManager.TerrorismManagerState>();
 		for (int i = 0; i < managersCount; i++) {
 			TerrorismManager.TerrorismManagerState state = new TerrorismManager.TerrorismManagerState();
 			state.LoadObject(reader);
 			terrorismStates.Add(state);
+		}
+		if (TerrorismList == null || TerrorismList.Count == 0) {
+			return;
 		}
 		
 		for (int i2 = 0; i2 < terrorismStates.Count; i2++) {

@@ -809,9 +809,9 @@ public class EventManager : MonoBehaviour, ITick, iSaver
 
                 data.otherId = reader.ReadInt32();
 
-                data.field = reader.ReadString();
-
                 data.mappingType = (ParameterProvider.ParameterMappingType)reader.ReadInt32();
+
+                data.field = reader.ReadString();
 
                 SerializedNeutralizationList.Add(data);
 

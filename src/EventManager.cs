@@ -1210,6 +1210,8 @@ public class EventManager : MonoBehaviour, ITick, iSaver
             curTime % checkScenarioEventInterval == 0)
         {
 
+            DecreaseCheckTimes(scenarioCheckingList);
+
             if (UnityEngine.Random.Range(0, 100) < chanceToDayScenarioEvent)
             {
 

@@ -52,20 +52,20 @@ public class UiUNCurrentVotingResolution : MonoBehaviour
 	private ResolutionProposition prevResolution;
 	private ResolutionProposition currResolution;
 	/// <summary>
-	/// The setter compares the two stored fields before overwriting them, so the approve toggle
-	/// resets from the incoming value only when the previous assignment had changed the resolution.
+	/// The setter stores the new resolution first and, when it differs from the one shown, resets
+	/// the approve toggle from it, so the toggle's callback acts on the new resolution.
 	/// </summary>
 	public ResolutionProposition CurrResolution {
 		get { return currResolution; } 
 		set
 		{
+			prevResolution = currResolution;
+			currResolution = value;
+
 			if(prevResolution != currResolution)
 			{
 				ResetApprove(value);
 			}
-
-			prevResolution = currResolution;
-			currResolution = value;
 		}
 	}
 

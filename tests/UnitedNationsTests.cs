@@ -266,6 +266,37 @@ public class UnitedNationsTests : IDisposable
     }
 
     [Fact]
+    public void SelectingAnotherVoteKeepsTheSupportGivenToTheOneShown()
+    {
+        GlobalManager gm = StartGame();
+        ResolutionsManager un = gm.resolutionsManager;
+        GlobalPlayer alpha = gm.Player;
+        // The AI members propose both resolutions, a day apart, whatever the support they expect.
+        un.AvailableResolutions.ForEach(r => r.ProposeProbability.ProposeProbability.ForEach(p => p.Value = 1f));
+        un.AiProposeProbabilityBySupport = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+        un.DaysBetweenAiPropositions = 1;
+        RunDaysUntil(() => un.CurrentPropositions.Count == 2, "two AI proposals");
+
+        UiUnitedNationWindow window = UnityUiRoot.Instance.UnityNationsWindow;
+        window.Show();
+        PlayerLoopRunner.RunFrames(3);
+        UiUNCurrentVotingResolution votingPanel = UnityEngine.Object.FindObjectOfType<UiUNCurrentVotingResolution>();
+        Toggle approve = votingPanel.GetComponentsInChildren<Toggle>(true).Single(t => t.name == "aproveVoting");
+        approve.onValueChanged.AddListener(votingPanel.ApproveWidgetHandle); // as the game's prefab wires the toggle
+        window.VotingList.ResolutionsSlots[0].SelectMe();
+        ResolutionProposition first = votingPanel.CurrResolution;
+        approve.OnPointerClick(null);
+        Assert.Contains(alpha, first.SupportersList);
+
+        // The other vote, which Alpha does not back, is shown: Alpha still backs the first.
+        window.VotingList.ResolutionsSlots[1].SelectMe();
+        Assert.NotSame(first, votingPanel.CurrResolution);
+        Assert.DoesNotContain(alpha, votingPanel.CurrResolution.SupportersList);
+        Assert.Contains(alpha, first.SupportersList);
+        Assert.Empty(PlayerLoopRunner.Exceptions);
+    }
+
+    [Fact]
     public void NewGameStartsWithoutTheLastGamesLobbying()
     {
         GlobalManager gm = StartGame();

@@ -58,14 +58,14 @@ public class IndustryLevel
     }
 
 	/// <summary>
-	/// baseResources multiplies both terms rather than being added, so 0 makes the result 0.
-	/// Example: population 100, rate 0.1, GDP 50, rate 0.2, base 2 gives 100·0.1·2 + 50·0.2·2 = 40.
+	/// baseResources is added to the per-person and per-GDP terms.
+	/// Example: population 100, rate 0.1, GDP 50, rate 0.2, base 2 gives 2 + 100·0.1 + 50·0.2 = 22.
 	/// </summary>
 	public float GetRequiredResources(GlobalPlayer player)
 	{
-		float ubemployedRvsource = player.Population.ParameterValue * populationToRequiredResources * baseResources;
-		float gdpResource = player.Economy.GDP.ParameterValue * gdpToRequiredResources * baseResources;
-		float requiredResources = ubemployedRvsource + gdpResource;
+		float ubemployedRvsource = player.Population.ParameterValue * populationToRequiredResources;
+		float gdpResource = player.Economy.GDP.ParameterValue * gdpToRequiredResources;
+		float requiredResources = baseResources + ubemployedRvsource + gdpResource;
 		return requiredResources;
 	}
 }

@@ -75,9 +75,9 @@ public class AiTests : IDisposable
         Assert.True(beta.Army.ArmyPower.ParameterValue + beta.Army.GetUnitNumberInBuild() > army, "army");
         Assert.True(beta.Army.ArmyPower.ParameterValue + beta.Army.GetUnitNumberInBuild() <= beta.Army.ArmyPower.TotalPowerLimit / 2 + 1, "army within the peace share");
         Assert.Contains(beta.Programs.Projects, p => p.State != Program.ProgramState.Ready);
-        // No industry program towards production, whose level's requirements Beta does not meet, and a spy
+        // The industry program towards production, once Beta meets that level's requirements, and a spy
         // operation on Alpha, whom Gamma likes least.
-        Assert.DoesNotContain("BETA " + Program.ProgramType.industryToProduction, programs);
+        Assert.Contains("BETA " + Program.ProgramType.industryToProduction, programs);
         Assert.Contains("GAMMA " + Program.ProgramType.spyCreateDissent, programs);
         Assert.DoesNotContain("BETA " + Program.ProgramType.spyCreateDissent, programs);
         // Gamma's stock exchange, opened once its project stood, with the other two as members (taken

@@ -215,6 +215,8 @@ public class EconomyTests : IDisposable
         UiIndustryProfile industry = UnityEngine.Object.FindObjectOfType<UiIndustryProfile>();
         Assert.Equal(player.Economy.CurrentIndustryLevel.interialName, industry.Label.text);
         Assert.Equal(player.Economy.HDI.HdiLevel + "/" + player.Economy.CurrentIndustryLevel.minimumHDILevel, ChildText(industry, "hdiLabel"));
+        // Agriculture needs its base 5 + population 7000 · 0.0003 + GDP 180 · 0.001 = 7.28 resources.
+        Assert.Equal(player.Economy.NaturalResources.AvailableResources + "/7.28", ChildText(industry, "naturalResourcesLabel"));
         UiEconomyControl control = UnityEngine.Object.FindObjectOfType<UiEconomyControl>();
         Assert.Equal(player.EconomyControl.ParameterValueClamped.ToString(), control.systemValue.text);
 

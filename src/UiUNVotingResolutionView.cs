@@ -32,13 +32,13 @@ public class UiUNVotingResolutionView : UiUNBasicView
 		get { return currResolution; } 
 		set
 		{
+			prevResolution = currResolution;
+			currResolution = value;
 			if (prevResolution != currResolution)
 			{
 				ResetApprove(value);
 			}
 			CurrentActiveResolution = value;
-			prevResolution = currResolution;
-			currResolution = value;
 		}
 	}
 

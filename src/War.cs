@@ -333,7 +333,7 @@ public class War : iSaver, ISerializable
 		attackerID = reader.ReadInt32();
 		defenderTemporary = reader.ReadBoolean();
 		defenderID = reader.ReadInt32();
-		// SaveObject writes a marker before the theatre; a war saved without one keeps a null theatre.
+		// SaveObject writes a marker before the theatre; a war saved without a theatre loads with none.
 		if (reader.ReadBoolean())
 		{
 			warTheatre = new TheatreOfWar();
